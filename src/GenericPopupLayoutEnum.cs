@@ -1,0 +1,12 @@
+using UnityEngine;
+
+
+public enum GenericPopupLayoutEnum
+{
+    /// <summary>
+    /// There is no value 0, so an unset layout matches no member.
+    /// </summary>
+    NO_BUTTONS = -1,
+    ONE_BUTTON = 1,
+    TWO_BUTTONS = 2
+}

@@ -1,0 +1,31 @@
+public class SideInstance : EntityInstance
+{
+  private AttributeInstance m_mana;
+
+  public SideInstance(SideLogic sideLogic_)
+    : base(sideLogic_, PlayableType.SIDE)
+  {
+    CardGameAsset cardGameAsset = CardGameLogic.Instance.CardGameAsset;
+    // Mana is built from the card game asset's startMana and maxMana.
+    this.m_mana = new AttributeInstance(AttType.MANA, cardGameAsset.startMana, cardGameAsset.startMana, cardGameAsset.maxMana, (EntityInstance) this);
+    // Simulation clones pass a null side logic, so only a real side forwards mana changes to its
+    // hand.
+    if ((UnityEngine.Object) this.sideLogic != (UnityEngine.Object) null)
+      this.m_mana.AddOnChangeDelegate(new OnAttributeChangedDelegate(this.sideLogic.hand.OnAttributeChanged));
+    this.attributes.Add(this.m_mana);
+  }
+
+  public override string GetID()
+  {
+    Util.Assert(false);
+    return "[Side:" + (object) this.sideLogic.SideType + "]";
+  }
+
+  public override EntityInstance CloneSim()
+  {
+    // The clone has no side logic; its state comes only from CopySimTo.
+    SideInstance sideInstance = new SideInstance((SideLogic) null);
+    this.CopySimTo((EntityInstance) sideInstance);
+    return (EntityInstance) sideInstance;
+  }
+}

@@ -1,0 +1,11 @@
+using System;
+
+/// <summary>
+/// Non-generic, so Unity can serialize fields of this type holding a TransitionBase subclass name.
+/// </summary>
+[Serializable]
+public class SubclassPropertyTransition : SubclassProperty<TransitionBase> 
+{
+	public SubclassPropertyTransition()
+	{}
+}
