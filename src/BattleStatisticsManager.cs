@@ -1,6 +1,4 @@
 using MelmeVio.Data;
-using MelmeVio.Misc;
-using MelmeVio.Network;
 using MelmeVio.User;
 using System;
 using System.Collections;

@@ -27,7 +27,7 @@ public class ButtonEnableEntity : Entity
 	{
 		// The tutorial only greys the normal colour while the side can still play something.
 		// Interactivity still follows enabled.
-		if (CardGameLogic.Instance.GameType == GameType.TUTORIAL && TutorialManager.Instance.TutorialBattle != null &&
+		if (CardGameLogic.Instance.GameType == CardGameType.TUTORIAL && TutorialManager.Instance.TutorialBattle != null &&
 			TutorialManager.Instance.TutorialBattle.blockButtonUntilEndTurn &&
 			sideLogic.CanPlayAnything())
 		{

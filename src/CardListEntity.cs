@@ -75,7 +75,7 @@ public class CardListEntity : Entity
 		// Tutorial actions
 		if (ownerType == EntityListItemData.OwnerType.HAND)
 		{
-			if (LevelManager.Instance.GameType == MultiplayerManager.GameTypes.TUTORIAL)
+			if (LevelManager.Instance.GameType == CardGameType.TUTORIAL)
 			{
 				TutorialManager.Instance.OnStageValidate(TutorialBattle.ValidateTypes.ENTER_HAND);
 				TutorialManager.Instance.OnStageEvent(TutorialBattle.Trigger.ON_DRAW_CARD, this.sideLogic, item);

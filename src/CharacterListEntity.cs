@@ -75,10 +75,10 @@ public class CharacterListEntity : Entity
 
 		bool bIsPlayer2 = (sideLogic == CardGameLogic.Instance.Player2);
 		// In the tutorial, abilities stay off until that player's ability feature is unlocked.
-		// Player 2 uses the P2 feature, everyone else P1.
-		if (CardGameLogic.Instance.GameType == MultiplayerManager.GameTypes.TUTORIAL)
+		// Player 2 uses the enemy ability feature, everyone else the player one.
+		if (CardGameLogic.Instance.GameType == CardGameType.TUTORIAL)
 		{
-			SetEnableAbility(TutorialManager.Instance.IsTutorialFeatureUnlocked(bIsPlayer2 ? TutorialManager.ProgressiveFeature.ABILITY_P2 : TutorialManager.ProgressiveFeature.ABILITY_P1));
+			SetEnableAbility(TutorialManager.Instance.IsTutorialFeatureUnlocked(bIsPlayer2 ? TutorialManager.ProgressiveFeature.ENEMY_ABILITY : TutorialManager.ProgressiveFeature.PLAYER_ABILITY));
 		}
 		else
 		{

@@ -4,15 +4,16 @@ using UnityEngine;
 
 public class Player
 {
+	/// <summary>
+	/// The player's level is the user's.
+	/// </summary>
 	public int CurrentLevel
 	{
 		get
 		{
-			return m_Level;
+			return MelmeVio.User.User.Instance.Level;
 		}
 	}
-	
-	private int m_Level;
 
 }
 

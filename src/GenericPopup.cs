@@ -44,7 +44,7 @@ public class GenericPopup : MenuWindowContent
 	}
 
     /// <summary>
-    /// Does nothing without a GenericPopupContext. A layoutType outside the three named values (for
+    /// Does nothing without a GenericPopupContext. A layoutType outside the named values (for
     /// example 0, the default) falls to the empty default branch and leaves button visibility as it
     /// was.
     /// </summary>
@@ -62,6 +62,7 @@ public class GenericPopup : MenuWindowContent
             switch(context.layoutType)
             {
                 // Only the first entry of buttonsList is used; any extra entries are ignored.
+                case GenericPopupLayoutEnum.MESSAGE_BUTTONS:
                 case GenericPopupLayoutEnum.ONE_BUTTON: //Popup con un bot鏮
                 {
 					buttonsArea.gameObject.SetActive(true);
@@ -75,6 +76,7 @@ public class GenericPopup : MenuWindowContent
                 }
                 break;
 
+                case GenericPopupLayoutEnum.TITLE_MESSAGE_BUTTONS:
                 case GenericPopupLayoutEnum.TWO_BUTTONS: //Popup con dos botones
                 {
 					buttonsArea.gameObject.SetActive(true);

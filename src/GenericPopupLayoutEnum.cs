@@ -8,5 +8,7 @@ public enum GenericPopupLayoutEnum
     /// </summary>
     NO_BUTTONS = -1,
     ONE_BUTTON = 1,
-    TWO_BUTTONS = 2
+    TWO_BUTTONS = 2,
+    MESSAGE_BUTTONS = 3,
+    TITLE_MESSAGE_BUTTONS = 4
 }

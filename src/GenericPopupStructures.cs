@@ -3,16 +3,6 @@ using UnityEngine.Events;
 using System.Collections.Generic;
 using MelmeVio.Localization;
 
-/// <summary>
-/// Starts at 1, so a default-initialized value (0) matches no layout.
-/// </summary>
-public enum GenericPopupLayoutEnum
-{
-    ONE_BUTTON = 1,
-    TWO_BUTTONS,
-    NO_BUTTONS
-}
-
 public class GenericPopupButton
 {
 	public string buttonText = string.Empty;

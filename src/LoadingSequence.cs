@@ -69,9 +69,9 @@ public class LoadingSequence
         foreach (var stage in m_stageList)
         {
             currentStage = stage;
-            // Shows the share completed when the stage starts; Progress refines it while the stage
-            // runs.
-            loadingScreen.SetVisual(currentProgress / totalProgress, stage.text);
+            // Shows the percent completed when the stage starts (0..100, as Progress); Progress
+            // refines it while the stage runs.
+            loadingScreen.SetVisual(currentProgress / totalProgress * 100, stage.text);
             yield return loadingScreen.StartCoroutine(currentStage.OnLoad());
             currentProgress += stage.progressValue;
         }

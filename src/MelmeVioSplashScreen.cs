@@ -133,7 +133,7 @@ public class MelmeVioSplashScreen : Gfx2DComponent
 				break;
 			case ScreenState.CHECKING_MANDATORY_ASSET_BUNDLE:
 				if (AssetBundlesManager.Instance != null) {
-					if (AssetBundlesManager.Instance.GetGameState () == ABGameStates.NOTHING_EXSIST) {
+					if (AssetBundlesManager.Instance.GetGameState () == ABGameStates.ABG_IDLE) {
 						SetState (ScreenState.LOADING_MAIN_SCENE);
 					} else if (AssetBundlesManager.Instance.GetGameState () == ABGameStates.CHECK_MANDATORY) {
 						ulong bundlesDownloadRemaining = AssetBundlesManager.Instance.GetBundlesDownloadRemaining ();
@@ -174,7 +174,7 @@ public class MelmeVioSplashScreen : Gfx2DComponent
 	private IEnumerator LoadingMainSceneCoroutine()
 	{
 		// Wait for asset bundle manager
-		while (AssetBundlesManager.Instance == null || AssetBundlesManager.Instance.GetState () < ABMState.READY || !AssetBundlesManager.Instance.IsReadyToUse ()) {
+		while (AssetBundlesManager.Instance == null || AssetBundlesManager.Instance.GetState () < AssetBundlesManagerAbstract.ABState.READY_TO_USE || !AssetBundlesManager.Instance.IsReadyToUse ()) {
 			yield return null;
 		}
 

@@ -3,7 +3,6 @@ using MelmeVio.User;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Assertions;
 
 /// <summary>
 /// afterUpgrade is true when the window is reopened straight after an upgrade, and turns on

@@ -64,12 +64,12 @@ public class MenuOptionsWndContent : Gfx2DWindowContent
       // End of case.
 
       case MenuOptionsMenuEntry.OptionsMenuType.NEWS_MENU:
-        WindowManager.Instance.OpenWindow("genericPopup", false, new GenericPopupContext(GenericPopupLayoutEnum.MESSAGE_BUTTONS, "No news available", new List<GenericPopupButton>() { new GenericPopupButton("OK") }));
+        WindowManager.Instance.OpenWindow("genericPopup", false, new GenericPopupContext(GenericPopupLayoutEnum.MESSAGE_BUTTONS, "No news available", new List<GenericPopupButton>() { new GenericPopupButton("OK") }, true));
         break;
       // End of case.
 
       case MenuOptionsMenuEntry.OptionsMenuType.FACEBOOK_LOGIN_MENU:
-        WindowManager.Instance.OpenWindow("genericPopup", false, new GenericPopupContext(GenericPopupLayoutEnum.MESSAGE_BUTTONS, "Coming Soon!", new List<GenericPopupButton>() { new GenericPopupButton("OK") }));
+        WindowManager.Instance.OpenWindow("genericPopup", false, new GenericPopupContext(GenericPopupLayoutEnum.MESSAGE_BUTTONS, "Coming Soon!", new List<GenericPopupButton>() { new GenericPopupButton("OK") }, true));
         break;
       // End of case.
 

@@ -25,7 +25,7 @@ public class MenuSagaIntroVideoWndContent : MenuWindowContent
 
         if (PlayerPrefs.GetInt("nrTimesStarted") == 1)
         {
-            Onboarding.SendEndOnboardingEvent(OnboardingEventAction.SAGA_INTRO_VIDEO, "Saga Intro Video");
+            Onboarding.SendEndOnboardingEvent((int)Onboarding.OnboardingEventType.ONBOARDING_SEQUENTIAL_CINEMATIC_INTRO_SAGA, "Saga Intro Video");
         }
     }
 
@@ -38,7 +38,7 @@ public class MenuSagaIntroVideoWndContent : MenuWindowContent
 
         if (PlayerPrefs.GetInt("nrTimesStarted") == 1)
         {
-            Onboarding.SendStartOnboardingEvent(OnboardingEventAction.SAGA_INTRO_VIDEO, "Saga Intro Video");
+            Onboarding.SendStartOnboardingEvent((int)Onboarding.OnboardingEventType.ONBOARDING_SEQUENTIAL_CINEMATIC_INTRO_SAGA, "Saga Intro Video");
         }
     }
 

@@ -176,7 +176,7 @@ public class MulliganWidget : Gfx2DComponent
                 PlayerLogic pl = sl as PlayerLogic;
                 // The tutorial, or a game without shuffled decks, takes the top card so the order
                 // is predictable.
-                CardInstance botMulliganCard = (CardGameLogic.Instance.GameType != GameType.TUTORIAL && CardGameLogic.Instance.CardGameAsset.shuffleDecksAtStart) ? pl.deck.TakeRandom(): pl.deck.PopTop();
+                CardInstance botMulliganCard = (CardGameLogic.Instance.GameType != CardGameType.TUTORIAL && CardGameLogic.Instance.CardGameAsset.shuffleDecksAtStart) ? pl.deck.TakeRandom(): pl.deck.PopTop();
                 pl.hand.Add(botMulliganCard, true);
                 Gfx2DRect botCardRect = sl.FindCardWidget(botMulliganCard).GetComponent<Gfx2DRect>();
                 DrawCardTransport botDrawCardTransport = Instantiate(drawCardTransportPrefab, CardGameLogic.Instance.widget.transform).GetComponent<DrawCardTransport>();
@@ -213,7 +213,7 @@ public class MulliganWidget : Gfx2DComponent
 			break;
             case MulliganState.REDRAW_CARDS:
                 SetHighlight(mulliganCardItemsList, false);
-                if(CardGameLogic.Instance.GameType == GameType.TUTORIAL)
+                if(CardGameLogic.Instance.GameType == CardGameType.TUTORIAL)
                 {
                     TutorialManager.Instance.OnStageValidate(TutorialBattle.ValidateTypes.PRESS_BUTTON_MULLIGAN_CONFIRM);
                 }
@@ -240,7 +240,7 @@ public class MulliganWidget : Gfx2DComponent
                 {
                     mulliganCardItemsList[i].mulliganCard.isSelectable = true;
                 }
-                if(CardGameLogic.Instance.GameType == GameType.TUTORIAL)
+                if(CardGameLogic.Instance.GameType == CardGameType.TUTORIAL)
                 {
                     TutorialManager.Instance.OnStageEvent(TutorialBattle.Trigger.ON_DRAW_CARD_MULLIGAN, CardGameLogic.Instance.SideLogic);
                 }
@@ -445,7 +445,7 @@ public class MulliganWidget : Gfx2DComponent
     private IEnumerator DrawLastCard()
     {
         PlayerLogic playerLogic = CardGameLogic.Instance.SideLogicPlayer;
-        CardInstance lastMulliganCard = (CardGameLogic.Instance.GameType != GameType.TUTORIAL && CardGameLogic.Instance.CardGameAsset.shuffleDecksAtStart) ? playerLogic.deck.TakeRandom() : playerLogic.deck.PopTop();
+        CardInstance lastMulliganCard = (CardGameLogic.Instance.GameType != CardGameType.TUTORIAL && CardGameLogic.Instance.CardGameAsset.shuffleDecksAtStart) ? playerLogic.deck.TakeRandom() : playerLogic.deck.PopTop();
         Util.Assert(lastMulliganCard != null);
         playerLogic.mulligan.Add(lastMulliganCard);
         // The new card takes the slot after the cards already in the mulligan.
@@ -510,9 +510,9 @@ public class MulliganWidget : Gfx2DComponent
                 // Draw the replacement before the old card goes back into the deck, so the card
                 // just returned can't be drawn again in the same swap. In the tutorial the old
                 // card is never returned to the deck.
-                playerLogic.mulligan[i] = (CardGameLogic.Instance.GameType != GameType.TUTORIAL && CardGameLogic.Instance.CardGameAsset.shuffleDecksAtStart) ? playerLogic.deck.TakeRandom() : playerLogic.deck.PopTop();
+                playerLogic.mulligan[i] = (CardGameLogic.Instance.GameType != CardGameType.TUTORIAL && CardGameLogic.Instance.CardGameAsset.shuffleDecksAtStart) ? playerLogic.deck.TakeRandom() : playerLogic.deck.PopTop();
                 mulliganCardItemsList.Insert(i, CreateMulliganCard(anim, playerLogic.mulligan[i], mci.drawFromDeckTargetRect, true, false));
-                if(CardGameLogic.Instance.GameType != GameType.TUTORIAL)
+                if(CardGameLogic.Instance.GameType != CardGameType.TUTORIAL)
                 { 
                     playerLogic.deck.AddRandom((mci.mulliganCard.data as MulliganCardData).cardInst);
                 }
@@ -706,7 +706,7 @@ public class MulliganWidget : Gfx2DComponent
         buttonContinue.gameObject.SetActive(_isActive);
         if (_isActive)
         {
-            if (CardGameLogic.Instance.GameType == GameType.TUTORIAL)
+            if (CardGameLogic.Instance.GameType == CardGameType.TUTORIAL)
             {
                 var tm = TutorialManager.Instance;
                 // In the tutorial the confirm button works only once the mulligan feature was

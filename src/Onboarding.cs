@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using MelmeVio;
-using MelmeVio.Shop;
 using MelmeVio.Data;
 using MelmeVio.User;
 

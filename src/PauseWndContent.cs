@@ -45,7 +45,8 @@ public class PauseWndContent : Gfx2DWindowContent
         {
             new GenericPopupButton("OK", null, null, onResetOK),
             new GenericPopupButton("CANCEL")
-        }
+        },
+        true
       )
     );
   }
@@ -70,7 +71,7 @@ public class PauseWndContent : Gfx2DWindowContent
   /// </summary>
   private bool HasQuitButton()
   {
-    return !SystemSettings.EnableServerPart || (CardGameLogic.Instance.GameType != CardGameType.PVP) || ScenarioManager.Instance.SelectedBattle.isTutorialBattleVisibleInSaga;
+    return !SystemSettings.EnableServerPart || (CardGameLogic.Instance.GameType != CardGameType.MULTIPLAYER) || ScenarioManager.Instance.SelectedBattle.isTutorialBattleVisibleInSaga;
   }
 
   public void OnQuitPressed()

@@ -9,7 +9,7 @@ using MelmeVio.DataRepresentation;
 public class QuestCompletedWndContent : Gfx2DWindowContent
 {
     /// <summary>
-    /// Window that shows the quest QuestManager reports as completed. Closing it through CloseMenu
+    /// Window that shows the quest QuestsManager reports as completed. Closing it through CloseMenu
     /// removes that quest and grants its rewards.
     /// </summary>
     public GameObject questItemPrefab;
@@ -41,7 +41,7 @@ public class QuestCompletedWndContent : Gfx2DWindowContent
 
         // SetItem runs after the rect has been sized so that the row lays out its parts at the
         // final size.
-        questItem.SetItem(new MenuQuestsItemItemData(QuestManager.Instance.GetCompletedQuest, MenuQuestsItem.QuestItemView.Quest_Completed_View));
+        questItem.SetItem(new MenuQuestsItemItemData(QuestsManager.Instance.GetCompletedQuest, MenuQuestsItem.QuestItemView.Quest_Completed_View));
         
         base.gameObject.GetComponent<Gfx2DRect>().RefreshLayout();
     }
@@ -64,7 +64,7 @@ public class QuestCompletedWndContent : Gfx2DWindowContent
     /// </summary>
     public void CloseMenu()
     {
-        // The quest is read back from the row's data rather than from QuestManager again. This way
+        // The quest is read back from the row's data rather than from QuestsManager again. This way
         // the quest that was shown is the one that gets removed and rewarded.
         MenuQuestsItem questItem = questItemClone.GetComponent<MenuQuestsItem>();
         MenuQuestsItemItemData questItemData = questItem.data as MenuQuestsItemItemData;
@@ -72,7 +72,7 @@ public class QuestCompletedWndContent : Gfx2DWindowContent
         ActiveQuest activeQuest = questItemData.quest;
         
         // Remove from quest manager!
-        QuestManager.Instance.Remove(activeQuest);
+        QuestsManager.Instance.Remove(activeQuest);
         
         // Give reward to player!
         MelmeVio.User.User.Instance.GetInventory.GiveRewards(activeQuest.data.rewards);
@@ -80,7 +80,7 @@ public class QuestCompletedWndContent : Gfx2DWindowContent
         WindowManager.Instance.CloseWindow();
         
         // After closing, "questCompleted" is reopened. The new OnOpen then shows whatever
-        // completed quest QuestManager reports next.
+        // completed quest QuestsManager reports next.
         WindowManager.Instance.OpenWindow("questCompleted", true, null);
     }
 }

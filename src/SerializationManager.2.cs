@@ -12,7 +12,10 @@ public class SerializationManager : GenericComponent, IManager {
 
     public static SerializationManager Instance { get { return SerializationManager.ms_instance; } }
 
-    public static string databaseFileName { get { return "persistence.db"; } }
+    /// <summary>
+    /// The version is kept in the same database as the rows it guards.
+    /// </summary>
+    public static string databaseFileName { get { return Statistics.databaseFileName; } }
 
     public static string databasePath { get { return Application.persistentDataPath + "/" + SerializationManager.databaseFileName; } }
 

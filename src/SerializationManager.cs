@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using MiniJSON;
 
 public class DataRequestTemplate
 {
@@ -235,8 +234,8 @@ public class DataProviderLocal : DataProvider
 
 	override public void Init()
 	{
-		m_requestArr[(int)DataRequestIdEnum.SAVE] = new DataRequestTemplate_InsertUnique();
-		m_requestArr[(int)DataRequestIdEnum.LOAD] = new DataRequestTemplate_SelectSimple();
+		m_requestArr[(int)DataRequestIdEnum.insertUnique] = new DataRequestTemplate_InsertUnique();
+		m_requestArr[(int)DataRequestIdEnum.selectSimple] = new DataRequestTemplate_SelectSimple();
 
 		// Must follow the assignments above, because base.Init only links templates already in the
 		// array.

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using MelmeVio.Utils;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.Android;
 
 namespace Legal
 {

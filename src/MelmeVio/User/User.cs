@@ -345,10 +345,15 @@ namespace MelmeVio.User
 
                 if (credentialsHelper.collection.Count > 0)
                 {
-                    // Only the first match is used; its id becomes the candidate for a switch.
+                    // Only the first match is used; its id and password become the candidate
+                    // for a switch.
                     temp_credentials.id = credentialsHelper.collection[0].id;
+                    temp_credentials.password = credentialsHelper.collection[0].password;
                 }
             }
+            // Every branch below saves the social profile from temp_credentials.
+            temp_credentials.facebookId = SocialManager.Instance.facebookId;
+            temp_credentials.facebookName = SocialManager.Instance.facebookName;
 
             if (user_credentials.facebookId == null || user_credentials.facebookId == string.Empty)
             {
@@ -358,9 +363,6 @@ namespace MelmeVio.User
                     helperCredentials.facebookToken = SocialManager.Instance.facebookId;
                     helperCredentials.id = user_credentials.id;
 
-                    user_credentials.facebookId = SocialManager.Instance.facebookId;
-					user_credentials.facebookName = SocialManager.Instance.facebookName;
-
                     RegisterSocialUser(helperCredentials);
                 }
                 else if (credentialsHelper.collection.Count > 0 && credentialsHelper.collection[0].id == user_credentials.id)
@@ -369,10 +371,6 @@ namespace MelmeVio.User
                 }
                 else
                 {
-                    // The other account's password is kept next to its id so OnUserAccountSwitch
-                    // can sign in with it.
-                    temp_credentials.password = credentialsHelper.collection[0].password;
-
                     WindowManager.Instance.ShowGenericPopup(
                         new GenericPopupContext(GenericPopupLayoutEnum.TWO_BUTTONS,
                                                 "The facebook id is already linked to another account. Do you want to login with that account? You will lose all the progress on your current user.",
@@ -443,6 +441,7 @@ namespace MelmeVio.User
             user_credentials.facebookId = temp_credentials.facebookId;
             user_credentials.facebookName = temp_credentials.facebookName;
             temp_credentials.id = user_credentials.id;
+            temp_credentials.password = user_credentials.password;
             if (user_credentials.id > 0)
             {
                 manager.SetCredentials(user_credentials);
@@ -459,6 +458,7 @@ namespace MelmeVio.User
 
         void OnUserCancelAccountSwitch()
         {
+            temp_credentials = new Credentials();
         }
 
         void OnUserAccountSwitch()
@@ -476,8 +476,10 @@ namespace MelmeVio.User
         /// </summary>
         public void ResetProgress() {
             Debug.Log("MelmeVio - RESERT_PROGRESS");
-            temp_credentials = new Credentials();
+            // ResetLocalData keeps the account in temp_credentials (none after a plain reset), so
+            // temp_credentials is cleared only afterwards.
             Instance.ResetLocalData();
+            temp_credentials = new Credentials();
             NewObjectManager.Delete();
             LocalSettings.Delete();
             PlayerPrefs.DeleteAll();
@@ -865,9 +867,10 @@ namespace MelmeVio.User
 
         #region [Utility]
         public void ResetLocalData() {
-            // The switched-to id is copied before OnSwitchUser, and the local inventory and
-            // progress are dropped.
+            // The switched-to id and password are copied before OnSwitchUser, and the local
+            // inventory and progress are dropped.
             user_credentials.id = temp_credentials.id;
+            user_credentials.password = temp_credentials.password;
             user_credentials.OnSwitchUser(temp_credentials);
             user_inventory.DeleteFromLocal();
             user_progress.Clear();

@@ -3,7 +3,7 @@ namespace PELDENOR.AssetBundles
     public enum ABGameSubStates
     {
         /// <summary>
-        /// Values run 0 to 10 across all groups, so every sub-state is unique. The prefix names its
+        /// Values run 0 to 11 across all groups, so every sub-state is unique. The prefix names its
         /// ABGameStates group.
         /// </summary>
         IDLE__START = 0,
@@ -15,6 +15,7 @@ namespace PELDENOR.AssetBundles
         MANDATORY__WAIT_FOR_USER_CONSENT = 5,
         MANDATORY__DOWNLOAD_BUNDLES = 6,
         MANDATORY__END = 7,
+        MANDATORY__FORCE_SKIP = 11,
 
         /// <summary>
         /// The tournament steps continue the numbering after MANDATORY__END = 7.

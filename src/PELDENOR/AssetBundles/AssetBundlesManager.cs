@@ -59,12 +59,12 @@ namespace PELDENOR.AssetBundles
         }
 
         /// <summary>
-        /// Takes effect only while the value is still UNDEFINED, so later callers cannot overwrite
+        /// Takes effect only while the value is still NONE, so later callers cannot overwrite
         /// the launch origin.
         /// </summary>
         public static void SetAwakedFrom(ABAwakedFrom newABAwakedFrom)
         {
-            if (awakedFrom == ABAwakedFrom.UNDEFINED)
+            if (awakedFrom == ABAwakedFrom.NONE)
             {
                 awakedFrom = newABAwakedFrom;
             }

@@ -1,0 +1,64 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace MelmeVio.Data
+{
+    /// <summary>
+    /// One line of what a box holds: refCount of a currency (refId), or refCount cards of a
+    /// rarity (refId naming a card when one is promised).
+    /// </summary>
+    [Serializable]
+    public class GachaBoxDefinition
+    {
+        /// <summary>
+        /// The values of ServerRewardType.Currency and ServerRewardType.Card.
+        /// </summary>
+        public enum RefType
+        {
+            CURRENCY = 1,
+            CARD = 2
+        }
+
+        public int gachaBoxId;
+        public int refType;
+        public int refId;
+        public int refCount;
+        public int rarity;
+    }
+
+    public class GachaBoxDefinitionsCollection : ServerDataCache
+    {
+        GachaBoxDefinitionCollectionEnvelope env = new GachaBoxDefinitionCollectionEnvelope();
+
+        public GachaBoxDefinitionsCollection()
+        {
+            fileName = "GachaBoxDefinitionsCollection";
+        }
+
+        protected override string GetCacheData()
+        {
+            return JsonUtility.ToJson(env, true);
+        }
+
+        protected override void ConstructFromString(string str)
+        {
+            env.collection.Clear();
+            JsonUtility.FromJsonOverwrite(str, env);
+        }
+
+        public override void OnReceivedDataFromServer(string str)
+        {
+            ConstructFromString("{\"collection\": " + str + "}");
+            base.OnReceivedDataFromServer(str);
+        }
+
+        /// <summary>
+        /// A new list, empty for an unknown box.
+        /// </summary>
+        public List<GachaBoxDefinition> GetDefinitionsForGacha(int gachaBoxId)
+        {
+            return env.collection.FindAll(x => x.gachaBoxId == gachaBoxId);
+        }
+    }
+}

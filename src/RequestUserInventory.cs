@@ -1,0 +1,9 @@
+/// <summary>
+/// The player's inventory (GET api/user/inventory).
+/// </summary>
+public class RequestUserInventory : NetRequestBase
+{
+    public RequestUserInventory(RequestManager _manager) : base(_manager, "user/inventory")
+    {
+    }
+}
