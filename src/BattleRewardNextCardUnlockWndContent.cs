@@ -1,5 +1,4 @@
 using UnityEngine;
-using MelmeVio.Localization;
 
 public class BattleRewardNextCardUnlockWndContent : MenuWindowContent
 {

@@ -45,14 +45,14 @@ public class BotPlanTable
         result.plans.Add(result.doNothingEntry);
 
         // Create Bot abilities and hand card plays.
-        if (botLogic.CanPlayCard(refContext.bot.character, SideLogic.PlayCardPurpose.GENERIC) == PlayCardError.NONE)
+        if (botLogic.CanPlayCard(refContext.bot.character, SideLogic.PlayCardPurpose.GENERIC) == SideLogic.PlayCardStatus.OK)
         {
             result.plans.Add(new Entry(new BotAttackPlan(BotAttackPlan.AttackType.HERO_ABILITY, refContext.bot.character, null), refContext));
         }
 
         foreach (CardInstance cardInst in refContext.bot.hand)
         {
-            if (botLogic.CanPlayCard(cardInst, SideLogic.PlayCardPurpose.GENERIC) == PlayCardError.NONE)
+            if (botLogic.CanPlayCard(cardInst, SideLogic.PlayCardPurpose.GENERIC) == SideLogic.PlayCardStatus.OK)
             {
                 if (BotUtils.IsManaBonusCard(cardInst))
                 {

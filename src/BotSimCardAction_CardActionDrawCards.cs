@@ -13,7 +13,7 @@ public class BotSimCardAction_CardActionDrawCards
 
     private static int GetValue (CardActionDrawCards cardActionDrawCards, ValueType valueType, BotSimContext botSimContext, bool currentIsBot, GameStatType statId)
 	{
-        if (cardActionDrawCards.drawCount.valueType == ValueType.CONSTANT)
+        if (cardActionDrawCards.drawCount.valueType == ValueType.DIRECT)
         {
             return cardActionDrawCards.drawCount.value;
         }

@@ -26,7 +26,7 @@ public class BotSimCardAction_CardActionGetInHand
             currentSimSide.simStats.drawnCards++;
 
             // Have to simulate if the card being pulled from inside can be played
-            if (currentSimSide.sideLogic.CanPlayCard(cardInst, SideLogic.PlayCardPurpose.GENERIC) == PlayCardError.NONE)
+            if (currentSimSide.sideLogic.CanPlayCard(cardInst, SideLogic.PlayCardPurpose.GENERIC) == SideLogic.PlayCardStatus.OK)
             {
                 // A playable card leaves the hand and is simulated as played at once.
                 botSimContext.Remove(cardInst, cardInst.sideLogic.IsBot());

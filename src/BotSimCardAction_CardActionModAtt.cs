@@ -6,7 +6,7 @@ public class BotSimCardAction_CardActionModAtt
     /// </summary>
     static int EvalStat(BotSimContext botSimContext, bool currentIsBot, SideType sideType, GameStatType statType, CardSubType cardSubType)
     {
-        if (statType == GameStatType.BOARD_ALLIES_COUNT)
+        if (statType == GameStatType.ALLY_COUNT_NOW)
         {
             CardActionSelection cardActionSelection = new CardActionSelection();
             botSimContext.CollectBotSideTargets(cardActionSelection, sideType, null, currentIsBot, CardTarget.INGAME_ACTIVE, cardSubType, false);
@@ -31,7 +31,7 @@ public class BotSimCardAction_CardActionModAtt
     /// </summary>
     static int GetValue(CardActionModAtt cardActionMod, ValueType valueType, BotSimContext botSimContext, bool currentIsBot)
     {
-        if (valueType == ValueType.FIXED)
+        if (valueType == ValueType.DIRECT)
         {
             return cardActionMod.value;
         }

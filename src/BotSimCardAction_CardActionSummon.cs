@@ -28,7 +28,7 @@ public class BotSimCardAction_CardActionSummon
             botSimContext.Add(cardInstance, currentIsBot, CardTarget.INGAME);
             if (cardInstance.asset.cardType == CardType.ALLY)
             {
-                BotSimCardAction.Simulate(botSimContext, ActionPoint.SUMMONED, cardInstance);
+                BotSimCardAction.Simulate(botSimContext, ActionPoint.SUMMON, cardInstance);
             }
             else
             {

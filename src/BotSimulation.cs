@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using BTAI;
 using UnityEngine;
 using PlayerIdentity = System.Int64;
 

@@ -63,7 +63,7 @@ public class BattleCardRewardItem : Gfx2DListItem
 		{
 			var selectedDeck = CardMetaManager.Instance.cardMetaAsset.PlayerDecks.Find(x => x.server_id == rw.referenceId);
 			var deckCardClass = selectedDeck.characters[0].cardClass;
-            if(deckCardClass == CardClass.TIME_AGENCY)
+            if(deckCardClass == CardClass.GUARDIANS)
             {
                 deckVisual = Instantiate(timeAgencyDeckImageResource.Acquire());
             }
@@ -270,7 +270,7 @@ public class BattleCardRewardItem : Gfx2DListItem
         if (deckImage != null)
         {
             Util.Destroy(deckImage);
-            defaultDeckImageResource.Release();
+            defaultDeckImageResource.Release(false);
         }
     }
 

@@ -1,7 +1,5 @@
 using MelmeVio.Data;
 using MelmeVio.Managers;
-using MelmeVio.Server;
-using MelmeVio.Statistics;
 using MelmeVio.UI;
 using MelmeVio.User;
 using GaltanoNativeIAP;
@@ -148,7 +146,7 @@ public class MenuStarterPackWndContent : MenuWindowContent
 
             foreach(GachaBoxDefinition curr in currencies)
             {
-                this.currencyList.AddItem(new RewardCurrencyItemData() { currencyDefinition = curr });
+                this.currencyList.AddItem(new RewardCurrencyItemData() { currencyDefinition = curr }, true);
             }
             
         }
@@ -202,7 +200,7 @@ public class MenuStarterPackWndContent : MenuWindowContent
         rarities.Sort((GachaBoxDefinition x, GachaBoxDefinition y) => y.rarity - x.rarity);
         foreach (GachaBoxDefinition gachaDef in rarities)
         {
-            this.rarityList.AddItem(new StarterPackRarityItemData() { def = gachaDef });
+            this.rarityList.AddItem(new StarterPackRarityItemData() { def = gachaDef }, true);
         }
 
         if (!string.IsNullOrEmpty(cachedShopPack.iapPrice.displayCurrency) && !string.IsNullOrEmpty(cachedShopPack.iapPrice.cost))
@@ -261,7 +259,7 @@ private void Init1()
 
             foreach(GachaBoxDefinition curr in currencies)
             {
-                this.currencyList1.AddItem(new RewardCurrencyItemData() { currencyDefinition = curr });
+                this.currencyList1.AddItem(new RewardCurrencyItemData() { currencyDefinition = curr }, true);
             }
             
         }
@@ -315,7 +313,7 @@ private void Init1()
         rarities.Sort((GachaBoxDefinition x, GachaBoxDefinition y) => y.rarity - x.rarity);
         foreach (GachaBoxDefinition gachaDef in rarities)
         {
-            this.rarityList1.AddItem(new StarterPackRarityItemData() { def = gachaDef });
+            this.rarityList1.AddItem(new StarterPackRarityItemData() { def = gachaDef }, true);
         }
 
         if (!string.IsNullOrEmpty(cachedShopPack.iapPrice.displayCurrency) && !string.IsNullOrEmpty(cachedShopPack.iapPrice.cost))

@@ -92,7 +92,6 @@ public class CardAbility : Gfx2DInputReceiverBase
 		{
 			CardInstance card = Card;
 			card.sideLogic.PlayerActionEventQueue.Enqueue(new AttackEvent(card, target));
-			TutorialManager.Instance.OnStageValidate(TutorialBattle.ValidateTypes.ALLY_ATTACK);
 		}
 	}
 
@@ -100,7 +99,6 @@ public class CardAbility : Gfx2DInputReceiverBase
 	{
 		CardInstance card = Card;
 		card.sideLogic.CurrentCard = card;
-		TutorialManager.Instance.OnStageValidate(TutorialBattle.ValidateTypes.USE_ABILITY);
 	}
 
 	public override bool RegisteredForEvent(Gfx2DInputTypeEnum inputType)

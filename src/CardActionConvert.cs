@@ -7,7 +7,7 @@ public class CardActionConvert : CardActionTargetSelection {
 	[TextDescrParam]
 	public List<AttValue> targetAttributes;
 	[TextDescrParam]
-	public TimeScope timeScope = TimeScope.NOW;
+	public TimeScope timeScope = TimeScope.END_GAME;
 	
 	/// <summary>
 	/// A positive fixed count sets the number of conversions and counts as consuming, as does the

@@ -63,7 +63,7 @@ public class CardActionDrawCards : CardAction {
 	/// gives 7/3*2 = 4. An unknown type asserts and returns the plain value.
 	/// </summary>
 	public int GetValue(CardInstance cardInst) {
-		if (drawCount.valueType == ValueType.VALUE) {
+		if (drawCount.valueType == ValueType.DIRECT) {
 			return drawCount.value;
 		}
 		if(drawCount.valueType == ValueType.FROM_STAT) {

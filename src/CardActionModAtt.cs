@@ -66,7 +66,7 @@ public class CardActionModAtt : CardActionTargetSelection
 	/// </summary>
 	public int GetValue(CardInstance cardInst)
 	{
-		if (this.valueType == ValueType.STATIC)
+		if (this.valueType == ValueType.DIRECT)
 		{
 			return this.value;
 		}

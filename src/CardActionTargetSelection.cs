@@ -106,7 +106,7 @@ public class CardActionTargetSelection : CardAction
 				{
 					if (this.target == CardTarget.INGAME_ACTIVE)
 					{
-						result = ((this.targetSubType != CardSubType.NONE) ? SideLogic.PlayCardStatus.CARD_ACTION_NO_ENEMY_FOLLOWER_TYPE : SideLogic.PlayCardStatus.CARD_ACTION_NO_ENEMY_FOLLOWER);
+						result = ((this.targetSubType != CardSubType.NONE) ? SideLogic.PlayCardStatus.CARD_ACTION_NO_SUBCLASS_ENEMY_FOLLOWER : SideLogic.PlayCardStatus.CARD_ACTION_NO_ENEMY_FOLLOWER);
 					}
 					else if (this.target == CardTarget.INGAME_PASSIVE)
 					{

@@ -28,6 +28,28 @@ public static class CardClassExtension
 		}
 	}
 
+	/// <summary>
+	/// The collection bookmark of the class; the bookmarks are named like the classes' texts above.
+	/// </summary>
+	public static ClassBookmarkType ToClassBookmark(this CardClass _type)
+	{
+		switch (_type)
+		{
+		case CardClass.GUARDIANS:
+			return ClassBookmarkType.AGENCY;
+		case CardClass.ALIEN_ALLIANCE:
+			return ClassBookmarkType.CHURCH;
+		case CardClass.UNIT:
+			return ClassBookmarkType.UNIT;
+		case CardClass.CYBORGS:
+			return ClassBookmarkType.THE_CULT;
+		case CardClass.NEUTRALS:
+			return ClassBookmarkType.NEUTRALS;
+		default:
+			return ClassBookmarkType.Invalid;
+		}
+	}
+
 	public static string LocalizedName(this CardClass _type)
 	{
 		return LocalizedTextsManager.Instance.GetLocalizedText(LocalizedId(_type));

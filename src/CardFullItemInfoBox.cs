@@ -72,7 +72,7 @@ public class CardFullItemInfoBox : Gfx2DComponent
 			// first 4.
 			for (int i = 0; i < Mathf.Min(maxNoOfActions, actionsDescriptionList_.Count); i++)
 			{
-				actionsDescriptionList.AddItem(new CardFullAbilityInfoItemData { cardActionDescription = actionsDescriptionList_[i] });
+				actionsDescriptionList.AddItem(new CardFullAbilityInfoItemData { cardActionDescription = actionsDescriptionList_[i] }, true);
 			}
 		}
 	}

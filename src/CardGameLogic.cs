@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using GfxAssetAdaptation;
 
 /// <summary>
 /// Scene singleton running one battle. It selects the game-type object for the level's game type,

@@ -22,5 +22,7 @@ public enum CardTarget // used for action eligible targets
 	/// <summary>
 	/// Unlike HAND_ACTIVE, this one covers both sides at once.
 	/// </summary>
-	INGAME_HAND_ACTIVE = 9 // both player's and bot's
+	INGAME_HAND_ACTIVE = 9, // both player's and bot's
+	ALLY = 10, // where a played card goes: its own side
+	ENEMY = 11, // where a played card goes: the other side
 }

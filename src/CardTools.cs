@@ -3,14 +3,14 @@ using UnityEngine;
 
 public class CardTools {
 	/// <summary>
-	/// NEVER blocks the action and ANYTIME allows it at every point; otherwise the card's point
+	/// NEVER blocks the action and ALWAYS allows it at every point; otherwise the card's point
 	/// must equal the state machine's current point exactly.
 	/// </summary>
 	public static bool CanExecuteAction(ActionPoint fsmActionPoint, ActionPoint cardActionPoint) {
 		if(cardActionPoint == ActionPoint.NEVER) {
 			return false;
 		}
-		if(cardActionPoint == ActionPoint.ANYTIME) {
+		if(cardActionPoint == ActionPoint.ALWAYS) {
 			return true;
 		}
 		return (cardActionPoint == fsmActionPoint);

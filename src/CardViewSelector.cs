@@ -322,7 +322,7 @@ public class CardViewSelector : MonoBehaviour
 				isLower = cardInst.sideLogic.Widget.IsOnLowerTable();
 		}
 
-		CardViewConfig config = CardViewManager.Instance.GetCardViewConfig( cardAsset.cardType, ownerType, bTurned, isLower );
+		CardViewConfig config = CardViewManager.Instance.GetCardViewConfig( cardAsset.cardType, ownerType, bTurned, isLower, false );
 
 		// Cleared on every call so a non-character card does not keep the special prefab of an
 		// earlier character card.

@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 
 /// <summary>
-/// Filter button whose selected flag is mirrored onto every listed selectable component as ON or
-/// OFF.
+/// Filter button whose selected flag is mirrored onto every listed selectable component as
+/// SELECTED or IDLE.
 /// </summary>
 public class CardsFilterItemBase : Gfx2DWindowButton
 {
@@ -17,7 +17,7 @@ public class CardsFilterItemBase : Gfx2DWindowButton
 
         foreach (SelectableComponentBase item in selectableComponents)
         {
-            item.SetSelection(bVal ? ComponentSelectionType.ON : ComponentSelectionType.OFF);
+            item.SetSelection(bVal ? ComponentSelectionType.SELECTED : ComponentSelectionType.IDLE);
         }
 
         Rect2D.RefreshLayout();

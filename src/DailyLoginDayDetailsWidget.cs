@@ -150,7 +150,7 @@ public class DailyLoginDayDetailsWidget : MonoBehaviour
                         if(itemData != null) 
                         {
                             hasCards = true;
-                            cardsPerRarityList.AddItem(new GachaCardRarityListItemData(){def = (itemData)});
+                            cardsPerRarityList.AddItem(new GachaCardRarityListItemData(){def = (itemData)}, true);
                         }
                     }
                 } 

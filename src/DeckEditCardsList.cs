@@ -111,7 +111,7 @@ public class DeckEditCardsList : MonoBehaviour
         sortedList.Sort(CardSortHelper);
         foreach (UICardInstance entView in sortedList)
         {
-            listCtrl.AddItem(new DeckEditCardItemData(entView, onDeckEditCardItemTap));
+            listCtrl.AddItem(new DeckEditCardItemData(entView, onDeckEditCardItemTap), false);
         }
 
         listCtrl.GetComponent<Gfx2DRect>().RefreshLayout();
@@ -148,7 +148,7 @@ public class DeckEditCardsList : MonoBehaviour
 
         for (int i = 0; i < nbOfDefaultSlots; i++)
         {
-           listCtrl.AddItem(new DeckEditCardItemData(null, null));
+           listCtrl.AddItem(new DeckEditCardItemData(null, null), false);
         }
         
         // The remove-card tutorial highlights the first row, which after sorting holds the

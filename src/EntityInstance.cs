@@ -71,7 +71,7 @@ public class EntityInstance : UIIdentifiable
 
 	public SideType SideType
 	{
-		get { return sideLogic == null ? SideType.ERROR : sideLogic.SideType; }
+		get { return sideLogic == null ? SideType.NONE : sideLogic.SideType; }
 	}
 
 	public int Identity

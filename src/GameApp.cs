@@ -75,13 +75,8 @@ public class GameApp : MonoBehaviour
     {
         if (!TutorialManager.Instance.IsTutorialCompleted())
         {
-            ScenarioManager.Instance.SelectedBattle = TutorialManager.Instance.GetFirstUncompletedTutorial();
             LevelManager.Instance.GameType = CardGameType.TUTORIAL;
-            LevelManager.MakeRequestStartBattle(() =>
-            {
-                WindowManager.Instance.CloseAllWindows();
-                LevelManager.Instance.EnterGame();
-            });
+            UICamera.Instance.EnterTutorialFlow();
         }
         else
         {

@@ -1,7 +1,6 @@
 using UnityEngine.Events;
 using MelmeVio.Data;
 using MelmeVio.UI;
-using MelmeVio.Localization;
 
 /// <summary>
 /// Shows a generic popup: one button, two buttons or no buttons at all 

@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 
-using MelmeVio.Localization;
 using MelmeVio.Data;
 using MelmeVio.UI;
 

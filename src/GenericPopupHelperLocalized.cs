@@ -1,5 +1,4 @@
 using UnityEngine;
-using MelmeVio.Localization;
 using MelmeVio.Data;
 
 /// <summary>

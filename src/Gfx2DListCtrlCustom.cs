@@ -308,6 +308,13 @@ public class Gfx2DListCtrlCustom : Gfx2DInputReceiverBase , IGfx2DLayoutComponen
 			item.isSelectable= false;
 		}
 	}
+	public void ActivateAllElementsInput()
+	{
+		foreach( Gfx2DListItem item in itemList )
+		{
+			item.isSelectable= true;
+		}
+	}
 	public void ActivateElementInput( int nIndex )
 	{		
 		// The index is not range-checked here.
@@ -923,7 +930,7 @@ public class Gfx2DListCtrlCustom : Gfx2DInputReceiverBase , IGfx2DLayoutComponen
 		if (scrollBar != null) {
 			// ScrollMode.none is 0, so any horizontal mode selects a horizontal bar.
 			Gfx2DListScrollBar.ScrollBarType type = horizontalScroll != 0 ?
-				Gfx2DListScrollBar.ScrollBarType.horizontal : Gfx2DListScrollBar.ScrollBarType.vertical;
+				Gfx2DListScrollBar.ScrollBarType.Scroll_Bar_Horizontal : Gfx2DListScrollBar.ScrollBarType.Scroll_Bar_Vertical;
 			scrollBar.OnUpdateParentSize (type);		
 		}
 
@@ -964,7 +971,7 @@ public class Gfx2DListCtrlCustom : Gfx2DInputReceiverBase , IGfx2DLayoutComponen
 					scrollBar.gameObject.SetActive(true);
 				}
 				Gfx2DListScrollBar.ScrollBarType type = horizontalScroll != 0 ?
-					Gfx2DListScrollBar.ScrollBarType.horizontal : Gfx2DListScrollBar.ScrollBarType.vertical;
+					Gfx2DListScrollBar.ScrollBarType.Scroll_Bar_Horizontal : Gfx2DListScrollBar.ScrollBarType.Scroll_Bar_Vertical;
 				scrollBar.OnScroll (type, contentRect, maskRect);
 			}
 		}

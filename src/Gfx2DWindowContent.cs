@@ -19,6 +19,13 @@ public class Gfx2DWindowContent : Gfx2DComponent
 	{
 	}
 
+	/// <summary>
+	/// Called every frame while the window shows; windows that poll override it.
+	/// </summary>
+	public virtual void Update()
+	{
+	}
+
 	public virtual void OnKeyBackPressed()
 	{
 		WindowManager.Instance.CloseWindow();

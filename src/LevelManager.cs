@@ -6,8 +6,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 
-using MelmeVio.Containers;
-
 public class LevelManager : MonoBehaviour
 {
 	/// <summary>

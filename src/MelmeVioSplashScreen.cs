@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using NW;
 using PELDENOR.AssetBundles;
 
 /// <summary>

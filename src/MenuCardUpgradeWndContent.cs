@@ -287,7 +287,7 @@ public class MenuCardUpgradeWndContent : MenuWindowContent
 
         if ((upgradedCardWithDetails.data as CardFullItemData).cardAsset.rarity == Rarity.LEGENDARY)
         {
-            Gfx2DRect[] componentsInChildren1 = cardPrefabInstance.topSide.GetComponentsInChildren<Gfx2DRect>();
+            Gfx2DRect[] componentsInChildren1 = upgradedCardPrefabInstance.topSide.GetComponentsInChildren<Gfx2DRect>();
             for (int index = 0; index < componentsInChildren1.Length; ++index)
             {
                 if (componentsInChildren1[index].isMask)

@@ -85,7 +85,7 @@ public class OpenBoxRewardTemplateItem : Gfx2DListItem
 
             // The highlight always uses the ally-in-hand view config; only its color depends on
             // the card's rarity.
-            CardViewConfig viewConfig = CardViewManager.Instance.GetCardViewConfig(CardType.ALLY, EntityListItemData.OwnerType.HAND);
+            CardViewConfig viewConfig = CardViewManager.Instance.GetCardViewConfig(CardType.ALLY, EntityListItemData.OwnerType.HAND, false, false, false);
             selectionHighlight = Instantiate(viewConfig.cardSelectionPrefab, cardSelectionHolder.transform).GetComponent<CardViewColorSelection>();
             selectionHighlight.SetColor(cardInfoAsset.GetCardRarityRepresentationSelectionHighlight(card.rarity), cardGameAsset);
 
@@ -669,7 +669,7 @@ public class OpenBoxWndContent : MenuWindowContent
         {
             summaryList.horizontalOffset = summaryList.contentRect.size.x;
             //second calls adjust possition to what it is in cotnrol and not in content
-            summaryList.OnUpdateLayout();
+            summaryList.OnUpdateLayout(false);
         }
     }
 }

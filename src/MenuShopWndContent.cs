@@ -1,4 +1,3 @@
-using TreasureHunt;
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
@@ -102,19 +101,19 @@ public class MenuShopWndContent : MainFrameTemplateWndContent
             {                
                 if (!isColumnFirst && firstGachaSlot == 0)
                 {
-                    shopList.AddItem(new ShopListItemDailyDealsData(RequestDailyDeals.CachedInfo));
+                    shopList.AddItem(new ShopListItemDailyDealsData(RequestDailyDeals.CachedInfo), false);
                     isColumnFirst = true;
                 }
 
                 switch (cat.DisplayType)
                 {
                     case ShopItem_DisplayType.COLUMN:
-                        shopList.AddItem(new ShopListItemColumnData(cat.Name, cat.entries[i], i == 0));
+                        shopList.AddItem(new ShopListItemColumnData(cat.Name, cat.entries[i], i == 0), false);
                         break;
                     case ShopItem_DisplayType.GRID:
                         ShopServer bundlePack1 = cat.entries[i];
                         ShopServer bundlePack2 = ((i + 1 < cat.entries.Count) ? cat.entries[i + 1] : null);
-                        shopList.AddItem(new ShopListItemDoubleRowData(cat.Name, bundlePack1, bundlePack2, i == 0));
+                        shopList.AddItem(new ShopListItemDoubleRowData(cat.Name, bundlePack1, bundlePack2, i == 0), false);
                         i++;
                         break;
                 }
@@ -123,7 +122,7 @@ public class MenuShopWndContent : MainFrameTemplateWndContent
 
         if (!isColumnFirst)
         {
-            shopList.AddItem(new ShopListItemDailyDealsData(RequestDailyDeals.CachedInfo));
+            shopList.AddItem(new ShopListItemDailyDealsData(RequestDailyDeals.CachedInfo), false);
         }
 
         Rect2D.RefreshLayout(false);

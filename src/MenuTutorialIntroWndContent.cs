@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
-using MelmeVio.Advertisement;
 using MelmeVio.Data;
 
 public class MenuTutorialIntroWndContent : MenuWindowContent

@@ -69,61 +69,61 @@ public class PVPPlayerReceiverComponent
 		// check for null then do nothing.
 		switch(action.type)
 		{
-			case (byte)PVP.ActionType.Action_DrawCard:
+			case (byte)PVP.ActionType.DrawCard:
 			{
 				ProcessDrawCardAction(action as PVP.DrawCardAction);
 			}
 			break;
 
-			case (byte)PVP.ActionType.Action_PlayCard:
+			case (byte)PVP.ActionType.PlayCard:
 			{
 				ProcessPlayCardAction(action as PVP.CardItemsAction);
 			}
 			break;
 
-			case (byte)PVP.ActionType.Action_EndTurn:
+			case (byte)PVP.ActionType.EndTurn:
 			{
 				parent.ManualEndTurn();
 			}
 			break;
 
-			case (byte)PVP.ActionType.Action_ManualSelect:
+			case (byte)PVP.ActionType.UserSelect:
 			{
 				ProcessManualSelectAction(action as PVP.CardItemsAction);
 			}
 			break;
 
-			case (byte)PVP.ActionType.Action_RandomSelect:
+			case (byte)PVP.ActionType.RandomSelect:
 			{
 				ProcessRandomSelectAction(action as PVP.CardItemsAction);
 			}
 			break;
 
-			case (byte)PVP.ActionType.Action_DragCard:
+			case (byte)PVP.ActionType.DragCard:
 			{
 				ProcessDragCardAction(action as PVP.DraagCardAction);
 			}
 			break;
 			
-			case (byte)PVP.ActionType.Action_MulliganCards:
+			case (byte)PVP.ActionType.MulliganActionEvent:
 			{
 				ProcessMulliganActionEvent(action as PVP.MulliganAction);
 			}
 			break;
 
-			case (byte)PVP.ActionType.Action_SideAattack:
+			case (byte)PVP.ActionType.SideAttack:
 			{
 				ProcessSideAttackEvent(action as PVP.CardItemsAction);
 			}
 			break;
 
-            case (byte)PVP.ActionType.Action_ForceDrawCard:
+            case (byte)PVP.ActionType.SummonCard:
 			{
 				ProcessCardSummonEvent(action as PVP.DrawCardAction);
 			}
 			break;
 
-            case (byte)PVP.ActionType.Action_ChooseRandomAttTarget:
+            case (byte)PVP.ActionType.ChooseAttributeTargetEvent:
 			{
 				ProcessChooseRandomAttTarget(action as PVP.DrawCardAction);
 			}

@@ -33,7 +33,7 @@ public class PVPPlayerSenderComponent
 		{
 			PVP.CardItemsAction action = new PVP.CardItemsAction();
 			action.selected_objects.Add(FindGameObject(card));			
-			action.type = (byte)PVP.ActionType.Action_PlayCard;
+			action.type = (byte)PVP.ActionType.PlayCard;
 			parent.pvpClient.DoAction(action);
 		}
 	}
@@ -43,7 +43,7 @@ public class PVPPlayerSenderComponent
 		if(parent.pvpClient  !=  null  &&  parent.pvpClient.Equals(null)==false)
 		{
 			PVP.ClientAction action = new  PVP.ClientAction();
-			action.type = (byte)PVP.ActionType.Action_EndTurn;
+			action.type = (byte)PVP.ActionType.EndTurn;
 			parent.pvpClient.DoAction(action);
 		}
 	}
@@ -53,7 +53,7 @@ public class PVPPlayerSenderComponent
 		if(parent.pvpClient  !=  null  &&  parent.pvpClient.Equals(null)==false)
 		{
 			PVP.CardItemsAction action = CreateActionFromSelection(selection);
-			action.type = (byte)PVP.ActionType.Action_RandomSelect;
+			action.type = (byte)PVP.ActionType.RandomSelect;
 			parent.pvpClient.DoAction(action);
 		}
 	}
@@ -63,7 +63,7 @@ public class PVPPlayerSenderComponent
 		if(parent.pvpClient  !=  null  &&  parent.pvpClient.Equals(null)==false)
 		{
 			PVP.CardItemsAction action = CreateActionFromSelection(cardAction);
-			action.type = (byte)PVP.ActionType.Action_ManualSelect;
+			action.type = (byte)PVP.ActionType.UserSelect;
 			parent.pvpClient.DoAction(action);
 		}
 	}
@@ -77,7 +77,7 @@ public class PVPPlayerSenderComponent
 			PVP.CardItemsAction action = new PVP.CardItemsAction();
 			PVP.GameObjectAction gameObj = FindGameObject(card);
 			action.selected_objects.Add(gameObj);			
-			action.type = (byte)PVP.ActionType.Action_ManualSelect;
+			action.type = (byte)PVP.ActionType.UserSelect;
 			parent.pvpClient.DoAction(action);
 		}
 	}
@@ -103,7 +103,7 @@ public class PVPPlayerSenderComponent
 		if(parent.pvpClient  !=  null  &&  parent.pvpClient.Equals(null)==false)
 		{
 			PVP.MulliganAction action = new PVP.MulliganAction();
-			action.type = (byte)PVP.ActionType.Action_MulliganCards;
+			action.type = (byte)PVP.ActionType.MulliganActionEvent;
 			// An empty list sends an empty array. The receiver then only hides the mulligan view.
 			action.cardIds = new int[cards.Count];
 			for(int i = 0; i <cards.Count; i++)
@@ -124,7 +124,7 @@ public class PVPPlayerSenderComponent
 			// Order matters: the receiver reads index 0 as the attacker and index 1 as the target.
 			action.selected_objects.Add(FindGameObject(parent.SideAttackEvent.attacker));
 			action.selected_objects.Add(FindGameObject(parent.SideAttackEvent.defender));
-			action.type = (byte)PVP.ActionType.Action_SideAattack;
+			action.type = (byte)PVP.ActionType.SideAttack;
 
 			parent.pvpClient.DoAction(action);
 		}
@@ -136,7 +136,7 @@ public class PVPPlayerSenderComponent
 		{
 			PVP.DrawCardAction action = new PVP.DrawCardAction();
 			action.deckSlotId = index;
-			action.type = (byte)PVP.ActionType.Action_ForceDrawCard;
+			action.type = (byte)PVP.ActionType.SummonCard;
 			parent.pvpClient.DoAction(action);
 		}
 	}
@@ -151,7 +151,7 @@ public class PVPPlayerSenderComponent
 		{
 			PVP.DrawCardAction action = new PVP.DrawCardAction();
 			action.deckSlotId = index;
-			action.type = (byte)PVP.ActionType.Action_ForceDrawCard;
+			action.type = (byte)PVP.ActionType.SummonCard;
 			parent.pvpClient.DoAction(action);
 		}
 	}
@@ -163,7 +163,7 @@ public class PVPPlayerSenderComponent
 			PVP.DrawCardAction action = new PVP.DrawCardAction();
 			// The enum travels in the int slot-id field. The receiver casts it back.
 			action.deckSlotId = (int)target;
-			action.type = (byte)PVP.ActionType.Action_ChooseRandomAttTarget;
+			action.type = (byte)PVP.ActionType.ChooseAttributeTargetEvent;
 			parent.pvpClient.DoAction(action);
 		}
 	}

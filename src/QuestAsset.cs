@@ -1,5 +1,4 @@
 using System;
-using Elvevan;
 using UnityEngine;
 
 public class QuestAsset : ScriptableObject

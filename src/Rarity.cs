@@ -10,5 +10,6 @@ public enum Rarity : int {
 	RARE = 2,
 	EPIC = 3,
 	LEGENDARY = 4,
-	NO_GEM = 5
+	NO_GEM = 5,
+	HERO = 6
 }

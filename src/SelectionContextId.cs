@@ -19,5 +19,9 @@ public enum SelectionContextId
     RARITY_RARE = 11,
     RARITY_EPIC = 12,
     RARITY_LEGENDARY = 13,
-    RARITY_NOGEM = 14
+    RARITY_NOGEM = 14,
+    HAND = 15,
+    ENEMY_HAND = 16,
+    HELPER_TARGET = 17,
+    CURRENT_TARGET = 18
 }

@@ -6,8 +6,8 @@ public class SideInstance : EntityInstance
     : base(sideLogic_, PlayableType.SIDE)
   {
     CardGameAsset cardGameAsset = CardGameLogic.Instance.CardGameAsset;
-    // Mana is built from the card game asset's startMana and maxMana.
-    this.m_mana = new AttributeInstance(AttType.MANA, cardGameAsset.startMana, cardGameAsset.startMana, cardGameAsset.maxMana, (EntityInstance) this);
+    // Mana starts at startMana, full; each turn raises its max up to the asset's maxMana.
+    this.m_mana = new AttributeInstance(AttType.MANA, cardGameAsset.startMana, cardGameAsset.startMana, -1, (EntityInstance) this);
     // Simulation clones pass a null side logic, so only a real side forwards mana changes to its
     // hand.
     if ((UnityEngine.Object) this.sideLogic != (UnityEngine.Object) null)

@@ -1,9 +1,7 @@
 using System;
-using Dbg;
 using System.Collections.Generic;
 using MelmeVio;
 using UnityEngine;
-using TutorialHints;
 
 /// <summary>
 /// One side of a battle: owns the hand, play area, encounter area, discard pile and characters, and
@@ -178,10 +176,10 @@ public class SideLogic : MonoBehaviour {
 		
 		m_ShowNoOfCardsAvailableInDeck = false;
 		sideEntity = new SideEntity(this);
-		hand = new CardListEntity(this, MelmeVio.EntityListItemData.OwnerType.HAND);
+		hand = new CardListEntity(this, EntityListItemData.OwnerType.HAND);
 		discard = new CardPileEntity(this);
-		ingame = new CardListEntity(this, MelmeVio.EntityListItemData.OwnerType.INGAME);
-		ingameEnc = new CardListEntity(this, MelmeVio.EntityListItemData.OwnerType.INGAME_ENC);
+		ingame = new CardListEntity(this, EntityListItemData.OwnerType.INGAME);
+		ingameEnc = new CardListEntity(this, EntityListItemData.OwnerType.INGAME_ENC);
 		mulligan = new List<CardInstance>();
 		currentEffects = new List<EffectInstance>();
 		m_playerActionEventQueue = new PlayerActionEventQueue(this);
@@ -204,7 +202,7 @@ public class SideLogic : MonoBehaviour {
 		foreach (CardAsset cardAsset in initialCards.cardsInHandArray)
 		{
 			Util.Assert(cardAsset != null);
-			CardInstance card = cardAsset.CreateInstance(this);
+			CardInstance card = cardAsset.CreateInstance(this, -1);
 			hand.Add(card);
 		}
 
@@ -212,7 +210,7 @@ public class SideLogic : MonoBehaviour {
 		// created but not placed.
 		foreach (CardAsset cardAsset in initialCards.cardsInPlayArray)
 		{
-			CardInstance card = cardAsset.CreateInstance(this);
+			CardInstance card = cardAsset.CreateInstance(this, -1);
 			switch (cardAsset.cardType)
 			{
 			case CardType.ALLY:
@@ -667,10 +665,10 @@ public class SideLogic : MonoBehaviour {
 	{
 		switch(stat)
 		{	
-			case GameStatType.ALLIES_ON_MY_SIDE:
+			case GameStatType.ALLY_COUNT_NOW:
 			{
 				var selection = new CardActionSelection();
-				CardGameLogic.Instance.CollectTargets(selection, sideType, relativeTo, CardTarget.INGAME_ACTIVE, ChooseType.ALL, carSubType);
+				CardGameLogic.Instance.CollectTargets(selection, sideType, relativeTo, CardTarget.INGAME_ACTIVE, ChooseType.ALL, carSubType, false);
 				return selection.Count;
 			}
 			
@@ -678,7 +676,7 @@ public class SideLogic : MonoBehaviour {
 			case GameStatType.ALLY_SPAWNED_THIS_TURN:
 			{
 				var selection = new CardActionSelection();
-				CardGameLogic.Instance.CollectTargets(selection, sideType, relativeTo, CardTarget.INGAME_ACTIVE, ChooseType.ALL, carSubType);
+				CardGameLogic.Instance.CollectTargets(selection, sideType, relativeTo, CardTarget.INGAME_ACTIVE, ChooseType.ALL, carSubType, false);
 				
 				return Util.CountAll(selection.targetCards, ci => ci.WasSpawnedThisTurn());
 			}

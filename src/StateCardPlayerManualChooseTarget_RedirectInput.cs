@@ -1,6 +1,6 @@
 public class StateCardPlayerManualChooseTarget_RedirectInput : StateCardPlayerManualChooseTarget_WithSendEvent
 {
-  protected void EnterBotRedirect(System.Collections.Generic.List<UISelectable> selectables)
+  protected override void EnterBotRedirect(System.Collections.Generic.List<UISelectable> selectables)
   {
     PlayerLogic sideLogicPlayer = CardGameLogic.Instance.SideLogicPlayer;
     Util.Assert(sideLogicPlayer.IsBot());
@@ -32,7 +32,7 @@ public class StateCardPlayerManualChooseTarget_RedirectInput : StateCardPlayerMa
     }
   }
 
-  protected void ExitBotRedirect()
+  protected override void ExitBotRedirect()
   {
     PlayerLogic sideLogicPlayer = CardGameLogic.Instance.SideLogicPlayer;
     Util.Assert(sideLogicPlayer.IsBot());

@@ -1,6 +1,6 @@
 public class StatePlayerChooseCard_RedirectInput : StateCardPlayerManualChooseTarget_WithSendEvent
 {
-  protected void EnterBotRedirect(System.Collections.Generic.List<UISelectable> selectables)
+  protected override void EnterBotRedirect(System.Collections.Generic.List<UISelectable> selectables)
   {
     PlayerLogic sideLogicPlayer = CardGameLogic.Instance.SideLogicPlayer;
     Util.Assert(sideLogicPlayer.IsBot());
@@ -12,7 +12,7 @@ public class StatePlayerChooseCard_RedirectInput : StateCardPlayerManualChooseTa
     randomElement.OnSelect();
   }
 
-  protected void ExitBotRedirect()
+  protected override void ExitBotRedirect()
   {
     PlayerLogic sideLogicPlayer = CardGameLogic.Instance.SideLogicPlayer;
     Util.Assert(sideLogicPlayer.IsBot());

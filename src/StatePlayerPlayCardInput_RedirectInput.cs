@@ -1,4 +1,4 @@
-public class StatePlayerPlayCardInput_RedirectInput : StateBase
+public class StatePlayerPlayCardInput_RedirectInput : StatePlayerPlayCardInput_WithSendEvent
 {
   /// <summary>
   /// Pointer step per frame and arrival distance for every bot transport this state creates.
@@ -11,7 +11,7 @@ public class StatePlayerPlayCardInput_RedirectInput : StateBase
     stateContext.OnReset();
   }
 
-  protected void EnterBotRedirect(StateContext stateContext)
+  protected override void EnterBotRedirect(StateContext stateContext)
   {
     StatePlayerPlayCardInput_RedirectInput_Context specificContext = this.Context<StatePlayerPlayCardInput_RedirectInput_Context>(stateContext);
     // Entry expects a reset context: no transport and done false.
@@ -49,7 +49,7 @@ public class StatePlayerPlayCardInput_RedirectInput : StateBase
     specificContext.done = false;
   }
 
-  protected void ExitBotRedirect(StateContext stateContext)
+  protected override void ExitBotRedirect(StateContext stateContext)
   {
     StatePlayerPlayCardInput_RedirectInput_Context specificContext = this.Context<StatePlayerPlayCardInput_RedirectInput_Context>(stateContext);
     PlayerLogic sideLogicPlayer = CardGameLogic.Instance.SideLogicPlayer;

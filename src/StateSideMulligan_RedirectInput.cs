@@ -1,6 +1,6 @@
 public class StateSideMulligan_RedirectInput : StatePlayerMulligan_WithSendEvent
 {
-  protected void EnterRedirectBot()
+  protected override void EnterRedirectBot()
   {
     PlayerLogic player2 = CardGameLogic.Instance.Player2 as PlayerLogic;
     Util.Assert(player2.IsBot());
@@ -28,17 +28,17 @@ public class StateSideMulligan_RedirectInput : StatePlayerMulligan_WithSendEvent
     }
     player2.m_ShowMulligan.Value = false;
     // The whole mulligan list, replacements included, becomes the bot's hand.
-    player2.hand.AddAll((System.Collections.Generic.IEnumerable<CardInstance>) player2.mulligan);
+    player2.hand.AddAll(player2.mulligan);
   }
 
-  protected void ExitRedirectBot()
+  protected override void ExitRedirectBot()
   {
     PlayerLogic player2 = CardGameLogic.Instance.Player2 as PlayerLogic;
     player2.mulligan.Clear();
     player2.m_cardsDrawCount = 1;
   }
 
-  public void EnterRedirectPlayer(StateContext stateContext)
+  public override void EnterRedirectPlayer(StateContext stateContext)
   {
     PlayerLogic player1 = CardGameLogic.Instance.Player1 as PlayerLogic;
     // Offered cards are kept so Exit can tell which ones the player replaced.
@@ -47,7 +47,7 @@ public class StateSideMulligan_RedirectInput : StatePlayerMulligan_WithSendEvent
     CardGameLogic.Instance.widget.Refresh(false);
   }
 
-  public void ExitRedirectPlayer(StateContext stateContext)
+  public override void ExitRedirectPlayer(StateContext stateContext)
   {
     PlayerLogic player1 = CardGameLogic.Instance.Player1 as PlayerLogic;
     if (!player1.IsBot())
@@ -72,7 +72,7 @@ public class StateSideMulligan_RedirectInput : StatePlayerMulligan_WithSendEvent
     player1.m_cardsDrawCount = 1;
   }
 
-  public void AddMulliganCards(PlayerLogic playerLogic)
+  public override void AddMulliganCards(PlayerLogic playerLogic)
   {
     for (int index = 0; index < CardGameLogic.Instance.CardGameAsset.mulliganCardCount; ++index)
     {

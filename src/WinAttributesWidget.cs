@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using MelmeVio.Data;
 using MelmeVio.User;
-using MelmeVio.Modifier;
 
 /// <summary>
 /// Shows the four attributes of the player's character on the win screen. After a level-up it also

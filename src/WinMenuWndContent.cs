@@ -1,6 +1,5 @@
 using System.Collections;
 using UnityEngine;
-using MelmeVio.Modifier;
 using MelmeVio.Data;
 using MelmeVio.User;
 using MelmeVio.UI;

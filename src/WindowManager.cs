@@ -34,6 +34,8 @@ public class WindowManager : MonoBehaviour
 	/// </summary>
 	public float windowDepthStep = 50f;
 
+	public string sagaIntroWindowId = "sagaIntroVideoMenu";
+
 	private List<WindowManager.OpenedWindow> m_stack = new List<WindowManager.OpenedWindow>();
 
 	private static WindowManager ms_instance;
@@ -119,6 +121,7 @@ public class WindowManager : MonoBehaviour
 		WindowManager.OpenedWindow top = this.m_stack[this.m_stack.Count - 1];
 		this.m_stack.RemoveAt(this.m_stack.Count - 1);
 		top.content.OnClose();
+		top.content.gameObject.SetActive(false);
 		Util.Destroy(top.content.gameObject);
 		this.UpdateVisibility();
 		if (bResumePrevious && this.m_stack.Count > 0)
@@ -165,11 +168,11 @@ public class WindowManager : MonoBehaviour
 
 	/// <summary>
 	/// On the next frame, once objects destroyed this frame are gone, closes every window and opens
-	/// the saga battles menu.
+	/// the saga battles menu, or the first time the saga intro video, which leads on to it.
 	/// </summary>
 	public void OpenSagaBattlesMenuAsync()
 	{
-		base.StartCoroutine(this.CoOpenMainWindow("sagaBattlesMenu"));
+		base.StartCoroutine(this.CoOpenMainWindow(LocalSettings.SagaIntroMovieShown ? "sagaBattlesMenu" : this.sagaIntroWindowId));
 	}
 
 	public void OpenShopMenuAsync()

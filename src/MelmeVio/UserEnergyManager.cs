@@ -241,15 +241,6 @@ namespace MelmeVio
         }
 
         /// <summary>
-        /// From the points left (battle answers): the bar is full once the missing points have
-        /// refilled, e.g. 7 of 10 at 100 s per point gives full in 300 s.
-        /// </summary>
-        public void SyncEnergy( int remainingEnergy )
-        {
-            dateForMaxEnergy = ServerTime.Instance.GetDateInFuture(TimeSpan.FromSeconds((MaxEnergy - remainingEnergy) * SecondsForEnergyPoint));
-        }
-
-        /// <summary>
         /// The result is handled in callbacks; a failure is ignored and leaves the state as it was.
         /// </summary>
         public void RequestEnergy()

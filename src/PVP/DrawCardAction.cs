@@ -1,5 +1,4 @@
 using System.IO;
-using Assets.Scripts.PvP;
 
 namespace PVP
 {

@@ -96,12 +96,16 @@ namespace DeltaDNA
 
         public void RecordEvent(GameEvent gameEvent)
         {
+            // Values other than text, numbers and booleans are recorded as their text.
+            var values = new Dictionary<string, object>();
+            foreach (KeyValuePair<string, object> kv in gameEvent.parameters)
+                values[kv.Key] = kv.Value == null || kv.Value is string || kv.Value.GetType().IsPrimitive ? kv.Value : kv.Value.ToString();
             var record = new Dictionary<string, object>
             {
                 { "eventName", gameEvent.name },
                 { "eventTimestamp", m_timestampFunc().ToString("yyyy-MM-dd HH:mm:ss.fff") },
                 { "sessionID", SessionID },
-                { "eventParams", gameEvent.parameters },
+                { "eventParams", values },
             };
             string line = JsonConvert.SerializeObject(record);
             if (LoggingLevel == Logger.Level.DEBUG) Debug.Log("[DDSDK] Recording event " + line);

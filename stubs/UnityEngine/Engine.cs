@@ -7,7 +7,9 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-    /// <summary>Host-only API (not Unity's): what the player loop does in Unity.</summary>
+    /// <summary>Host-only API (not Unity's): what the player loop does in Unity. A frame: pending scene loads and finished
+    /// web requests, Start of new behaviours, FixedUpdate, Update, Invokes, coroutines, LateUpdate, WaitForEndOfFrame,
+    /// then the destroys asked for during the frame.</summary>
     public static class EngineHost
     {
         public static float fixedDeltaTime = 1f / 30f;
@@ -114,6 +116,7 @@ namespace UnityEngine
                     IEnumerator e = Call(mb, "Start") as IEnumerator;
                     if (e != null && !mb.m_destroyed) mb.StartCoroutine(e);
                 }
+            SendToStarted("FixedUpdate"); // one fixed step per frame: the frame's delta is the fixed delta
             SendToStarted("Update");
             foreach (InvokeEntry inv in s_invokes.ToArray())
             {

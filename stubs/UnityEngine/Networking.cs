@@ -174,11 +174,15 @@ namespace UnityEngine.Networking
             return m_op;
         }
 
+        /// <summary>Stops the request at once: isDone turns true with the error "Request aborted".</summary>
         public void Abort()
         {
             if (m_task == null || m_isDone) return;
             m_aborted = true;
             m_cts.Cancel();
+            try { m_task.Wait(TimeSpan.FromSeconds(10)); } catch (AggregateException) { }
+            WebRequests.Untrack(this);
+            Finish();
         }
 
         async Task Execute(CancellationToken token)
@@ -285,6 +289,7 @@ namespace UnityEngine
         static readonly List<UnityWebRequest> s_inFlight = new List<UnityWebRequest>();
 
         internal static void Track(UnityWebRequest r) { lock (s_inFlight) s_inFlight.Add(r); }
+        internal static void Untrack(UnityWebRequest r) { lock (s_inFlight) s_inFlight.Remove(r); }
         internal static void Reset() { lock (s_inFlight) s_inFlight.Clear(); }
 
         /// <summary>Waits for the requests sent in earlier frames, so each completes in the frame after it was sent and a run repeats exactly.</summary>

@@ -1,0 +1,7 @@
+/// <summary>
+/// The drag list with the mask rect its content scrolls in.
+/// </summary>
+public class Gfx2DListCtrlDrag : Gfx2DListCtrlLiteDrag
+{
+	public Gfx2DRect maskRect;
+}

@@ -1,0 +1,52 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// The bottom bar of main menu buttons.
+/// </summary>
+public class MainMenuBottomContainer : MonoBehaviour
+{
+	public List<MainMenuButton> buttons = new List<MainMenuButton>();
+
+	public MainMenuButton GetBottomMenuButton(MainMenuItemType menuType)
+	{
+		return this.buttons.Find((MainMenuButton b) => b.mainMenubuttonType == menuType);
+	}
+
+	public void SetCurrentMenu(MainMenuItemType menuType)
+	{
+		foreach (MainMenuButton button in this.buttons)
+		{
+			button.SetCurrent(button.mainMenubuttonType == menuType);
+			button.CheckBadges();
+		}
+	}
+
+	/// <summary>
+	/// Starts the first menu tutorial not yet done that leads away from currentMenu through one of
+	/// these buttons; true when one started.
+	/// </summary>
+	public bool CheckMenuTutorial(MainMenuItemType currentMenu)
+	{
+		if (!TutorialManager.canActivateTutorial || TutorialManager.Instance.IsMenuTutorialActive())
+		{
+			return false;
+		}
+		foreach (MainMenuButton button in this.buttons)
+		{
+			if (button.mainMenubuttonType == currentMenu)
+			{
+				continue;
+			}
+			foreach (TutorialMenuStep step in button.menuTutorialSteps)
+			{
+				if (!TutorialManager.Instance.IsStepValidated(step))
+				{
+					TutorialManager.Instance.StartFirstStage(step);
+					return true;
+				}
+			}
+		}
+		return false;
+	}
+}

@@ -1,0 +1,67 @@
+using System.Collections.Generic;
+using MelmeVio.User;
+using UnityEngine;
+
+/// <summary>
+/// A main menu button: it opens windowId, is marked while its menu shows, and the cards button
+/// carries a badge while a card is new or ready to upgrade.
+/// </summary>
+public class MainMenuButton : MonoBehaviour
+{
+	public MainMenuItemType mainMenubuttonType;
+
+	public string windowId;
+
+	public GameObject currentMark;
+
+	public GameObject badge;
+
+	/// <summary>
+	/// Menu tutorial steps that send the player to this button.
+	/// </summary>
+	public List<TutorialMenuStep> menuTutorialSteps = new List<TutorialMenuStep>();
+
+	public void SetCurrent(bool bCurrent)
+	{
+		if (this.currentMark != null)
+		{
+			this.currentMark.SetActive(bCurrent);
+		}
+	}
+
+	public void CheckBadges()
+	{
+		if (this.badge == null)
+		{
+			return;
+		}
+		bool show = false;
+		if (this.mainMenubuttonType == MainMenuItemType.MenuCards)
+		{
+			foreach (CardAsset card in User.Instance.GetInventory.card_inventory.GetCardAssetList())
+			{
+				if (CardsCollectionCommonPage.IsCardNew(card) || CardUpgradeBar.IsUpgradeReady(card))
+				{
+					show = true;
+					break;
+				}
+			}
+		}
+		this.badge.SetActive(show);
+	}
+
+	/// <summary>
+	/// The button's press: opens its menu as the only window, unless that menu already shows or
+	/// the button is locked.
+	/// </summary>
+	public void OnPressed()
+	{
+		UnlockComponent unlock = base.GetComponent<UnlockComponent>();
+		if ((unlock != null && unlock.IsLocked) || WindowManager.Instance.IsWindowIdFirst(this.windowId))
+		{
+			return;
+		}
+		WindowManager.Instance.CloseAllWindows();
+		WindowManager.Instance.OpenWindow(this.windowId, true, null);
+	}
+}

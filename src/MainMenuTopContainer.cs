@@ -1,0 +1,49 @@
+using System.Collections.Generic;
+using MelmeVio;
+using MelmeVio.User;
+
+/// <summary>
+/// The bar with the player's coins, diamonds, energy and level. DoUpdateInterface refreshes every
+/// bar showing.
+/// </summary>
+[UnityEngine.RequireComponent(typeof(Gfx2DRect))]
+public class MainMenuTopContainer : Gfx2DComponent
+{
+	public Gfx2DMesh_Text coinsText;
+
+	public Gfx2DMesh_Text diamondsText;
+
+	public Gfx2DMesh_Text energyText;
+
+	public Gfx2DMesh_Text levelText;
+
+	private static List<MainMenuTopContainer> ms_shown = new List<MainMenuTopContainer>();
+
+	private void OnEnable()
+	{
+		ms_shown.Add(this);
+	}
+
+	private void OnDisable()
+	{
+		ms_shown.Remove(this);
+	}
+
+	public static void DoUpdateInterface()
+	{
+		foreach (MainMenuTopContainer container in ms_shown.ToArray())
+		{
+			container.UpdateInterface();
+		}
+	}
+
+	public void UpdateInterface()
+	{
+		Inventory inventory = User.Instance.GetInventory;
+		this.coinsText.SetText(inventory.currency_inventory.CurrencyCoinsAmount.ToString());
+		this.diamondsText.SetText(inventory.currency_inventory.CurrencyDiamondsAmount.ToString());
+		this.energyText.SetText(UserEnergyManager.Instance.GetEnergy.ToString());
+		this.levelText.SetText(User.Instance.Level.ToString());
+		base.Rect2D.RefreshLayout();
+	}
+}

@@ -1,0 +1,22 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// The profile's tab pages, one shown at a time; a page is told each time it is shown.
+/// </summary>
+public class MenuProfileTabPageList : MonoBehaviour
+{
+	public List<MenuProfileTabPage> pages = new List<MenuProfileTabPage>();
+
+	public int currentPage;
+
+	public void ShowPage(int pageIdx)
+	{
+		this.currentPage = pageIdx;
+		for (int i = 0; i < this.pages.Count; i++)
+		{
+			this.pages[i].gameObject.SetActive(i == pageIdx);
+		}
+		this.pages[pageIdx].OnShownToUser();
+	}
+}
