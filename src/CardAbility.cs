@@ -86,6 +86,12 @@ public class CardAbility : Gfx2DInputReceiverBase
 
 		if (IsHeroAbility)
 		{
+			// A person's drop on a target its first manual action may take chooses that target
+			// (a bot's choices come from its plan).
+			CardInstance card = Card;
+			List<UISelectable> targets = CardTools.FilterSelectablesForFirstManualSelection(card, card);
+			if (!card.sideLogic.IsBot() && target is CardInstance && targets != null && targets.Exists(s => CardTools.GetEntityFromSelectable(s) == target))
+				card.sideLogic.CurrentForcedTargets.Add(target as CardInstance);
 			UseAbility();
 		}
 		else if (target != null)

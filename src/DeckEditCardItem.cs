@@ -158,10 +158,10 @@ public class DeckEditCardItem : Gfx2DListItem
 
     public override void OnTap()
     {
-        // While a menu tutorial is on screen and its step does not let the detail view open, a
-        // tap does nothing. Only otherwise does the tap reach base and the listener.
+        // While a menu tutorial is on screen and CanOpenDetailView is true for its step, a tap
+        // does nothing. Only otherwise does the tap reach base and the listener.
         if(TutorialManager.Instance.IsMenuTutorialOnScreen() 
-            && !CanOpenDetailView(TutorialManager.Instance.CurrentMenuTutorialStep)) 
+            && CanOpenDetailView(TutorialManager.Instance.CurrentMenuTutorialStep)) 
         {
 
         }

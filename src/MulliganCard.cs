@@ -46,7 +46,7 @@ public class MulliganCard : CardListItem
 
 		// A tap on the card presses it (wired once, whoever wired it before).
 		Gfx2DInputReceiverGeneric receiver = GetComponent<Gfx2DInputReceiverGeneric>();
-		if (receiver != null && receiver.onPointerClick != null)
+		if (receiver != null)
 		{
 			receiver.onPointerClick.RemoveListener(OnPress);
 			receiver.onPointerClick.AddListener(OnPress);

@@ -39,7 +39,7 @@ namespace GameServerStandIn
         {
             int port = args.Length > 0 ? int.Parse(args[0]) : 8080;
             Start(port, args.Length > 1 ? args[1] : Path.Combine(AppContext.BaseDirectory, "data"),
-                args.Length > 2 ? args[2] : "server_state.json");
+                args.Length > 2 ? args[2] : Path.Combine(AppContext.BaseDirectory, "server_state.json"));
             Console.WriteLine("Game server stand-in on http://127.0.0.1:" + port + "/");
             Thread.Sleep(Timeout.Infinite);
         }
@@ -281,11 +281,13 @@ namespace GameServerStandIn
                     return player["userData"] == null ? new JsonArray() : new JsonArray(Clone(player["userData"]));
                 case "POST data":
                 case "PUT data":
-                    JsonObject userData = (JsonObject)player["userData"] ?? new JsonObject { ["id"] = NextId(),
-                        ["battleIncentiveCount"] = 0, ["availableBattleIncentives"] = new JsonArray() };
-                    userData["defaultDeck"] = (int)input["defaultDeck"];
-                    player["userData"] = userData;
-                    return Clone(userData);
+                    if (player["userData"] == null)
+                    {
+                        player["userData"] = new JsonObject { ["id"] = NextId(), ["battleIncentiveCount"] = 0,
+                            ["availableBattleIncentives"] = new JsonArray() };
+                    }
+                    player["userData"]["defaultDeck"] = (int)input["defaultDeck"];
+                    return Clone(player["userData"]);
                 case "GET decks":
                     return Clone(player["decks"]);
                 case "POST decks":
