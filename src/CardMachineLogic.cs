@@ -80,9 +80,13 @@ public class CardMachineLogic
 		return IsRunning() && currentAction != null;
 	}
 
+	/// <summary>
+	/// An action has got its targets and is played.
+	/// </summary>
 	public void IncPlayedActionCount()
 	{
 		playedActionCount++;
+		TutorialManager.Instance.OnStageValidate(TutorialBattle.ValidateTypes.PLAY_CARD_ACTION);
 	}
 
 	/// <summary>
@@ -109,7 +113,12 @@ public class CardMachineLogic
 		}
 		else if (CardGameLogic.Instance.CanDiscardCorpses() && !CardGameLogic.Instance.GameTypeObject.IsPlayingEffects)
 		{
-			CardGameLogic.Instance.GameTypeObject.CollectCorpses().ForEach(c => c.sideLogic.Discard(c));
+			List<CardInstance> corpses = CardGameLogic.Instance.GameTypeObject.CollectCorpses();
+			if (corpses.Count > 0)
+			{
+				BattleStatisticsManager.Instance.RegisterDestroyCardsEvent(corpses);
+				corpses.ForEach(c => c.sideLogic.Discard(c));
+			}
 		}
 	}
 
@@ -268,6 +277,21 @@ public class CardMachineLogic
 		{
 			OnDamaged(currentCard, ent as CardInstance, damage, currentAction);
 		}
+		else if (damage < 0)
+		{
+			RegisterRestoredHealth(ent, -damage);
+		}
+	}
+
+	/// <summary>
+	/// The battle statistics count the health given back to the player's hero.
+	/// </summary>
+	private static void RegisterRestoredHealth(EntityInstance ent, int health)
+	{
+		if (health > 0 && ent is CharacterInstance && ent.sideLogic == CardGameLogic.Instance.Player1)
+		{
+			BattleStatisticsManager.Instance.RegisterRestoreHealthEvent(health);
+		}
 	}
 
 	/// <summary>
@@ -278,7 +302,10 @@ public class CardMachineLogic
 	{
 		if (source.HasDrain())
 		{
-			source.sideLogic.characters[0].AddAttrModfication(AttType.HEALTH, source, cardAction, TimeScope.END_GAME, ModificationType.VALUE_DELTA, damage);
+			CharacterInstance character = source.sideLogic.characters[0];
+			int healthBefore = Health(character);
+			character.AddAttrModfication(AttType.HEALTH, source, cardAction, TimeScope.END_GAME, ModificationType.VALUE_DELTA, damage);
+			RegisterRestoredHealth(character, Health(character) - healthBefore);
 		}
 		Play(target, ActionPoint.TAKE_DAMAGE);
 		if (!target.IsAlive())

@@ -150,6 +150,7 @@ public class PlayerLogic : SideLogic
 	{
 		base.PlayCard(card);
 		CardGameLogic.Instance.cardsPlayed.Add(card);
+		BattleStatisticsManager.Instance.RegisterPlayCardEvent(card);
 		AddLogLine(card.GetDisplayName());
 		if (card.asset.cost != 0)
 		{

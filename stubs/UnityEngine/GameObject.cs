@@ -63,7 +63,7 @@ namespace UnityEngine
         {
             foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
                 foreach (Type need in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-                    if (need != null && need != componentType && GetComponent(need) == null) AddComponent(need);
+                    if (need != null && need != componentType && !need.IsAbstract && GetComponent(need) == null) AddComponent(need);
             if (typeof(Transform).IsAssignableFrom(componentType))
                 return componentType == typeof(RectTransform) && !(m_transform is RectTransform) ? Transform.MakeRect(this) : m_transform;
             Component c = (Component)Activator.CreateInstance(componentType, true);

@@ -117,18 +117,8 @@ namespace UnityEngine
 
         static object Placeholder(GameObject owner, string fieldName, Type type, int depth)
         {
-            if (owner.m_placeholderDepth > 0)
-            {
-                // inside a placeholder, a reference to a type already up the chain points at it (no endless chains)
-                for (Transform t = owner.m_transform; (object)t != null; t = t.m_parent)
-                {
-                    if (type == typeof(GameObject)) break;
-                    Component c = t.m_gameObject.GetComponent(type);
-                    if ((object)c != null) return c;
-                    if (t.m_gameObject.m_placeholderDepth == 0) break;
-                }
-                if (owner.m_placeholderDepth >= 3) return null;
-            }
+            // a placeholder's own references get placeholders too, down to a few levels (then they stay null)
+            if (owner.m_placeholderDepth >= 3) return null;
             GameObject go = new GameObject(fieldName);
             go.m_placeholderDepth = owner.m_placeholderDepth + 1;
             go.m_transform.SetParent(owner.m_transform, false);

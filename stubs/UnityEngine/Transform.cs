@@ -29,6 +29,7 @@ namespace UnityEngine
         public void SetParent(Transform parent, bool worldPositionStays)
         {
             if ((object)parent == (object)m_parent) return;
+            if ((object)parent != null && parent.IsChildOf(this)) { Debug.LogError("Cannot make '" + name + "' a child of itself or of its own child."); return; }
             Vector3 pos = position, scale = lossyScale; Quaternion rot = rotation;
             bool wasActive = m_gameObject.activeInHierarchy;
             if ((object)m_parent != null) m_parent.m_children.Remove(this);
