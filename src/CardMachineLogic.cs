@@ -24,7 +24,6 @@ public class CardMachineLogic
 	[NonSerialized] private CardInstance currentCard;
 	[NonSerialized] private CardAction currentAction;
 	[NonSerialized] private CardInstance sideCardBeforeRun;
-	[NonSerialized] private int playedActionCount;
 	[NonSerialized] public CardActionSelection selection;
 
 	/// <summary>
@@ -54,11 +53,6 @@ public class CardMachineLogic
 		get { return currentAction as CardActionTargetSelection; }
 	}
 
-	public int PlayedActionCount
-	{
-		get { return playedActionCount; }
-	}
-
 	public void Reset()
 	{
 		stateMachineInstance.Reset();
@@ -67,7 +61,6 @@ public class CardMachineLogic
 		currentAction = null;
 		sideCardBeforeRun = null;
 		selection = null;
-		playedActionCount = 0;
 	}
 
 	public bool IsRunning()
@@ -81,11 +74,10 @@ public class CardMachineLogic
 	}
 
 	/// <summary>
-	/// An action has got its targets and is played.
+	/// An action has got its targets and is played: a tutorial stage may wait for that.
 	/// </summary>
 	public void IncPlayedActionCount()
 	{
-		playedActionCount++;
 		TutorialManager.Instance.OnStageValidate(TutorialBattle.ValidateTypes.PLAY_CARD_ACTION);
 	}
 

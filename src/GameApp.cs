@@ -8,7 +8,7 @@ using MelmeVio.User;
 /// <summary>
 /// Starts the main scene: the managers' OnInit, then their OnPostInit, in priority order; then
 /// the loading sequence on the loading screen (static data, cards and decks, player data and
-/// progress); then the first tutorial battle not yet won, or the saga menu.
+/// progress); then UICamera ends the loading with the first window.
 /// </summary>
 public class GameApp : MonoBehaviour
 {
@@ -19,7 +19,9 @@ public class GameApp : MonoBehaviour
 
     IEnumerator Start()
     {
+        // The managers kept from the earlier scenes (analytics, local settings) were started there.
         List<ManagerComponent> managers = new List<ManagerComponent>(FindObjectsOfType<ManagerComponent>());
+        managers.RemoveAll(m => m.gameObject.scene != gameObject.scene);
         managers.Sort((a, b) => a.priority.CompareTo(b.priority));
         managers.ForEach(m => m.OnInit());
         managers.ForEach(m => m.OnPostInit());
@@ -41,7 +43,7 @@ public class GameApp : MonoBehaviour
         {
             yield break;
         }
-        EnterMenus();
+        StartCoroutine(UICamera.Instance.EndLoading(null));
     }
 
     IEnumerator LoadStaticData(Action onProgress)
@@ -69,18 +71,5 @@ public class GameApp : MonoBehaviour
         ScenarioManager.Instance.LoadScenarios();
         onProgress();
         loadingDone = true;
-    }
-
-    private void EnterMenus()
-    {
-        if (!TutorialManager.Instance.IsTutorialCompleted())
-        {
-            LevelManager.Instance.GameType = CardGameType.TUTORIAL;
-            UICamera.Instance.EnterTutorialFlow();
-        }
-        else
-        {
-            WindowManager.Instance.OpenSagaBattlesMenuAsync();
-        }
     }
 }

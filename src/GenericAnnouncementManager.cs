@@ -69,6 +69,8 @@ public class GenericAnnouncementManager : GenericComponent, IManager
 
     public void OnInit()
     {
+        // The announcements come from the server.
+        HasAnnouncements = SystemSettings.EnableServerPart;
         LoadFromString(LocalSettings.AnnouncementsSeen);
     }
 
@@ -222,7 +224,7 @@ public class GenericAnnouncementManager : GenericComponent, IManager
 
     public void CheckAnnouncements()
     {
-        // HasAnnouncements must be set true from outside before any request is made.
+        // Nothing is requested while HasAnnouncements is false.
         if (this.HasAnnouncements)
         {
             MakeRequestGetGenericAnnouncementContent();

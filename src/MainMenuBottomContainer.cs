@@ -19,6 +19,12 @@ public class MainMenuBottomContainer : MonoBehaviour
 		{
 			button.SetCurrent(button.mainMenubuttonType == menuType);
 			button.CheckBadges();
+			// A button's lock follows the player's progress each time the bar is set up.
+			UnlockComponent unlock = button.GetComponent<UnlockComponent>();
+			if (unlock != null)
+			{
+				unlock.Init();
+			}
 		}
 	}
 

@@ -30,6 +30,7 @@ public class MyAgentaTab : MonoBehaviour
 			return;
 		}
 		WindowManager.Instance.CloseWindow();
-		WindowManager.Instance.OpenWindow(this.windowId, false, null);
+		// The daily login tab opens its window in agenda (browse) mode.
+		WindowManager.Instance.OpenWindow(this.windowId, false, (this.tabType == MyAgentaTab.TabType.DAILY_LOGIN) ? new MenuDailyLoginWndContext { hasAgenda = true } : null);
 	}
 }

@@ -79,7 +79,7 @@ public class PlayerLogic : SideLogic
 			return status;
 		}
 
-		if (purpose == PlayCardPurpose.MANUAL_ATTACK || ingame.Contains(cardInst) || ingameEnc.Contains(cardInst))
+		if (purpose == PlayCardPurpose.MANUAL_ATTACK || (purpose == PlayCardPurpose.GENERIC && (ingame.Contains(cardInst) || ingameEnc.Contains(cardInst))))
 		{
 			if (cardInst.asset.cardType != CardType.ALLY)
 			{

@@ -79,8 +79,9 @@ public class QuestCompletedWndContent : Gfx2DWindowContent
         
         WindowManager.Instance.CloseWindow();
         
-        // After closing, "questCompleted" is reopened. The new OnOpen then shows whatever
-        // completed quest QuestsManager reports next.
-        WindowManager.Instance.OpenWindow("questCompleted", true, null);
+        // While QuestsManager reports another completed quest, "questCompleted" is reopened to
+        // show it.
+        if (QuestsManager.Instance.GetCompletedQuest != null)
+            WindowManager.Instance.OpenWindow("questCompleted", true, null);
     }
 }

@@ -56,7 +56,6 @@ public abstract class StatePlayerMulligan_WithSendEvent : StateBase
 		}
 		AddMulliganCards(player1);
 		AddMulliganCards(player2);
-		EnterRedirectPlayer(stateContext);
 		if (player2.IsBot())
 		{
 			EnterRedirectBot();
@@ -66,6 +65,7 @@ public abstract class StatePlayerMulligan_WithSendEvent : StateBase
 			player2.hand.AddAll(player2.mulligan);
 			player2.m_ShowMulligan.Value = false;
 		}
+		EnterRedirectPlayer(stateContext);
 	}
 
 	public override void OnExitState(StateContext stateContext)

@@ -87,6 +87,7 @@ public class UICamera : MonoBehaviour
 	public void EnterTutorialFlow()
 	{
 		ScenarioManager.Instance.SelectedBattle = TutorialManager.Instance.GetFirstUncompletedTutorial();
+		LevelManager.Instance.GameType = CardGameType.TUTORIAL;
 		this.fadeToBlack.StartFade();
 		LevelManager.MakeRequestStartBattle(delegate
 		{

@@ -14,7 +14,47 @@ namespace UnityEngine
         static readonly Dictionary<string, Object> s_cache = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
         static readonly List<KeyValuePair<AsyncOperation, Action>> s_pending = new List<KeyValuePair<AsyncOperation, Action>>();
 
-        internal static void Reset() { s_cache.Clear(); s_pending.Clear(); AssetBundle.s_loaded.Clear(); }
+        internal static void Reset() { s_cache.Clear(); s_pending.Clear(); AssetBundle.s_loaded.Clear(); s_prefabBuilders.Clear(); s_prefabs.Clear(); s_prefabHolder = null; }
+
+        // Prefabs are not written: the host registers a builder for each prefab path the game loads. The template is
+        // built once, under an inactive holder kept across scenes, so it never wakes; Instantiate copies it awake.
+        static readonly Dictionary<string, Func<GameObject>> s_prefabBuilders = new Dictionary<string, Func<GameObject>>();
+        static readonly Dictionary<string, GameObject> s_prefabs = new Dictionary<string, GameObject>();
+        static GameObject s_prefabHolder;
+
+        static string PrefabKey(string path)
+        {
+            path = path.Replace('\\', '/').TrimStart('/');
+            foreach (string prefix in new[] { "Assets/", "Resources/" })
+                if (path.StartsWith(prefix, StringComparison.OrdinalIgnoreCase)) path = path.Substring(prefix.Length);
+            return Path.ChangeExtension(path, null).ToLowerInvariant();
+        }
+
+        internal static void RegisterPrefab(string path, Func<GameObject> build) { s_prefabBuilders[PrefabKey(path)] = build; }
+
+        static Object LoadPrefab(string relPath, Type type)
+        {
+            string key = PrefabKey(relPath);
+            if (!s_prefabBuilders.ContainsKey(key))
+                key = new List<string>(s_prefabBuilders.Keys).Find(k => Path.GetFileName(k) == Path.GetFileName(key));
+            if (key == null) return null;
+            GameObject go;
+            if (!s_prefabs.TryGetValue(key, out go) || go == null)
+            {
+                if (s_prefabHolder == null)
+                {
+                    s_prefabHolder = new GameObject("Prefabs");
+                    s_prefabHolder.SetActive(false);
+                    Object.DontDestroyOnLoad(s_prefabHolder);
+                }
+                Engine.BeginBatch();
+                try { go = s_prefabBuilders[key](); go.transform.SetParent(s_prefabHolder.transform, false); }
+                finally { Engine.EndBatch(); }
+                s_prefabs[key] = go;
+            }
+            if (typeof(Component).IsAssignableFrom(type)) return go.GetComponent(type);
+            return type.IsInstanceOfType(go) ? go : null;
+        }
 
         internal static void Forget(Object asset)
         {
@@ -63,7 +103,11 @@ namespace UnityEngine
 
         internal static Object Load(string relPath, Type type)
         {
-            if (typeof(GameObject).IsAssignableFrom(type) || typeof(Component).IsAssignableFrom(type)) return null;
+            if (typeof(GameObject).IsAssignableFrom(type) || typeof(Component).IsAssignableFrom(type) || type == typeof(Object))
+            {
+                Object prefab = LoadPrefab(relPath, type);
+                if ((object)prefab != null || type != typeof(Object)) return prefab;
+            }
             string file = Resolve(relPath);
             if (file == null) return null;
             bool json = file.EndsWith(".json", StringComparison.OrdinalIgnoreCase);
@@ -122,10 +166,10 @@ namespace UnityEngine
             return o;
         }
 
-        /// <summary>A reference inside a data asset: the asset at that path; a blank one for missing art; null for prefabs.</summary>
+        /// <summary>A reference inside a data asset: the asset at that path; a blank one for missing art; a prefab the host registered, else null.</summary>
         internal static Object LoadReference(string path, Type type)
         {
-            if (typeof(GameObject).IsAssignableFrom(type) || typeof(Component).IsAssignableFrom(type)) return null;
+            if (typeof(GameObject).IsAssignableFrom(type) || typeof(Component).IsAssignableFrom(type)) return LoadPrefab(path, type);
             Object o = Load(path, type);
             if ((object)o == null && !typeof(ScriptableObject).IsAssignableFrom(type)) o = Blank(type, path);
             if ((object)o == null) Debug.LogWarning("Asset not found: " + path + " (" + type.Name + ")");

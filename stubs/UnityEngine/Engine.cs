@@ -48,6 +48,8 @@ namespace UnityEngine
         /// <summary>Sends OnApplicationPause(paused) to every active behaviour, as Unity does when the app loses or regains focus.</summary>
         public static void SendApplicationPause(bool paused) { Engine.Broadcast("OnApplicationPause", paused); }
         /// <summary>Loads a data asset from a JSON file, path relative to Assets/.</summary>
+        /// <summary>The builder of a prefab the game loads by path (Resources.Load, Resource.Acquire, an asset bundle's asset name).</summary>
+        public static void RegisterPrefab(string path, Func<GameObject> build) { Assets.RegisterPrefab(path, build); }
         public static T LoadAsset<T>(string relativePath) where T : Object { return Assets.Load(relativePath, typeof(T)) as T; }
     }
 

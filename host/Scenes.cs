@@ -1,0 +1,195 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using Legal;
+using MelmeVio;
+using PELDENOR.AssetBundles;
+
+/// <summary>
+/// The game's scenes as the editor would have saved them: each builder makes the scene's root
+/// objects and sets the fields whose value matters (data assets from Assets/, prefab templates,
+/// lists); everything else is left for the engine stand-in's blank placeholders.
+/// </summary>
+public static class Scenes
+{
+    public const string LoaderScene = "LoaderScene";
+    public const string MainScene = "MainScene";
+
+    /// <summary>
+    /// Registers scene 0 ("EULAPreload"), "LoaderScene", "MainScene" and "ScenePivot" in build order.
+    /// </summary>
+    public static void RegisterAll()
+    {
+        EngineHost.RegisterScene("EULAPreload", BuildEULAPreload);
+        EngineHost.RegisterScene(LoaderScene, BuildLoaderScene);
+        EngineHost.RegisterScene(MainScene, BuildMainScene);
+        EngineHost.RegisterScene(ScenePivot.sceneName, () => new GameObject("ScenePivot", typeof(ScenePivot)));
+    }
+
+    public static SystemSettings Settings { get { return EngineHost.LoadAsset<SystemSettings>("Settings/SystemSettings"); } }
+
+    // ---- scene 0: free-space gate and the legal documents ----
+    static void BuildEULAPreload()
+    {
+        new GameObject("GameQuality").AddComponent<GameQuality>().qualityData = EngineHost.LoadAsset<GameQualityData>("Settings/GameQualityData");
+        EULAPreload preload = new GameObject("EULAPreload").AddComponent<EULAPreload>();
+        preload.systemSettings = Settings;
+        preload.serverPrefab = ServerPrefab();
+
+        LegalManager legal = new GameObject("LegalManager").AddComponent<LegalManager>();
+        legal.requestSet = EngineHost.LoadAsset<RequestsDataAsset>("Legal/RequestsDataAsset");
+        legal.mainGameSceneName = LoaderScene;
+        legal.analyticsManagerPrefab = AnalyticsManagerPrefab();
+        legal.logoPanel = Child<RectTransform>(legal, "LogoPanel");
+        // The documents' panel shows once they have arrived; Play pages through them.
+        legal.legalPanel = Child<RectTransform>(legal, "LegalPanel");
+        legal.legalPanel.gameObject.SetActive(false);
+        legal.continueButton = Child<Button>(legal.legalPanel, "ContinueButton");
+        legal.continueButton.onClick.AddListener(legal.OnPlay);
+        legal.loadingGameText = Child<Text>(legal.legalPanel, "LoadingGameText");
+        legal.loadingGameText.gameObject.SetActive(false);
+        legal.playTextList = new List<Text> { Child<Text>(legal.continueButton, "PlayText") };
+    }
+
+    // ---- LoaderScene: the splash and the asset bundles ----
+    static void BuildLoaderScene()
+    {
+        MelmeVioSplashScreen splash = new GameObject("SplashScreen", typeof(Gfx2DRect)).AddComponent<MelmeVioSplashScreen>();
+        splash.serverPrefab = ServerPrefab();
+        splash.analyticsManagerPrefab = AnalyticsManagerPrefab();
+        splash.localSettingsPrefab = Prefab("LocalSettings", typeof(LocalSettings), typeof(ManagerComponent));
+
+        AssetBundlesManager bundles = new GameObject("AssetBundlesManager").AddComponent<AssetBundlesManager>();
+        bundles.abSpecificData = EngineHost.LoadAsset<AssetBundlesSpecificData>("Settings/AssetBundlesSpecificData");
+    }
+
+    // ---- MainScene: the UI, the managers and the boot ----
+    static void BuildMainScene()
+    {
+        GameObject cameraObject = new GameObject("UICamera", typeof(Camera), typeof(Gfx2DGameCamera));
+        UICamera uiCamera = cameraObject.AddComponent<UICamera>();
+        Gfx2DCanvas canvas = Child<Gfx2DCanvas>(uiCamera, "Canvas");
+        canvas.theCamera = cameraObject.GetComponent<Camera>();
+        uiCamera.uiParent = Child<Gfx2DRect>(canvas, "UI");
+        WindowManager windows = uiCamera.uiParent.gameObject.AddComponent<WindowManager>();
+        windows.windowsParent = uiCamera.uiParent;
+        windows.windows = Windows();
+
+        LoadingScreen loading = Child<LoadingScreen>(canvas, "LoadingScreen");
+        loading.gameObject.AddComponent<Gfx2DRect>();
+        loading.splashScreenUIComponents = Prefab("SplashScreenUI", typeof(Gfx2DRect));
+        uiCamera.loadingScreen = loading.gameObject;
+
+        UIManager ui = new GameObject("UIManager").AddComponent<UIManager>();
+        ui.canvas = canvas;
+        ui.uiCamera = uiCamera;
+
+        AudioManager audio = new GameObject("AudioManager").AddComponent<AudioManager>();
+        audio.audioSource1 = Child<AudioSource>(audio, "Music1");
+        audio.audioSource2 = Child<AudioSource>(audio, "Music2");
+        audio.sfxSource = Child<AudioSource>(audio, "Sfx");
+
+        GameplayManager gameplay = Manager<GameplayManager>(30);
+        gameplay.levelManager = gameplay.gameObject.AddComponent<LevelManager>();
+        gameplay.levelManager.productsAsset = EngineHost.LoadAsset<MelmeVioProductsAsset>("Meta/MelmeVioProductsAsset");
+
+        Manager<SerializationManager>(0);
+        Manager<TimeManager>(10);
+        Manager<LocalizedTextsManager>(20).asset = EngineHost.LoadAsset<LocalizedTextsAsset>("Texts/LocalizedTextsAsset");
+        Manager<CardAbilityManager>(40).cardAbilityManagerAsset = EngineHost.LoadAsset<CardAbilityManagerAsset>("Cards/CardAbilityManagerAsset");
+        Manager<CardManager>(41).cardManagerAsset = EngineHost.LoadAsset<CardManagerAsset>("Cards/CardManagerAsset");
+        Manager<CardMetaManager>(42).cardMetaAsset = EngineHost.LoadAsset<CardMetaAsset>("Cards/CardMetaAsset");
+        Manager<CardViewManager>(43);
+        Manager<ScenarioManager>(50).scenarioManagerAsset = EngineHost.LoadAsset<ScenarioManagerAsset>("Scenarios/ScenarioManagerAsset");
+        Manager<TutorialManager>(51);
+        Manager<StoryManager>(52);
+        Manager<QuestsManager>(60);
+        Manager<ShopManager>(61);
+        Manager<UnlockManager>(62);
+        Manager<NewObjectManager>(63);
+        Manager<GenericAnnouncementManager>(70);
+        Manager<BattleStatisticsManager>(80);
+
+        new GameObject("UserEnergyManager", typeof(UserEnergyManager));
+        new GameObject("LocalNotificationManager", typeof(LocalNotidicationManager_Specific));
+        new GameObject("GameApp", typeof(GameApp));
+    }
+
+    /// <summary>
+    /// Window ids as the code opens them, each with the content its window shows.
+    /// </summary>
+    static List<WindowManager.WindowDef> Windows()
+    {
+        List<WindowManager.WindowDef> list = new List<WindowManager.WindowDef>();
+        Action<string, Type> add = (id, content) => list.Add(new WindowManager.WindowDef { id = id, content = (Gfx2DWindowContent)Prefab(id, content).GetComponent(content) });
+        add("sagaBattlesMenu", typeof(MainFrameTemplateWndContent));
+        add("sagaIntroVideoMenu", typeof(MenuSagaIntroVideoWndContent));
+        add("tutorialIntroMenu", typeof(MenuTutorialIntroWndContent));
+        add("genericPopup", typeof(GenericPopup));
+        add("genericIconPopup", typeof(GenericIconPopup));
+        add("genericAnnouncement", typeof(GenericAnnouncementPopup));
+        return list;
+    }
+
+    /// <summary>
+    /// The player's taps on the legal screen while it shows a document: the agree box, then Play.
+    /// </summary>
+    public static void AgreeLegal()
+    {
+        LegalManager legal = LegalManager.Instance;
+        if (legal != null && legal.continueButton.gameObject.activeInHierarchy)
+        {
+            legal.eulaAgreeToggle.isOn = true;
+            legal.continueButton.OnPointerClick(null);
+        }
+    }
+
+    // ---- helpers ----
+    static T Manager<T>(int priority) where T : Component
+    {
+        GameObject go = new GameObject(typeof(T).Name);
+        T manager = go.AddComponent<T>();
+        go.AddComponent<ManagerComponent>().priority = priority;
+        return manager;
+    }
+
+    static T Child<T>(Component parent, string name) where T : Component
+    {
+        GameObject go = new GameObject(name);
+        go.transform.SetParent(parent.transform, false);
+        return go.AddComponent<T>();
+    }
+
+    static RequestManagerPlayer ServerPrefab()
+    {
+        return Prefab("Server", typeof(RequestManagerPlayer)).GetComponent<RequestManagerPlayer>();
+    }
+
+    static GameObject AnalyticsManagerPrefab()
+    {
+        return Prefab("AnalyticsManager", typeof(AnalyticsManager), typeof(ManagerComponent));
+    }
+
+    static GameObject s_prefabs;
+
+    /// <summary>
+    /// A prefab template: kept under an inactive object of the scene, so it never wakes itself;
+    /// its copies do.
+    /// </summary>
+    static GameObject Prefab(string name, params Type[] components)
+    {
+        if (s_prefabs == null)
+        {
+            s_prefabs = new GameObject("Prefabs");
+            s_prefabs.SetActive(false);
+        }
+        GameObject go = new GameObject(name);
+        go.transform.SetParent(s_prefabs.transform, false);
+        foreach (Type t in components)
+        {
+            go.AddComponent(t);
+        }
+        return go;
+    }
+}

@@ -1,0 +1,92 @@
+using MelmeVio.User;
+using MelmeVio.Time;
+
+/// <summary>
+/// The saga menu ("sagaBattlesMenu"), the menus' home. Once per opening it shows, one after the
+/// other, the day's login reward (when due), a gift box and the announcements. A battle's button
+/// selects the battle and opens its confirmation ("sagaConfirmBattleMenu").
+/// </summary>
+public class MenuSagaBattlesWndContent : MainFrameTemplateWndContent
+{
+    private bool popupsShown;
+
+    public override void OnOpen()
+    {
+        base.OnOpen();
+        popupsShown = false;
+    }
+
+    /// <summary>
+    /// Also runs each time a window on top closes and resumes this one; the popups start only once.
+    /// </summary>
+    public override void OnOpenComplete()
+    {
+        Setup(MainMenuItemType.MenuPlay);
+        base.OnOpenComplete();
+        if (!popupsShown)
+        {
+            popupsShown = true;
+            ShowDailyLogin();
+        }
+    }
+
+    /// <summary>
+    /// The login state is asked for once User.nextDailyLoginDate is reached (then again the next
+    /// day), from the level the game settings give; the window opens while today's reward is not
+    /// claimed.
+    /// </summary>
+    private void ShowDailyLogin()
+    {
+        User user = User.Instance;
+        if (user.Level < SystemSettings.Instance.MinLevelDailyLogin || ServerTime.Instance.GetServerTime() < user.nextDailyLoginDate)
+        {
+            ShowGift();
+            return;
+        }
+        user.GetUserDailyLogin(delegate (bool claimed)
+        {
+            user.nextDailyLoginDate = ServerTime.Instance.GetServerTime().Date.AddDays(1);
+            if (claimed)
+            {
+                ShowGift();
+                return;
+            }
+            WindowManager.Instance.OpenWindow("dailyLoginMenu", false, new MenuDailyLoginWndContext { onFlowFinished = ShowGift });
+        }, ShowGift);
+    }
+
+    /// <summary>
+    /// Opens the gift the server hands out now, as a box with the gift's description.
+    /// </summary>
+    private void ShowGift()
+    {
+        GachaGift gift = User.Instance.GetCurrentGifts();
+        if (gift == null)
+        {
+            ShowAnnouncements();
+            return;
+        }
+        gift.GetFirstReward(delegate (int boxId)
+        {
+            WindowManager.Instance.OpenWindow("openBoxMenu", false, new OpenBoxWndContext(boxId, OpenBoxWndContext.Origin.GIFT_BOX, ShowAnnouncements, gift.description));
+        });
+    }
+
+    private void ShowAnnouncements()
+    {
+        GenericAnnouncementManager.Instance.CheckAnnouncements();
+    }
+
+    /// <summary>
+    /// A battle's button (its server id).
+    /// </summary>
+    public void OnBattlePressed(int battleId)
+    {
+        ScenarioManager.Instance.SelectedBattle = ScenarioManager.Instance.FindScenarioBattle(battleId);
+        if (TutorialManager.Instance.CurrentMenuTutorialStep == TutorialMenuStep.SAGA_TUT_REPEAT_CHOOSE_BATTLE)
+        {
+            TutorialManager.Instance.ValidateStep(TutorialMenuStep.SAGA_TUT_REPEAT_CHOOSE_BATTLE);
+        }
+        WindowManager.Instance.OpenWindow("sagaConfirmBattleMenu", false, null);
+    }
+}
