@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Legal;
@@ -17,7 +18,8 @@ public static class Scenes
     public const string MainScene = "MainScene";
 
     /// <summary>
-    /// Registers scene 0 ("EULAPreload"), "LoaderScene", "MainScene" and "ScenePivot" in build order.
+    /// Registers scene 0 ("EULAPreload"), "LoaderScene", "MainScene" and "ScenePivot" in build order,
+    /// and the prefab the game loads from Resources.
     /// </summary>
     public static void RegisterAll()
     {
@@ -25,6 +27,7 @@ public static class Scenes
         EngineHost.RegisterScene(LoaderScene, BuildLoaderScene);
         EngineHost.RegisterScene(MainScene, BuildMainScene);
         EngineHost.RegisterScene(ScenePivot.sceneName, () => new GameObject("ScenePivot", typeof(ScenePivot)));
+        EngineHost.RegisterPrefab("Resources/UnityGenericPopup", UnityGenericPopupPrefab);
     }
 
     public static SystemSettings Settings { get { return EngineHost.LoadAsset<SystemSettings>("Settings/SystemSettings"); } }
@@ -59,6 +62,8 @@ public static class Scenes
         splash.serverPrefab = ServerPrefab();
         splash.analyticsManagerPrefab = AnalyticsManagerPrefab();
         splash.localSettingsPrefab = Prefab("LocalSettings", typeof(LocalSettings), typeof(ManagerComponent));
+        splash.progressBar = ProgressBar(splash);
+        splash.cycleImages = CycleImages(splash);
 
         AssetBundlesManager bundles = new GameObject("AssetBundlesManager").AddComponent<AssetBundlesManager>();
         bundles.abSpecificData = EngineHost.LoadAsset<AssetBundlesSpecificData>("Settings/AssetBundlesSpecificData");
@@ -79,6 +84,8 @@ public static class Scenes
         LoadingScreen loading = Child<LoadingScreen>(canvas, "LoadingScreen");
         loading.gameObject.AddComponent<Gfx2DRect>();
         loading.splashScreenUIComponents = Prefab("SplashScreenUI", typeof(Gfx2DRect));
+        loading.loadingProgressBar = ProgressBar(loading);
+        loading.cycleImages = CycleImages(loading);
         uiCamera.loadingScreen = loading.gameObject;
 
         UIManager ui = new GameObject("UIManager").AddComponent<UIManager>();
@@ -122,10 +129,34 @@ public static class Scenes
     static List<WindowManager.WindowDef> Windows()
     {
         List<WindowManager.WindowDef> list = new List<WindowManager.WindowDef>();
-        Action<string, Type> add = (id, content) => list.Add(new WindowManager.WindowDef { id = id, content = (Gfx2DWindowContent)Prefab(id, content).GetComponent(content) });
-        add("sagaBattlesMenu", typeof(MainFrameTemplateWndContent));
+        Func<string, Type, Gfx2DWindowContent> add = (id, content) =>
+        {
+            WindowManager.WindowDef def = new WindowManager.WindowDef { id = id, content = (Gfx2DWindowContent)Prefab(id, content).GetComponent(content) };
+            list.Add(def);
+            return def.content;
+        };
+        add("sagaBattlesMenu", typeof(MenuSagaBattlesWndContent));
         add("sagaIntroVideoMenu", typeof(MenuSagaIntroVideoWndContent));
         add("tutorialIntroMenu", typeof(MenuTutorialIntroWndContent));
+        add("sagaConfirmBattleMenu", typeof(MenuSagaConfirmBattleWndContent));
+        add("tutorialBattlesMenu", typeof(TutorialBattleWndContent));
+        add("phonecallsMenu", typeof(MenuPhonecallsWndContent));
+        add("enterNameMenu", typeof(EnterNameWndContent));
+        MenuDailyLoginWndContent dailyLogin = (MenuDailyLoginWndContent)add("dailyLoginMenu", typeof(MenuDailyLoginWndContent));
+        dailyLogin.dailyLoginItemsList = List<DailyLoginItem>(dailyLogin, "Days");
+        add("energyRefillPopup", typeof(MenuEnergyRefillWndContent));
+        add("shopMenu", typeof(MenuShopWndContent));
+        add("dailyDealsConfirmPopup", typeof(MenuDailyDealsDetailsWndContent));
+        add("openBoxMenu", typeof(OpenBoxWndContent));
+        add("openRewardsBoxesMenu", typeof(OpenRewardsBoxesWndContent));
+        add("cardDetailsMenu", typeof(MenuCardDetailsWndContent));
+        add("cardUpgradeMenu", typeof(MenuCardUpgradeWndContent));
+        add("cardsFiltersMenu", typeof(MenuCardsFiltersWndContent));
+        add("currencyRewardCardDetailsMenu", typeof(MenuCurrencyRewardCardDetailsWndContent));
+        add("questCompleted", typeof(QuestCompletedWndContent));
+        add("winMenu", typeof(WinMenuWndContent));
+        add("battleRewardCardUnlockMenu", typeof(BattleRewardCardUnlockWndContent));
+        add("nextLevelUnlocksMenu", typeof(BattleRewardNextCardUnlockWndContent));
         add("genericPopup", typeof(GenericPopup));
         add("genericIconPopup", typeof(GenericIconPopup));
         add("genericAnnouncement", typeof(GenericAnnouncementPopup));
@@ -161,6 +192,34 @@ public static class Scenes
         return go.AddComponent<T>();
     }
 
+    /// <summary>
+    /// The bar's own rect lays out its two parts.
+    /// </summary>
+    static UIProgressBar ProgressBar(Component parent)
+    {
+        UIProgressBar bar = Child<UIProgressBar>(parent, "ProgressBar");
+        bar.gameObject.AddComponent<Gfx2DRect>();
+        return bar;
+    }
+
+    /// <summary>
+    /// A list whose items are copies of a template item of the given kind.
+    /// </summary>
+    static Gfx2DListCtrlLite List<T>(Component parent, string name) where T : Gfx2DListItem
+    {
+        Gfx2DListCtrlLite list = Child<Gfx2DListCtrlLite>(parent, name);
+        list.templateItem = Child<T>(list, "Item");
+        list.templateItem.gameObject.AddComponent<Gfx2DRect>();
+        return list;
+    }
+
+    static AssetBundleCycleImages CycleImages(Component parent)
+    {
+        AssetBundleCycleImages images = Child<AssetBundleCycleImages>(parent, "CycleImages");
+        images.cycleImagesDataAsset = EngineHost.LoadAsset<CycleImagesDataAsset>("Settings/CycleImagesDataAsset");
+        return images;
+    }
+
     static RequestManagerPlayer ServerPrefab()
     {
         return Prefab("Server", typeof(RequestManagerPlayer)).GetComponent<RequestManagerPlayer>();
@@ -171,25 +230,37 @@ public static class Scenes
         return Prefab("AnalyticsManager", typeof(AnalyticsManager), typeof(ManagerComponent));
     }
 
-    static GameObject s_prefabs;
-
     /// <summary>
-    /// A prefab template: kept under an inactive object of the scene, so it never wakes itself;
-    /// its copies do.
+    /// A prefab template, built once by the engine stand-in and kept inactive; its copies wake.
     /// </summary>
     static GameObject Prefab(string name, params Type[] components)
     {
-        if (s_prefabs == null)
-        {
-            s_prefabs = new GameObject("Prefabs");
-            s_prefabs.SetActive(false);
-        }
-        GameObject go = new GameObject(name);
-        go.transform.SetParent(s_prefabs.transform, false);
-        foreach (Type t in components)
-        {
-            go.AddComponent(t);
-        }
-        return go;
+        string path = "Prefabs/" + name;
+        EngineHost.RegisterPrefab(path, () => new GameObject(name, components));
+        return Resources.Load<GameObject>(path);
+    }
+
+    /// <summary>
+    /// The popup ErrorHandler loads from Resources where no window system is up (scene 0): a
+    /// title, a body and two buttons with their texts, hidden until a button is added.
+    /// </summary>
+    static GameObject UnityGenericPopupPrefab()
+    {
+        UnityGenericPopup popup = new GameObject("UnityGenericPopup").AddComponent<UnityGenericPopup>();
+        SetField(popup, "titleRef", Child<Text>(popup, "Title"));
+        SetField(popup, "bodyRef", Child<Text>(popup, "Body"));
+        Button[] buttons = { Child<Button>(popup, "Button1"), Child<Button>(popup, "Button2") };
+        SetField(popup, "buttons", buttons);
+        SetField(popup, "buttonsText", Array.ConvertAll(buttons, b => Child<Text>(b, "Text")));
+        Array.ForEach(buttons, b => b.gameObject.SetActive(false));
+        return popup.gameObject;
+    }
+
+    /// <summary>
+    /// A serialized private field, as the editor sets it.
+    /// </summary>
+    static void SetField(object target, string field, object value)
+    {
+        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
     }
 }

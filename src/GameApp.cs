@@ -48,7 +48,7 @@ public class GameApp : MonoBehaviour
 
     IEnumerator LoadStaticData(Action onProgress)
     {
-        StaticDataManager staticData = new StaticDataManager();
+        StaticDataManager staticData = StaticDataManager.Instance;
         staticData.Init(RequestManagerPlayer.Instance, onProgress);
         yield return new WaitUntil(() => staticData.IsInited());
     }

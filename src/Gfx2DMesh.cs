@@ -6,7 +6,7 @@ using UnityEngine;
 /// -pivot to 1-pivot on each axis). CreateMesh builds it, colours it, then runs the mesh modifiers
 /// on the same object, which edit m_mesh and the arrays.
 /// </summary>
-[RequireComponent(typeof(Gfx2DRect))]
+[RequireComponent(typeof(Gfx2DRect), typeof(MeshRenderer))]
 public abstract class Gfx2DMesh : Gfx2DComponent
 {
 	[HideInInspector]

@@ -90,7 +90,7 @@ public class MenuShopWndContent : MainFrameTemplateWndContent
         base.OnOpen();
 
         shopList.Clear();
-        bool isColumnFirst = true;
+        bool isColumnFirst = false;
         var categ = GetCategories();
         Category cat;
         int firstGachaSlot = 0;

@@ -1,4 +1,5 @@
 using UnityEngine;
+using MelmeVio.Data;
 using MelmeVio.User;
 using MelmeVio.Utils;
 
@@ -14,9 +15,16 @@ public class RequestManagerPlayer : RequestManager
         get { return ms_instance; }
     }
 
+    /// <summary>
+    /// The static data is loaded through this manager; it exists from the start, so code reading
+    /// it early (onboarding events) finds it not yet loaded.
+    /// </summary>
+    StaticDataManager staticData;
+
     void Awake()
     {
         ms_instance = this;
+        staticData = new StaticDataManager();
         PersistenceTracker.MakePersistent(gameObject);
         if (GetComponent<User>() == null)
         {
@@ -29,6 +37,7 @@ public class RequestManagerPlayer : RequestManager
         if (object.ReferenceEquals(ms_instance, this))
         {
             ms_instance = null;
+            staticData.OnDestroy();
         }
     }
 

@@ -58,7 +58,8 @@ public class ShopListItem : Gfx2DListItem
 	}
 
 	/// <summary>
-	/// Shows the offers' names, descriptions and, for store products, their store prices.
+	/// Shows the offers' names, descriptions and, for store products, their store prices, which the
+	/// offers keep for the purchase.
 	/// </summary>
 	public void RefreshItem()
 	{
@@ -71,6 +72,10 @@ public class ShopListItem : Gfx2DListItem
 			slot.nameText.SetText(slot.product.name);
 			slot.descriptionText.SetText(slot.product.firstRowDescription);
 			IAPPrice price = (slot.product.productKey.Length > 0) ? IAPManager.Instance.GetPrice(slot.product) : null;
+			if (price != null)
+			{
+				slot.product.iapPrice = price;
+			}
 			slot.priceText.SetText((price == null) ? string.Empty : (price.displayCurrency + price.cost));
 		}
 	}

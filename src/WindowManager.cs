@@ -175,9 +175,18 @@ public class WindowManager : MonoBehaviour
 		base.StartCoroutine(this.CoOpenMainWindow(LocalSettings.SagaIntroMovieShown ? "sagaBattlesMenu" : this.sagaIntroWindowId));
 	}
 
+	/// <summary>
+	/// Fetches today's deals and the player's shop offers, then opens the shop as the only window.
+	/// </summary>
 	public void OpenShopMenuAsync()
 	{
-		base.StartCoroutine(this.CoOpenMainWindow("shopMenu"));
+		RequestDailyDeals deals = new RequestDailyDeals(RequestManagerPlayer.Instance);
+		deals.Init(RequestBase.MethodEnum.get);
+		deals.SetCallbacks(delegate
+		{
+			MelmeVio.User.User.Instance.GetUserShopInventory(() => this.StartCoroutine(this.CoOpenMainWindow("shopMenu")), true);
+		});
+		RequestManagerPlayer.Instance.MakeRequest(deals);
 	}
 
 	private IEnumerator CoOpenMainWindow(string windowId)

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -38,7 +39,7 @@ public class CardMenuTests : GameTest
         // The starter deck's ten cards make a full deck.
         settings.maxCardsInDeck = 10;
         settings.OnEnable();
-        foreach (Type t in new[] { typeof(LocalSettings), typeof(NewObjectManager), typeof(ShopManager), typeof(MelmeVio.UserEnergyManager) }) {
+        foreach (Type t in new[] { typeof(LocalSettings), typeof(NewObjectManager), typeof(ShopManager), typeof(MelmeVio.UserEnergyManager), typeof(MelmeVio.Managers.MenuNotificationsManager) }) {
             AddManager<Component>(t);
         }
         LocalizedTextsManager texts = (LocalizedTextsManager)AddManager<Component>(typeof(LocalizedTextsManager));
@@ -60,7 +61,10 @@ public class CardMenuTests : GameTest
         CardViewManager views = (CardViewManager)AddManager<Component>(typeof(CardViewManager));
         views.cardInfoAsset = ScriptableObject.CreateInstance<CardInfoAsset>();
         views.cardViewConfigDetailAlly = views.cardViewConfigDetailAction = new CardViewConfig { cardViewPrefab = Prefab<CardViewDetail>("view").gameObject };
-        new GameObject("UI").AddComponent<UIManager>();
+        UIManager ui = new GameObject("UI").AddComponent<UIManager>();
+        ui.connectionWidget = new GameObject("Connecting", typeof(Gfx2DRect)).AddComponent<ConnectionWidget>();
+        ui.connectionWidget.loadingIconPrefab = Prefab<Gfx2DRect>("loading").gameObject;
+        ui.connectionWidget.gameObject.SetActive(false);
         windows = new GameObject("Windows").AddComponent<WindowManager>();
         windows.windowsParent = windows.gameObject.AddComponent<Gfx2DRect>();
         RequestManagerPlayer server = new GameObject("Server").AddComponent<RequestManagerPlayer>();
@@ -124,6 +128,11 @@ public class CardMenuTests : GameTest
         item.cardInfoAssetRepresentation = ScriptableObject.CreateInstance<CardInfoAsset>();
         CardFullItem page = Prefab<CardFullItem>("cardPage");
         page.gameObject.AddComponent<Gfx2DInputReceiverGeneric>();
+        page.cardViewSelector = Child<CardViewSelector>(page, "selector");
+        page.cardViewSelector.localView = Child<CardViewDetail>(page.cardViewSelector, "view");
+        page.cardInfoBox = Child<CardFullItemInfoBox>(page, "info");
+        page.cardInfoBox.cardInfoAssetRepresentation = item.cardInfoAssetRepresentation;
+        page.cardInfoBox.cardActionsDescriptionAssets = ScriptableObject.CreateInstance<CardActionsDescriptionAssets>();
         item.cardInfoPrefab = page.gameObject;
         return item;
     }
@@ -149,16 +158,116 @@ public class CardMenuTests : GameTest
         DeckEditCardItem row = Prefab<DeckEditCardItem>("row");
         row.cardInfoAsset = edit.cardInfoAsset;
         rows.templateItem = rows.dragItemPrefab = row;
-        Window<Gfx2DWindowContent>("cardsFiltersMenu");
+        edit.popUpsHandler = Child<GenericPopupHelperLocalized>(edit, "popups");
+        edit.popUpsHandler.popupDef = new List<GenericPopupHelper.PopupDefinition>();
+        foreach (string popup in new[] { "deck_full", "insuficient_cards", "discard_changes" }) {
+            edit.popUpsHandler.popupDef.Add(new GenericPopupHelper.PopupDefinition { definitionId = popup, bodyText = popup, buttons = new List<GenericPopupHelper.PopupDefinitionButton>() });
+        }
+        Window<Gfx2DWindowContent>("genericPopup");
+        FiltersWindow();
         Window<Gfx2DWindowContent>("deckInfoMenu");
         Window<Gfx2DWindowContent>("cardCollectionMenu");
-        Window<Gfx2DWindowContent>("cardDetailsMenu");
+        DetailsWindow();
 
         windows.OpenWindow("deckEditMenu", true, new MenuDeckEditWndContext { deckItem = deck });
         edit = UnityEngine.Object.FindObjectOfType<MenuDeckEditWndContent>();
         // The scene's wiring of the window's events.
         edit.onDeckNameChangedEvent.AddListener(edit.OnDeckNameChanged);
+        CardsCollectionCommon collection = edit.cardsCollectionCommon;
+        collection.onCardsFiltersChosen.AddListener(collection.OnCardsFiltersChosen);
+        collection.onClearFiltersBtnPressed.AddListener(collection.ClearFilters);
         return edit;
+    }
+
+    /// <summary>
+    /// The context the top window was opened with.
+    /// </summary>
+    static T Context<T>() where T : Gfx2DWindowContext {
+        return (T)Array.Find(UnityEngine.Object.FindObjectsOfType<Gfx2DWindowContextHolder>(), h => h.context is T).context;
+    }
+
+    /// <summary>
+    /// The filters window: one button per mana cost 1-3, per card type and per rarity.
+    /// </summary>
+    void FiltersWindow() {
+        MenuCardsFiltersWndContent filters = Window<MenuCardsFiltersWndContent>("cardsFiltersMenu");
+        filters.manaList = Child<ManaFiltersList>(filters, "mana");
+        for (int mana = 1; mana <= 3; mana++) {
+            Child<ManaFiltersItem>(filters.manaList, "mana" + mana).manaValue = mana;
+        }
+        filters.manaList.itemsList = new List<ManaFiltersItem>(filters.manaList.GetComponentsInChildren<ManaFiltersItem>(true));
+        filters.typeList = Child<TypeFiltersList>(filters, "type");
+        foreach (CardType type in new[] { CardType.ACTION, CardType.ALLY }) {
+            Child<TypeFiltersItem>(filters.typeList, type.ToString()).typeValue = type;
+        }
+        filters.typeList.itemsList = new List<TypeFiltersItem>(filters.typeList.GetComponentsInChildren<TypeFiltersItem>(true));
+        filters.rarityList = Child<RarityFiltersList>(filters, "rarity");
+        foreach (Rarity rarity in new[] { Rarity.COMMON, Rarity.RARE }) {
+            Child<RarityFiltersItem>(filters.rarityList, rarity.ToString()).rarityValue = rarity;
+        }
+        filters.rarityList.itemsList = new List<RarityFiltersItem>(filters.rarityList.GetComponentsInChildren<RarityFiltersItem>(true));
+    }
+
+    /// <summary>
+    /// A press on a filter button, each wired as the scene does to its list's SelectItem.
+    /// </summary>
+    static void Press(CardsFilterItemBase item, Action<MonoBehaviour> selectItem) {
+        item.onClick.AddListener(() => selectItem(item));
+        item.onClick.Invoke();
+    }
+
+    static string[] Cards(CardsCollectionCommonPage page) {
+        return page.cardsListDraw.itemList.ConvertAll(i => ((CardFullItemData)i.data).cardAsset.displayName).ToArray();
+    }
+
+    void DetailsWindow() {
+        MenuCardDetailsWndContent details = Window<MenuCardDetailsWndContent>("cardDetailsMenu");
+        details.cardUiDetailsPrefab = CardPrefab().gameObject;
+        details.cardPrefab = CardPrefab().cardInfoPrefab;
+        Window<Gfx2DWindowContent>("shopMenu");
+        Window<Gfx2DWindowContent>("goToShopMenu");
+    }
+
+    /// <summary>
+    /// The card a window shows, as its view draws it.
+    /// </summary>
+    static string ViewName(CardFullWithUIDetailsItem card) {
+        return card.GetInstatiatedCardInfo.cardViewSelector.currentView.cardName.text;
+    }
+
+    MenuShopWndContent ShopWindow() {
+        MenuShopWndContent shop = Window<MenuShopWndContent>("shopMenu");
+        shop.shopList = Child<ShopCtrlList>(shop, "list");
+        ShopListItem column = Prefab<ShopListItem>("column");
+        column.dealsList = Child<Gfx2DListCtrlLite>(column, "deals");
+        column.dealsList.templateItem = Prefab<ItemDailyDeal>("deal");
+        shop.shopList.templateItem = column;
+        shop.m_bottomContainer = Child<MainMenuBottomContainer>(shop, "bottom");
+        MainMenuButton cards = Child<MainMenuButton>(shop.m_bottomContainer, "cards");
+        cards.mainMenubuttonType = MainMenuItemType.MenuCards;
+        shop.m_bottomContainer.buttons.Add(cards);
+        Window<Gfx2DWindowContent>("gachaDetailsPopup");
+        Window<Gfx2DWindowContent>("shopBuyBundleMenu");
+        Window<Gfx2DWindowContent>("genericPopup");
+        Window<Gfx2DWindowContent>("openBoxMenu");
+        Window<MenuDailyDealsDetailsWndContent>("dailyDealsConfirmPopup");
+        windows.OpenShopMenuAsync();
+        Assert.True(EngineHost.RunUntil(() => windows.GetCurrentWindowId() == "shopMenu", 300));
+        return UnityEngine.Object.FindObjectOfType<MenuShopWndContent>();
+    }
+
+    /// <summary>
+    /// The shop window that replaced old once the shop reopened.
+    /// </summary>
+    MenuShopWndContent Reopened(MenuShopWndContent old) {
+        Assert.True(EngineHost.RunUntil(() => windows.GetCurrentWindowId() == "shopMenu" && UnityEngine.Object.FindObjectOfType<MenuShopWndContent>() != old, 300));
+        return UnityEngine.Object.FindObjectOfType<MenuShopWndContent>();
+    }
+
+    static string Column(Gfx2DListItem item) {
+        ShopListItem column = (ShopListItem)item;
+        return column.dealsList.gameObject.activeSelf ? "deals " + column.dealsList.itemList.Count
+            : column.columnSlot.product != null ? column.columnSlot.product.name : column.rowSlot1.product.name;
     }
 
     static string Shown(Gfx2DListItem row) {
@@ -177,15 +286,237 @@ public class CardMenuTests : GameTest
 
         // The deck info window renames it.
         edit.OnDeckInfoIconPressed();
-        windows.GetComponentInChildren<Gfx2DWindowContextHolder>(false);
-        MenuDeckInfoWndContext info = UnityEngine.Object.FindObjectsOfType<Gfx2DWindowContextHolder>()[0].context as MenuDeckInfoWndContext
-            ?? (MenuDeckInfoWndContext)UnityEngine.Object.FindObjectsOfType<Gfx2DWindowContextHolder>()[1].context;
+        MenuDeckInfoWndContext info = Context<MenuDeckInfoWndContext>();
         info.onDeckNameChanged.Invoke("Renamed");
         windows.CloseWindow(true);
         Assert.Equal("Renamed", edit.deckName.text);
 
         edit.OnDoneBtnPressed();
         Assert.True(EngineHost.RunUntil(() => windows.GetCurrentWindowId() == "cardCollectionMenu", 300));
-        CardMetaManager.Instance.SyncUserDecks(null);
+        DataTable row = new SqliteDatabase(Statistics.databaseFileName).ExecuteQuery("SELECT DeckEditId FROM Decks WHERE Id = " + deck.id + ";");
+        Assert.Equal(deck.id + 1, (int)row.Rows[0]["DeckEditId"]);
+        bool synced = false;
+        CardMetaManager.Instance.SyncUserDecks(() => synced = true);
+        Assert.True(EngineHost.RunUntil(() => synced, 300));
+        Assert.Equal("Renamed", User.Instance.GetInventory.decks_inventory.Data[deck.server_id].name);
+    }
+
+    [Fact]
+    public void CollectionFiltersByManaTypeAndRarityAndFollowsTheBookmarks() {
+        Boot();
+        MenuDeckEditWndContent edit = OpenDeckEdit(CardMetaManager.Instance.customDecks[0]);
+        CardsCollectionCommonPage page = edit.cardsCollectionPage;
+        ClassBookmarkList bookmarks = edit.cardsCollectionCommon.GetComponentInChildren<ClassBookmarkList>();
+        Assert.Equal(new[] { "Recruit", "Scout", "Strike", "Guard" }, Cards(page));
+        Assert.Equal(ClassBookmarkType.AGENCY, bookmarks.currentFilter);
+        Assert.False(bookmarks.bookmarks.Find(b => b.type == ClassBookmarkType.NEUTRALS).interactive);
+
+        edit.cardsCollectionCommon.OnCardsFiltersBtnPressed();
+        MenuCardsFiltersWndContent filters = UnityEngine.Object.FindObjectOfType<MenuCardsFiltersWndContent>();
+        Press(filters.manaList.itemsList[1], filters.manaList.SelectItem);
+        filters.OnDoneBtnPressed();
+        Assert.Equal(new[] { "Scout", "Strike" }, Cards(page));
+        Assert.True(edit.cardsCollectionCommon.filtersBtn.clearButton.gameObject.activeSelf);
+
+        // The menu reopens on the filters applied; a second press on mana 2 takes it off.
+        edit.cardsCollectionCommon.OnCardsFiltersBtnPressed();
+        filters = UnityEngine.Object.FindObjectOfType<MenuCardsFiltersWndContent>();
+        Assert.True(filters.manaList.itemsList[1].isSelected);
+        Press(filters.manaList.itemsList[1], filters.manaList.SelectItem);
+        Press(filters.typeList.itemsList[1], filters.typeList.SelectItem);
+        Press(filters.rarityList.itemsList[1], filters.rarityList.SelectItem);
+        filters.OnDoneBtnPressed();
+        Assert.Equal(new[] { "Guard" }, Cards(page));
+
+        // No card of the class passes: its bookmark turns unavailable on the next frame.
+        edit.cardsCollectionCommon.OnCardsFiltersChosen(1, CardType.ACTION, Rarity.NONE);
+        Assert.Empty(Cards(page));
+        EngineHost.Step();
+        Assert.False(bookmarks.bookmarks.Find(b => b.type == ClassBookmarkType.AGENCY).interactive);
+
+        edit.cardsCollectionCommon.filtersBtn.clearButton.onClick.Invoke();
+        Assert.Equal(4, Cards(page).Length);
+        Assert.False(edit.cardsCollectionCommon.filtersBtn.clearButton.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void DeckEditTakesOnlyOwnedCopiesUpToTheUpgradeMinimumAndSavesOnlyAFullDeck() {
+        Boot();
+        MenuDeckEditWndContent edit = OpenDeckEdit(CardMetaManager.Instance.customDecks[0]);
+        Gfx2DListCtrlLiteDrag cards = edit.cardsCollectionPage.cardsListDraw;
+        Gfx2DListCtrlDrag rows = edit.deckEditCardsList.listCtrl;
+
+        // A Guard dragged out of the deck: 9 cards, too few to save.
+        rows.FakeStartDragItem(3);
+        edit.RemoveCardFromDeck();
+        rows.FakeEndDragItem();
+        Assert.Equal("9", edit.cardsCountText.text);
+        edit.OnDoneBtnPressed();
+        Assert.Equal("insuficient_cards", Context<GenericPopupContext>().popupText.Replace("TEXT NOT FOUND! ", ""));
+        windows.CloseWindow(true);
+
+        // All three Scouts owned are in the deck already.
+        cards.FakeStartDragItem(1);
+        edit.AddCardInDeck();
+        Assert.Equal("deck_full", Context<GenericPopupContext>().popupText.Replace("TEXT NOT FOUND! ", ""));
+        windows.CloseWindow(true);
+
+        cards.FakeStartDragItem(3);
+        edit.AddCardInDeck();
+        Assert.Equal("10", edit.cardsCountText.text);
+        CardFullWithUIDetailsItem guard = cards.itemList[3].GetComponent<CardFullWithUIDetailsItem>();
+        Assert.Equal("2/2 in Deck", guard.deckEditBadgeText.text);
+        Assert.True(((CardsCollectionTemplateItemData)guard.data).isGrayedOut);
+        // The same cards as before: Done leaves without saving.
+        edit.OnDoneBtnPressed();
+        Assert.Equal("cardCollectionMenu", windows.GetCurrentWindowId());
+    }
+
+    [Fact]
+    public void ATapInTheCollectionOpensTheCardDetailsWithItsUpgradeProgress() {
+        Boot();
+        MenuDeckEditWndContent edit = OpenDeckEdit(CardMetaManager.Instance.customDecks[0]);
+        Gfx2DListCtrlLiteDrag cards = edit.cardsCollectionPage.cardsListDraw;
+        // A click on the first card: the list selects it, the card and the list report the tap.
+        cards.SelectItem(0, true);
+        cards.itemList[0].OnTap();
+        cards.onTap.Invoke();
+
+        Assert.Equal("cardDetailsMenu", windows.GetCurrentWindowId());
+        MenuCardDetailsWndContent details = UnityEngine.Object.FindObjectOfType<MenuCardDetailsWndContent>();
+        CardFullWithUIDetailsItem card = details.cardHolder.GetComponentInChildren<CardFullWithUIDetailsItem>();
+        Assert.Equal("Recruit", ViewName(card));
+        Assert.False(details.cardUnlockTipObj.activeSelf);
+        Assert.Equal("3/2", card.upgradeBarsComp.copiesText.text);
+        Assert.True(card.upgradeBarsComp.upgradeReadyMark.activeSelf);
+        details.OnKeyBackPressed();
+        Assert.Equal("deckEditMenu", windows.GetCurrentWindowId());
+    }
+
+    MenuCardUpgradeWndContent UpgradeWindow() {
+        MenuCardUpgradeWndContent upgrade = Window<MenuCardUpgradeWndContent>("cardUpgradeMenu");
+        upgrade.cardPrefab = CardPrefab().gameObject;
+        upgrade.upgradeCostUI = new List<MelmeVio.UI.UICost> { Child<MelmeVio.UI.UICost>(upgrade, "cost") };
+        DetailsWindow();
+        return upgrade;
+    }
+
+    [Fact]
+    public void CardUpgradeTradesTheCopiesAndGoldForTheNextLevelInInventoryAndDecks() {
+        Boot();
+        UpgradeWindow();
+        CardAsset recruit = CardManager.Instance.FindAvailableCard(101);
+        UnityEventWithCardAsset done = new UnityEventWithCardAsset();
+        CardAsset upgraded = null;
+        done.AddListener(c => upgraded = c);
+        windows.OpenWindow("cardUpgradeMenu", false, new MenuCardUpgradeWndContext { card = new UICardInstance { asset = recruit }, onUpgradeComplete = done });
+        MenuCardUpgradeWndContent upgrade = UnityEngine.Object.FindObjectOfType<MenuCardUpgradeWndContent>();
+        Assert.Equal("Level 2", upgrade.normalCardLevelTxt.text);
+        Assert.Equal("Level 3", upgrade.upgradedCardLevelTxt.text);
+        Assert.Equal("50", upgrade.upgradeCostUI[0].costText.text);
+        Assert.Equal("500", upgrade.coinsText.text);
+
+        upgrade.OnUpgradeBtnPressed();
+        Assert.True(EngineHost.RunUntil(() => windows.GetCurrentWindowId() == "cardDetailsMenu", 300));
+        Inventory inventory = User.Instance.GetInventory;
+        Assert.Equal(0, inventory.GetCardCnt(recruit));
+        Assert.Equal(3, inventory.GetCardCnt(CardManager.Instance.FindAvailableCard(102)));
+        Assert.Equal(450, inventory.currency_inventory.CurrencyCoinsAmount);
+        Assert.Equal(3, CardMetaManager.Instance.customDecks[0].deckCards.FindAll(c => c.card.id == 102).Count);
+        Assert.Equal(102, upgraded.id);
+        Assert.Equal("Recruit", ViewName(UnityEngine.Object.FindObjectOfType<MenuCardDetailsWndContent>().cardHolder.GetComponentInChildren<CardFullWithUIDetailsItem>()));
+    }
+
+    public override void Dispose() {
+        GaltanoNativeIAP.IAPManager.TestAcceptPayments(false);
+        base.Dispose();
+    }
+
+    [Fact]
+    public void ShopShowsTheOffersAndAStorePurchaseStaysUnpaid() {
+        Boot();
+        MenuShopWndContent shop = ShopWindow();
+        Assert.Equal(new[] { "deals 2", "Basic box", "Gold pack", "Starter pack" }, shop.shopList.itemList.ConvertAll(Column));
+
+        ((ShopListItem)shop.shopList.itemList[2]).rowSlot1.buyButton.onClick.Invoke();
+        Assert.True(UIManager.Instance.IsConnectingFeedbackOnScreen());
+        EngineHost.Step(2);
+        Assert.Equal(new[] { "com.example.gold_pack" }, GaltanoNativeIAP.IAPManager.Instance.purchaseRequests);
+        Assert.False(UIManager.Instance.IsConnectingFeedbackOnScreen());
+        Assert.Equal(500, User.Instance.GetInventory.currency_inventory.CurrencyCoinsAmount);
+
+        // A box is bought with currency in its details popup.
+        ((ShopListItem)shop.shopList.itemList[1]).columnSlot.buyButton.onClick.Invoke();
+        Assert.Equal("gachaDetailsPopup", windows.GetCurrentWindowId());
+        Assert.Equal("Basic box", Context<MenuGachaDetailsWndContext>().gachaBoxShop.name);
+    }
+
+    [Fact]
+    public void APaidStorePurchaseGivesItsRewardsOnceAndReopensTheShop() {
+        Boot();
+        GaltanoNativeIAP.IAPManager.TestAcceptPayments(true);
+        GaltanoNativeIAP.IAPManager.TestSetPrice("com.example.gold_pack", "0.99", "$");
+        MenuShopWndContent shop = ShopWindow();
+        ShopListItem gold = (ShopListItem)shop.shopList.itemList[2];
+        Assert.Equal("$0.99", gold.rowSlot1.priceText.text);
+        gold.rowSlot1.buyButton.onClick.Invoke();
+        gold.rowSlot1.buyButton.onClick.Invoke();
+        Reopened(shop);
+        Assert.Single(GaltanoNativeIAP.IAPManager.Instance.purchaseRequests);
+        Assert.Equal(1500, User.Instance.GetInventory.currency_inventory.CurrencyCoinsAmount);
+    }
+
+    [Fact]
+    public void DailyDealsAreClaimedFreeOrPaidAndShowClaimedInTheReopenedShop() {
+        Boot();
+        Inventory inventory = User.Instance.GetInventory;
+        MenuShopWndContent shop = ShopWindow();
+        Gfx2DListCtrlLite deals = ((ShopListItem)shop.shopList.itemList[0]).dealsList;
+        ItemDailyDeal free = (ItemDailyDeal)deals.itemList[0];
+        free.OnItemPressed(free);
+        shop = Reopened(shop);
+        Assert.Equal(700, inventory.currency_inventory.CurrencyCoinsAmount);
+        deals = ((ShopListItem)shop.shopList.itemList[0]).dealsList;
+        Assert.True(((ItemDailyDealData)deals.itemList[0].data).item.claimed);
+
+        // A card deal is confirmed in its details popup and paid with diamonds.
+        ItemDailyDeal veteran = (ItemDailyDeal)deals.itemList[1];
+        veteran.OnItemPressed(veteran);
+        Assert.Equal("dailyDealsConfirmPopup", windows.GetCurrentWindowId());
+        UnityEngine.Object.FindObjectOfType<MenuDailyDealsDetailsWndContent>().CollectDeal();
+        Reopened(shop);
+        Assert.Equal(1, inventory.GetCardCnt(CardManager.Instance.FindAvailableCard(106)));
+        Assert.Equal(5, inventory.currency_inventory.CurrencyDiamondsAmount);
+    }
+
+    [Fact]
+    public void StarterPackShowsItsOfferAndIsBoughtOnlyThroughTheStore() {
+        Boot();
+        MenuStarterPackWndContent pack = Window<MenuStarterPackWndContent>("starterPackMenu");
+        ShopWindow();
+        ShopServer offer = User.Instance.GetShopInventory.AsCollection().collection_dict[3];
+        offer.remaining = 3600;
+        windows.OpenWindow("starterPackMenu", false, new MenuStarterPackWndContext { starterPackBoxShop = offer });
+        pack = UnityEngine.Object.FindObjectOfType<MenuStarterPackWndContent>();
+        pack.onCloseWindow.AddListener(windows.CloseWindow);
+        EngineHost.Step();
+        Assert.Equal("Starter pack", pack.packName.text);
+        Assert.StartsWith("00h59m", pack.timer.text);
+
+        pack.BuyStarterPack();
+        EngineHost.Step(2);
+        Assert.Equal("genericPopup", windows.GetCurrentWindowId());
+        Assert.Equal(500, User.Instance.GetInventory.currency_inventory.CurrencyCoinsAmount);
+        Context<GenericPopupContext>().buttonsList[0].onButtonPressed.Invoke();
+        Assert.Equal("shopMenu", windows.GetCurrentWindowId());
+
+        GaltanoNativeIAP.IAPManager.TestAcceptPayments(true);
+        GaltanoNativeIAP.IAPManager.TestSetPrice("com.example.starter_pack", "4.99", "$");
+        windows.OpenWindow("starterPackMenu", false, new MenuStarterPackWndContext { starterPackBoxShop = offer });
+        UnityEngine.Object.FindObjectOfType<MenuStarterPackWndContent>().BuyStarterPack();
+        EngineHost.Step(2);
+        Assert.Equal("openBoxMenu", windows.GetCurrentWindowId());
+        Assert.Equal(1000, User.Instance.GetInventory.currency_inventory.CurrencyCoinsAmount);
+        Assert.False(LocalSettings.ShowStarterPackIcon);
     }
 }

@@ -55,15 +55,24 @@ namespace GaltanoNativeIAP
         /// <summary>For tests only: makes the following purchases pay (true) or fail again (false).</summary>
         public static void TestAcceptPayments(bool accept) { ms_testAcceptPayments = accept; }
 
+        static readonly Dictionary<string, IAPPrice> ms_testPrices = new Dictionary<string, IAPPrice>();
+
+        /// <summary>For tests only: the store's price of a product key from now on (null cost: none again).</summary>
+        public static void TestSetPrice(string productKey, string cost, string displayCurrency)
+        {
+            ms_testPrices[productKey] = new IAPPrice { cost = cost ?? string.Empty, displayCurrency = displayCurrency ?? string.Empty };
+        }
+
         public IAPUser m_user = new IAPUser();
 
         /// <summary>Product keys asked for, in order.</summary>
         public readonly List<string> purchaseRequests = new List<string>();
 
-        /// <summary>The store has no price list to give: the price comes back empty.</summary>
+        /// <summary>The store has no price list to give: the price comes back empty unless a test set one.</summary>
         public IAPPrice GetPrice(IIAPProduct product)
         {
-            return new IAPPrice();
+            IAPPrice price;
+            return ms_testPrices.TryGetValue(product.productKey, out price) ? new IAPPrice { cost = price.cost, displayCurrency = price.displayCurrency } : new IAPPrice();
         }
 
         /// <summary>The store answers on the next frame, as a real one answers later.</summary>

@@ -95,8 +95,16 @@ namespace UnityEngine
             if (depth > 6) return;
             foreach (FieldInfo f in Fields(target.GetType()))
             {
-                if (IsEngine(f.DeclaringType) || f.GetValue(target) != null) continue;
+                if (IsEngine(f.DeclaringType)) continue;
                 Type ft = f.FieldType;
+                object cur = f.GetValue(target);
+                if (cur != null)
+                {
+                    // a [Serializable] class the field initializer made is filled like a new one
+                    if (!ft.IsValueType && ft != typeof(string) && !ft.IsArray && !IsList(ft) && !typeof(Object).IsAssignableFrom(ft))
+                        FillDefaults(cur, owner, depth + 1);
+                    continue;
+                }
                 object v = null;
                 if (ft == typeof(string)) v = "";
                 else if (ft.IsArray) v = Array.CreateInstance(ft.GetElementType(), 0);
@@ -153,6 +161,7 @@ namespace UnityEngine
             if (!IsSerializable(t) && !IsEngine(t)) return v;
             object c = NewInstance(t);
             CopyFields(v, c, remap, depth + 1);
+            if (v is Events.UnityEventBase) ((Events.UnityEventBase)c).CopyPersistent((Events.UnityEventBase)v, remap);
             return c;
         }
 
