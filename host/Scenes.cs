@@ -27,6 +27,7 @@ public static class Scenes
         EngineHost.RegisterScene(LoaderScene, BuildLoaderScene);
         EngineHost.RegisterScene(MainScene, BuildMainScene);
         EngineHost.RegisterScene(ScenePivot.sceneName, () => new GameObject("ScenePivot", typeof(ScenePivot)));
+        BattlePrefab.Register();
         EngineHost.RegisterPrefab("Resources/UnityGenericPopup", UnityGenericPopupPrefab);
     }
 
@@ -100,6 +101,7 @@ public static class Scenes
         GameplayManager gameplay = Manager<GameplayManager>(30);
         gameplay.levelManager = gameplay.gameObject.AddComponent<LevelManager>();
         gameplay.levelManager.productsAsset = EngineHost.LoadAsset<MelmeVioProductsAsset>("Meta/MelmeVioProductsAsset");
+        BattlePrefab.AddToMainScene(gameplay.levelManager, windows.windows);
 
         Manager<SerializationManager>(0);
         Manager<TimeManager>(10);

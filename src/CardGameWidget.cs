@@ -93,6 +93,16 @@ public class CardGameWidget : Gfx2DComponent
 		speedUpButton.gameObject.SetActive(bValue);
 	}
 
+	/// <summary>
+	/// The end-turn button: the person whose turn it is ends it once the move under way is over.
+	/// </summary>
+	public void OnEndTurnPressed()
+	{
+		SideLogic side = CardGameLogic.Instance.SideLogic;
+		if (!side.IsBot())
+			side.PlayerActionEventQueue.Enqueue(new ButtonPressEndTurn());
+	}
+
 	public void ShowEndTurnButtonHighlight(bool bValue)
 	{
 		endTurnButtonHighlight.gameObject.SetActive(bValue);

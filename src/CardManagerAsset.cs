@@ -6,7 +6,8 @@ public class CardManagerAsset : ScriptableObject
 {
     /// <summary>
     /// The serialized lists are authoring data. The properties expose only the NonSerialized
-    /// runtime lists, which start empty on every load.
+    /// runtime lists: the cards and characters start empty on every load (the server's tables fill
+    /// them), the locations and mulligan bonus cards start as authored.
     /// </summary>
     [SerializeField]
     private List<CardAsset> availableCards;
@@ -36,6 +37,12 @@ public class CardManagerAsset : ScriptableObject
     private List<CardAsset> mulliganBonusCardsRuntime = new List<CardAsset>();
     // END RUNTIME
     
+    void OnEnable()
+    {
+        availableLocationsRuntime = new List<DeckCard>(availableLocations);
+        mulliganBonusCardsRuntime = new List<CardAsset>(mulliganBonusCards);
+    }
+
     public List<CardAsset> AvailableCards
     {
         get { return availableCardsRuntime; }

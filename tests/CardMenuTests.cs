@@ -1,8 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using MelmeVio.Data;
 using MelmeVio.User;
 using UnityEngine;
@@ -13,110 +10,30 @@ using Xunit;
 /// a player the server stand-in registered and the game's own loading (as GameApp runs it).
 /// </summary>
 [Collection("engine")]
-public class CardMenuTests : GameTest
+public class CardMenuTests : MenuTest
 {
-    static string s_url;
-
-    WindowManager windows;
+    const int Gold = 5, Diamonds = 8;
 
     /// <summary>
-    /// The main scene's managers as GameApp finds them, then its loading stages: sign-in, static
-    /// data, player data, cards and decks.
+    /// The menus' scene, with the managers of the cards' badges, the shop and its notifications,
+    /// and a connecting widget that shows while a purchase waits.
     /// </summary>
     void Boot() {
-        if (s_url == null) {
-            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-            free.Start();
-            int port = ((IPEndPoint)free.LocalEndpoint).Port;
-            free.Stop();
-            string data = Path.Combine(EngineHost.assetsPath, "..", "stubs", "Server", "data");
-            GameServerStandIn.GameServer.Start(port, data, Path.Combine(Path.GetTempPath(), "menus-server-" + port + ".json"));
-            s_url = "http://127.0.0.1:" + port + "/";
-        }
-        SystemSettings settings = ScriptableObject.CreateInstance<SystemSettings>();
-        settings.serverAddressLive = s_url;
-        settings.version = new byte[32];
+        AddManager<NewObjectManager>("NewObjects");
+        AddManager<ShopManager>("Shop");
+        AddManager<MelmeVio.Managers.MenuNotificationsManager>("Notifications");
+        Boot("currency_gold", "currency_diamond", "card_veteran");
         // The starter deck's ten cards make a full deck.
-        settings.maxCardsInDeck = 10;
-        settings.OnEnable();
-        foreach (Type t in new[] { typeof(LocalSettings), typeof(NewObjectManager), typeof(ShopManager), typeof(MelmeVio.UserEnergyManager), typeof(MelmeVio.Managers.MenuNotificationsManager) }) {
-            AddManager<Component>(t);
-        }
-        LocalizedTextsManager texts = (LocalizedTextsManager)AddManager<Component>(typeof(LocalizedTextsManager));
-        texts.asset = ScriptableObject.CreateInstance<LocalizedTextsAsset>();
-        TutorialManager tutorial = (TutorialManager)AddManager<Component>(typeof(TutorialManager));
-        tutorial.tutorialMenuAsset = ScriptableObject.CreateInstance<TutorialMenuAsset>();
-        CardManager cards = (CardManager)AddManager<Component>(typeof(CardManager));
-        cards.cardManagerAsset = ScriptableObject.CreateInstance<CardManagerAsset>();
-        CardMetaManager meta = (CardMetaManager)AddManager<Component>(typeof(CardMetaManager));
-        meta.cardMetaAsset = ScriptableObject.CreateInstance<CardMetaAsset>();
-        GameplayManager gameplay = (GameplayManager)AddManager<Component>(typeof(GameplayManager));
-        gameplay.levelManager = gameplay.gameObject.AddComponent<LevelManager>();
-        gameplay.levelManager.productsAsset = ScriptableObject.CreateInstance<MelmeVioProductsAsset>();
-        foreach (string id in new[] { "currency_gold", "currency_diamond", "card_veteran" }) {
-            ProductAsset product = ScriptableObject.CreateInstance<ProductAsset>();
-            product.id = id;
-            gameplay.levelManager.productsAsset.products.Add(product);
-        }
-        CardViewManager views = (CardViewManager)AddManager<Component>(typeof(CardViewManager));
-        views.cardInfoAsset = ScriptableObject.CreateInstance<CardInfoAsset>();
-        views.cardViewConfigDetailAlly = views.cardViewConfigDetailAction = new CardViewConfig { cardViewPrefab = Prefab<CardViewDetail>("view").gameObject };
-        UIManager ui = new GameObject("UI").AddComponent<UIManager>();
-        ui.connectionWidget = new GameObject("Connecting", typeof(Gfx2DRect)).AddComponent<ConnectionWidget>();
-        ui.connectionWidget.loadingIconPrefab = Prefab<Gfx2DRect>("loading").gameObject;
-        ui.connectionWidget.gameObject.SetActive(false);
-        windows = new GameObject("Windows").AddComponent<WindowManager>();
-        windows.windowsParent = windows.gameObject.AddComponent<Gfx2DRect>();
-        RequestManagerPlayer server = new GameObject("Server").AddComponent<RequestManagerPlayer>();
-        foreach (ManagerComponent m in UnityEngine.Object.FindObjectsOfType<ManagerComponent>()) { m.OnInit(); }
-        foreach (ManagerComponent m in UnityEngine.Object.FindObjectsOfType<ManagerComponent>()) { m.OnPostInit(); }
-        EngineHost.Step(2);
-
-        server.InitUser(true);
-        Assert.True(EngineHost.RunUntil(() => User.Instance.HasUser(), 300));
-        StaticDataManager staticData = new StaticDataManager();
-        staticData.Init(server);
-        Assert.True(EngineHost.RunUntil(() => staticData.IsInited(), 600));
-        User.Instance.InitData();
-        Assert.True(EngineHost.RunUntil(() => User.Instance.HasData(), 300));
-        CardManager.Instance.LoadCardsAndCharacters();
-        CardMetaManager.Instance.LoadStaticDecks();
+        SystemSettings.Instance.maxCardsInDeck = 10;
+        ConnectionWidget connecting = new GameObject("Connecting", typeof(Gfx2DRect)).AddComponent<ConnectionWidget>();
+        connecting.loadingIconPrefab = Prefab<Gfx2DRect>("loading").gameObject;
+        connecting.gameObject.SetActive(false);
+        UIManager.Instance.connectionWidget = connecting;
     }
 
-    static Component AddManager<Component>(Type type) {
-        GameObject go = new GameObject(type.Name);
-        UnityEngine.Component manager = go.AddComponent(type);
-        go.AddComponent<ManagerComponent>();
-        return (Component)(object)manager;
-    }
-
-    GameObject prefabs;
-
-    /// <summary>
-    /// A prefab or window template, as the host keeps them: under an inactive object, so only its
-    /// copies wake.
-    /// </summary>
-    T Prefab<T>(string name) where T : Component {
-        if (prefabs == null) {
-            prefabs = new GameObject("Prefabs");
-            prefabs.SetActive(false);
-        }
-        GameObject go = new GameObject(name);
-        go.transform.SetParent(prefabs.transform, false);
-        go.AddComponent<Gfx2DRect>();
-        return go.AddComponent<T>();
-    }
-
-    static T Child<T>(Component parent, string name) where T : Component {
-        GameObject go = new GameObject(name);
-        go.AddComponent<Gfx2DRect>().SetParent(parent.GetComponent<Gfx2DRect>());
-        return go.AddComponent<T>();
-    }
-
-    T Window<T>(string id) where T : Gfx2DWindowContent {
-        T content = Prefab<T>(id);
-        windows.windows.Add(new WindowManager.WindowDef { id = id, content = content });
-        return content;
+    public override void Dispose() {
+        GaltanoNativeIAP.IAPManager.TestAcceptPayments(false);
+        base.Dispose();
     }
 
     /// <summary>
@@ -170,7 +87,7 @@ public class CardMenuTests : GameTest
         DetailsWindow();
 
         windows.OpenWindow("deckEditMenu", true, new MenuDeckEditWndContext { deckItem = deck });
-        edit = UnityEngine.Object.FindObjectOfType<MenuDeckEditWndContent>();
+        edit = Top<MenuDeckEditWndContent>();
         // The scene's wiring of the window's events.
         edit.onDeckNameChangedEvent.AddListener(edit.OnDeckNameChanged);
         CardsCollectionCommon collection = edit.cardsCollectionCommon;
@@ -252,16 +169,16 @@ public class CardMenuTests : GameTest
         Window<Gfx2DWindowContent>("openBoxMenu");
         Window<MenuDailyDealsDetailsWndContent>("dailyDealsConfirmPopup");
         windows.OpenShopMenuAsync();
-        Assert.True(EngineHost.RunUntil(() => windows.GetCurrentWindowId() == "shopMenu", 300));
-        return UnityEngine.Object.FindObjectOfType<MenuShopWndContent>();
+        Assert.True(Run(() => windows.GetCurrentWindowId() == "shopMenu"));
+        return Top<MenuShopWndContent>();
     }
 
     /// <summary>
     /// The shop window that replaced old once the shop reopened.
     /// </summary>
     MenuShopWndContent Reopened(MenuShopWndContent old) {
-        Assert.True(EngineHost.RunUntil(() => windows.GetCurrentWindowId() == "shopMenu" && UnityEngine.Object.FindObjectOfType<MenuShopWndContent>() != old, 300));
-        return UnityEngine.Object.FindObjectOfType<MenuShopWndContent>();
+        Assert.True(Run(() => windows.GetCurrentWindowId() == "shopMenu" && Top<MenuShopWndContent>() != old));
+        return Top<MenuShopWndContent>();
     }
 
     static string Column(Gfx2DListItem item) {
@@ -292,12 +209,12 @@ public class CardMenuTests : GameTest
         Assert.Equal("Renamed", edit.deckName.text);
 
         edit.OnDoneBtnPressed();
-        Assert.True(EngineHost.RunUntil(() => windows.GetCurrentWindowId() == "cardCollectionMenu", 300));
+        Assert.True(Run(() => windows.GetCurrentWindowId() == "cardCollectionMenu"));
         DataTable row = new SqliteDatabase(Statistics.databaseFileName).ExecuteQuery("SELECT DeckEditId FROM Decks WHERE Id = " + deck.id + ";");
         Assert.Equal(deck.id + 1, (int)row.Rows[0]["DeckEditId"]);
         bool synced = false;
         CardMetaManager.Instance.SyncUserDecks(() => synced = true);
-        Assert.True(EngineHost.RunUntil(() => synced, 300));
+        Assert.True(Run(() => synced));
         Assert.Equal("Renamed", User.Instance.GetInventory.decks_inventory.Data[deck.server_id].name);
     }
 
@@ -312,7 +229,7 @@ public class CardMenuTests : GameTest
         Assert.False(bookmarks.bookmarks.Find(b => b.type == ClassBookmarkType.NEUTRALS).interactive);
 
         edit.cardsCollectionCommon.OnCardsFiltersBtnPressed();
-        MenuCardsFiltersWndContent filters = UnityEngine.Object.FindObjectOfType<MenuCardsFiltersWndContent>();
+        MenuCardsFiltersWndContent filters = Top<MenuCardsFiltersWndContent>();
         Press(filters.manaList.itemsList[1], filters.manaList.SelectItem);
         filters.OnDoneBtnPressed();
         Assert.Equal(new[] { "Scout", "Strike" }, Cards(page));
@@ -320,7 +237,7 @@ public class CardMenuTests : GameTest
 
         // The menu reopens on the filters applied; a second press on mana 2 takes it off.
         edit.cardsCollectionCommon.OnCardsFiltersBtnPressed();
-        filters = UnityEngine.Object.FindObjectOfType<MenuCardsFiltersWndContent>();
+        filters = Top<MenuCardsFiltersWndContent>();
         Assert.True(filters.manaList.itemsList[1].isSelected);
         Press(filters.manaList.itemsList[1], filters.manaList.SelectItem);
         Press(filters.typeList.itemsList[1], filters.typeList.SelectItem);
@@ -383,7 +300,7 @@ public class CardMenuTests : GameTest
         cards.onTap.Invoke();
 
         Assert.Equal("cardDetailsMenu", windows.GetCurrentWindowId());
-        MenuCardDetailsWndContent details = UnityEngine.Object.FindObjectOfType<MenuCardDetailsWndContent>();
+        MenuCardDetailsWndContent details = Top<MenuCardDetailsWndContent>();
         CardFullWithUIDetailsItem card = details.cardHolder.GetComponentInChildren<CardFullWithUIDetailsItem>();
         Assert.Equal("Recruit", ViewName(card));
         Assert.False(details.cardUnlockTipObj.activeSelf);
@@ -410,26 +327,43 @@ public class CardMenuTests : GameTest
         CardAsset upgraded = null;
         done.AddListener(c => upgraded = c);
         windows.OpenWindow("cardUpgradeMenu", false, new MenuCardUpgradeWndContext { card = new UICardInstance { asset = recruit }, onUpgradeComplete = done });
-        MenuCardUpgradeWndContent upgrade = UnityEngine.Object.FindObjectOfType<MenuCardUpgradeWndContent>();
+        MenuCardUpgradeWndContent upgrade = Top<MenuCardUpgradeWndContent>();
         Assert.Equal("Level 2", upgrade.normalCardLevelTxt.text);
         Assert.Equal("Level 3", upgrade.upgradedCardLevelTxt.text);
         Assert.Equal("50", upgrade.upgradeCostUI[0].costText.text);
         Assert.Equal("500", upgrade.coinsText.text);
 
         upgrade.OnUpgradeBtnPressed();
-        Assert.True(EngineHost.RunUntil(() => windows.GetCurrentWindowId() == "cardDetailsMenu", 300));
+        Assert.True(Run(() => windows.GetCurrentWindowId() == "cardDetailsMenu"));
         Inventory inventory = User.Instance.GetInventory;
         Assert.Equal(0, inventory.GetCardCnt(recruit));
         Assert.Equal(3, inventory.GetCardCnt(CardManager.Instance.FindAvailableCard(102)));
-        Assert.Equal(450, inventory.currency_inventory.CurrencyCoinsAmount);
+        Assert.Equal(450, Currency(Gold));
         Assert.Equal(3, CardMetaManager.Instance.customDecks[0].deckCards.FindAll(c => c.card.id == 102).Count);
         Assert.Equal(102, upgraded.id);
-        Assert.Equal("Recruit", ViewName(UnityEngine.Object.FindObjectOfType<MenuCardDetailsWndContent>().cardHolder.GetComponentInChildren<CardFullWithUIDetailsItem>()));
+        Assert.Equal("Recruit", ViewName(Top<MenuCardDetailsWndContent>().cardHolder.GetComponentInChildren<CardFullWithUIDetailsItem>()));
     }
 
-    public override void Dispose() {
-        GaltanoNativeIAP.IAPManager.TestAcceptPayments(false);
-        base.Dispose();
+    [Fact]
+    public void CardUpgradeNeedsTheGoldFirstAndThenTheCopiesElseItSendsThePlayerToTheShop() {
+        Boot();
+        MenuCardUpgradeWndContent template = UpgradeWindow();
+        template.noGoldLocalizedText = "NO_GOLD";
+        template.noCopiesLocalizedText = "NO_COPIES";
+        Inventory inventory = User.Instance.GetInventory;
+        CardAsset recruit = CardManager.Instance.FindAvailableCard(101);
+        inventory.card_inventory.RemoveEntityOfId(101, 2);
+        inventory.currency_inventory.RemoveEntityOfId(Gold, 460);
+        foreach (string expected in new[] { "NO_GOLD", "NO_COPIES" }) {
+            windows.OpenWindow("cardUpgradeMenu", false, new MenuCardUpgradeWndContext { card = new UICardInstance { asset = recruit } });
+            MenuCardUpgradeWndContent upgrade = Top<MenuCardUpgradeWndContent>();
+            upgrade.OnUpgradeBtnPressed();
+            Assert.Equal("goToShopMenu", windows.GetCurrentWindowId());
+            Assert.Equal(expected, Context<MenuGoToShopContext>().message);
+            windows.CloseAllWindows();
+            inventory.currency_inventory.AddEntity(Gold, 50);
+        }
+        Assert.Equal(1, inventory.GetCardCnt(recruit));
     }
 
     [Fact]
@@ -443,7 +377,7 @@ public class CardMenuTests : GameTest
         EngineHost.Step(2);
         Assert.Equal(new[] { "com.example.gold_pack" }, GaltanoNativeIAP.IAPManager.Instance.purchaseRequests);
         Assert.False(UIManager.Instance.IsConnectingFeedbackOnScreen());
-        Assert.Equal(500, User.Instance.GetInventory.currency_inventory.CurrencyCoinsAmount);
+        Assert.Equal(500, Currency(Gold));
 
         // A box is bought with currency in its details popup.
         ((ShopListItem)shop.shopList.itemList[1]).columnSlot.buyButton.onClick.Invoke();
@@ -463,7 +397,7 @@ public class CardMenuTests : GameTest
         gold.rowSlot1.buyButton.onClick.Invoke();
         Reopened(shop);
         Assert.Single(GaltanoNativeIAP.IAPManager.Instance.purchaseRequests);
-        Assert.Equal(1500, User.Instance.GetInventory.currency_inventory.CurrencyCoinsAmount);
+        Assert.Equal(1500, Currency(Gold));
     }
 
     [Fact]
@@ -475,7 +409,7 @@ public class CardMenuTests : GameTest
         ItemDailyDeal free = (ItemDailyDeal)deals.itemList[0];
         free.OnItemPressed(free);
         shop = Reopened(shop);
-        Assert.Equal(700, inventory.currency_inventory.CurrencyCoinsAmount);
+        Assert.Equal(700, Currency(Gold));
         deals = ((ShopListItem)shop.shopList.itemList[0]).dealsList;
         Assert.True(((ItemDailyDealData)deals.itemList[0].data).item.claimed);
 
@@ -483,21 +417,21 @@ public class CardMenuTests : GameTest
         ItemDailyDeal veteran = (ItemDailyDeal)deals.itemList[1];
         veteran.OnItemPressed(veteran);
         Assert.Equal("dailyDealsConfirmPopup", windows.GetCurrentWindowId());
-        UnityEngine.Object.FindObjectOfType<MenuDailyDealsDetailsWndContent>().CollectDeal();
+        Top<MenuDailyDealsDetailsWndContent>().CollectDeal();
         Reopened(shop);
         Assert.Equal(1, inventory.GetCardCnt(CardManager.Instance.FindAvailableCard(106)));
-        Assert.Equal(5, inventory.currency_inventory.CurrencyDiamondsAmount);
+        Assert.Equal(5, Currency(Diamonds));
     }
 
     [Fact]
     public void StarterPackShowsItsOfferAndIsBoughtOnlyThroughTheStore() {
         Boot();
-        MenuStarterPackWndContent pack = Window<MenuStarterPackWndContent>("starterPackMenu");
+        Window<MenuStarterPackWndContent>("starterPackMenu");
         ShopWindow();
         ShopServer offer = User.Instance.GetShopInventory.AsCollection().collection_dict[3];
         offer.remaining = 3600;
         windows.OpenWindow("starterPackMenu", false, new MenuStarterPackWndContext { starterPackBoxShop = offer });
-        pack = UnityEngine.Object.FindObjectOfType<MenuStarterPackWndContent>();
+        MenuStarterPackWndContent pack = Top<MenuStarterPackWndContent>();
         pack.onCloseWindow.AddListener(windows.CloseWindow);
         EngineHost.Step();
         Assert.Equal("Starter pack", pack.packName.text);
@@ -506,17 +440,17 @@ public class CardMenuTests : GameTest
         pack.BuyStarterPack();
         EngineHost.Step(2);
         Assert.Equal("genericPopup", windows.GetCurrentWindowId());
-        Assert.Equal(500, User.Instance.GetInventory.currency_inventory.CurrencyCoinsAmount);
+        Assert.Equal(500, Currency(Gold));
         Context<GenericPopupContext>().buttonsList[0].onButtonPressed.Invoke();
         Assert.Equal("shopMenu", windows.GetCurrentWindowId());
 
         GaltanoNativeIAP.IAPManager.TestAcceptPayments(true);
         GaltanoNativeIAP.IAPManager.TestSetPrice("com.example.starter_pack", "4.99", "$");
         windows.OpenWindow("starterPackMenu", false, new MenuStarterPackWndContext { starterPackBoxShop = offer });
-        UnityEngine.Object.FindObjectOfType<MenuStarterPackWndContent>().BuyStarterPack();
+        Top<MenuStarterPackWndContent>().BuyStarterPack();
         EngineHost.Step(2);
         Assert.Equal("openBoxMenu", windows.GetCurrentWindowId());
-        Assert.Equal(1000, User.Instance.GetInventory.currency_inventory.CurrencyCoinsAmount);
+        Assert.Equal(1000, Currency(Gold));
         Assert.False(LocalSettings.ShowStarterPackIcon);
     }
 }

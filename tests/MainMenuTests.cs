@@ -66,7 +66,7 @@ public class MainMenuTests : MenuTest
 
     [Fact]
     public void ATutorialRewardBoxOpensOnTapRevealsItsRewardsThenSkipsTheRestToTheSummary() {
-        Boot("currency_gold", "currency_diamond", "box_gift");
+        Boot("currency_gold", "currency_diamond", "box_basic", "box_gift");
         OpenBoxWindow();
         BattleCardRewardItem item = Child<BattleCardRewardItem>(windows, "reward");
         item.cardBack = Child<Gfx2DRect>(item, "back");
@@ -176,6 +176,387 @@ public class MainMenuTests : MenuTest
         return Top<MenuSagaConfirmBattleWndContent>();
     }
 
+    [Fact]
+    public void ThePhoneCallBattleHidesWhileTheIntervalSinceTheLastCallRuns() {
+        Boot("currency_gold", "currency_diamond");
+        Scenarios();
+        // Phone calls open at level 2.
+        User.Instance.Level = 2;
+        MenuPhonecallsWndContent phonecalls = Window<MenuPhonecallsWndContent>("phonecallsMenu");
+        phonecalls.counterComp = Child<TimeLockedComponent>(phonecalls, "counter");
+        phonecalls.counterComp.mainMenubuttonType = MainMenuItemType.MenuPhonecalls;
+        System.DateTime now = MelmeVio.Time.ServerTime.Instance.GetServerTime();
+        ScenarioManager.Instance.phonecallStartDate = now;
+
+        windows.OpenWindow("phonecallsMenu", true);
+        phonecalls = Top<MenuPhonecallsWndContent>();
+        phonecalls.counterComp.onStateChanged.AddListener(phonecalls.UpdateTimeLockedComponent);
+        Assert.True(phonecalls.counterComp.IsLocked);
+        Assert.False(phonecalls.holderBattle.gameObject.activeSelf);
+        EngineHost.Step();
+        // The counter shows the time left before the next call.
+        System.TimeSpan interval = System.TimeSpan.FromMinutes(SystemSettings.Instance.GetPhonecallInterval);
+        Assert.InRange(System.TimeSpan.Parse(phonecalls.counterComp.timer), interval.Subtract(System.TimeSpan.FromMinutes(1)), interval);
+        Assert.True(phonecalls.counterComp.timerTxt.gameObject.activeSelf);
+
+        ScenarioManager.Instance.phonecallStartDate = now.Subtract(interval).AddSeconds(-2);
+        EngineHost.Step();
+        Assert.False(phonecalls.counterComp.IsLocked);
+        Assert.True(phonecalls.holderBattle.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void MainMenuButtonsStayLockedUntilTheBattleUnlockingThemOrTheirFeatureLevel() {
+        Boot("currency_gold", "currency_diamond");
+        Scenarios();
+        ScenarioBattle battle = ScenarioManager.Instance.FindScenarioBattle(12);
+        battle.state = ScenarioState.LOCKED;
+        battle.unlocks.Add(MainMenuItemType.MenuShop);
+        Window<Gfx2DWindowContent>("shopMenu");
+        MainMenuBottomContainer bar = new GameObject("bar").AddComponent<MainMenuBottomContainer>();
+        foreach (MainMenuItemType type in new[] { MainMenuItemType.MenuShop, MainMenuItemType.MenuPhonecalls }) {
+            MainMenuButton button = new GameObject(type.ToString()).AddComponent<MainMenuButton>();
+            button.mainMenubuttonType = type;
+            button.windowId = "shopMenu";
+            button.gameObject.AddComponent<UnlockComponent>().mainMenuItemType = type;
+            bar.buttons.Add(button);
+        }
+        UnlockComponent shop = bar.buttons[0].GetComponent<UnlockComponent>(), phone = bar.buttons[1].GetComponent<UnlockComponent>();
+
+        bar.SetCurrentMenu(MainMenuItemType.MenuPlay);
+        Assert.True(shop.IsLocked && shop.lockObject.gameObject.activeSelf && phone.IsLocked);
+        bar.buttons[0].OnPressed();
+        Assert.Null(windows.GetCurrentWindowId());
+
+        battle.state = ScenarioState.UNLOCKED;
+        User.Instance.Level = 2;
+        bar.SetCurrentMenu(MainMenuItemType.MenuPlay);
+        Assert.False(shop.IsLocked || shop.lockObject.gameObject.activeSelf || phone.IsLocked);
+        bar.buttons[0].OnPressed();
+        Assert.Equal("shopMenu", windows.GetCurrentWindowId());
+    }
+
+    [Fact]
+    public void TheOptionsToggleTheMusicAndOpenTheAccountProfileLink() {
+        Boot();
+        AudioManager audio = new GameObject("Audio").AddComponent<AudioManager>();
+        MenuOptionsWndContent options = Window<MenuOptionsWndContent>("optionsMenu");
+        options.menuMusic = Child<MenuOptionsMenuEntry>(options, "music");
+        options.menuMusic.menuType = MenuOptionsMenuEntry.OptionsMenuType.MUSIC_MENU;
+        options.menuMusic.menuBtnContentType = MenuOptionsMenuEntry.OptionsMenuBtnContentType.ON_OFF_MENU;
+        options.menuMusic.onText = "ON";
+        options.menuMusic.offText = "OFF";
+        MenuOptionsMenuEntry account = Child<MenuOptionsMenuEntry>(options, "account");
+        account.menuType = MenuOptionsMenuEntry.OptionsMenuType.JALVABEX_ACCOUNT_MENU;
+
+        windows.OpenWindow("optionsMenu", false);
+        options = Top<MenuOptionsWndContent>();
+        Assert.Equal("ON", options.menuMusic.onOffText.text);
+        Assert.Equal(User.Instance.GetUserCredentials.id.ToString(), options.userID.text);
+        // Each entry's press hands itself to the window.
+        options.OnBtnPressed(options.menuMusic);
+        Assert.Equal("OFF", options.menuMusic.onOffText.text);
+        Assert.True(!LocalSettings.MusicOn && audio.audioSource1.mute && audio.audioSource2.mute);
+
+        options.OnBtnPressed(options.transform.Find("account").GetComponent<MenuOptionsMenuEntry>());
+        Assert.Null(windows.GetCurrentWindowId());
+        Assert.True(Run(() => EngineHost.openedURLs.Count > 0));
+        Assert.Equal("https://account.example/profile/" + User.Instance.GetUserCredentials.id, EngineHost.openedURLs[0]);
+    }
+
+    [Fact]
+    public void TheSagaMenuShowsEachUnseenAnnouncementOnce() {
+        Boot("currency_gold", "currency_diamond");
+        Window<MenuSagaBattlesWndContent>("sagaBattlesMenu");
+        Window<GenericAnnouncementPopup>("genericAnnouncement");
+        User.Instance.nextDailyLoginDate = System.DateTime.MaxValue;
+        User.Instance.GetCurrentGifts();
+
+        windows.OpenWindow("sagaBattlesMenu", true);
+        Assert.True(Run(() => windows.GetCurrentWindowId() == "genericAnnouncement"));
+        GenericAnnouncementPopup popup = Top<GenericAnnouncementPopup>();
+        Assert.Equal("Welcome", popup.titleText.text);
+        popup.OnBtnOk();
+        Assert.Equal("sagaBattlesMenu", windows.GetCurrentWindowId());
+        Assert.Equal(";1", LocalSettings.AnnouncementsSeen);
+
+        windows.CloseAllWindows();
+        windows.OpenWindow("sagaBattlesMenu", true);
+        EngineHost.Step(30);
+        Assert.Equal("sagaBattlesMenu", windows.GetCurrentWindowId());
+    }
+
+    [Fact]
+    public void TheGiftHandedOutIsTheOneInRangeEndingSoonestAndEachOnlyOnce() {
+        AvailableGifts gifts = new AvailableGifts();
+        gifts.FromPayload("[{\"id\": 1, \"startAt\": \"2020-01-01 00:00:00\", \"endAt\": \"2099-01-01 00:00:00\"},"
+            + " {\"id\": 2, \"startAt\": \"2020-01-01 00:00:00\", \"endAt\": \"2098-01-01 00:00:00\"},"
+            + " {\"id\": 3, \"startAt\": \"2090-01-01 00:00:00\", \"endAt\": \"2091-01-01 00:00:00\"},"
+            + " {\"id\": 4, \"startAt\": \"2019-01-01 00:00:00\", \"endAt\": \"2020-01-01 00:00:00\"}]");
+        Assert.Equal(2, gifts.GetGift().id);
+        Assert.Equal(1, gifts.GetGift().id);
+        Assert.Null(gifts.GetGift());
+    }
+
+    [Fact]
+    public void PopupLayoutsShowTheirButtonsAndAButtonWithoutActionDismisses() {
+        Boot();
+        PopupWindow().gameObject.AddComponent<Gfx2DInputReceiverGeneric>();
+        bool no = false, yes = false;
+        windows.ShowGenericPopup(new GenericPopupContext(GenericPopupLayoutEnum.TWO_BUTTONS, "Sure?",
+            new List<GenericPopupButton> { new GenericPopupButton("NO", () => no = true), new GenericPopupButton("YES", () => yes = true) }, false));
+        GenericPopup popup = Top<GenericPopup>();
+        Assert.True(popup.btnLeft.gameObject.activeSelf && popup.btnRight.gameObject.activeSelf && !popup.GetComponent<MeshRenderer>().enabled);
+        Assert.Equal(("NO", "YES"), (popup.btnLeft.text.text, popup.btnRight.text.text));
+        popup.btnRight.onClick.Invoke();
+        Assert.True(yes && !no);
+        windows.CloseWindow();
+
+        windows.ShowGenericPopup(new GenericPopupContext(GenericPopupLayoutEnum.MESSAGE_BUTTONS, "No news available", new List<GenericPopupButton> { new GenericPopupButton("OK") }, true));
+        popup = Top<GenericPopup>();
+        // The scene wires the dismissal to closing the window.
+        popup.dismissPopupEvent.AddListener(windows.CloseWindow);
+        Assert.False(popup.btnLeft.gameObject.activeSelf);
+        popup.btnRight.onClick.Invoke();
+        Assert.Null(windows.GetCurrentWindowId());
+
+        windows.ShowGenericPopup(new GenericPopupContext(GenericPopupLayoutEnum.NO_BUTTONS, "Connecting", new List<GenericPopupButton>(), true) { dismissOnPressOutside = true });
+        popup = Top<GenericPopup>();
+        popup.dismissPopupEvent.AddListener(windows.CloseWindow);
+        Assert.False(popup.buttonsArea.activeSelf);
+        popup.GetComponent<Gfx2DInputReceiverGeneric>().onPointerClick.Invoke();
+        Assert.Null(windows.GetCurrentWindowId());
+    }
+
+    [Fact]
+    public void TheTutorialIntroTellsItsStoryAsksTheNameThenStartsTheFirstTutorialBattle() {
+        Boot("currency_gold", "currency_diamond");
+        Scenarios();
+        ScenarioManager.Instance.FindScenarioBattle(2).state = ScenarioState.UNLOCKED;
+        StoryWidget widget = Story("intro", "Guide", "Ship");
+        MenuTutorialIntroWndContent intro = Window<MenuTutorialIntroWndContent>("tutorialIntroMenu");
+        intro.storyId = new StoryIdEnum { m_value = "intro" };
+        intro.gameObject.AddComponent<Animator>();
+        EnterNameWndContent enterName = Window<EnterNameWndContent>("enterNameMenu");
+        enterName.nameField = Child<FakeInputField>(enterName, "name");
+
+        // A player who has not named himself yet.
+        User.Instance.Name = string.Empty;
+
+        // The end of the loading.
+        windows.StartCoroutine(UICamera.Instance.EndLoading(null));
+        Assert.True(Run(() => windows.GetCurrentWindowId() == "tutorialIntroMenu"));
+        intro = Top<MenuTutorialIntroWndContent>();
+        intro.dialogueDismissed.AddListener(intro.DialogueFinished);
+        intro.StartDialogue();
+        Assert.Equal("Guide", widget.storyLine.boxTitle.text);
+        widget.OnTap();
+        Assert.Equal("Ship", widget.storyLine.boxTitle.text);
+        widget.OnTap();
+        Assert.False(widget.gameObject.activeSelf);
+        Assert.True(intro.GetComponent<Animator>().GetBool("DialogueComplete"));
+        // The intro animation's last event.
+        intro.StartTutorial();
+        Top<EnterNameWndContent>().nameField.OnKeyboardDone(" Ann ");
+        Assert.Equal("Ann", User.Instance.Name);
+        Assert.True(Run(() => windows.GetCurrentWindowId() == null));
+        Assert.Equal(2, ScenarioManager.Instance.SelectedBattle.id);
+        Assert.Equal(CardGameType.TUTORIAL, LevelManager.Instance.GameType);
+    }
+
+    /// <summary>
+    /// The story manager's widget, and a story of one line per speaker.
+    /// </summary>
+    StoryWidget Story(string id, params string[] speakers) {
+        StoryManager stories = AddManager<StoryManager>("Stories");
+        StoryWidget widget = new GameObject("StoryWidget", typeof(Gfx2DRect)).AddComponent<StoryWidget>();
+        widget.storyLine = Child<StoryLineComponent>(widget, "line");
+        widget.storyLine.boxTitle = Child<Gfx2DMesh_Text>(Child<Gfx2DRect>(widget.storyLine, "titleFrame"), "title");
+        stories.storyWidget = widget.gameObject;
+        StoryManager.Story story = new StoryManager.Story();
+        story.id.m_value = id;
+        foreach (string speaker in speakers) {
+            story.lines.Add(new DialogueLine { displayName = speaker, textId = speaker });
+        }
+        stories.stories.Add(story);
+        stories.GetComponent<ManagerComponent>().OnInit();
+        return widget;
+    }
+
+    [Fact]
+    public void ALevelUpShowsItsUnlockedCardsAndTheNextLevelsThenTheFirstWonBattlesUnlocks() {
+        Boot("currency_gold", "currency_diamond");
+        Scenarios();
+        BattleRewardCardUnlockWndContent unlock = Window<BattleRewardCardUnlockWndContent>("battleRewardCardUnlockMenu");
+        BattleRewardNextCardUnlockWndContent next = Window<BattleRewardNextCardUnlockWndContent>("nextLevelUnlocksMenu");
+        unlock.elems = new[] { Child<Gfx2DRect>(unlock, "slot1").gameObject, Child<Gfx2DRect>(unlock, "slot2").gameObject };
+        next.elems = new[] { Child<Gfx2DRect>(next, "slot1").gameObject };
+        unlock.cardPrefab = next.cardPrefab = CardPrefab();
+        User.Instance.Level = 2;
+        LevelManager.Instance.IsLevelUp = true;
+        LevelManager.Instance.IsFirstBattleWin = true;
+        ScenarioManager.Instance.SelectedBattle = ScenarioManager.Instance.FindScenarioBattle(12);
+
+        Assert.True(BattleRewardCardUnlockWndContent.TryShowLevelUnlock());
+        unlock = Top<BattleRewardCardUnlockWndContent>();
+        Assert.Equal(("LEVEL 2", "LEVEL 3 UNLOCK"), (unlock.title.text, unlock.btnText.text));
+        Assert.Equal(new[] { 106 }, UnlockedCards(unlock));
+        unlock.OnNextLevel();
+        next = Top<BattleRewardNextCardUnlockWndContent>();
+        // Level 3 unlocks nothing.
+        Assert.False(next.elems[0].activeSelf);
+        next.OnBtnClose();
+        unlock.OnTapToContinue();
+        unlock = Top<BattleRewardCardUnlockWndContent>();
+        Assert.Equal("BATTLE 12", unlock.title.text);
+        Assert.Equal(new[] { 104 }, UnlockedCards(unlock));
+    }
+
+    static int[] UnlockedCards(BattleRewardCardUnlockWndContent unlock) {
+        return unlock.elems.Where(e => e.activeSelf).Select(e => ((CardFullItemData)e.GetComponentInChildren<CardFullWithUIDetailsItem>().data).cardAsset.id).ToArray();
+    }
+
+    /// <summary>
+    /// A card of the unlock screens: the card page inside its details frame.
+    /// </summary>
+    CardFullWithUIDetailsItem CardPrefab() {
+        CardFullWithUIDetailsItem item = Prefab<CardFullWithUIDetailsItem>("card");
+        item.gameObject.AddComponent<Gfx2DInputReceiverGeneric>();
+        item.cardInfoAssetRepresentation = ScriptableObject.CreateInstance<CardInfoAsset>();
+        CardFullItem page = Prefab<CardFullItem>("cardPage");
+        page.gameObject.AddComponent<Gfx2DInputReceiverGeneric>();
+        item.cardInfoPrefab = page.gameObject;
+        return item;
+    }
+
+    [Fact]
+    public void TheRewardBoxesOfABattleOpenOneAfterTheOtherThenTheQueuedLevelUpBoxes() {
+        Boot("currency_gold", "currency_diamond", "box_basic", "box_gift");
+        OpenBoxWindow();
+        Window<OpenRewardsBoxesWndContent>("openRewardsBoxesMenu");
+        Reward gold = (Reward)new ServerReward { type = ServerRewardType.Currency, referenceId = Gold, count = 100 };
+        Reward giftBox = (Reward)new ServerReward { type = ServerRewardType.GachaBox, referenceId = 2, count = 1 };
+        Reward basicBox = (Reward)new ServerReward { type = ServerRewardType.GachaBox, referenceId = 1, count = 1 };
+        LevelManager.Instance.EnqueueShowReward(LevelManager.RewardPresentType.LEVELUP_REWARDS, new List<Reward> { basicBox });
+
+        windows.OpenWindow("openRewardsBoxesMenu", true, new OpenRewardsBoxesWndContext { rewardsList = new List<Reward> { gold, giftBox } });
+        Assert.Equal(2, Top<OpenBoxWndContent>().GetContext<OpenBoxWndContext>().productBoxId);
+        OpenAndSkipBox();
+        Assert.Equal("openBoxMenu", windows.GetCurrentWindowId());
+        Assert.Equal(1, Top<OpenBoxWndContent>().GetContext<OpenBoxWndContext>().productBoxId);
+        Assert.False(LevelManager.Instance.HasVisibleRewards());
+    }
+
+    [Fact]
+    public void TheFirstSagaOpeningPlaysTheIntroVideoWhoseSkipLeadsToTheSagaMenu() {
+        Boot();
+        AudioManager audio = new GameObject("Audio").AddComponent<AudioManager>();
+        Window<MenuSagaIntroVideoWndContent>("sagaIntroVideoMenu");
+        Window<Gfx2DWindowContent>("sagaBattlesMenu");
+
+        windows.OpenSagaBattlesMenuAsync();
+        Assert.True(Run(() => windows.GetCurrentWindowId() == "sagaIntroVideoMenu"));
+        MenuSagaIntroVideoWndContent video = Top<MenuSagaIntroVideoWndContent>();
+        // The music pauses for the video.
+        Assert.True(video.videoPlayer.calls.Contains("Play") && !audio.audioSource1.isPlaying);
+        video.OnTouch();
+        Assert.Equal("sagaBattlesMenu", windows.GetCurrentWindowId());
+        Assert.True(audio.audioSource1.isPlaying && audio.audioSource2.isPlaying);
+        windows.CloseAllWindows();
+        Assert.True(LocalSettings.SagaIntroMovieShown);
+    }
+
+    [Fact]
+    public void AMenuTutorialStageTellsItsStoryPutsTheHandOnItsElementAndIsKeptOnceValidated() {
+        Boot();
+        StoryWidget widget = Story("shop_tutorial", "Guide");
+        TutorialManager tutorial = TutorialManager.Instance;
+        tutorial.menuTutorialHandPrefab = Prefab<Gfx2DRect>("hand").gameObject;
+        tutorial.tutorialMenuAsset.stages = new List<TutorialMenuAsset.Stage> { new TutorialMenuAsset.Stage {
+            current = TutorialMenuStep.SHOP_FREE_BOX_DONE, next = TutorialMenuStep.NONE, storyId = new StoryIdEnum { m_value = "shop_tutorial" },
+            currentElementTutorialized = ActiveTutorialTargetIdEnum.MainMenuShop, handType = TutorialManager.MenuTutorialHandType.HAND_TAP,
+            inactiveElementsList = new List<ActiveTutorialTargetIdEnum>() } };
+        Gfx2DRect shop = null;
+        foreach (var (id, x) in new[] { (ActiveTutorialTargetIdEnum.MainMenuCards, 100f), (ActiveTutorialTargetIdEnum.MainMenuShop, 300f) }) {
+            shop = new GameObject(id.ToString()).AddComponent<Gfx2DRect>();
+            shop.position = new Vector2(x, 40f);
+            ActiveTutorialComponent element = shop.gameObject.AddComponent<ActiveTutorialComponent>();
+            element.activeTutorialTargetId = id;
+            element.objectRect = shop;
+        }
+        bool finished = false;
+
+        tutorial.StartFirstStage(TutorialMenuStep.SHOP_FREE_BOX_DONE, () => finished = true);
+        EngineHost.Step();
+        Assert.True(tutorial.IsMenuTutorialOnScreen() && widget.gameObject.activeSelf);
+        Assert.Equal(shop.position, UnityEngine.Object.FindObjectsOfType<Gfx2DRect>().First(r => r.name.StartsWith("hand")).position);
+        tutorial.ValidateStep(TutorialMenuStep.SHOP_FREE_BOX_DONE);
+        Assert.True(finished && !tutorial.IsMenuTutorialActive() && !widget.gameObject.activeSelf);
+        Assert.True(LevelManager.Instance.GetBoolKey("TutorialMenuStep_SHOP_FREE_BOX_DONE"));
+    }
+
+    [Fact]
+    public void ASlowRequestShowsTheConnectionWidgetWithATipUntilItIsAnswered() {
+        Boot();
+        ConnectionWidget widget = UIManager.Instance.connectionWidget;
+        widget.gameObject.SetActive(false);
+        widget.gameObject.AddComponent<Gfx2DRect>();
+        widget.tooltipAsset = ScriptableObject.CreateInstance<TextsTooltipsAsset>();
+        widget.tooltipAsset.texts = new List<string> { "Decks hold ten cards." };
+        widget.loadingIconPrefab = Prefab<Gfx2DRect>("loading").gameObject;
+        widget.notificationWidget = Child<NotificationWidget>(widget, "tips");
+        RequestBase request = Util.GetStubRequestWait1Sec();
+        request.showConnectingFeedback = true;
+        bool answered = false;
+        request.SetCallbacks(r => answered = true);
+
+        RequestManagerPlayer.Instance.MakeRequest(request);
+        Assert.True(Run(() => UIManager.Instance.IsConnectingFeedbackOnScreen()));
+        Assert.Equal("Decks hold ten cards.", widget.notificationWidget.textMessage.text);
+        Assert.True(Run(() => answered));
+        Assert.True(Run(() => !UIManager.Instance.IsConnectingFeedbackOnScreen()));
+    }
+
+    [Fact]
+    public void TheProfilePageShownRefreshesThePlayersAvatar() {
+        Boot("avatar_1");
+        Art("avatar_1");
+        MenuProfileTabPageList list = new GameObject("profile").AddComponent<MenuProfileTabPageList>();
+        foreach (string name in new[] { "avatars", "items" }) {
+            MenuProfileTabPage page = Child<MenuProfileTabPage>(Child<Gfx2DRect>(windows, "profile"), name);
+            page.userAvatarHolder = Child<Gfx2DRect>(page, "avatar").gameObject;
+            list.pages.Add(page);
+        }
+
+        list.ShowPage(1);
+        Assert.False(list.pages[0].gameObject.activeSelf);
+        // The player starts with avatar 1 of the avatars table.
+        Assert.Equal("avatar_1(Clone)", list.pages[1].userAvatarHolder.transform.GetChild(0).name);
+        list.ShowPage(1);
+        Assert.Equal(1, list.pages[1].userAvatarHolder.transform.childCount);
+    }
+
+    [Fact]
+    public void TheUnityPopupFillsItsButtonSlotsInOrderAndAClearedSlotForgetsItsAction() {
+        UnityGenericPopup popup = new GameObject("popup").AddComponent<UnityGenericPopup>();
+        UnityEngine.UI.Button[] buttons = { new GameObject("b1").AddComponent<UnityEngine.UI.Button>(), new GameObject("b2").AddComponent<UnityEngine.UI.Button>() };
+        UnityEngine.UI.Text[] texts = { new GameObject("t1").AddComponent<UnityEngine.UI.Text>(), new GameObject("t2").AddComponent<UnityEngine.UI.Text>() };
+        typeof(UnityGenericPopup).GetField("buttons", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(popup, buttons);
+        typeof(UnityGenericPopup).GetField("buttonsText", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(popup, texts);
+        List<string> pressed = new List<string>();
+
+        foreach (string name in new[] { "RETRY", "QUIT", "MORE" }) {
+            popup.AddButton(new GenericPopupButton(name, () => pressed.Add(name)));
+        }
+        Assert.Equal(("RETRY", "QUIT"), (texts[0].text, texts[1].text));
+        buttons[1].onClick.Invoke();
+        popup.ClearButtons();
+        Assert.False(buttons[0].gameObject.activeSelf || buttons[1].gameObject.activeSelf);
+        popup.AddButton(new GenericPopupButton("OK", () => pressed.Add("OK")));
+        buttons[0].onClick.Invoke();
+        Assert.Equal(new[] { "QUIT", "OK" }, pressed);
+    }
+
     GenericPopup PopupWindow() {
         GenericPopup popup = Window<GenericPopup>("genericPopup");
         popup.gameObject.AddComponent<MeshRenderer>();
@@ -218,15 +599,39 @@ public class MainMenuTests : MenuTest
         box.tapToContinue = Child<Gfx2DRect>(box, "tap").gameObject;
         Child<LocalizedTextsComponent>(box.tapToContinue.GetComponent<Gfx2DRect>(), "text");
         box.giftMessage = Child<Gfx2DMesh_TextNoColor>(Child<Gfx2DRect>(box, "gift"), "message");
-        GameObject bundles = new GameObject("Bundles");
-        bundles.SetActive(false);
-        AssetBundlesManager.Instance = bundles.AddComponent<AssetBundlesManager>();
-        EngineHost.RegisterPrefab("BoxGift", () => {
-            GameObject art = new GameObject("BoxGift", typeof(Gfx2DRect));
-            art.AddComponent<BoxAnimationsComponent>().animEvents.Add(new BoxAnimationsComponent.BoxAnimEvent { type = BoxAnimationsComponent.BoxAnimType.OPEN_BOX });
-            return art;
-        });
-        LevelManager.Instance.productsAsset.FindProductById("box_gift").uiPrefabRes.path = "Assets/Resources/BoxGift";
+        foreach (string id in new[] { "box_basic", "box_gift" }) {
+            Art(id).AddComponent<BoxAnimationsComponent>().animEvents.Add(new BoxAnimationsComponent.BoxAnimEvent { type = BoxAnimationsComponent.BoxAnimType.OPEN_BOX });
+        }
+    }
+
+    /// <summary>
+    /// A product's art: the prefab its resource names, loaded as the bundle manager loads art
+    /// kept under Resources.
+    /// </summary>
+    static GameObject Art(string productId) {
+        if (AssetBundlesManager.Instance == null) {
+            GameObject bundles = new GameObject("Bundles");
+            bundles.SetActive(false);
+            AssetBundlesManager.Instance = bundles.AddComponent<AssetBundlesManager>();
+        }
+        GameObject art = new GameObject(productId, typeof(Gfx2DRect));
+        art.SetActive(false);
+        EngineHost.RegisterPrefab(productId, () => art);
+        LevelManager.Instance.productsAsset.FindProductById(productId).uiPrefabRes.path = "Assets/Resources/" + productId;
+        return art;
+    }
+
+    /// <summary>
+    /// Opens the box on top by a tap, skips its reveal and closes it.
+    /// </summary>
+    static void OpenAndSkipBox() {
+        OpenBoxWndContent box = Top<OpenBoxWndContent>();
+        Assert.True(Run(() => box.rewardsList.Count > 0));
+        box.OnTapToContinue(true);
+        Assert.True(Run(() => box.rewardsItemsList.itemList.Count == 1));
+        box.AddSummaryRewardItem((OpenBoxRewardTemplateItem)box.rewardsItemsList.itemList[0]);
+        box.OnBtnSkip();
+        box.OnTapToContinue(true);
     }
 
     /// <summary>

@@ -111,6 +111,15 @@ public abstract class MenuTest : GameTest
         return User.Instance.GetInventory.currency_inventory.GetEntityAmount(serverId);
     }
 
+    /// <summary>
+    /// The game's statics a menu flow may leave set: the tutorials' block and the bundle manager.
+    /// </summary>
+    public override void Dispose() {
+        TutorialManager.canActivateTutorial = true;
+        PELDENOR.AssetBundles.AssetBundlesManager.Instance = null;
+        base.Dispose();
+    }
+
     protected static bool Run(Func<bool> done) {
         return EngineHost.RunUntil(done, 600);
     }

@@ -16,7 +16,6 @@ namespace com.adjust.sdk
         public AdjustEvent(string eventToken) { this.eventToken = eventToken; }
 
         public void setRevenue(double amount, string currency) { revenue = amount; this.currency = currency; }
-        public void addCallbackParameter(string key, string value) { callbackParameters[key] = value; }
     }
 
     public static class Adjust

@@ -27,7 +27,6 @@ namespace UnityEngine
         public void CallStatic(string methodName, params object[] args) => Record(methodName, true, args);
         public T CallStatic<T>(string methodName, params object[] args) { Record(methodName, true, args); return default(T); }
         public T Get<T>(string fieldName) { Record(fieldName, false, null); return default(T); }
-        public T GetStatic<T>(string fieldName) { Record(fieldName, true, null); return default(T); }
         public void Dispose() { }
     }
 

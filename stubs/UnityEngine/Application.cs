@@ -29,14 +29,10 @@ namespace UnityEngine
         public static string persistentDataPath { get { return s_persistentDataPath; } }
         public static string dataPath { get { return EngineHost.assetsPath; } }
         public static string streamingAssetsPath { get { return Path.Combine(EngineHost.assetsPath ?? ".", "StreamingAssets"); } }
-        public static string temporaryCachePath { get { return Path.Combine(s_persistentDataPath, "Cache"); } }
         public static string productName { get { return EngineHost.productName; } }
         public static string version { get { return EngineHost.version; } }
         public static bool isPlaying { get { return true; } }
-        public static bool isEditor { get { return false; } }
-        public static bool isMobilePlatform { get { return false; } }
         public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
         public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
 
         public static RuntimePlatform platform
@@ -122,9 +118,6 @@ namespace UnityEngine
         public static string GetString(string key, string defaultValue) { return Get(key, defaultValue); }
         public static void SetInt(string key, int value) { Set(key, value); }
         public static void SetFloat(string key, float value) { Set(key, value); }
-        public static void SetString(string key, string value) { Set(key, value); }
-        public static bool HasKey(string key) { return Values.ContainsKey(key); }
-        public static void DeleteKey(string key) { if (Values.Remove(key)) Save(); }
         public static void DeleteAll() { Values.Clear(); Save(); }
 
         public static void Save()
@@ -139,18 +132,7 @@ namespace UnityEngine
     public static class SystemInfo
     {
         public static string deviceModel { get { return "PC"; } }
-        public static string deviceName { get { return Environment.MachineName; } }
-        public static string deviceUniqueIdentifier
-        {
-            get
-            {
-                byte[] h = System.Security.Cryptography.SHA1.HashData(System.Text.Encoding.UTF8.GetBytes(Environment.MachineName));
-                return BitConverter.ToString(h).Replace("-", "").ToLowerInvariant();
-            }
-        }
         public static string operatingSystem { get { return System.Runtime.InteropServices.RuntimeInformation.OSDescription; } }
-        public static int systemMemorySize { get { return (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes / (1024 * 1024)); } }
-        public static int processorCount { get { return Environment.ProcessorCount; } }
     }
 
     public static class Screen
@@ -158,16 +140,6 @@ namespace UnityEngine
         static int s_width = 1920, s_height = 1080;
         public static int width { get { return s_width; } }
         public static int height { get { return s_height; } }
-        public static float dpi { get { return 96f; } }
-        public static int sleepTimeout { get; set; }
-        public static bool fullScreen { get; set; } = true;
-        public static void SetResolution(int width, int height, bool fullscreen) { s_width = width; s_height = height; fullScreen = fullscreen; }
-    }
-
-    public static class SleepTimeout
-    {
-        public const int NeverSleep = -1;
-        public const int SystemSetting = -2;
     }
 
     public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
@@ -176,9 +148,7 @@ namespace UnityEngine
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
         public float deltaTime { get; set; }
-        public int tapCount { get; set; }
         public TouchPhase phase { get; set; }
     }
 
@@ -200,28 +170,22 @@ namespace UnityEngine
         public static Vector3 mousePosition { get { return Vector3.zero; } }
         public static bool mousePresent { get { return true; } }
         public static bool multiTouchEnabled { get; set; }
-        public static bool touchSupported { get { return false; } }
         public static int touchCount { get { return 0; } }
         public static Touch[] touches { get { return new Touch[0]; } }
-        public static bool anyKey { get { return false; } }
-        public static bool anyKeyDown { get { return false; } }
         public static Touch GetTouch(int index) { throw new ArgumentException("Index out of bounds."); }
         public static bool GetMouseButton(int button) { return false; }
-        public static bool GetMouseButtonDown(int button) { return false; }
-        public static bool GetMouseButtonUp(int button) { return false; }
         public static bool GetKey(KeyCode key) { return false; }
         public static bool GetKeyDown(KeyCode key) { return false; }
         public static bool GetKeyUp(KeyCode key) { return false; }
         public static bool GetKey(string name) { return false; }
         public static bool GetKeyDown(string name) { return false; }
         public static bool GetKeyUp(string name) { return false; }
-        public static float GetAxis(string axisName) { return 0f; }
-        public static bool GetButtonDown(string buttonName) { return false; }
     }
 
     public static class QualitySettings
     {
-        static readonly string[] s_names = { "Very Low", "Low", "Medium", "High", "Very High", "Ultra" };
+        // The project's levels: Unity's six and the game's own three (GameQualityData's Low, Medium, High).
+        static readonly string[] s_names = { "Very Low", "Low", "Medium", "High", "Very High", "Ultra", "Custom Low", "Custom Medium", "Custom High" };
         static int s_level = 2;
         public static string[] names { get { return (string[])s_names.Clone(); } }
         public static int GetQualityLevel() { return s_level; }

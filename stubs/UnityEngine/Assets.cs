@@ -237,8 +237,6 @@ namespace UnityEngine
             Assets.Later(r, () => r.m_bundle = Open(path));
             return r;
         }
-        public static IEnumerable<AssetBundle> GetAllLoadedAssetBundles() { return s_loaded.ToArray(); }
-        public static void UnloadAllAssetBundles(bool unloadAllObjects) { foreach (AssetBundle b in s_loaded.ToArray()) b.Unload(unloadAllObjects); }
 
         static AssetBundle Open(string path)
         {
@@ -259,9 +257,7 @@ namespace UnityEngine
             return b;
         }
 
-        public bool isStreamedSceneAssetBundle { get { return m_scenes.Length > 0; } }
         public string[] GetAllScenePaths() { return (string[])m_scenes.Clone(); }
-        public string[] GetAllAssetNames() { return Array.ConvertAll(m_assets, a => a.ToLowerInvariant()); }
         public bool Contains(string name) { return Find(name) != null; }
 
         string Find(string name)
@@ -298,7 +294,6 @@ namespace UnityEngine
 
     public class AssetBundleRequest : ResourceRequest
     {
-        public Object[] allAssets { get { return (object)m_asset == null ? new Object[0] : new[] { m_asset }; } }
     }
 
     public class AssetBundleCreateRequest : AsyncOperation

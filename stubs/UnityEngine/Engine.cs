@@ -57,11 +57,8 @@ namespace UnityEngine
     {
         public static float time { get { return Engine.s_time; } }
         public static float deltaTime { get { return Engine.s_delta; } }
-        public static float smoothDeltaTime { get { return Engine.s_delta; } }
-        public static float unscaledTime { get { return Engine.s_unscaledTime; } }
         public static float unscaledDeltaTime { get { return Engine.s_frame == 0 ? 0f : EngineHost.fixedDeltaTime; } }
         public static float realtimeSinceStartup { get { return Engine.s_unscaledTime; } }
-        public static float timeSinceLevelLoad { get { return Engine.s_time - Scenes.s_loadTime; } }
         public static float timeScale { get { return Engine.s_timeScale; } set { Engine.s_timeScale = value; } }
         public static int frameCount { get { return Engine.s_frame; } }
         public static float fixedDeltaTime { get { return EngineHost.fixedDeltaTime; } set { EngineHost.fixedDeltaTime = value; } }

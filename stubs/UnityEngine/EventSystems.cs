@@ -22,7 +22,6 @@ namespace UnityEngine.EventSystems
         public BaseEventData(EventSystem eventSystem) { m_EventSystem = eventSystem; }
         public bool used { get; private set; }
         public void Use() { used = true; }
-        public GameObject selectedObject;
     }
 
     public class PointerEventData : BaseEventData
@@ -30,14 +29,9 @@ namespace UnityEngine.EventSystems
         public enum InputButton { Left = 0, Right = 1, Middle = 2 }
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
         public Vector2 position;
-        public Vector2 pressPosition;
         public Vector2 delta;
-        public int pointerId;
-        public int clickCount;
         public InputButton button;
-        public GameObject pointerPress;
         public Camera pressEventCamera;
-        public Camera enterEventCamera;
     }
 
     // The current one is the last enabled.

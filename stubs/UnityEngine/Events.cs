@@ -21,7 +21,6 @@ namespace UnityEngine.Events
         internal void Add(Delegate d) { Calls.Add(d); }
         internal void Remove(Delegate d) { int i = Calls.LastIndexOf(d); if (i >= 0) Calls.RemoveAt(i); }
         public void RemoveAllListeners() { Calls.Clear(); }
-        public int GetPersistentEventCount() { return m_persistent == null ? 0 : m_persistent.Count; }
         // Persistent listeners run first. Listeners added or removed while the event runs take effect from the next Invoke.
         internal Delegate[] Snapshot()
         {

@@ -7,16 +7,12 @@ namespace UnityEngine
     {
         public readonly List<string> calls = new List<string>();
         readonly Dictionary<string, object> m_params = new Dictionary<string, object>();
-        public float speed = 1f;
         public string currentState { get; private set; }
-
-        public static int StringToHash(string name) => name.GetHashCode();
 
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) { currentState = stateName; calls.Add("Play " + stateName); }
         public void SetBool(string name, bool value) { m_params[name] = value; calls.Add("SetBool " + name + "=" + value); }
         public bool GetBool(string name) => m_params.TryGetValue(name, out object v) && (bool)v;
         public void SetInteger(string name, int value) { m_params[name] = value; calls.Add("SetInteger " + name + "=" + value); }
-        public int GetInteger(string name) => m_params.TryGetValue(name, out object v) ? (int)v : 0;
         public void SetFloat(string name, float value) { m_params[name] = value; calls.Add("SetFloat " + name + "=" + value); }
         public float GetFloat(string name) => m_params.TryGetValue(name, out object v) ? (float)v : 0f;
         public void SetTrigger(string name) { m_params[name] = true; calls.Add("SetTrigger " + name); }
@@ -79,9 +75,7 @@ namespace UnityEngine.Video
         public void Pause() { calls.Add("Pause"); isPlaying = false; }
         public void Stop() { calls.Add("Stop"); isPlaying = false; time = 0; }
         public void SetTargetAudioSource(ushort trackIndex, AudioSource source) => m_audio[trackIndex] = source;
-        public AudioSource GetTargetAudioSource(ushort trackIndex) => m_audio.TryGetValue(trackIndex, out AudioSource s) ? s : null;
         public void SetDirectAudioVolume(ushort trackIndex, float volume) => m_volume[trackIndex] = volume;
-        public float GetDirectAudioVolume(ushort trackIndex) => m_volume.TryGetValue(trackIndex, out float v) ? v : 1f;
 
         void Update()
         {

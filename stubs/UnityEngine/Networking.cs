@@ -98,9 +98,6 @@ namespace UnityEngine.Networking
         public string url { get; set; }
         public string method { get; set; }
         public int timeout { get; set; }
-        public int redirectLimit { get; set; } = 32;
-        public bool chunkedTransfer { get; set; }
-        public bool useHttpContinue { get; set; } = true;
         public DownloadHandler downloadHandler { get; set; }
         public UploadHandler uploadHandler { get; set; }
         public bool disposeDownloadHandlerOnDispose { get; set; } = true;
@@ -115,14 +112,6 @@ namespace UnityEngine.Networking
 
         public static UnityWebRequest Get(string uri) { return new UnityWebRequest(uri, kHttpVerbGET, new DownloadHandlerBuffer(), null); }
         public static UnityWebRequest Delete(string uri) { return new UnityWebRequest(uri, kHttpVerbDELETE); }
-        public static UnityWebRequest Head(string uri) { return new UnityWebRequest(uri, kHttpVerbHEAD); }
-        public static UnityWebRequest Post(string uri, string postData)
-        {
-            UnityWebRequest r = new UnityWebRequest(uri, kHttpVerbPOST, new DownloadHandlerBuffer(),
-                new UploadHandlerRaw(Encoding.UTF8.GetBytes(postData ?? "")));
-            r.uploadHandler.contentType = "application/x-www-form-urlencoded";
-            return r;
-        }
         public static UnityWebRequest Put(string uri, byte[] bodyData) { return new UnityWebRequest(uri, kHttpVerbPUT, new DownloadHandlerBuffer(), new UploadHandlerRaw(bodyData)); }
         public static UnityWebRequest Put(string uri, string bodyData) { return Put(uri, Encoding.UTF8.GetBytes(bodyData)); }
 
@@ -133,7 +122,6 @@ namespace UnityEngine.Networking
         public long responseCode { get { return m_responseCode; } }
         public string error { get { return m_isDone ? m_error : null; } }
         public ulong downloadedBytes { get { return (ulong)Interlocked.Read(ref m_downloaded); } }
-        public ulong uploadedBytes { get { return m_isDone && uploadHandler != null && uploadHandler.data != null ? (ulong)uploadHandler.data.Length : 0; } }
         public float downloadProgress
         {
             get
@@ -143,14 +131,8 @@ namespace UnityEngine.Networking
                 return total > 0 ? Math.Min(1f, (float)downloadedBytes / total) : (m_task == null ? -1f : 0f);
             }
         }
-        public float uploadProgress { get { return m_isDone ? 1f : 0f; } }
 
         public void SetRequestHeader(string name, string value) { m_requestHeaders.Add(new KeyValuePair<string, string>(name, value)); }
-        public string GetRequestHeader(string name)
-        {
-            foreach (KeyValuePair<string, string> h in m_requestHeaders) if (string.Equals(h.Key, name, StringComparison.OrdinalIgnoreCase)) return h.Value;
-            return null;
-        }
         public string GetResponseHeader(string name)
         {
             if (m_responseHeaders == null) return null;
@@ -158,9 +140,6 @@ namespace UnityEngine.Networking
             return null;
         }
         public Dictionary<string, string> GetResponseHeaders() { return m_responseHeaders == null ? null : new Dictionary<string, string>(m_responseHeaders); }
-
-        public static string EscapeURL(string s) { return Uri.EscapeDataString(s); }
-        public static string UnEscapeURL(string s) { return Uri.UnescapeDataString(s); }
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {

@@ -18,7 +18,6 @@ namespace UnityEngine
             set { Component c = this as Component; if (c != null && (object)c.m_gameObject != null) c.m_gameObject.m_name = value; else m_name = value; }
         }
 
-        public int GetInstanceID() { return m_id; }
         public override int GetHashCode() { return m_id; }
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 

@@ -37,7 +37,6 @@ namespace UnityEngine
             return true;
         }
 
-        public void SetPixels32(Color32[] colors) { m_pixels = colors; m_png = null; }
         public Color32[] GetPixels32() => m_pixels ?? new Color32[width * height];
         public void Apply() { }
 
@@ -110,11 +109,8 @@ namespace UnityEngine
         public Material(Shader shader) { this.shader = shader; name = shader != null ? shader.name : ""; }
         public Material(Material source) { shader = source.shader; mainTexture = source.mainTexture; color = source.color; name = source.name; foreach (var kv in source.m_props) m_props[kv.Key] = kv.Value; }
         public void SetColor(string prop, Color value) => m_props[prop] = value;
-        public Color GetColor(string prop) => m_props.TryGetValue(prop, out object v) ? (Color)v : default(Color);
         public void SetFloat(string prop, float value) => m_props[prop] = value;
         public float GetFloat(string prop) => m_props.TryGetValue(prop, out object v) ? (float)v : 0f;
-        public void SetTexture(string prop, Texture value) => m_props[prop] = value;
-        public Texture GetTexture(string prop) => m_props.TryGetValue(prop, out object v) ? (Texture)v : null;
     }
 
     public class Font : Object
@@ -130,15 +126,8 @@ namespace UnityEngine
         readonly Vector4[][] m_uvs = { new Vector4[0], new Vector4[0], new Vector4[0], new Vector4[0] };
         public Bounds bounds;
 
-        public int vertexCount => m_vertices.Length;
-
         public Vector3[] vertices { get => (Vector3[])m_vertices.Clone(); set { m_vertices = (Vector3[])(value ?? new Vector3[0]).Clone(); RecalculateBounds(); } }
         public Color[] colors { get => (Color[])m_colors.Clone(); set => m_colors = (Color[])(value ?? new Color[0]).Clone(); }
-        public Color32[] colors32
-        {
-            get => Array.ConvertAll(m_colors, c => (Color32)c);
-            set => m_colors = Array.ConvertAll(value ?? new Color32[0], c => (Color)c);
-        }
         public int[] triangles
         {
             get => (int[])m_triangles.Clone();
@@ -162,11 +151,9 @@ namespace UnityEngine
         public void GetUVs(int channel, List<Vector4> uvs) { uvs.Clear(); uvs.AddRange(m_uvs[channel]); }
         public void SetUVs(int channel, List<Vector2> uvs) => SetUV(channel, uvs.ToArray());
         public void SetUVs(int channel, List<Vector4> uvs) => m_uvs[channel] = uvs.ToArray();
-        public void SetVertices(List<Vector3> v) => vertices = v.ToArray();
         public void SetColors(List<Color> c) => colors = c.ToArray();
         public void SetTriangles(int[] t, int submesh) => triangles = t;
         public void SetTriangles(List<int> t, int submesh) => triangles = t.ToArray();
-        public void MarkDynamic() { }
 
         public void Clear()
         {
@@ -187,7 +174,6 @@ namespace UnityEngine
     public class MeshFilter : Component
     {
         public Mesh mesh;
-        public Mesh sharedMesh { get => mesh; set => mesh = value; }
     }
 
     public class Renderer : Component
@@ -195,11 +181,6 @@ namespace UnityEngine
         public bool enabled = true;
         public Material sharedMaterial;
         public Material material { get => sharedMaterial; set => sharedMaterial = value; }
-        public Material[] sharedMaterials { get => new[] { sharedMaterial }; set => sharedMaterial = value != null && value.Length > 0 ? value[0] : null; }
-        public Material[] materials { get => sharedMaterials; set => sharedMaterials = value; }
-        public int sortingOrder;
-        public string sortingLayerName = "Default";
-        public bool isVisible => enabled && gameObject.activeInHierarchy;
 
         // World-space box around the mesh of the MeshFilter beside it.
         public Bounds bounds
@@ -239,10 +220,7 @@ namespace UnityEngine
         public bool orthographic;
         public float orthographicSize = 5f;
         public float fieldOfView = 60f;
-        public float nearClipPlane = 0.3f;
-        public float farClipPlane = 1000f;
         public float depth;
-        public Color backgroundColor = Color.black;
         public Rendering.OpaqueSortMode opaqueSortMode;
         public TransparencySortMode transparencySortMode;
         float m_aspect = -1f;
@@ -250,7 +228,6 @@ namespace UnityEngine
         public int pixelWidth => Screen.width;
         public int pixelHeight => Screen.height;
         public float aspect { get => m_aspect > 0f ? m_aspect : (float)pixelWidth / pixelHeight; set => m_aspect = value; }
-        public void ResetAspect() => m_aspect = -1f;
 
         // half extents of the view at distance d
         Vector2 HalfView(float d)

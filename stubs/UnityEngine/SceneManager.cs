@@ -15,15 +15,7 @@ namespace UnityEngine.SceneManagement
         public int handle { get { return m_Handle; } }
         public string name { get { Scenes.Entry e = Scenes.EntryOf(m_Handle); return e == null ? (m_Handle == Scenes.DontDestroyHandle ? "DontDestroyOnLoad" : null) : e.name; } }
         public string path { get { Scenes.Entry e = Scenes.EntryOf(m_Handle); return e == null ? "" : e.path; } }
-        public int buildIndex { get { Scenes.Entry e = Scenes.EntryOf(m_Handle); return e == null ? -1 : e.index; } }
-        public bool isLoaded { get { return Scenes.IsLoaded(m_Handle); } }
         public bool IsValid() { return m_Handle != 0; }
-        public int rootCount { get { return GetRootGameObjects().Length; } }
-        public GameObject[] GetRootGameObjects()
-        {
-            int h = m_Handle;
-            return Engine.s_roots.FindAll(go => go.m_scene == h && !go.m_destroyed).ToArray();
-        }
         public override bool Equals(object other) { return other is Scene && ((Scene)other).m_Handle == m_Handle; }
         public override int GetHashCode() { return m_Handle; }
         public static bool operator ==(Scene a, Scene b) { return a.m_Handle == b.m_Handle; }
@@ -35,8 +27,6 @@ namespace UnityEngine.SceneManagement
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
         public static event UnityAction<Scene> sceneUnloaded;
 
-        public static int sceneCount { get { return Scenes.s_loaded.Count; } }
-        public static int sceneCountInBuildSettings { get { return Scenes.s_entries.Count; } }
         public static Scene GetActiveScene() { return new Scene { m_Handle = Scenes.s_active }; }
 
         public static void LoadScene(int sceneBuildIndex) { LoadScene(sceneBuildIndex, LoadSceneMode.Single); }

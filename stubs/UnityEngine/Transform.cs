@@ -67,7 +67,6 @@ namespace UnityEngine
             }
             return t;
         }
-        public Transform FindChild(string n) { return Find(n); }
         public bool IsChildOf(Transform parent)
         {
             for (Transform t = this; (object)t != null; t = t.m_parent) if ((object)t == (object)parent) return true;
@@ -81,7 +80,6 @@ namespace UnityEngine
             foreach (GameObject go in Engine.s_roots) l.Add(go.m_transform);
             return l;
         }
-        public int GetSiblingIndex() { return Siblings().IndexOf(this); }
         public void SetSiblingIndex(int index)
         {
             if ((object)m_parent != null)
@@ -100,7 +98,6 @@ namespace UnityEngine
 
         // ---- space ----
         public virtual Vector3 localPosition { get { return m_localPosition; } set { m_localPosition = value; } }
-        public Quaternion localRotation { get { return m_localRotation; } set { m_localRotation = value; } }
         public Vector3 localScale { get { return m_localScale; } set { m_localScale = value; } }
 
         public Vector3 position
@@ -139,9 +136,6 @@ namespace UnityEngine
             Vector3 r = Rotate(Inv(m_localRotation), new Vector3(q.x - lp.x, q.y - lp.y, q.z - lp.z));
             return new Vector3(Div(r.x, m_localScale.x), Div(r.y, m_localScale.y), Div(r.z, m_localScale.z));
         }
-        public Vector3 TransformDirection(Vector3 d) { return Rotate(rotation, d); }
-        public Vector3 InverseTransformDirection(Vector3 d) { return Rotate(Inv(rotation), d); }
-        public void Translate(Vector3 d) { position = new Vector3(position.x + d.x, position.y + d.y, position.z + d.z); }
 
         static float Div(float a, float b) { return b == 0f ? 0f : a / b; }
         static Quaternion Inv(Quaternion q) { return new Quaternion(-q.x, -q.y, -q.z, q.w); }
@@ -179,9 +173,6 @@ namespace UnityEngine
 
     public sealed class RectTransform : Transform
     {
-        public enum Axis { Horizontal, Vertical }
-        public enum Edge { Left, Right, Top, Bottom }
-
         Vector2 m_anchorMin = new Vector2(0.5f, 0.5f), m_anchorMax = new Vector2(0.5f, 0.5f);
         Vector2 m_anchoredPosition, m_sizeDelta = new Vector2(100f, 100f), m_pivot = new Vector2(0.5f, 0.5f);
 
@@ -248,27 +239,6 @@ namespace UnityEngine
                 m_localPosition = new Vector3(0f, 0f, value.z);
             }
         }
-
-        public void SetSizeWithCurrentAnchors(Axis axis, float size)
-        {
-            Rect pr = ParentRect();
-            if (axis == Axis.Horizontal) m_sizeDelta = new Vector2(size - pr.width * (m_anchorMax.x - m_anchorMin.x), m_sizeDelta.y);
-            else m_sizeDelta = new Vector2(m_sizeDelta.x, size - pr.height * (m_anchorMax.y - m_anchorMin.y));
-        }
-
-        public void GetLocalCorners(Vector3[] corners)
-        {
-            Rect r = rect;
-            corners[0] = new Vector3(r.x, r.y, 0f);
-            corners[1] = new Vector3(r.x, r.y + r.height, 0f);
-            corners[2] = new Vector3(r.x + r.width, r.y + r.height, 0f);
-            corners[3] = new Vector3(r.x + r.width, r.y, 0f);
-        }
-        public void GetWorldCorners(Vector3[] corners)
-        {
-            GetLocalCorners(corners);
-            for (int i = 0; i < 4; i++) corners[i] = TransformPoint(corners[i]);
-        }
     }
 
     public static class RectTransformUtility
@@ -279,13 +249,6 @@ namespace UnityEngine
             Vector3 p = rect.InverseTransformPoint(new Vector3(screenPoint.x, screenPoint.y, 0f));
             localPoint = new Vector2(p.x, p.y);
             return true;
-        }
-        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam = null)
-        {
-            Vector2 lp;
-            ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out lp);
-            Rect r = rect.rect;
-            return lp.x >= r.x && lp.y >= r.y && lp.x <= r.x + r.width && lp.y <= r.y + r.height;
         }
     }
 }

@@ -13,7 +13,6 @@ namespace UnityEngine.UI
         public Vector3 normal;
         public Color32 color;
         public Vector2 uv0;
-        public static UIVertex simpleVert => new UIVertex { normal = Vector3.back, color = (Color32)Color.white };
     }
 
     // The vertex stream a Graphic fills in OnPopulateMesh.
@@ -23,20 +22,11 @@ namespace UnityEngine.UI
         readonly List<int> m_indices = new List<int>();
 
         public int currentVertCount => m_verts.Count;
-        public int currentIndexCount => m_indices.Count;
         public void Clear() { m_verts.Clear(); m_indices.Clear(); }
         public void PopulateUIVertex(ref UIVertex vertex, int i) => vertex = m_verts[i];
-        public void SetUIVertex(UIVertex vertex, int i) => m_verts[i] = vertex;
         public void AddVert(UIVertex v) => m_verts.Add(v);
         public void AddVert(Vector3 position, Color32 color, Vector2 uv0) => m_verts.Add(new UIVertex { position = position, color = color, uv0 = uv0, normal = Vector3.back });
         public void AddTriangle(int a, int b, int c) { m_indices.Add(a); m_indices.Add(b); m_indices.Add(c); }
-        public void AddUIVertexQuad(UIVertex[] quad)
-        {
-            int start = m_verts.Count;
-            foreach (UIVertex v in quad) m_verts.Add(v);
-            AddTriangle(start, start + 1, start + 2);
-            AddTriangle(start + 2, start + 3, start);
-        }
     }
 
     // Rebuilds its vertices at the end of the frame's LateUpdate when marked dirty, as the canvas does.
@@ -44,7 +34,6 @@ namespace UnityEngine.UI
     {
         [SerializeField] protected Color m_Color = Color.white;
         [SerializeField] protected Material m_Material;
-        public bool raycastTarget = true;
         protected bool m_VertsDirty = true;
         public readonly VertexHelper vertexHelper = new VertexHelper();
 
@@ -85,19 +74,16 @@ namespace UnityEngine.UI
 
     public abstract class MaskableGraphic : Graphic
     {
-        public bool maskable = true;
     }
 
     public class Image : MaskableGraphic
     {
         [SerializeField] Sprite m_Sprite;
         public Sprite sprite { get => m_Sprite; set { if (m_Sprite == value) return; m_Sprite = value; SetAllDirty(); } }
-        public bool preserveAspect;
         public float fillAmount = 1f;
     }
 
     public enum HorizontalWrapMode { Wrap = 0, Overflow = 1 }
-    public enum VerticalWrapMode { Truncate = 0, Overflow = 1 }
 
     // Lays the text out in fixed-width cells: one quad of 4 vertices per character, markup tags
     // and line breaks included (as empty quads), lines going down from the top of the rect.
@@ -109,7 +95,6 @@ namespace UnityEngine.UI
         public float lineSpacing = 1f;
         public bool supportRichText = true;
         public HorizontalWrapMode horizontalOverflow = HorizontalWrapMode.Wrap;
-        public VerticalWrapMode verticalOverflow = VerticalWrapMode.Truncate;
         static readonly Regex s_tag = new Regex(@"\G</?(b|i|color|size|material|quad)(=[^>]*)?>");
 
         public virtual string text
@@ -117,9 +102,6 @@ namespace UnityEngine.UI
             get => m_Text;
             set { value = value ?? ""; if (m_Text == value) return; m_Text = value; SetVerticesDirty(); SetLayoutDirty(); }
         }
-
-        public float preferredWidth => Layout(null).x;
-        public float preferredHeight => Layout(null).y;
 
         protected override void OnPopulateMesh(VertexHelper toFill)
         {
@@ -170,8 +152,6 @@ namespace UnityEngine.UI
     public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler
     {
         [SerializeField] bool m_Interactable = true;
-        public Graphic targetGraphic;
-        public bool interactable { get => m_Interactable; set => m_Interactable = value; }
         public virtual bool IsInteractable() => m_Interactable && IsActive();
         public virtual void OnPointerDown(PointerEventData eventData) { }
         public virtual void OnPointerUp(PointerEventData eventData) { }
@@ -198,7 +178,6 @@ namespace UnityEngine.UI
         public ToggleEvent onValueChanged = new ToggleEvent();
 
         public bool isOn { get => m_IsOn; set => Set(value, true); }
-        public void SetIsOnWithoutNotify(bool value) => Set(value, false);
 
         void Set(bool value, bool notify)
         {
@@ -224,7 +203,6 @@ namespace UnityEngine.UI
 
         public float value { get => m_Value; set => Set(value, true); }
         public float size { get => m_Size; set => m_Size = Mathf.Clamp01(value); }
-        public void SetValueWithoutNotify(float v) => Set(v, false);
 
         void Set(float v, bool notify)
         {
@@ -239,27 +217,10 @@ namespace UnityEngine.UI
     {
         [Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
         public RectTransform content;
-        public RectTransform viewport;
         public bool horizontal = true, vertical = true;
         public Scrollbar horizontalScrollbar, verticalScrollbar;
         public ScrollRectEvent onValueChanged = new ScrollRectEvent();
         Vector2 m_Normalized = new Vector2(0f, 1f);
-
-        public Vector2 normalizedPosition
-        {
-            get => m_Normalized;
-            set
-            {
-                value = new Vector2(Mathf.Clamp01(value.x), Mathf.Clamp01(value.y));
-                if (m_Normalized == value) return;
-                m_Normalized = value;
-                if (horizontalScrollbar != null) horizontalScrollbar.SetValueWithoutNotify(value.x);
-                if (verticalScrollbar != null) verticalScrollbar.SetValueWithoutNotify(value.y);
-                onValueChanged.Invoke(value);
-            }
-        }
-        public float horizontalNormalizedPosition { get => m_Normalized.x; set => normalizedPosition = new Vector2(value, m_Normalized.y); }
-        public float verticalNormalizedPosition { get => m_Normalized.y; set => normalizedPosition = new Vector2(m_Normalized.x, value); }
     }
 
     // No layout pass runs here: the requests are recorded.
@@ -267,6 +228,5 @@ namespace UnityEngine.UI
     {
         public static readonly List<RectTransform> marked = new List<RectTransform>();
         public static void MarkLayoutForRebuild(RectTransform rect) { if (rect != null && !marked.Contains(rect)) marked.Add(rect); }
-        public static void ForceRebuildLayoutImmediate(RectTransform rect) => marked.Remove(rect);
     }
 }

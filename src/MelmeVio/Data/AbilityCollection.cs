@@ -1,13 +1,12 @@
 using System;
 using System.Collections.Generic;
-using UnityEngine;
 
 namespace MelmeVio.Data
 {
     /// <summary>
     /// The server's abilities (the characters a deck is played with).
     /// </summary>
-    public class AbilityCollection : ServerDataCache
+    public class AbilityCollection : ServerDataCollection<AbilityCollection.AbilityEnv>
     {
         [Serializable]
         public class AbilityEnv
@@ -15,28 +14,9 @@ namespace MelmeVio.Data
             public List<CardAsset.HelperAbilityWithId> collection = new List<CardAsset.HelperAbilityWithId>();
         }
 
-        AbilityEnv env = new AbilityEnv();
-
         public AbilityCollection()
         {
             fileName = "AbilityCollection";
-        }
-
-        protected override string GetCacheData()
-        {
-            return JsonUtility.ToJson(env, true);
-        }
-
-        protected override void ConstructFromString(string str)
-        {
-            env.collection.Clear();
-            JsonUtility.FromJsonOverwrite(str, env);
-        }
-
-        public override void OnReceivedDataFromServer(string str)
-        {
-            ConstructFromString("{\"collection\": " + str + "}");
-            base.OnReceivedDataFromServer(str);
         }
 
         /// <summary>

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using UnityEngine;
 
 namespace MelmeVio.Data
 {
@@ -18,7 +17,7 @@ namespace MelmeVio.Data
         public int morale;
     }
 
-    public class AbilityUpgradeCollection : ServerDataCache
+    public class AbilityUpgradeCollection : ServerDataCollection<AbilityUpgradeCollection.AbilityUpgradeEnv>
     {
         [Serializable]
         public class AbilityUpgradeEnv
@@ -26,28 +25,9 @@ namespace MelmeVio.Data
             public List<AbilityUpgrade> collection = new List<AbilityUpgrade>();
         }
 
-        AbilityUpgradeEnv env = new AbilityUpgradeEnv();
-
         public AbilityUpgradeCollection()
         {
             fileName = "AbilityUpgradeCollection";
-        }
-
-        protected override string GetCacheData()
-        {
-            return JsonUtility.ToJson(env, true);
-        }
-
-        protected override void ConstructFromString(string str)
-        {
-            env.collection.Clear();
-            JsonUtility.FromJsonOverwrite(str, env);
-        }
-
-        public override void OnReceivedDataFromServer(string str)
-        {
-            ConstructFromString("{\"collection\": " + str + "}");
-            base.OnReceivedDataFromServer(str);
         }
 
         /// <summary>

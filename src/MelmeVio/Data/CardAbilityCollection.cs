@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using UnityEngine;
 
 namespace MelmeVio.Data
 {
@@ -8,7 +7,7 @@ namespace MelmeVio.Data
     /// The server's card abilities: server id and name. The name links each to the client's
     /// CardAbilityEntity.
     /// </summary>
-    public class CardAbilityCollection : ServerDataCache
+    public class CardAbilityCollection : ServerDataCollection<CardAbilityCollection.CardAbilityEnv>
     {
         [Serializable]
         public class CardAbility
@@ -23,28 +22,9 @@ namespace MelmeVio.Data
             public List<CardAbility> collection = new List<CardAbility>();
         }
 
-        CardAbilityEnv env = new CardAbilityEnv();
-
         public CardAbilityCollection()
         {
             fileName = "CardAbilityCollection";
-        }
-
-        protected override string GetCacheData()
-        {
-            return JsonUtility.ToJson(env, true);
-        }
-
-        protected override void ConstructFromString(string str)
-        {
-            env.collection.Clear();
-            JsonUtility.FromJsonOverwrite(str, env);
-        }
-
-        public override void OnReceivedDataFromServer(string str)
-        {
-            ConstructFromString("{\"collection\": " + str + "}");
-            base.OnReceivedDataFromServer(str);
         }
 
         /// <summary>

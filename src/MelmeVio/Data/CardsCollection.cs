@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using UnityEngine;
 
 namespace MelmeVio.Data
 {
@@ -8,7 +7,7 @@ namespace MelmeVio.Data
     /// The server's cards, one record per card and level. The levels of one card share
     /// baseCardId, the id of its first level (0 on the first level itself).
     /// </summary>
-    public class CardsCollection : ServerDataCache
+    public class CardsCollection : ServerDataCollection<CardsCollection.CardsEnv>
     {
         [Serializable]
         public class CardsEnv
@@ -16,28 +15,9 @@ namespace MelmeVio.Data
             public List<CardAsset.HelperCardWithId> collection = new List<CardAsset.HelperCardWithId>();
         }
 
-        CardsEnv env = new CardsEnv();
-
         public CardsCollection()
         {
             fileName = "CardsCollection";
-        }
-
-        protected override string GetCacheData()
-        {
-            return JsonUtility.ToJson(env, true);
-        }
-
-        protected override void ConstructFromString(string str)
-        {
-            env.collection.Clear();
-            JsonUtility.FromJsonOverwrite(str, env);
-        }
-
-        public override void OnReceivedDataFromServer(string str)
-        {
-            ConstructFromString("{\"collection\": " + str + "}");
-            base.OnReceivedDataFromServer(str);
         }
 
         CardAsset.HelperCardWithId Find(int id)

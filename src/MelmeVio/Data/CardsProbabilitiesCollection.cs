@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using UnityEngine;
 
 namespace MelmeVio.Data
 {
@@ -13,7 +12,7 @@ namespace MelmeVio.Data
         public int battleId;
     }
 
-    public class CardsProbabilitiesCollection : ServerDataCache
+    public class CardsProbabilitiesCollection : ServerDataCollection<CardsProbabilitiesCollection.CardsProbabilityEnv>
     {
         [Serializable]
         public class CardsProbabilityEnv
@@ -21,28 +20,9 @@ namespace MelmeVio.Data
             public List<CardsProbability> collection = new List<CardsProbability>();
         }
 
-        CardsProbabilityEnv env = new CardsProbabilityEnv();
-
         public CardsProbabilitiesCollection()
         {
             fileName = "CardsProbabilitiesCollection";
-        }
-
-        protected override string GetCacheData()
-        {
-            return JsonUtility.ToJson(env, true);
-        }
-
-        protected override void ConstructFromString(string str)
-        {
-            env.collection.Clear();
-            JsonUtility.FromJsonOverwrite(str, env);
-        }
-
-        public override void OnReceivedDataFromServer(string str)
-        {
-            ConstructFromString("{\"collection\": " + str + "}");
-            base.OnReceivedDataFromServer(str);
         }
 
         public bool PrioritizeCards(int battleId)

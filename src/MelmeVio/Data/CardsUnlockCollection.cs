@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using UnityEngine;
 
 namespace MelmeVio.Data
 {
@@ -15,7 +14,7 @@ namespace MelmeVio.Data
         public int battleId;
     }
 
-    public class CardsUnlockCollection : ServerDataCache
+    public class CardsUnlockCollection : ServerDataCollection<CardsUnlockCollection.CardUnlockEnv>
     {
         [Serializable]
         public class CardUnlockEnv
@@ -23,28 +22,9 @@ namespace MelmeVio.Data
             public List<CardUnlock> collection = new List<CardUnlock>();
         }
 
-        CardUnlockEnv env = new CardUnlockEnv();
-
         public CardsUnlockCollection()
         {
             fileName = "CardsUnlockCollection";
-        }
-
-        protected override string GetCacheData()
-        {
-            return JsonUtility.ToJson(env, true);
-        }
-
-        protected override void ConstructFromString(string str)
-        {
-            env.collection.Clear();
-            JsonUtility.FromJsonOverwrite(str, env);
-        }
-
-        public override void OnReceivedDataFromServer(string str)
-        {
-            ConstructFromString("{\"collection\": " + str + "}");
-            base.OnReceivedDataFromServer(str);
         }
 
         public bool HasUnlockForLevel(int level)

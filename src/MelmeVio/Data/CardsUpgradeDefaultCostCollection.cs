@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using UnityEngine;
 
 namespace MelmeVio.Data
 {
@@ -19,7 +18,7 @@ namespace MelmeVio.Data
         public int referenceAmount;
     }
 
-    public class CardsUpgradeDefaultCostCollection : ServerDataCache
+    public class CardsUpgradeDefaultCostCollection : ServerDataCollection<CardsUpgradeDefaultCostCollection.CardUpgradeDefaultCostEnv>
     {
         [Serializable]
         public class CardUpgradeDefaultCostEnv
@@ -27,28 +26,9 @@ namespace MelmeVio.Data
             public List<CardUpgradeDefaultCost> collection = new List<CardUpgradeDefaultCost>();
         }
 
-        CardUpgradeDefaultCostEnv env = new CardUpgradeDefaultCostEnv();
-
         public CardsUpgradeDefaultCostCollection()
         {
             fileName = "CardsUpgradeDefaultCostCollection";
-        }
-
-        protected override string GetCacheData()
-        {
-            return JsonUtility.ToJson(env, true);
-        }
-
-        protected override void ConstructFromString(string str)
-        {
-            env.collection.Clear();
-            JsonUtility.FromJsonOverwrite(str, env);
-        }
-
-        public override void OnReceivedDataFromServer(string str)
-        {
-            ConstructFromString("{\"collection\": " + str + "}");
-            base.OnReceivedDataFromServer(str);
         }
 
         /// <summary>

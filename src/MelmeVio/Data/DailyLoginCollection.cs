@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using UnityEngine;
 
 namespace MelmeVio.Data
 {
@@ -22,30 +21,11 @@ namespace MelmeVio.Data
         public List<DailyItem> items = new List<DailyItem>();
     }
 
-    public class DailyLoginCollection : ServerDataCache
+    public class DailyLoginCollection : ServerDataCollection<DailyLoginCollectionEnvelope>
     {
-        DailyLoginCollectionEnvelope env = new DailyLoginCollectionEnvelope();
-
         public DailyLoginCollection()
         {
             fileName = "DailyLoginCollection";
-        }
-
-        protected override string GetCacheData()
-        {
-            return JsonUtility.ToJson(env, true);
-        }
-
-        protected override void ConstructFromString(string str)
-        {
-            env.collection.Clear();
-            JsonUtility.FromJsonOverwrite(str, env);
-        }
-
-        public override void OnReceivedDataFromServer(string str)
-        {
-            ConstructFromString("{\"collection\": " + str + "}");
-            base.OnReceivedDataFromServer(str);
         }
 
         /// <summary>

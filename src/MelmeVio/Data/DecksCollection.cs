@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using UnityEngine;
 
 namespace MelmeVio.Data
 {
@@ -23,30 +22,11 @@ namespace MelmeVio.Data
         public List<ServerDeckCard> cards = new List<ServerDeckCard>();
     }
 
-    public class DecksCollection : ServerDataCache
+    public class DecksCollection : ServerDataCollection<DecksCollectionEnvelope>
     {
-        DecksCollectionEnvelope env = new DecksCollectionEnvelope();
-
         public DecksCollection()
         {
             fileName = "DecksCollection";
-        }
-
-        protected override string GetCacheData()
-        {
-            return JsonUtility.ToJson(env, true);
-        }
-
-        protected override void ConstructFromString(string str)
-        {
-            env.collection.Clear();
-            JsonUtility.FromJsonOverwrite(str, env);
-        }
-
-        public override void OnReceivedDataFromServer(string str)
-        {
-            ConstructFromString("{\"collection\": " + str + "}");
-            base.OnReceivedDataFromServer(str);
         }
 
         /// <summary>

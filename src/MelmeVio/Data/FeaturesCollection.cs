@@ -1,5 +1,4 @@
 using System;
-using UnityEngine;
 
 namespace MelmeVio.Data
 {
@@ -20,30 +19,11 @@ namespace MelmeVio.Data
         public int level;
     }
 
-    public class FeaturesCollection : ServerDataCache
+    public class FeaturesCollection : ServerDataCollection<FeaturesCollectionEnvelope>
     {
-        FeaturesCollectionEnvelope env = new FeaturesCollectionEnvelope();
-
         public FeaturesCollection()
         {
             fileName = "FeaturesCollection";
-        }
-
-        protected override string GetCacheData()
-        {
-            return JsonUtility.ToJson(env, true);
-        }
-
-        protected override void ConstructFromString(string str)
-        {
-            env.collection.Clear();
-            JsonUtility.FromJsonOverwrite(str, env);
-        }
-
-        public override void OnReceivedDataFromServer(string str)
-        {
-            ConstructFromString("{\"collection\": " + str + "}");
-            base.OnReceivedDataFromServer(str);
         }
 
         /// <summary>

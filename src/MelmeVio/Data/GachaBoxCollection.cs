@@ -1,5 +1,4 @@
 using System;
-using UnityEngine;
 
 namespace MelmeVio.Data
 {
@@ -15,30 +14,11 @@ namespace MelmeVio.Data
         public string clientId;
     }
 
-    public class GachaBoxCollection : ServerDataCache
+    public class GachaBoxCollection : ServerDataCollection<GachaBoxCollectionEnvelope>
     {
-        GachaBoxCollectionEnvelope env = new GachaBoxCollectionEnvelope();
-
         public GachaBoxCollection()
         {
             fileName = "GachaBoxCollection";
-        }
-
-        protected override string GetCacheData()
-        {
-            return JsonUtility.ToJson(env, true);
-        }
-
-        protected override void ConstructFromString(string str)
-        {
-            env.collection.Clear();
-            JsonUtility.FromJsonOverwrite(str, env);
-        }
-
-        public override void OnReceivedDataFromServer(string str)
-        {
-            ConstructFromString("{\"collection\": " + str + "}");
-            base.OnReceivedDataFromServer(str);
         }
 
         /// <summary>

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using UnityEngine;
 
 namespace MelmeVio.Data
 {
@@ -27,30 +26,11 @@ namespace MelmeVio.Data
         public int rarity;
     }
 
-    public class GachaBoxDefinitionsCollection : ServerDataCache
+    public class GachaBoxDefinitionsCollection : ServerDataCollection<GachaBoxDefinitionCollectionEnvelope>
     {
-        GachaBoxDefinitionCollectionEnvelope env = new GachaBoxDefinitionCollectionEnvelope();
-
         public GachaBoxDefinitionsCollection()
         {
             fileName = "GachaBoxDefinitionsCollection";
-        }
-
-        protected override string GetCacheData()
-        {
-            return JsonUtility.ToJson(env, true);
-        }
-
-        protected override void ConstructFromString(string str)
-        {
-            env.collection.Clear();
-            JsonUtility.FromJsonOverwrite(str, env);
-        }
-
-        public override void OnReceivedDataFromServer(string str)
-        {
-            ConstructFromString("{\"collection\": " + str + "}");
-            base.OnReceivedDataFromServer(str);
         }
 
         /// <summary>

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using UnityEngine;
 
 namespace MelmeVio.Data
 {
@@ -14,9 +13,8 @@ namespace MelmeVio.Data
         public string value;
     }
 
-    public class GameSettingsCollection : ServerDataCache
+    public class GameSettingsCollection : ServerDataCollection<GameSettingEnv>
     {
-        GameSettingEnv env = new GameSettingEnv();
         Dictionary<string, GameSetting> collection_dict = new Dictionary<string, GameSetting>();
 
         public GameSettingsCollection()
@@ -24,28 +22,15 @@ namespace MelmeVio.Data
             fileName = "GameSettingsCollection";
         }
 
-        protected override string GetCacheData()
-        {
-            return JsonUtility.ToJson(env, true);
-        }
-
         protected override void ConstructFromString(string str)
         {
-            env.collection.Clear();
-            JsonUtility.FromJsonOverwrite(str, env);
+            base.ConstructFromString(str);
             // A key sent twice keeps its last value.
             collection_dict.Clear();
             foreach (GameSetting setting in env.collection)
             {
                 collection_dict[setting.key] = setting;
             }
-        }
-
-        public override void OnReceivedDataFromServer(string str)
-        {
-            // The server sends a bare array, which JsonUtility reads only under a field.
-            ConstructFromString("{\"collection\": " + str + "}");
-            base.OnReceivedDataFromServer(str);
         }
 
         /// <summary>

@@ -1,5 +1,4 @@
 using System;
-using UnityEngine;
 
 namespace MelmeVio.Data
 {
@@ -17,10 +16,8 @@ namespace MelmeVio.Data
     /// <summary>
     /// Serves several tables; the file name given tells them apart.
     /// </summary>
-    public class ProductsCollection : ServerDataCache
+    public class ProductsCollection : ServerDataCollection<ServerProductEnvelope>
     {
-        ServerProductEnvelope env = new ServerProductEnvelope();
-
         public ProductsCollection(string _fileName)
         {
             fileName = _fileName;
@@ -29,23 +26,6 @@ namespace MelmeVio.Data
         public ServerProductEnvelope Data
         {
             get { return env; }
-        }
-
-        protected override string GetCacheData()
-        {
-            return JsonUtility.ToJson(env, true);
-        }
-
-        protected override void ConstructFromString(string str)
-        {
-            env.collection.Clear();
-            JsonUtility.FromJsonOverwrite(str, env);
-        }
-
-        public override void OnReceivedDataFromServer(string str)
-        {
-            ConstructFromString("{\"collection\": " + str + "}");
-            base.OnReceivedDataFromServer(str);
         }
 
         /// <summary>

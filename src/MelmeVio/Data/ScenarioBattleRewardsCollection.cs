@@ -1,5 +1,4 @@
 using System;
-using UnityEngine;
 
 namespace MelmeVio.Data
 {
@@ -13,30 +12,11 @@ namespace MelmeVio.Data
         public int id;
     }
 
-    public class ScenarioBattleRewardsCollection : ServerDataCache
+    public class ScenarioBattleRewardsCollection : ServerDataCollection<ScenarioBattleRewardsCollectionEnvelope>
     {
-        ScenarioBattleRewardsCollectionEnvelope env = new ScenarioBattleRewardsCollectionEnvelope();
-
         public ScenarioBattleRewardsCollection()
         {
             fileName = "ScenarioBattleRewardsCollection";
-        }
-
-        protected override string GetCacheData()
-        {
-            return JsonUtility.ToJson(env, true);
-        }
-
-        protected override void ConstructFromString(string str)
-        {
-            env.collection.Clear();
-            JsonUtility.FromJsonOverwrite(str, env);
-        }
-
-        public override void OnReceivedDataFromServer(string str)
-        {
-            ConstructFromString("{\"collection\": " + str + "}");
-            base.OnReceivedDataFromServer(str);
         }
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using UnityEngine;
 
 namespace MelmeVio.Data
 {
@@ -13,30 +12,11 @@ namespace MelmeVio.Data
         public int id;
     }
 
-    public class ScenarioBattlesCollection : ServerDataCache
+    public class ScenarioBattlesCollection : ServerDataCollection<ScenarioBattlesCollectionEnvelope>
     {
-        ScenarioBattlesCollectionEnvelope env = new ScenarioBattlesCollectionEnvelope();
-
         public ScenarioBattlesCollection()
         {
             fileName = "ScenarioBattlesCollection";
-        }
-
-        protected override string GetCacheData()
-        {
-            return JsonUtility.ToJson(env, true);
-        }
-
-        protected override void ConstructFromString(string str)
-        {
-            env.collection.Clear();
-            JsonUtility.FromJsonOverwrite(str, env);
-        }
-
-        public override void OnReceivedDataFromServer(string str)
-        {
-            ConstructFromString("{\"collection\": " + str + "}");
-            base.OnReceivedDataFromServer(str);
         }
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using UnityEngine;
 
 namespace MelmeVio.Data
 {
@@ -13,30 +12,11 @@ namespace MelmeVio.Data
         public int id;
     }
 
-    public class ScenariosCollection : ServerDataCache
+    public class ScenariosCollection : ServerDataCollection<ScenariosCollectionEnvelope>
     {
-        ScenariosCollectionEnvelope env = new ScenariosCollectionEnvelope();
-
         public ScenariosCollection()
         {
             fileName = "ScenariosCollection";
-        }
-
-        protected override string GetCacheData()
-        {
-            return JsonUtility.ToJson(env, true);
-        }
-
-        protected override void ConstructFromString(string str)
-        {
-            env.collection.Clear();
-            JsonUtility.FromJsonOverwrite(str, env);
-        }
-
-        public override void OnReceivedDataFromServer(string str)
-        {
-            ConstructFromString("{\"collection\": " + str + "}");
-            base.OnReceivedDataFromServer(str);
         }
     }
 }

@@ -42,4 +42,29 @@ namespace MelmeVio.Data
             }
         }
     }
+
+    /// <summary>
+    /// A table the server sends as a bare array. JsonUtility reads an array only under a field, so
+    /// the table is held in env, whose "collection" field takes it.
+    /// </summary>
+    public abstract class ServerDataCollection<E> : ServerDataCache where E : new()
+    {
+        protected E env = new E();
+
+        protected override string GetCacheData()
+        {
+            return JsonUtility.ToJson(env, true);
+        }
+
+        protected override void ConstructFromString(string str)
+        {
+            env = JsonUtility.FromJson<E>(str);
+        }
+
+        public override void OnReceivedDataFromServer(string str)
+        {
+            ConstructFromString("{\"collection\": " + str + "}");
+            base.OnReceivedDataFromServer(str);
+        }
+    }
 }

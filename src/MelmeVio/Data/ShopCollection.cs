@@ -1,13 +1,12 @@
 using System;
 using System.Collections.Generic;
-using UnityEngine;
 
 namespace MelmeVio.Data
 {
     /// <summary>
     /// The shop's offers, by id.
     /// </summary>
-    public class ShopCollection : ServerDataCache
+    public class ShopCollection : ServerDataCollection<ShopCollection.ShopEnv>
     {
         [Serializable]
         public class ShopEnv
@@ -15,7 +14,6 @@ namespace MelmeVio.Data
             public List<ShopServer> collection = new List<ShopServer>();
         }
 
-        ShopEnv env = new ShopEnv();
         public Dictionary<int, ShopServer> collection_dict = new Dictionary<int, ShopServer>();
 
         public ShopCollection()
@@ -23,26 +21,14 @@ namespace MelmeVio.Data
             fileName = "ShopCollection";
         }
 
-        protected override string GetCacheData()
-        {
-            return JsonUtility.ToJson(env, true);
-        }
-
         protected override void ConstructFromString(string str)
         {
-            env.collection.Clear();
-            JsonUtility.FromJsonOverwrite(str, env);
+            base.ConstructFromString(str);
             collection_dict.Clear();
             foreach (ShopServer shopServer in env.collection)
             {
                 collection_dict[shopServer.id] = shopServer;
             }
-        }
-
-        public override void OnReceivedDataFromServer(string str)
-        {
-            ConstructFromString("{\"collection\": " + str + "}");
-            base.OnReceivedDataFromServer(str);
         }
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using UnityEngine;
 using MelmeVio.Data;
 using MelmeVio.DataRepresentation;
 
@@ -10,15 +9,13 @@ namespace MelmeVio.User
     /// The player's quests: the server's quest configurations and, from their missions, the
     /// quests the game shows and claims.
     /// </summary>
-    public class UserQuestsCollection : ServerDataCache
+    public class UserQuestsCollection : ServerDataCollection<UserQuestsCollection.QuestsConfigurationEnv>
     {
         [Serializable]
         public class QuestsConfigurationEnv
         {
             public List<QuestsConfiguration> collection = new List<QuestsConfiguration>();
         }
-
-        QuestsConfigurationEnv env = new QuestsConfigurationEnv();
 
         public List<ActiveQuest> quests = new List<ActiveQuest>();
 
@@ -32,15 +29,9 @@ namespace MelmeVio.User
             fileName = "UserQuestsCollection";
         }
 
-        protected override string GetCacheData()
-        {
-            return JsonUtility.ToJson(env, true);
-        }
-
         protected override void ConstructFromString(string str)
         {
-            env.collection.Clear();
-            JsonUtility.FromJsonOverwrite(str, env);
+            base.ConstructFromString(str);
             quests.Clear();
             foreach (QuestsConfiguration configuration in env.collection)
             {
@@ -51,8 +42,6 @@ namespace MelmeVio.User
 
         public void OnReceivedUserQuests(string str)
         {
-            // The server sends a bare array, which JsonUtility reads only under a field.
-            ConstructFromString("{\"collection\": " + str + "}");
             OnReceivedDataFromServer(str);
         }
     }

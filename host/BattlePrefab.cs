@@ -1,0 +1,305 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEditor.Events;
+
+/// <summary>
+/// The battle prefab as the editor would have saved it (LevelManager.cardGameResource): the table
+/// (CardGameLogic, CardGameWidget) and, as prefabs of their own, one game type per kind of battle
+/// with its two sides, their state machines and their halves of the table. Positions are canvas
+/// units of a 1920x1080 screen; missing art is left to the engine stand-in's blank placeholders.
+/// </summary>
+public static class BattlePrefab
+{
+    public const string CardGamePath = "Assets/Resources/Battle/CardGame.prefab";
+    const string DefeatedCharPath = "Assets/Resources/Battle/DefeatedChar.prefab";
+
+    static readonly Vector2 CardSize = new Vector2(138f, 200f);
+    static readonly Vector2 HeroSize = new Vector2(200f, 250f);
+
+    public static void Register()
+    {
+        EngineHost.RegisterPrefab(CardGamePath, BuildCardGame);
+        EngineHost.RegisterPrefab(DefeatedCharPath, () => Rect("DefeatedChar", null, 0, 0, HeroSize.x, HeroSize.y).gameObject.AddComponent<DefeatedChar>().gameObject);
+        EngineHost.RegisterPrefab("Battle/GameTypeVSBot", () => GameType<GameTypeVSBotLogic, PlayerVSBLogic, BotVSBLogic>(SideType.PLAYER_VSB, SideType.BOT_VSB));
+        EngineHost.RegisterPrefab("Battle/GameTypeTutorial", () => GameType<GameTypeTutorialLogic, PlayerTutorialLogic, BotTutorialLogic>(SideType.PLAYER_TUT, SideType.BOT_TUT));
+        EngineHost.RegisterPrefab("Battle/GameTypeSym", () => GameType<GameTypeSymLogic, PlayerSymLogic, PlayerSymLogic>(SideType.PLAYER_SYM1, SideType.PLAYER_SYM2));
+    }
+
+    /// <summary>
+    /// What the main scene holds for the battle: the level's battle prefab and rules, and the
+    /// battle's windows (pause, win, lose).
+    /// </summary>
+    public static void AddToMainScene(LevelManager levelManager, List<WindowManager.WindowDef> windows)
+    {
+        levelManager.cardGameResource = new ResourceGeneric { path = CardGamePath };
+        levelManager.cardGameAsset = EngineHost.LoadAsset<CardGameAsset>("Battle/CardGameAsset");
+
+        GameObject holder = new GameObject("BattleWindows");
+        holder.SetActive(false);
+        PauseWndContent pause = Rect("pauseMenu", holder.transform, 0, 0, 1920, 1080).gameObject.AddComponent<PauseWndContent>();
+        pause.quitButton = Button(pause.transform, "Quit", pause.OnQuitPressed).Rect2D;
+        Button(pause.transform, "Resume", pause.OnResumePressed);
+        Button(pause.transform, "Restart", pause.OnRestartPressed);
+        pause.menuMusic = Rect("Music", pause.transform, 0, 0, 100, 50).gameObject.AddComponent<MenuOptionsMenuEntry>();
+        UnityEventTools.AddPersistentListener(pause.menuMusic.onClick, pause.OnBtnMusic);
+        pause.menuSFX = Rect("Sfx", pause.transform, 0, 0, 100, 50).gameObject.AddComponent<MenuOptionsMenuEntry>();
+        UnityEventTools.AddPersistentListener(pause.menuSFX.onClick, pause.OnBtnSFX);
+        windows.Add(new WindowManager.WindowDef { id = "pauseMenu", content = pause });
+
+        WinMenuWndContent win = Rect("winMenu", holder.transform, 0, 0, 1920, 1080).gameObject.AddComponent<WinMenuWndContent>();
+        win.touchArea = Button(win.transform, "TouchArea", win.OnDismiss).gameObject;
+        windows.Add(new WindowManager.WindowDef { id = "winMenu", content = win });
+
+        MenuWindowContent lose = Rect("loseMenu", holder.transform, 0, 0, 1920, 1080).gameObject.AddComponent<MenuWindowContent>();
+        Button(lose.transform, "Ok", () => LevelManager.Instance.GoToMenuAfterRewards(true));
+        windows.Add(new WindowManager.WindowDef { id = "loseMenu", content = lose });
+    }
+
+    // ---- the table ----
+    static GameObject BuildCardGame()
+    {
+        Gfx2DRect root = Rect("CardGame", null, 0, 0, 1920, 1080);
+        CardGameWidget widget = root.gameObject.AddComponent<CardGameWidget>();
+        CardGameLogic logic = root.gameObject.AddComponent<CardGameLogic>();
+        logic.widget = widget;
+        logic.gameModePrefabs = new List<GameTypeLogic>
+        {
+            Resources.Load<GameTypeLogic>("Battle/GameTypeVSBot"),
+            Resources.Load<GameTypeLogic>("Battle/GameTypeTutorial"),
+            Resources.Load<GameTypeLogic>("Battle/GameTypeSym"),
+        };
+
+        widget.cardTemplate = Card<CardListItem>(root.transform, "CardTemplate", false);
+        widget.cardTemplate.gameObject.SetActive(false);
+        widget.locationHolder = Rect("Location", root.transform, 1600, 440, CardSize.x, CardSize.y);
+        widget.cardDetails = Details(root.transform, "CardDetails");
+        widget.cardDetailsEnemy = Details(root.transform, "CardDetailsEnemy");
+        widget.abilitySupport = Rect("AbilityPointer", root.transform, 0, 0, 1920, 1080).gameObject.AddComponent<CardAbilitySupport>();
+        widget.abilitySupport.pointerEnd = Rect("PointerEnd", widget.abilitySupport.transform, 0, 0, 40, 40);
+        widget.abilitySupport.gameObject.SetActive(false);
+        widget.charDefeatPrefab = new ResourceGeneric { path = DefeatedCharPath };
+        widget.charDefeatHolderRect = Rect("DefeatHolder", root.transform, 0, 0, 1920, 1080);
+
+        widget.endTurnButton = Button(root.transform, "EndTurn", widget.OnEndTurnPressed).Rect2D;
+        widget.endTurnButton.position = new Vector2(1720, 480);
+        widget.endTurnButton.size = new Vector2(160, 120);
+        widget.endTurnButtonHighlight = Rect("Highlight", widget.endTurnButton.transform, 1720, 480, 160, 120);
+        MainMenuButton pause = Rect("PauseButton", root.transform, 1840, 1000, 80, 80).gameObject.AddComponent<MainMenuButton>();
+        pause.windowId = "pauseMenu";
+        UnityEventTools.AddPersistentListener(pause.gameObject.AddComponent<Gfx2DWindowButton>().onClick, pause.OnPressed);
+        widget.pauseButton = pause.GetComponent<Gfx2DRect>();
+        widget.speedUpButton = Rect("SpeedUp", root.transform, 1840, 900, 80, 80);
+        return root.gameObject;
+    }
+
+    static CardDetailsWidget Details(Transform parent, string name)
+    {
+        CardDetailsWidget details = Rect(name, parent, 0, 0, 1920, 1080).gameObject.AddComponent<CardDetailsWidget>();
+        Gfx2DRect card = Rect("Card", details.transform, 0, 0, CardSize.x * 2, CardSize.y * 2);
+        details.card = card.gameObject.AddComponent<CardFullItem>();
+        card.gameObject.AddComponent<Gfx2DInputReceiverGeneric>();
+        details.card.cardViewSelector = card.gameObject.AddComponent<CardViewSelector>();
+        details.card.cardViewSelector.localView = Rect("View", card.transform, 0, 0, CardSize.x * 2, CardSize.y * 2).gameObject.AddComponent<CardView>();
+        card.gameObject.SetActive(false);
+        return details;
+    }
+
+    // ---- a game type with its two sides ----
+    static GameObject GameType<TGame, TPlayer, TBot>(SideType playerType, SideType botType)
+        where TGame : GameTypeLogic where TPlayer : SideLogic where TBot : SideLogic
+    {
+        Gfx2DRect root = Rect(typeof(TGame).Name, null, 0, 0, 1920, 1080);
+        TGame game = root.gameObject.AddComponent<TGame>();
+        game.stateMachineInstanceGame = new StateMachineInstance { stateMachine = Machine("Battle/GameStateMachine") };
+        game.player1 = Side<TPlayer>(root.transform, "Player", playerType, true);
+        game.player2 = Side<TBot>(root.transform, "Opponent", botType, false);
+        if (typeof(BotVSBLogic).IsAssignableFrom(typeof(TBot)))
+        {
+            game.player2.gameObject.AddComponent<BotDecisionPlayCard>().root = EngineHost.LoadAsset<BTAI.BehaviourNode>("Battle/BotPlayCard");
+            game.player2.gameObject.AddComponent<BotDecisionMulligan>();
+        }
+        return root.gameObject;
+    }
+
+    static StateMachine Machine(string path)
+    {
+        return EngineHost.LoadAsset<StateMachine>(path);
+    }
+
+    /// <summary>
+    /// A side and its half of the table: the lower half is the player's (hand face up, mulligan).
+    /// </summary>
+    static T Side<T>(Transform parent, string name, SideType type, bool lower) where T : SideLogic
+    {
+        T side = new GameObject(name).AddComponent<T>();
+        side.transform.SetParent(parent, false);
+        Set(side, "m_Type", type);
+        side.stateMachineInstance = new StateMachineInstance { stateMachine = Machine("Battle/SideStateMachine") };
+        side.cardMachineLogic = new CardMachineLogic { stateMachineInstance = new StateMachineInstance { stateMachine = Machine("Battle/CardStateMachine") } };
+        side.logLineColor = lower ? Color.green : Color.red;
+
+        // rows from the table's edge: hand, heroes and board, deck and discard
+        float hand = lower ? 0 : 880, board = lower ? 250 : 630, hero = lower ? 240 : 590;
+        SideWidget widget = Rect(name + "Side", parent, 0, 0, 1920, 1080).gameObject.AddComponent<SideWidget>();
+        Set(side, "sideWidget", widget);
+        widget.lowerTable = lower;
+
+        Gfx2DRect handRect = Row(widget.transform, "Hand", 400, hand, 1100);
+        widget.hand = handRect.gameObject.AddComponent<CardHandListCtrl>();
+        widget.hand.contentRect = handRect;
+        widget.hand.templateItem = Card<CardListItem>(handRect.transform, "HandCard", false);
+        widget.hand.templateItem.gameObject.SetActive(false);
+        widget.hand.dropTarget = Rect("Table", widget.transform, 0, 200, 1920, 680);
+        widget.ingame = List(widget.transform, "Board", 400, board, 1100, Card<CardListItem>(null, "BoardCard", true));
+        widget.ingameEnc = List(widget.transform, "Encounters", 1550, board, 300, Card<CardListItem>(null, "EncounterCard", false));
+        widget.characters = List(widget.transform, "Heroes", 100, hero, HeroSize.x, Hero());
+        widget.deck = Rect("Deck", widget.transform, 1720, hand, CardSize.x, CardSize.y);
+        widget.deck.gameObject.AddComponent<Gfx2DMesh_Sprite>();
+        widget.discard = Rect("Discard", widget.transform, 1560, hand, CardSize.x, CardSize.y);
+        widget.transferHolder = Rect("Played", widget.transform, 0, 0, 1920, 1080);
+        widget.mana = Rect("Mana", widget.transform, 100, hand, 200, 60);
+        widget.mulligan = lower ? Mulligan(widget.transform) : Rect("Mulligan", widget.transform, 0, 0, 1920, 1080);
+        return side;
+    }
+
+    static Gfx2DRect Row(Transform parent, string name, float x, float y, float width)
+    {
+        Gfx2DRect row = Rect(name, parent, x, y, width, CardSize.y);
+        row.gameObject.AddComponent<Gfx2DLayoutGroupHorizontal>();
+        return row;
+    }
+
+    static Gfx2DListCtrlLite List(Transform parent, string name, float x, float y, float width, Gfx2DListItem template)
+    {
+        Gfx2DRect row = Row(parent, name, x, y, width);
+        row.height = template.Rect2D.height;
+        Gfx2DListCtrlLite list = row.gameObject.AddComponent<Gfx2DListCtrlLite>();
+        template.transform.SetParent(row.transform, false);
+        template.gameObject.SetActive(false);
+        list.templateItem = template;
+        return list;
+    }
+
+    /// <summary>
+    /// A card of a list: its view, its selection and, on the board, the drag of its attack.
+    /// </summary>
+    static T Card<T>(Transform parent, string name, bool attacks) where T : CardListItem
+    {
+        Gfx2DRect rect = Rect(name, parent, 0, 0, CardSize.x, CardSize.y);
+        Rect("Content", rect.transform, 0, 0, CardSize.x, CardSize.y);
+        T item = rect.gameObject.AddComponent<T>();
+        rect.gameObject.AddComponent<CardViewSelector>().localView = Rect("View", rect.transform, 0, 0, CardSize.x, CardSize.y).gameObject.AddComponent<CardView>();
+        rect.gameObject.AddComponent<UISelectable>();
+        rect.gameObject.AddComponent<Gfx2DInputReceiverGeneric>();
+        if (attacks)
+        {
+            rect.gameObject.AddComponent<CardAbility>();
+        }
+        return item;
+    }
+
+    /// <summary>
+    /// A hero: it attacks, its ability button sits on it, and its picture fades when it is defeated.
+    /// </summary>
+    static CharacterListItem Hero()
+    {
+        Gfx2DRect rect = Rect("Hero", null, 0, 0, HeroSize.x, HeroSize.y);
+        CharacterListItem item = rect.gameObject.AddComponent<CharacterListItem>();
+        CardViewCharacter view = Rect("View", rect.transform, 0, 0, HeroSize.x, HeroSize.y).gameObject.AddComponent<CardViewCharacter>();
+        view.cardImage = Rect("Picture", view.transform, 0, 0, HeroSize.x, HeroSize.y).gameObject.AddComponent<Gfx2DMesh_Sprite>();
+        view.cardImage.gameObject.AddComponent<FadeInAndOutAnim>();
+        rect.gameObject.AddComponent<CardViewSelector>().localView = view;
+        rect.gameObject.AddComponent<UISelectable>();
+        rect.gameObject.AddComponent<Gfx2DInputReceiverGeneric>();
+        rect.gameObject.AddComponent<CardAbility>();
+        item.cardAbility = Rect("Ability", rect.transform, HeroSize.x - 60, 0, 60, 60).gameObject.AddComponent<CardAbility>();
+        return item;
+    }
+
+    /// <summary>
+    /// The player's redraw screen. Its background animation ends with the bonus card's entry
+    /// (DisableAnimator), as the move of the cards into the hand starts it.
+    /// </summary>
+    static Gfx2DRect Mulligan(Transform parent)
+    {
+        Gfx2DRect rect = Rect("Mulligan", parent, 0, 0, 1920, 1080);
+        MulliganWidget mulligan = rect.gameObject.AddComponent<MulliganWidget>();
+        mulligan.transportTargetRect = Rect("Cards", rect.transform, 200, 400, 1520, 300);
+        mulligan.cardSizeRect = Rect("CardSize", rect.transform, 0, 0, CardSize.x, CardSize.y);
+        mulligan.cardsSlotsRect = new List<Gfx2DRect>();
+        for (int i = 0; i < 5; i++)
+        {
+            mulligan.cardsSlotsRect.Add(Rect("Slot" + i, rect.transform, 300 + i * 200, 450, CardSize.x, CardSize.y));
+        }
+        mulligan.templateItem = Card<MulliganCard>(rect.transform, "MulliganCard", false);
+        mulligan.templateItem.gameObject.SetActive(false);
+        mulligan.mulliganDrawCardPrefab = Transport(rect.transform, "DrawCard");
+        mulligan.drawCardTransportPrefab = Transport(rect.transform, "BotDrawCard");
+        mulligan.coinAnimHolder = Rect("Coin", rect.transform, 860, 440, 200, 200);
+        mulligan.coinFXPrefab = Faded(Rect("CoinHeads", rect.transform, 0, 0, 200, 200)).gameObject;
+        mulligan.coinReverseFXPrefab = Faded(Rect("CoinTails", rect.transform, 0, 0, 200, 200)).gameObject;
+        mulligan.coinFXPrefab.SetActive(false);
+        mulligan.coinReverseFXPrefab.SetActive(false);
+        mulligan.txtCoinAnim = Faded(Rect("CoinText", rect.transform, 760, 660, 400, 60)).gameObject.AddComponent<Gfx2DMesh_Text>();
+        mulligan.mulliganCardsHolder = Rect("Holder", rect.transform, 0, 0, 1920, 1080);
+        mulligan.buttonContinue = Button(rect.transform, "Continue", mulligan.OnMulliganRedraw).Rect2D;
+        mulligan.onMoveCardsInHand = new UnityEvent();
+        UnityEventTools.AddPersistentListener(mulligan.onMoveCardsInHand, mulligan.DisableAnimator);
+        rect.gameObject.SetActive(false);
+        return rect;
+    }
+
+    static GameObject Transport(Transform parent, string name)
+    {
+        Gfx2DRect rect = Rect(name, parent, 0, 0, CardSize.x, CardSize.y);
+        DrawCardTransport transport = rect.gameObject.AddComponent<DrawCardTransport>();
+        transport.square = Rect("Square", rect.transform, 0, 0, CardSize.x, CardSize.y);
+        transport.card = Rect("Face", transport.square.transform, 0, 0, CardSize.x, CardSize.y);
+        transport.reverseCard = Rect("Back", transport.square.transform, 0, 0, CardSize.x, CardSize.y);
+        transport.end = Rect("End", rect.transform, 0, 0, CardSize.x, CardSize.y);
+        rect.gameObject.SetActive(false);
+        return rect.gameObject;
+    }
+
+    static Gfx2DRect Faded(Gfx2DRect rect)
+    {
+        rect.gameObject.AddComponent<FadeInAndOutAnim>();
+        return rect;
+    }
+
+    // ---- helpers ----
+    static Gfx2DWindowButton Button(Transform parent, string name, UnityAction onClick)
+    {
+        Gfx2DWindowButton button = Rect(name, parent, 0, 0, 160, 80).gameObject.AddComponent<Gfx2DWindowButton>();
+        UnityEventTools.AddPersistentListener(button.onClick, onClick);
+        return button;
+    }
+
+    static Gfx2DRect Rect(string name, Transform parent, float x, float y, float width, float height)
+    {
+        GameObject go = new GameObject(name);
+        if (parent != null)
+        {
+            go.transform.SetParent(parent, false);
+        }
+        Gfx2DRect rect = go.AddComponent<Gfx2DRect>();
+        rect.position = new Vector2(x, y);
+        rect.size = new Vector2(width, height);
+        return rect;
+    }
+
+    /// <summary>
+    /// A private serialized field, as the inspector sets it.
+    /// </summary>
+    static void Set(object target, string field, object value)
+    {
+        Type t = target.GetType();
+        while (t.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic) == null)
+        {
+            t = t.BaseType;
+        }
+        t.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(target, value);
+    }
+}
