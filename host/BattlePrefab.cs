@@ -28,16 +28,34 @@ public static class BattlePrefab
     }
 
     /// <summary>
-    /// What the main scene holds for the battle: the level's battle prefab and rules, and the
-    /// battle's windows (pause, win, lose).
+    /// What the main scene holds for the battle: the level's battle prefab and rules, the card
+    /// views and highlights the table's cards show, and the battle's windows (pause, win, lose).
     /// </summary>
-    public static void AddToMainScene(LevelManager levelManager, List<WindowManager.WindowDef> windows)
+    public static void AddToMainScene()
     {
+        LevelManager levelManager = UnityEngine.Object.FindObjectOfType<LevelManager>();
         levelManager.cardGameResource = new ResourceGeneric { path = CardGamePath };
         levelManager.cardGameAsset = EngineHost.LoadAsset<CardGameAsset>("Battle/CardGameAsset");
 
-        GameObject holder = new GameObject("BattleWindows");
+        GameObject holder = new GameObject("BattleTemplates");
         holder.SetActive(false);
+        CardViewManager views = UnityEngine.Object.FindObjectOfType<CardViewManager>();
+        if (views.cardInfoAsset == null)
+        {
+            views.cardInfoAsset = EngineHost.LoadAsset<CardInfoAsset>("Cards/CardInfoAsset");
+        }
+        GameObject view = Rect("CardView", holder.transform, 0, 0, CardSize.x, CardSize.y).gameObject;
+        view.AddComponent<CardView>();
+        GameObject highlight = Rect("Highlight", holder.transform, 0, 0, CardSize.x, CardSize.y).gameObject;
+        foreach (System.Reflection.FieldInfo f in typeof(CardViewManager).GetFields())
+        {
+            if (f.FieldType == typeof(CardViewConfig) && f.GetValue(views) == null)
+            {
+                f.SetValue(views, new CardViewConfig { cardViewPrefab = view, cardSelectionPrefab = highlight });
+            }
+        }
+
+        List<WindowManager.WindowDef> windows = UnityEngine.Object.FindObjectOfType<WindowManager>().windows;
         PauseWndContent pause = Rect("pauseMenu", holder.transform, 0, 0, 1920, 1080).gameObject.AddComponent<PauseWndContent>();
         pause.quitButton = Button(pause.transform, "Quit", pause.OnQuitPressed).Rect2D;
         Button(pause.transform, "Resume", pause.OnResumePressed);
@@ -234,6 +252,7 @@ public static class BattlePrefab
             mulligan.cardsSlotsRect.Add(Rect("Slot" + i, rect.transform, 300 + i * 200, 450, CardSize.x, CardSize.y));
         }
         mulligan.templateItem = Card<MulliganCard>(rect.transform, "MulliganCard", false);
+        mulligan.templateItem.parentWidget = mulligan;
         mulligan.templateItem.gameObject.SetActive(false);
         mulligan.mulliganDrawCardPrefab = Transport(rect.transform, "DrawCard");
         mulligan.drawCardTransportPrefab = Transport(rect.transform, "BotDrawCard");

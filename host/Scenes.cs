@@ -101,7 +101,6 @@ public static class Scenes
         GameplayManager gameplay = Manager<GameplayManager>(30);
         gameplay.levelManager = gameplay.gameObject.AddComponent<LevelManager>();
         gameplay.levelManager.productsAsset = EngineHost.LoadAsset<MelmeVioProductsAsset>("Meta/MelmeVioProductsAsset");
-        BattlePrefab.AddToMainScene(gameplay.levelManager, windows.windows);
 
         Manager<SerializationManager>(0);
         Manager<TimeManager>(10);
@@ -122,6 +121,7 @@ public static class Scenes
 
         new GameObject("UserEnergyManager", typeof(UserEnergyManager));
         new GameObject("LocalNotificationManager", typeof(LocalNotidicationManager_Specific));
+        BattlePrefab.AddToMainScene();
         new GameObject("GameApp", typeof(GameApp));
     }
 

@@ -26,7 +26,7 @@ public class BattleTests : GameTest
     }
 
     public override void Dispose() {
-        File.WriteAllLines(Path.Combine(EngineHost.assetsPath, "..", "battle-errors.txt"), errors);
+        if (Environment.GetEnvironmentVariable("BATTLE_ERRORS") != null) File.WriteAllLines(Environment.GetEnvironmentVariable("BATTLE_ERRORS"), errors);
         base.Dispose();
     }
 
@@ -80,6 +80,9 @@ public class BattleTests : GameTest
     public void Explore() {
         Boot();
         StartSagaBattle(1, 2);
+        EngineHost.Step(3);
+        MulliganWidget mw = CardGameLogic.Instance.Player1.Widget.mulligan.GetComponent<MulliganWidget>();
+        output.WriteLine("mw " + (mw == null) + " pad " + (mw != null && mw.padCollector == null) + " anim " + (mw != null && mw.bkgAnimator == null) + " settings " + (SystemSettings.Instance == null));
         EngineHost.Step(600);
         output.WriteLine("window " + WindowManager.Instance.GetCurrentWindowId());
         Assert.Empty(errors);

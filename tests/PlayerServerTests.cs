@@ -4,6 +4,7 @@ using System.Net;
 using System.Net.Sockets;
 using MelmeVio;
 using MelmeVio.Data;
+using MelmeVio.Time;
 using MelmeVio.User;
 using UnityEngine;
 using Xunit;
@@ -70,7 +71,7 @@ public class PlayerServerTests : GameTest
 
     /// <summary>
     /// A new player signed in, then the main scene's managers and GameApp's loading stages:
-    /// static data, player data, cards and decks.
+    /// static data, player data, cards and decks, scenario progress.
     /// </summary>
     StaticDataManager Load() {
         Connect();
@@ -80,8 +81,15 @@ public class PlayerServerTests : GameTest
         new GameObject("Energy").AddComponent<UserEnergyManager>();
         AddManager<CardManager>("Cards").cardManagerAsset = ScriptableObject.CreateInstance<CardManagerAsset>();
         AddManager<CardMetaManager>("Decks").cardMetaAsset = ScriptableObject.CreateInstance<CardMetaAsset>();
+        AddManager<ScenarioManager>("Scenarios").scenarioManagerAsset = EngineHost.LoadAsset<ScenarioManagerAsset>("Scenarios/ScenarioManagerAsset");
         GameplayManager gameplay = AddManager<GameplayManager>("Gameplay");
         gameplay.levelManager = gameplay.gameObject.AddComponent<LevelManager>();
+        gameplay.levelManager.productsAsset = ScriptableObject.CreateInstance<MelmeVioProductsAsset>();
+        foreach (string id in new[] { "currency_gold", "currency_diamond" }) {
+            ProductAsset product = ScriptableObject.CreateInstance<ProductAsset>();
+            product.id = id;
+            gameplay.levelManager.productsAsset.products.Add(product);
+        }
         foreach (ManagerComponent m in UnityEngine.Object.FindObjectsOfType<ManagerComponent>()) { m.OnPostInit(); }
         EngineHost.Step(2);
 
@@ -95,6 +103,9 @@ public class PlayerServerTests : GameTest
         Assert.True(Run(() => User.Instance.HasData()));
         CardManager.Instance.LoadCardsAndCharacters();
         CardMetaManager.Instance.LoadStaticDecks();
+        User.Instance.GetUserProgressFromServer();
+        Assert.True(Run(() => User.Instance.HasBattleProgressDownload));
+        ScenarioManager.Instance.LoadScenarios();
         return staticData;
     }
 
@@ -153,5 +164,116 @@ public class PlayerServerTests : GameTest
         } finally {
             GameServerStandIn.GameServer.ErrorCallback = null;
         }
+    }
+
+    [Serializable]
+    public class TutorialSetting
+    {
+        public int step;
+    }
+
+    [Fact]
+    public void PlayerDataBringsTheInventoryDefaultDeckGiftsSettingsAndScenarioProgress() {
+        Load();
+        Inventory inventory = User.Instance.GetInventory;
+        Assert.Equal(500, inventory.currency_inventory.GetEntityAmount(5));
+        Assert.Equal(3, inventory.GetCardCnt(CardManager.Instance.FindAvailableCard(101)));
+        Assert.Same(CardMetaManager.Instance.customDecks[0], User.Instance.GetDefaultDeck());
+        Assert.Equal(1, User.Instance.GetCurrentGifts().id);
+        Assert.Null(User.Instance.GetCurrentGifts());
+        bool saved = false;
+        User.Instance.GetUserGameSettings.PutWithKey("tutorial", new TutorialSetting { step = 3 }, () => saved = true);
+        Assert.True(Run(() => saved));
+
+        // Only the first battle of a scenario is open until it is won.
+        Scenario tutorial = ScenarioManager.Instance.FindFirstScenario(Scenario.Type.TUTORIAL);
+        Assert.Equal(ScenarioState.UNLOCKED, tutorial.state);
+        Assert.Equal(ScenarioState.UNLOCKED, tutorial.battles[0].state);
+        Assert.Equal(ScenarioState.LOCKED, tutorial.battles[1].state);
+
+        // The settings are the server's: they come back on the next start.
+        EngineHost.Reset(dataPath);
+        Load();
+        Assert.Equal(3, User.Instance.GetUserGameSettings.GetWithKey<TutorialSetting>("tutorial").step);
+    }
+
+    [Fact]
+    public void ServerErrorsAndALostConnectionOpenTheirPopupsWhoseButtonsActOnTheApp() {
+        Connect();
+        StartWindows();
+        server.InitUser(true);
+        Assert.True(Run(() => User.Instance.HasUser()));
+        bool failed = false;
+        GameServerStandIn.GameServer.ErrorCallback = "forceUpdate";
+        try {
+            User.Instance.GetUserDataFromServer(null, () => failed = true);
+            Assert.True(Run(() => failed));
+            Assert.True(ErrorHandler.isForceUpdateNeeded);
+        } finally {
+            GameServerStandIn.GameServer.ErrorCallback = null;
+            ErrorHandler.isForceUpdateNeeded = false;
+        }
+        GenericPopup update = Top<GenericPopup>();
+        Assert.Equal("genericPopup", WindowManager.Instance.GetCurrentWindowId());
+        Assert.Equal("The server is not available: forceUpdate", update.popupText.text);
+        update.btnRight.onClick.Invoke();
+        Assert.Contains(SystemSettings.Instance.URLAndroidOpenStore, EngineHost.openedURLs);
+
+        // The server out of reach: the connection popup restarts the game from scene 0.
+        TcpListener closed = new TcpListener(IPAddress.Loopback, 0);
+        closed.Start();
+        SystemSettings.Instance.serverAddressLive = "http://127.0.0.1:" + ((IPEndPoint)closed.LocalEndpoint).Port + "/";
+        closed.Stop();
+        failed = false;
+        User.Instance.GetUserDataFromServer(null, () => failed = true);
+        Assert.True(Run(() => failed));
+        GenericIconPopup lost = Top<GenericIconPopup>();
+        Assert.Equal("ERROR", lost.titleRef.text);
+        Assert.Equal("Restart App", lost.btnRight.text.text);
+        EngineHost.RegisterScene("EULAPreload", () => new GameObject("Restarted"));
+        EngineHost.RegisterScene(ScenePivot.sceneName, () => new GameObject("Pivot", typeof(ScenePivot)));
+        lost.btnRight.onClick.Invoke();
+        Assert.True(Run(() => GameObject.Find("Restarted") != null));
+        Assert.Null(RequestManagerPlayer.Instance);
+    }
+
+    [Fact]
+    public void EnergyFollowsTheServerDatesAndARefillPaidWithDiamondsFillsTheBar() {
+        Load();
+        bool started = false;
+        RequestStartBattle battle = new RequestStartBattle(server);
+        battle.Init(RequestBase.MethodEnum.put, 11);
+        battle.SetCallbacks(r => started = true);
+        server.MakeRequest(battle);
+        Assert.True(Run(() => started));
+
+        // The next start reads the bar from the server: the battle's 5 points refill in 5 minutes.
+        EngineHost.Reset(dataPath);
+        Load();
+        UserEnergyManager energy = UserEnergyManager.Instance;
+        Assert.True(Run(() => !energy.HasFullEnergy));
+        Assert.Equal(15, energy.GetEnergy);
+        Assert.InRange(energy.GetTimeToFullEnergy.TotalSeconds, 290, 300);
+
+        bool refilled = false;
+        energy.RequestRefillEnergy(() => refilled = true);
+        Assert.True(Run(() => refilled));
+        Assert.Equal(20, energy.GetEnergy);
+        Assert.Equal(9, User.Instance.GetInventory.currency_inventory.GetEntityAmount(8));
+    }
+
+    [Fact]
+    public void EnergyPointsCountEachStartedIntervalAndAnUnlimitedPassKeepsTheBarFull() {
+        Load();
+        UserEnergyManager energy = UserEnergyManager.Instance;
+        energy.DateForMaxEnergy = ServerTime.Instance.GetDateInFuture(TimeSpan.FromSeconds(250.5));
+        Assert.Equal(20 - 4 - 1, energy.GetEnergy);
+        Assert.Equal(10, (int)energy.GetTimeToNextEnergyPoint.TotalSeconds);
+
+        energy.SetUnlimitedUntilDate(ServerTime.Instance.GetDateInFuture(TimeSpan.FromHours(26)).ToString("yyyy-MM-dd HH:mm:ss"));
+        Assert.True(energy.UnlimitedUntilDate > DateTime.UtcNow);
+        Assert.True(energy.HasUnlimitedEnergy);
+        Assert.Equal(20, energy.GetEnergy);
+        Assert.StartsWith("25:59:", energy.GetUnlimitedEnergyTimeLeft());
     }
 }

@@ -151,7 +151,7 @@ namespace MelmeVio
                             ScenarioBattle battle = scenario.battles[j];
                             battle.state = ScenarioState.LOCKED;
                             UserScenarioBattle userbattle = GetUserScenarioBattle(scenario.battles[j]);
-                            if (userbattle != null && userscenario.status >= EntityStatus.Available)
+                            if (userbattle != null && userbattle.status >= EntityStatus.Available)
                             {
                                 battle.state = ScenarioState.UNLOCKED;
                                 if (userbattle.isWin == 1)

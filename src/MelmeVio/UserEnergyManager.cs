@@ -264,7 +264,10 @@ namespace MelmeVio
 
                 JsonUtility.FromJsonOverwrite(jsonPath, userEnergyCollection);
 
-                // Only the first record's unlimitedUntil is used; timeToFill is not read here.
+                // Only the first record is used: timeToFill dates the full bar, and an active
+                // unlimited pass moves that date to the pass's end.
+                if (userEnergyCollection.collection != null && userEnergyCollection.collection.Count > 0)
+                    SyncEnergy(userEnergyCollection.collection[0].timeToFill);
                 if (userEnergyCollection.collection != null &&
                     userEnergyCollection.collection.Count > 0 &&
                    !string.IsNullOrEmpty(userEnergyCollection.collection[0].unlimitedUntil))

@@ -71,9 +71,6 @@ namespace DeltaDNA
 
         public string ClientVersion { get; set; }
         public string HashSecret { get; set; }
-        public string EnvironmentKey { get; private set; }
-        public string CollectURL { get; private set; }
-        public string EngageURL { get; private set; }
         public bool HasStarted { get; private set; }
         public string SessionID { get; private set; }
         public Logger.Level LoggingLevel { get; private set; } = Logger.Level.WARNING;
@@ -87,9 +84,6 @@ namespace DeltaDNA
 
         public void StartSDK(string envKey, string collectURL, string engageURL)
         {
-            EnvironmentKey = envKey;
-            CollectURL = collectURL;
-            EngageURL = engageURL;
             HasStarted = true;
             NewSession();
         }

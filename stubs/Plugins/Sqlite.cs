@@ -5,25 +5,23 @@ using System.IO;
 using UnityEngine;
 
 /// <summary>
-/// A database file under Application.persistentDataPath. useOriginal opens the shipped file under
-/// Application.streamingAssetsPath read-only instead; otherwise the persistent copy is made when it
-/// does not exist yet: from the shipped database file, or by running the shipped script
+/// A database file under Application.persistentDataPath, made when it does not exist yet: from the
+/// database file shipped under Application.streamingAssetsPath, or by running the shipped script
 /// "dbName.sql" (the schema), or empty when nothing is shipped.
 /// Each call opens and closes its own connection. Values may be passed as parameters @p0, @p1, ...
 /// </summary>
 public class SqliteDatabase
 {
     readonly string m_path;
-    readonly bool m_readOnly;
 
     public SqliteDatabase(string dbName) : this(dbName, false) { }
 
+    /// <summary>The game asks only for the persistent copy (useOriginal false).</summary>
     public SqliteDatabase(string dbName, bool useOriginal)
     {
         string shipped = Path.Combine(Application.streamingAssetsPath, dbName);
-        m_readOnly = useOriginal;
-        m_path = useOriginal ? shipped : Path.Combine(Application.persistentDataPath, dbName);
-        if (useOriginal || File.Exists(m_path)) return;
+        m_path = Path.Combine(Application.persistentDataPath, dbName);
+        if (File.Exists(m_path)) return;
         if (File.Exists(shipped)) File.Copy(shipped, m_path);
         else if (File.Exists(shipped + ".sql")) ExecuteScript(File.ReadAllText(shipped + ".sql"));
     }
@@ -33,7 +31,7 @@ public class SqliteDatabase
         var builder = new Microsoft.Data.Sqlite.SqliteConnectionStringBuilder
         {
             DataSource = m_path,
-            Mode = m_readOnly ? Microsoft.Data.Sqlite.SqliteOpenMode.ReadOnly : Microsoft.Data.Sqlite.SqliteOpenMode.ReadWriteCreate,
+            Mode = Microsoft.Data.Sqlite.SqliteOpenMode.ReadWriteCreate,
             Pooling = false,
         };
         var connection = new Microsoft.Data.Sqlite.SqliteConnection(builder.ToString());
@@ -68,8 +66,6 @@ public class SqliteDatabase
             DataTable table = new DataTable();
             using (var reader = command.ExecuteReader())
             {
-                for (int c = 0; c < reader.FieldCount; c++)
-                    table.Columns.Add(reader.GetName(c));
                 while (reader.Read())
                 {
                     DataRow row = new DataRow();
@@ -106,7 +102,6 @@ public class SqliteDatabase
 
 public class DataTable
 {
-    public readonly List<string> Columns = new List<string>();
     public readonly List<DataRow> Rows = new List<DataRow>();
 }
 

@@ -191,7 +191,7 @@ namespace GameServerStandIn
             JsonObject player = new JsonObject
             {
                 ["id"] = id,
-                ["username"] = "Player" + id,
+                ["username"] = "",
                 ["password"] = Convert.ToHexString(RandomNumberGenerator.GetBytes(16)),
                 ["facebookToken"] = input != null ? (string)input["facebookToken"] : null,
                 ["initialized"] = false
