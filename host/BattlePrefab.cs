@@ -22,6 +22,9 @@ public static class BattlePrefab
     {
         EngineHost.RegisterPrefab(CardGamePath, BuildCardGame);
         EngineHost.RegisterPrefab(DefeatedCharPath, () => Rect("DefeatedChar", null, 0, 0, HeroSize.x, HeroSize.y).gameObject.AddComponent<DefeatedChar>().gameObject);
+        EngineHost.RegisterPrefab("Battle/DrawCardTransport", Transport);
+        EngineHost.RegisterPrefab("Battle/CoinHeads", () => Faded(Rect("CoinHeads", null, 0, 0, 200, 200)).gameObject);
+        EngineHost.RegisterPrefab("Battle/CoinTails", () => Faded(Rect("CoinTails", null, 0, 0, 200, 200)).gameObject);
         EngineHost.RegisterPrefab("Battle/GameTypeVSBot", () => GameType<GameTypeVSBotLogic, PlayerVSBLogic, BotVSBLogic>(SideType.PLAYER_VSB, SideType.BOT_VSB));
         EngineHost.RegisterPrefab("Battle/GameTypeTutorial", () => GameType<GameTypeTutorialLogic, PlayerTutorialLogic, BotTutorialLogic>(SideType.PLAYER_TUT, SideType.BOT_TUT));
         EngineHost.RegisterPrefab("Battle/GameTypeSym", () => GameType<GameTypeSymLogic, PlayerSymLogic, PlayerSymLogic>(SideType.PLAYER_SYM1, SideType.PLAYER_SYM2));
@@ -47,6 +50,7 @@ public static class BattlePrefab
         GameObject view = Rect("CardView", holder.transform, 0, 0, CardSize.x, CardSize.y).gameObject;
         view.AddComponent<CardView>();
         GameObject highlight = Rect("Highlight", holder.transform, 0, 0, CardSize.x, CardSize.y).gameObject;
+        highlight.AddComponent<CardViewColorSelection>();
         foreach (System.Reflection.FieldInfo f in typeof(CardViewManager).GetFields())
         {
             if (f.FieldType == typeof(CardViewConfig) && f.GetValue(views) == null)
@@ -73,14 +77,38 @@ public static class BattlePrefab
         MenuWindowContent lose = Rect("loseMenu", holder.transform, 0, 0, 1920, 1080).gameObject.AddComponent<MenuWindowContent>();
         Button(lose.transform, "Ok", () => LevelManager.Instance.GoToMenuAfterRewards(true));
         windows.Add(new WindowManager.WindowDef { id = "loseMenu", content = lose });
+        Saved(holder);
     }
 
     // ---- the table ----
+    /// <summary>
+    /// The editor saves every event of a prefab, listened to or not.
+    /// </summary>
+    static GameObject Saved(GameObject root)
+    {
+        foreach (MonoBehaviour c in root.GetComponentsInChildren<MonoBehaviour>(true))
+        {
+            for (Type t = c.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+            {
+                foreach (System.Reflection.FieldInfo f in t.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.DeclaredOnly))
+                {
+                    if (typeof(UnityEventBase).IsAssignableFrom(f.FieldType) && f.GetValue(c) == null)
+                    {
+                        f.SetValue(c, Activator.CreateInstance(f.FieldType));
+                    }
+                }
+            }
+        }
+        return root;
+    }
+
     static GameObject BuildCardGame()
     {
         Gfx2DRect root = Rect("CardGame", null, 0, 0, 1920, 1080);
         CardGameWidget widget = root.gameObject.AddComponent<CardGameWidget>();
         CardGameLogic logic = root.gameObject.AddComponent<CardGameLogic>();
+        root.gameObject.AddComponent<MelmeVio.CameraEffectsManager>();
+        root.gameObject.AddComponent<DebugUtil>();
         logic.widget = widget;
         logic.gameModePrefabs = new List<GameTypeLogic>
         {
@@ -109,7 +137,10 @@ public static class BattlePrefab
         UnityEventTools.AddPersistentListener(pause.gameObject.AddComponent<Gfx2DWindowButton>().onClick, pause.OnPressed);
         widget.pauseButton = pause.GetComponent<Gfx2DRect>();
         widget.speedUpButton = Rect("SpeedUp", root.transform, 1840, 900, 80, 80);
-        return root.gameObject;
+        // Saved inactive: it wakes once LevelManager has put it on the screen, so the game types
+        // go beside it.
+        root.gameObject.SetActive(false);
+        return Saved(root.gameObject);
     }
 
     static CardDetailsWidget Details(Transform parent, string name)
@@ -138,7 +169,7 @@ public static class BattlePrefab
             game.player2.gameObject.AddComponent<BotDecisionPlayCard>().root = EngineHost.LoadAsset<BTAI.BehaviourNode>("Battle/BotPlayCard");
             game.player2.gameObject.AddComponent<BotDecisionMulligan>();
         }
-        return root.gameObject;
+        return Saved(root.gameObject);
     }
 
     static StateMachine Machine(string path)
@@ -254,31 +285,27 @@ public static class BattlePrefab
         mulligan.templateItem = Card<MulliganCard>(rect.transform, "MulliganCard", false);
         mulligan.templateItem.parentWidget = mulligan;
         mulligan.templateItem.gameObject.SetActive(false);
-        mulligan.mulliganDrawCardPrefab = Transport(rect.transform, "DrawCard");
-        mulligan.drawCardTransportPrefab = Transport(rect.transform, "BotDrawCard");
+        mulligan.mulliganDrawCardPrefab = mulligan.drawCardTransportPrefab = Resources.Load<GameObject>("Battle/DrawCardTransport");
         mulligan.coinAnimHolder = Rect("Coin", rect.transform, 860, 440, 200, 200);
-        mulligan.coinFXPrefab = Faded(Rect("CoinHeads", rect.transform, 0, 0, 200, 200)).gameObject;
-        mulligan.coinReverseFXPrefab = Faded(Rect("CoinTails", rect.transform, 0, 0, 200, 200)).gameObject;
-        mulligan.coinFXPrefab.SetActive(false);
-        mulligan.coinReverseFXPrefab.SetActive(false);
+        mulligan.coinFXPrefab = Resources.Load<GameObject>("Battle/CoinHeads");
+        mulligan.coinReverseFXPrefab = Resources.Load<GameObject>("Battle/CoinTails");
         mulligan.txtCoinAnim = Faded(Rect("CoinText", rect.transform, 760, 660, 400, 60)).gameObject.AddComponent<Gfx2DMesh_Text>();
         mulligan.mulliganCardsHolder = Rect("Holder", rect.transform, 0, 0, 1920, 1080);
         mulligan.buttonContinue = Button(rect.transform, "Continue", mulligan.OnMulliganRedraw).Rect2D;
-        mulligan.onMoveCardsInHand = new UnityEvent();
+        Saved(rect.gameObject);
         UnityEventTools.AddPersistentListener(mulligan.onMoveCardsInHand, mulligan.DisableAnimator);
         rect.gameObject.SetActive(false);
         return rect;
     }
 
-    static GameObject Transport(Transform parent, string name)
+    static GameObject Transport()
     {
-        Gfx2DRect rect = Rect(name, parent, 0, 0, CardSize.x, CardSize.y);
+        Gfx2DRect rect = Rect("DrawCardTransport", null, 0, 0, CardSize.x, CardSize.y);
         DrawCardTransport transport = rect.gameObject.AddComponent<DrawCardTransport>();
         transport.square = Rect("Square", rect.transform, 0, 0, CardSize.x, CardSize.y);
         transport.card = Rect("Face", transport.square.transform, 0, 0, CardSize.x, CardSize.y);
         transport.reverseCard = Rect("Back", transport.square.transform, 0, 0, CardSize.x, CardSize.y);
         transport.end = Rect("End", rect.transform, 0, 0, CardSize.x, CardSize.y);
-        rect.gameObject.SetActive(false);
         return rect.gameObject;
     }
 

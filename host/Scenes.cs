@@ -28,7 +28,8 @@ public static class Scenes
         EngineHost.RegisterScene(MainScene, BuildMainScene);
         EngineHost.RegisterScene(ScenePivot.sceneName, () => new GameObject("ScenePivot", typeof(ScenePivot)));
         BattlePrefab.Register();
-        EngineHost.RegisterPrefab("Resources/UnityGenericPopup", UnityGenericPopupPrefab);
+        EngineHost.RegisterPrefab("Resources/UnityGenericPopup", UnityGenericPopupPrefab<UnityGenericPopup>);
+        EngineHost.RegisterPrefab("Resources/UnityGenericIconPopup", UnityGenericPopupPrefab<UnityGenericIconPopup>);
     }
 
     public static SystemSettings Settings { get { return EngineHost.LoadAsset<SystemSettings>("Settings/SystemSettings"); } }
@@ -243,12 +244,13 @@ public static class Scenes
     }
 
     /// <summary>
-    /// The popup ErrorHandler loads from Resources where no window system is up (scene 0): a
-    /// title, a body and two buttons with their texts, hidden until a button is added.
+    /// The popups ErrorHandler loads from Resources where no window system is up (scene 0): a
+    /// title, a body and two buttons with their texts, hidden until a button is added; the icon
+    /// popup has no icon art.
     /// </summary>
-    static GameObject UnityGenericPopupPrefab()
+    static GameObject UnityGenericPopupPrefab<T>() where T : UnityGenericPopup
     {
-        UnityGenericPopup popup = new GameObject("UnityGenericPopup").AddComponent<UnityGenericPopup>();
+        UnityGenericPopup popup = new GameObject(typeof(T).Name).AddComponent<T>();
         SetField(popup, "titleRef", Child<Text>(popup, "Title"));
         SetField(popup, "bodyRef", Child<Text>(popup, "Body"));
         Button[] buttons = { Child<Button>(popup, "Button1"), Child<Button>(popup, "Button2") };
@@ -263,6 +265,6 @@ public static class Scenes
     /// </summary>
     static void SetField(object target, string field, object value)
     {
-        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
+        typeof(UnityGenericPopup).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
     }
 }

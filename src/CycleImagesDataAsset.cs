@@ -24,11 +24,12 @@ public class CycleImagesDataAsset : ScriptableObject
 	[System.NonSerialized]
 	public int textIdx;
 
-	public static CycleImagesDataAsset Instance { get; private set; }
+	private static CycleImagesDataAsset ms_instance;
+	public static CycleImagesDataAsset Instance { get { return ms_instance; } }
 
 	private void OnEnable()
 	{
-		Instance = this;
+		ms_instance = this;
 		this.currentImageTime = this.imageTime;
 	}
 }

@@ -4,13 +4,12 @@ using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
 using UnityEngine.Networking;
-using MelmeVio.Encoding;
 using MelmeVio.Time;
 
 /// <summary>
 /// A request sent over HTTP to the game's server API (SystemSettings' server URL + "api/" + the
-/// request's path). A signed-in player's calls carry the X-authorization header, signed as
-/// Legal.HttpRequest signs; the Date header of every answer syncs ServerTime.
+/// request's path), with Legal.HttpRequest's default headers (a signed-in player's calls carry
+/// its signed X-authorization header); the Date header of every answer syncs ServerTime.
 /// </summary>
 public abstract class NetRequestBase : RequestBase
 {
@@ -50,7 +49,9 @@ public abstract class NetRequestBase : RequestBase
     public override IEnumerator Process()
     {
         UnityWebRequest webRequest = new UnityWebRequest(GetUrl(), method.ToString().ToUpper());
-        foreach (KeyValuePair<string, string> header in GetHeaders())
+        Legal.HttpRequest defaults = new Legal.HttpRequest();
+        defaults.AddDefaultHeaders();
+        foreach (KeyValuePair<string, string> header in defaults.headers)
         {
             // An unset device field sends no header, as in Legal.HttpRequest.
             if (!string.IsNullOrEmpty(header.Value))
@@ -82,47 +83,6 @@ public abstract class NetRequestBase : RequestBase
             Debug.LogWarning("Request failed: " + method + " " + GetUrl() + " -> " + responseCode + " " + webRequest.error + "\n" + responsePayload);
         }
         isDone = true;
-    }
-
-    List<KeyValuePair<string, string>> GetHeaders()
-    {
-        List<KeyValuePair<string, string>> headers = new List<KeyValuePair<string, string>>();
-        // Only a player with a positive id signs its calls.
-        if (manager.HasCredentials())
-        {
-            headers.Add(new KeyValuePair<string, string>("X-authorization", GetWsseHeader()));
-        }
-        headers.Add(new KeyValuePair<string, string>("Content-Type", "application/json"));
-        headers.Add(new KeyValuePair<string, string>("Accept", "application/json"));
-        headers.Add(new KeyValuePair<string, string>("x-app-name", Application.productName));
-        headers.Add(new KeyValuePair<string, string>("x-app-version", Application.version));
-        headers.Add(new KeyValuePair<string, string>("x-os-type", "android"));
-        headers.Add(new KeyValuePair<string, string>("x-platform-type", CollectInfo.Platform));
-        headers.Add(new KeyValuePair<string, string>("x-country-code", CollectInfo.CountryCode));
-        headers.Add(new KeyValuePair<string, string>("x-device-type", CollectInfo.DeviceType));
-        headers.Add(new KeyValuePair<string, string>("x-sys-version", CollectInfo.OperatingSystemVersion));
-        return headers;
-    }
-
-    string GetWsseHeader()
-    {
-        string nonce = UniqueNonce();
-        long timestamp = TimeManager.EpochTime;
-        return "UsernameToken User=\"" + manager.id + "\", PasswordDigest=\"" + ComputePasswordDigest(nonce, manager.password, timestamp) + "\", Nonce=\"" + nonce + "\", Created=\"" + timestamp + "\"";
-    }
-
-    /// <summary>
-    /// The secret is one 32-byte part of SystemSettings.version, picked by the timestamp, and
-    /// enters the digest in its undecoded form.
-    /// </summary>
-    static string ComputePasswordDigest(string nonce, string password, long timestamp)
-    {
-        byte[] version = SystemSettings.Instance.version;
-        ECString secret = new ECString();
-        secret.value = new byte[32];
-        Array.Copy(version, (int)(timestamp % (version.Length / 32)) * 32, secret.value, 0, 32);
-        string concat = Util.DecodeBase64S(nonce) + timestamp + password + (string)secret;
-        return Util.EncodeBase64(Util.Sha1Sum(concat));
     }
 
     /// <summary>

@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using UnityEngine;
 using MelmeVio.Time;
 
@@ -67,14 +66,8 @@ public class ScenarioManager : GenericComponent, IManager
         LinkBattles();
     }
 
-    public IEnumerator CoPostInit()
-    {
-        yield return null;
-    }
-
     public void OnPostInit()
     {
-        StartCoroutine(CoPostInit());
     }
 
     private void LinkBattles()

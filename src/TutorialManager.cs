@@ -40,9 +40,8 @@ public class TutorialManager : GenericComponent, IManager
     public TutorialAsset tutorialAsset;
     public TutorialContextualAsset tutorialContextualAsset;
     public TutorialMenuAsset tutorialMenuAsset;
+    /// Its TutorialDnDContinous moves it in drag-and-drop stages.
     public GameObject menuTutorialHandPrefab;
-    /// Seconds for the drag-and-drop hand to go from source to target.
-    public float continousHandDuration = 1.5f;
 
     // battle tutorial
     private TutorialBattle tutorialBattle;
@@ -66,8 +65,6 @@ public class TutorialManager : GenericComponent, IManager
     private Gfx2DRect hand;
     private Gfx2DRect handSource;
     private Gfx2DRect handTarget;
-    private bool handAnimating;
-    private float handTimeline;
     private readonly UnityEvent storyEntryAnimFinished = new UnityEvent();
 
     [NonSerialized]
@@ -108,12 +105,6 @@ public class TutorialManager : GenericComponent, IManager
         {
             startNextStage = false;
             TryStartStage(TutorialBattle.Trigger.ALWAYS);
-        }
-        if (handAnimating && hand != null && handSource != null && handTarget != null)
-        {
-            handTimeline = (handTimeline + Time.deltaTime / continousHandDuration) % 1f;
-            hand.position = Vector2.Lerp(handSource.position, handTarget.position, handTimeline);
-            hand.RefreshLayout();
         }
     }
 
@@ -486,7 +477,6 @@ public class TutorialManager : GenericComponent, IManager
         }
         handSource = null;
         handTarget = null;
-        handAnimating = false;
     }
 
     /// <summary>
@@ -570,7 +560,9 @@ public class TutorialManager : GenericComponent, IManager
         {
             return;
         }
-        handAnimating = false;
+        handSource = null;
+        handTarget = null;
+        SetContinousHandAnimation();
         hand.position = target.position;
         hand.RefreshLayout();
     }
@@ -585,11 +577,14 @@ public class TutorialManager : GenericComponent, IManager
         handTarget = target;
     }
 
-    /// (Re)starts the hand going from source to target once both are known.
+    /// (Re)starts the hand going from source to target; it stays put until both are known.
     public void SetContinousHandAnimation()
     {
-        handTimeline = 0f;
-        handAnimating = handSource != null && handTarget != null;
+        TutorialDnDContinous dnd = hand == null ? null : hand.GetComponent<TutorialDnDContinous>();
+        if (dnd != null)
+        {
+            dnd.Setup(handSource, handTarget);
+        }
     }
 
     #endregion

@@ -58,7 +58,6 @@ public class BattleTests : GameTest
     /// A saga battle, started as its confirm window starts it: the static decks of the server.
     /// </summary>
     void StartSagaBattle(int playerDeck, int enemyDeck) {
-        if (CardViewManager.Instance.cardInfoAsset == null) CardViewManager.Instance.cardInfoAsset = ScriptableObject.CreateInstance<CardInfoAsset>();
         Scenario saga = new Scenario { id = 2, type = Scenario.Type.ADVENTURE };
         ScenarioBattle battle = new ScenarioBattle { id = 11, scenario = saga, state = ScenarioState.UNLOCKED, playerSelectableDeck = true };
         battle.playerDeck = CardMetaManager.Instance.FindPlayableDeckByStaticId(playerDeck);
@@ -76,14 +75,91 @@ public class BattleTests : GameTest
         Assert.True(EngineHost.RunUntil(() => CardGameLogic.Instance != null && CardGameLogic.Instance.IsGameRunning(), 300));
     }
 
+    static PlayerLogic Player { get { return (PlayerLogic)CardGameLogic.Instance.Player1; } }
+    static PlayerLogic Bot { get { return (PlayerLogic)CardGameLogic.Instance.Player2; } }
+
+    /// <summary>
+    /// A touch on an input receiver: down, one drag, then up where it ends.
+    /// </summary>
+    static void Touch(Gfx2DInputReceiverBase receiver, Vector2 from, Vector2 to) {
+        Gfx2DInputManager.InputChannel channel = new Gfx2DInputManager.InputChannel { position = from, startPosition = from };
+        receiver.OnReceiveInput(channel, from, Gfx2DInputTypeEnum.down);
+        channel.position = to;
+        receiver.OnReceiveInput(channel, to, Gfx2DInputTypeEnum.drag);
+        receiver.OnReceiveInput(channel, to, Gfx2DInputTypeEnum.up);
+    }
+
+    static Vector2 Center(Component item) {
+        return item.GetComponent<Gfx2DRect>().GetRect().center;
+    }
+
+    static void Press(Component button) {
+        button.GetComponent<Gfx2DWindowButton>().OnReceiveInput(new Gfx2DInputManager.InputChannel(), Center(button), Gfx2DInputTypeEnum.click);
+    }
+
+    /// <summary>
+    /// The player's card dragged from the hand onto the table.
+    /// </summary>
+    static void PlayFromHand(CardInstance card) {
+        CardHandListCtrl hand = Player.Widget.Hand;
+        Touch(hand, Center(hand.itemList[Player.hand.Items.IndexOf(card)]), new Vector2(960, 540));
+    }
+
+    /// <summary>
+    /// The player's ally dragged onto the enemy's hero.
+    /// </summary>
+    static void Attack(CardInstance ally) {
+        Component allyItem = Player.FindCardWidget(ally);
+        Touch(allyItem.GetComponent<CardAbility>(), Center(allyItem), Center(Bot.characters.ItemList[0]));
+    }
+
+    /// <summary>
+    /// Waits for the player's move: its turn, its input state, nothing under way.
+    /// </summary>
+    static bool PlayersMove() {
+        return EngineHost.RunUntil(() => CardGameLogic.Instance.IsBattleFinished() || (Player.IsCurrent() && Player.IsIdle()
+            && Player.stateMachineInstance.m_currentState != null && Player.stateMachineInstance.m_currentState.state.stateName == "SidePlayCardInput"
+            && Player.CurrentCard == null && !Player.m_bShouldEndTurn && !Player.PlayerActionEventQueue.HasQueueValidElements()), 3000);
+    }
+
+    /// <summary>
+    /// The player plays what it can, attacks the enemy hero with every ready ally and ends its
+    /// turn, until the battle ends.
+    /// </summary>
+    void PlayToTheEnd() {
+        for (int moves = 0; moves < 300 && PlayersMove() && !CardGameLogic.Instance.IsBattleFinished(); moves++) {
+            CardInstance card = Player.hand.ValidItems.FirstOrDefault();
+            CardInstance ally = Player.ingame.ValidAttackItems.FirstOrDefault();
+            if (card != null) PlayFromHand(card);
+            else if (ally != null) Attack(ally);
+            else Press(CardGameLogic.Instance.widget.endTurnButton);
+            EngineHost.Step();
+        }
+    }
+
+    /// <summary>
+    /// The mulligan as the player sees it: once the cards are dealt, the first is marked and the
+    /// redraw confirmed.
+    /// </summary>
+    MulliganWidget Mulligan() {
+        MulliganWidget mulligan = Player.Widget.mulligan.GetComponent<MulliganWidget>();
+        Assert.True(EngineHost.RunUntil(() => mulligan.mulliganCardItemsList != null && mulligan.mulliganCardItemsList.Count > 0 && mulligan.mulliganCardItemsList.TrueForAll(i => i.mulliganCard.isSelectable), 600));
+        mulligan.mulliganCardItemsList[0].mulliganCard.GetComponent<Gfx2DInputReceiverGeneric>().onPointerClick.Invoke();
+        Press(mulligan.buttonContinue);
+        return mulligan;
+    }
+
     [Fact]
     public void Explore() {
         Boot();
+        errors.Clear();
         StartSagaBattle(1, 2);
-        EngineHost.Step(3);
-        MulliganWidget mw = CardGameLogic.Instance.Player1.Widget.mulligan.GetComponent<MulliganWidget>();
-        output.WriteLine("mw " + (mw == null) + " pad " + (mw != null && mw.padCollector == null) + " anim " + (mw != null && mw.bkgAnimator == null) + " settings " + (SystemSettings.Instance == null));
-        EngineHost.Step(600);
+        Mulligan();
+        Assert.True(EngineHost.RunUntil(() => !Player.m_ShowMulligan.Value, 600));
+        output.WriteLine("hand " + Player.hand.Count + " bot " + Bot.hand.Count + " first " + CardGameLogic.Instance.IsPlayerFirst());
+        PlayToTheEnd();
+        output.WriteLine("frame " + EngineHost.frameCount + " finished " + CardGameLogic.Instance.IsBattleFinished() + " turn " + Player.CurrentTurn + " hp " + Player.characters[0].FindAttribute(AttType.HEALTH).Value + " bot " + Bot.characters[0].FindAttribute(AttType.HEALTH).Value);
+        output.WriteLine("log " + string.Join(", ", CardGameLogic.Instance.logLines.Select(l => l.text)));
         output.WriteLine("window " + WindowManager.Instance.GetCurrentWindowId());
         Assert.Empty(errors);
     }

@@ -36,9 +36,9 @@ public class PlayerServerTests : GameTest
     /// <summary>
     /// The settings asset and the server object, as scene 0 makes them.
     /// </summary>
-    void Connect(string url = null) {
+    void Connect() {
         SystemSettings settings = ScriptableObject.CreateInstance<SystemSettings>();
-        settings.serverAddressLive = url ?? ServerUrl();
+        settings.serverAddressLive = ServerUrl();
         settings.version = new byte[32];
         settings.OnEnable();
         server = new GameObject("Server").AddComponent<RequestManagerPlayer>();
@@ -146,6 +146,7 @@ public class PlayerServerTests : GameTest
         Deck deck = Assert.Single(CardMetaManager.Instance.customDecks);
         Assert.Equal("Starter", deck.deckName);
         Assert.Equal(10, deck.deckCards.Count);
+        Assert.Same(CardManager.Instance.FindAvailableCharacter(201), deck.GetDeckCharacter());
         Assert.Contains(deck, CardMetaManager.Instance.allGameDecks);
 
         // On the next start the decks come from the database, linked to their server decks.
