@@ -68,15 +68,29 @@ public static class BattlePrefab
         UnityEventTools.AddPersistentListener(pause.menuMusic.onClick, pause.OnBtnMusic);
         pause.menuSFX = Rect("Sfx", pause.transform, 0, 0, 100, 50).gameObject.AddComponent<MenuOptionsMenuEntry>();
         UnityEventTools.AddPersistentListener(pause.menuSFX.onClick, pause.OnBtnSFX);
-        windows.Add(new WindowManager.WindowDef { id = "pauseMenu", content = pause });
+        Window(windows, "pauseMenu", pause);
 
         WinMenuWndContent win = Rect("winMenu", holder.transform, 0, 0, 1920, 1080).gameObject.AddComponent<WinMenuWndContent>();
         win.touchArea = Button(win.transform, "TouchArea", win.OnDismiss).gameObject;
-        windows.Add(new WindowManager.WindowDef { id = "winMenu", content = win });
+        win.winAttWidget = Rect("Attributes", win.transform, 660, 300, 600, 100).gameObject.AddComponent<WinAttributesWidget>();
+        win.winAttWidget.attWidgets = new List<WinAttributesWidget.WindAttribute>();
+        foreach (AttType att in new[] { AttType.HEALTH, AttType.STRENGTH, AttType.DEXTERITY, AttType.WISDOM })
+        {
+            Gfx2DRect support = Rect(att.ToString(), win.winAttWidget.transform, 0, 0, 150, 100);
+            win.winAttWidget.attWidgets.Add(new WinAttributesWidget.WindAttribute
+            {
+                attType = att,
+                attSupport = support,
+                attValue = Rect("Value", support.transform, 0, 0, 150, 50).gameObject.AddComponent<Gfx2DMesh_Text>(),
+                attLevelUpDelta = Rect("Delta", support.transform, 0, 50, 150, 50).gameObject.AddComponent<Gfx2DMesh_Text>(),
+                attUpgradeFXPrefab = Rect("UpgradeFX", holder.transform, 0, 0, 150, 100).gameObject,
+            });
+        }
+        Window(windows, "winMenu", win);
 
         MenuWindowContent lose = Rect("loseMenu", holder.transform, 0, 0, 1920, 1080).gameObject.AddComponent<MenuWindowContent>();
         Button(lose.transform, "Ok", () => LevelManager.Instance.GoToMenuAfterRewards(true));
-        windows.Add(new WindowManager.WindowDef { id = "loseMenu", content = lose });
+        Window(windows, "loseMenu", lose);
         Saved(holder);
     }
 
@@ -316,6 +330,15 @@ public static class BattlePrefab
     }
 
     // ---- helpers ----
+    /// <summary>
+    /// The battle's own content for a window id (a plain one the scene listed gives way).
+    /// </summary>
+    static void Window(List<WindowManager.WindowDef> windows, string id, Gfx2DWindowContent content)
+    {
+        windows.RemoveAll(w => w.id == id);
+        windows.Add(new WindowManager.WindowDef { id = id, content = content });
+    }
+
     static Gfx2DWindowButton Button(Transform parent, string name, UnityAction onClick)
     {
         Gfx2DWindowButton button = Rect(name, parent, 0, 0, 160, 80).gameObject.AddComponent<Gfx2DWindowButton>();

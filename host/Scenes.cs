@@ -30,6 +30,7 @@ public static class Scenes
         BattlePrefab.Register();
         EngineHost.RegisterPrefab("Resources/UnityGenericPopup", UnityGenericPopupPrefab<UnityGenericPopup>);
         EngineHost.RegisterPrefab("Resources/UnityGenericIconPopup", UnityGenericPopupPrefab<UnityGenericIconPopup>);
+        EngineHost.RegisterPrefab("Resources/LoadingImage", () => new GameObject("LoadingImage", typeof(Gfx2DMesh_Sprite)));
     }
 
     public static SystemSettings Settings { get { return EngineHost.LoadAsset<SystemSettings>("Settings/SystemSettings"); } }
@@ -160,8 +161,9 @@ public static class Scenes
         add("winMenu", typeof(WinMenuWndContent));
         add("battleRewardCardUnlockMenu", typeof(BattleRewardCardUnlockWndContent));
         add("nextLevelUnlocksMenu", typeof(BattleRewardNextCardUnlockWndContent));
-        add("genericPopup", typeof(GenericPopup));
-        add("genericIconPopup", typeof(GenericIconPopup));
+        // The popups dim the screen through a renderer on their own object.
+        add("genericPopup", typeof(GenericPopup)).gameObject.AddComponent<MeshRenderer>();
+        add("genericIconPopup", typeof(GenericIconPopup)).gameObject.AddComponent<MeshRenderer>();
         add("genericAnnouncement", typeof(GenericAnnouncementPopup));
         return list;
     }

@@ -28,7 +28,7 @@ public class BotSimPlayCard
             BotSimCardAction.Simulate(botSimContext, ActionPoint.START_TURN, botCardInst);
             BotSimCardAction.Simulate(botSimContext, ActionPoint.END_TURN, botCardInst);
         }
-        else if (botCardInst.asset.cardType == CardType.ABILITY)
+        else if (botCardInst.asset.cardType == CardType.ABILITY || botCardInst.asset.cardType == CardType.ACTION)
         {
             BotSimCardAction.Simulate(botSimContext, ActionPoint.INSTANT, botCardInst);
         }

@@ -21,6 +21,10 @@ public class CardGameWidget : Gfx2DComponent
 	public Gfx2DRect endTurnButton;
 	public Gfx2DRect endTurnButtonHighlight;
 	public ShowFPS showFPS;
+	public PlayerTurnNotifier turnNotifier;
+	public VisualLogCurrentActionLineWidget logLine;
+	public VisualLogFullWidget log;
+	public CardsPlayedWidget cardsPlayed;
 
 	/// <summary>
 	/// Layer the table takes while desaturated.
@@ -91,6 +95,17 @@ public class CardGameWidget : Gfx2DComponent
 	public void SetSpeedUpBtn(bool bValue)
 	{
 		speedUpButton.gameObject.SetActive(bValue);
+	}
+
+	/// <summary>
+	/// A line added to the battle's log (a card played, an attack): the log and the list of the
+	/// cards played show it.
+	/// </summary>
+	public void OnLogLine()
+	{
+		logLine.Refresh();
+		log.Refresh();
+		cardsPlayed.Refresh();
 	}
 
 	/// <summary>

@@ -140,6 +140,7 @@ public class PlayerLogic : SideLogic
 	public void AddLogLine(string text)
 	{
 		CardGameLogic.Instance.logLines.Add(new CardGameLogic.LogLine(text, logLineColor));
+		CardGameLogic.Instance.widget.OnLogLine();
 	}
 
 	/// <summary>

@@ -2,7 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// Side state opening a turn. The turn starts on the first update, after SideLogic.Enter has reset
-/// the card machine; isWaitingForEvent then stays set while its start-of-turn actions run.
+/// the card machine: the turn notifier shows whose turn it is (the side waits for it), then the
+/// side draws; isWaitingForEvent then stays set while its start-of-turn actions run.
 /// </summary>
 [CreateAssetMenu(fileName = "StateSideStartTurn", menuName = "State Machine/CardGame/Side/StateSideStartTurn")]
 public class StateSideStartTurn : StateBase
@@ -13,6 +14,7 @@ public class StateSideStartTurn : StateBase
 		if (!stateContext.isWaitingForEvent)
 		{
 			stateContext.isWaitingForEvent = true;
+			CardGameLogic.Instance.widget.turnNotifier.Setup(CardGameLogic.Instance.SideLogic);
 			CardGameLogic.Instance.SideLogicPlayer.StartTurn();
 		}
 	}

@@ -148,7 +148,9 @@ namespace UnityEngine.Networking
             m_cts = new CancellationTokenSource();
             if (timeout > 0) m_cts.CancelAfter(TimeSpan.FromSeconds(timeout));
             CancellationToken token = m_cts.Token;
-            m_task = Task.Run(() => Execute(token));
+            // Requests go out one after another, in the order they were sent, so a run repeats exactly.
+            Task previous = WebRequests.s_last;
+            m_task = WebRequests.s_last = Task.Run(async () => { await previous; await Execute(token); });
             WebRequests.Track(this);
             return m_op;
         }
@@ -269,7 +271,8 @@ namespace UnityEngine
 
         internal static void Track(UnityWebRequest r) { lock (s_inFlight) s_inFlight.Add(r); }
         internal static void Untrack(UnityWebRequest r) { lock (s_inFlight) s_inFlight.Remove(r); }
-        internal static void Reset() { lock (s_inFlight) s_inFlight.Clear(); }
+        internal static Task s_last = Task.CompletedTask;
+        internal static void Reset() { lock (s_inFlight) s_inFlight.Clear(); s_last = Task.CompletedTask; }
 
         /// <summary>Waits for the requests sent in earlier frames, so each completes in the frame after it was sent and a run repeats exactly.</summary>
         internal static void AwaitInFlight()
