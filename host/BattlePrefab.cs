@@ -151,10 +151,59 @@ public static class BattlePrefab
         UnityEventTools.AddPersistentListener(pause.gameObject.AddComponent<Gfx2DWindowButton>().onClick, pause.OnPressed);
         widget.pauseButton = pause.GetComponent<Gfx2DRect>();
         widget.speedUpButton = Rect("SpeedUp", root.transform, 1840, 900, 80, 80);
+        widget.turnNotifier = TurnNotifier(root.transform);
+        widget.logLine = Rect("LogLine", root.transform, 400, 500, 1100, 40).gameObject.AddComponent<VisualLogCurrentActionLineWidget>();
+        widget.logLine.lineText = widget.logLine.gameObject.AddComponent<Gfx2DMesh_Text>();
+        widget.log = Rect("Log", root.transform, 20, 300, 300, 480).gameObject.AddComponent<VisualLogFullWidget>();
+        widget.log.list = widget.log.gameObject.AddComponent<Gfx2DListCtrl>();
+        widget.log.list.verticalScroll = Gfx2DListCtrlCustom.ScrollMode.descending;
+        widget.log.list.maskRect = Rect("Mask", widget.log.transform, 20, 300, 300, 480);
+        widget.log.list.contentRect = Rect("Lines", widget.log.list.maskRect.transform, 20, 300, 300, 480);
+        widget.log.list.contentRect.gameObject.AddComponent<Gfx2DLayoutGroupGrid>().variableSize = true;
+        VisualLogLineItem line = Rect("Line", widget.log.list.contentRect.transform, 0, 0, 300, 30).gameObject.AddComponent<VisualLogLineItem>();
+        line.text = line.gameObject.AddComponent<Gfx2DMesh_Text>();
+        widget.log.list.templateItem = line;
+        widget.cardsPlayed = CardsPlayed(root.transform);
         // Saved inactive: it wakes once LevelManager has put it on the screen, so the game types
         // go beside it.
         root.gameObject.SetActive(false);
         return Saved(root.gameObject);
+    }
+
+    /// <summary>
+    /// The banner of whose turn it is: its animation ends the turn's opening effect.
+    /// </summary>
+    static PlayerTurnNotifier TurnNotifier(Transform parent)
+    {
+        PlayerTurnNotifier notifier = Rect("TurnNotifier", parent, 660, 440, 600, 200).gameObject.AddComponent<PlayerTurnNotifier>();
+        notifier.playerTurnRoot = Rect("Banner", notifier.transform, 660, 440, 600, 200).gameObject.AddComponent<PlayerTurnRoot>();
+        notifier.playerNotifier = Rect("YourTurn", notifier.playerTurnRoot.transform, 660, 440, 600, 200).gameObject;
+        notifier.enemyNotifier = Rect("EnemyTurn", notifier.playerTurnRoot.transform, 660, 440, 600, 200).gameObject;
+        foreach (GameObject banner in new[] { notifier.playerNotifier, notifier.enemyNotifier })
+        {
+            UnityEventTools.AddPersistentListener(banner.AddComponent<AnimationClipEvent>().onEvent, notifier.playerTurnRoot.MarkEffectEnded);
+            banner.SetActive(false);
+        }
+        return notifier;
+    }
+
+    /// <summary>
+    /// The last cards played, newest first, each in the colour of the side that played it.
+    /// </summary>
+    static CardsPlayedWidget CardsPlayed(Transform parent)
+    {
+        CardsPlayedWidget widget = Rect("CardsPlayed", parent, 1900, 300, 100, 700).gameObject.AddComponent<CardsPlayedWidget>();
+        widget.cardsPlayedList = widget.gameObject.AddComponent<Gfx2DListCtrlLite>();
+        Gfx2DRect slot = Rect("Played", widget.transform, 0, 0, 100, 100);
+        CardsPlayedItem item = slot.gameObject.AddComponent<CardsPlayedItem>();
+        item.parentWidget = widget;
+        item.cardHolder = Rect("Holder", slot.transform, 0, 0, 100, 100);
+        item.templateCard = Card<CardListItem>(slot.transform, "Card", false);
+        item.templateCard.gameObject.SetActive(false);
+        item.colorOwner = Rect("Owner", slot.transform, 0, 0, 10, 100).gameObject.AddComponent<Gfx2DMesh_Sprite>();
+        slot.gameObject.SetActive(false);
+        widget.cardsPlayedList.templateItem = item;
+        return widget;
     }
 
     static CardDetailsWidget Details(Transform parent, string name)
@@ -254,13 +303,22 @@ public static class BattlePrefab
         Rect("Content", rect.transform, 0, 0, CardSize.x, CardSize.y);
         T item = rect.gameObject.AddComponent<T>();
         rect.gameObject.AddComponent<CardViewSelector>().localView = Rect("View", rect.transform, 0, 0, CardSize.x, CardSize.y).gameObject.AddComponent<CardView>();
-        rect.gameObject.AddComponent<UISelectable>();
-        rect.gameObject.AddComponent<Gfx2DInputReceiverGeneric>();
+        Tappable(rect.gameObject);
         if (attacks)
         {
             rect.gameObject.AddComponent<CardAbility>();
         }
         return item;
+    }
+
+    /// <summary>
+    /// A tap on a card chooses it when it is offered as a target.
+    /// </summary>
+    static void Tappable(GameObject card)
+    {
+        Gfx2DInputReceiverGeneric receiver = card.AddComponent<Gfx2DInputReceiverGeneric>();
+        receiver.onPointerClick = new UnityEvent();
+        UnityEventTools.AddPersistentListener(receiver.onPointerClick, card.AddComponent<UISelectable>().OnSelect);
     }
 
     /// <summary>
@@ -274,8 +332,7 @@ public static class BattlePrefab
         view.cardImage = Rect("Picture", view.transform, 0, 0, HeroSize.x, HeroSize.y).gameObject.AddComponent<Gfx2DMesh_Sprite>();
         view.cardImage.gameObject.AddComponent<FadeInAndOutAnim>();
         rect.gameObject.AddComponent<CardViewSelector>().localView = view;
-        rect.gameObject.AddComponent<UISelectable>();
-        rect.gameObject.AddComponent<Gfx2DInputReceiverGeneric>();
+        Tappable(rect.gameObject);
         rect.gameObject.AddComponent<CardAbility>();
         item.cardAbility = Rect("Ability", rect.transform, HeroSize.x - 60, 0, 60, 60).gameObject.AddComponent<CardAbility>();
         return item;
@@ -370,5 +427,30 @@ public static class BattlePrefab
             t = t.BaseType;
         }
         t.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(target, value);
+    }
+}
+
+/// <summary>
+/// Stands in for an animation clip's event: the Animator of an object calls the clip's event
+/// function when the clip, started as the object shows, reaches the event's time.
+/// </summary>
+public class AnimationClipEvent : MonoBehaviour
+{
+    public float time = 1.0f;
+    public UnityEvent onEvent = new UnityEvent();
+
+    float elapsed;
+
+    void OnEnable()
+    {
+        elapsed = 0f;
+    }
+
+    void Update()
+    {
+        if (elapsed < time && (elapsed += Time.deltaTime) >= time)
+        {
+            onEvent.Invoke();
+        }
     }
 }

@@ -156,6 +156,24 @@ public static class Scenes
         add("cardDetailsMenu", typeof(MenuCardDetailsWndContent));
         add("cardUpgradeMenu", typeof(MenuCardUpgradeWndContent));
         add("cardsFiltersMenu", typeof(MenuCardsFiltersWndContent));
+        MenuCardCollectionWndContent collection = (MenuCardCollectionWndContent)add("cardCollectionMenu", typeof(MenuCardCollectionWndContent));
+        collection.cardsCollectionPage = Child<CardsCollectionCommonPage>(collection, "Page");
+        collection.cardsCollectionPage.cardsListDraw = Child<Gfx2DListCtrlLiteDrag>(collection.cardsCollectionPage, "Cards");
+        collection.cardsCollectionPage.cardsListDraw.templateItem = Child<Gfx2DListItem>(collection.cardsCollectionPage.cardsListDraw, "Card");
+        collection.cardsCollectionPage.cardsListDraw.templateItem.gameObject.AddComponent<Gfx2DRect>();
+        collection.cardsCollectionCommon = Child<CardsCollectionCommon>(collection, "Collection");
+        collection.cardsCollectionCommon.classFilterPrefab = Prefab("ClassBookmarks", typeof(Gfx2DRect), typeof(ClassBookmarkList));
+        MenuDecksCollectionWndContent decks = (MenuDecksCollectionWndContent)add("decksCollectionMenu", typeof(MenuDecksCollectionWndContent));
+        decks.decksList = List<MenuDeckItem>(decks, "Decks");
+        MenuDeckSelectWndContent deckSelect = (MenuDeckSelectWndContent)add("deckSelectMenu", typeof(MenuDeckSelectWndContent));
+        deckSelect.decksList = List<MenuDeckItem>(deckSelect, "Decks");
+        add("deckInfoMenu", typeof(MenuDeckInfoWndContent));
+        MenuGachaDetailsWndContent gachaDetails = (MenuGachaDetailsWndContent)add("gachaDetailsPopup", typeof(MenuGachaDetailsWndContent));
+        gachaDetails.cardsPerRarityList = List<GachaCardRarityListElem>(gachaDetails, "Rarities");
+        ((GachaCardRarityListElem)gachaDetails.cardsPerRarityList.templateItem).colorsForRarity = new List<GachaCardRarityListElem.RarityColorPair>();
+        add("goToShopMenu", typeof(MenuGoToShopWndContent));
+        // Static texts; back closes it.
+        add("aboutMenu", typeof(MenuWindowContent));
         add("currencyRewardCardDetailsMenu", typeof(MenuCurrencyRewardCardDetailsWndContent));
         add("questCompleted", typeof(QuestCompletedWndContent));
         add("winMenu", typeof(WinMenuWndContent));

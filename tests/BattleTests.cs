@@ -7,28 +7,21 @@ using System.Net.Sockets;
 using MelmeVio.User;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
 /// <summary>
 /// Battles as the program runs them: the host's scenes up to the first menu (a player the server
-/// stand-in registers), then a battle started the way the menus start it, played by the player
-/// through the hand's and the cards' input and by the bot through its own moves.
+/// stand-in registers), a battle started the way the menus start it, the player moving through
+/// the hand's and the cards' input, the bot through its own moves.
 /// </summary>
 [Collection("engine")]
 public class BattleTests : GameTest
 {
     static string s_url;
     readonly List<string> errors = new List<string>();
-    readonly ITestOutputHelper output;
 
-    public BattleTests(ITestOutputHelper output_) {
-        output = output_;
-    }
-
-    public override void Dispose() {
-        if (Environment.GetEnvironmentVariable("BATTLE_ERRORS") != null) File.WriteAllLines(Environment.GetEnvironmentVariable("BATTLE_ERRORS"), errors);
-        base.Dispose();
-    }
+    static PlayerLogic Player { get { return (PlayerLogic)CardGameLogic.Instance.Player1; } }
+    static PlayerLogic Bot { get { return (PlayerLogic)CardGameLogic.Instance.Player2; } }
+    static CardGameWidget Table { get { return CardGameLogic.Instance.widget; } }
 
     void Boot() {
         if (s_url == null) {
@@ -50,18 +43,20 @@ public class BattleTests : GameTest
             Scenes.AgreeLegal();
             return WindowManager.Instance != null && WindowManager.Instance.GetCurrentWindowId() != null;
         }, 3000);
-        output.WriteLine("scene " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
-        Assert.True(ok);
+        Assert.True(ok, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name + "\n" + string.Join("\n", errors.Where(e => !e.Contains("AssetBundleCycleImages")).Take(3)));
+        errors.Clear();
     }
 
     /// <summary>
-    /// A saga battle, started as its confirm window starts it: the static decks of the server.
+    /// A saga battle with the server's static decks, started as its confirm window starts it.
     /// </summary>
-    void StartSagaBattle(int playerDeck, int enemyDeck) {
+    void StartSagaBattle(ScenarioBattleChooseFirstType first = ScenarioBattleChooseFirstType.PLAYER_IS_FIRST, bool mulligan = true) {
+        Boot();
+        LevelManager.Instance.cardGameAsset.debugDisableMulligan = !mulligan;
         Scenario saga = new Scenario { id = 2, type = Scenario.Type.ADVENTURE };
-        ScenarioBattle battle = new ScenarioBattle { id = 11, scenario = saga, state = ScenarioState.UNLOCKED, playerSelectableDeck = true };
-        battle.playerDeck = CardMetaManager.Instance.FindPlayableDeckByStaticId(playerDeck);
-        battle.enemyDeck = CardMetaManager.Instance.FindPlayableDeckByStaticId(enemyDeck);
+        ScenarioBattle battle = new ScenarioBattle { id = 11, scenario = saga, state = ScenarioState.UNLOCKED, chooseFirstType = first };
+        battle.playerDeck = CardMetaManager.Instance.FindPlayableDeckByStaticId(1);
+        battle.enemyDeck = CardMetaManager.Instance.FindPlayableDeckByStaticId(2);
         saga.battles.Add(battle);
         ScenarioManager.Instance.scenarioManagerAsset.Scenarios.Add(saga);
         ScenarioManager.Instance.SelectedBattle = battle;
@@ -75,8 +70,11 @@ public class BattleTests : GameTest
         Assert.True(EngineHost.RunUntil(() => CardGameLogic.Instance != null && CardGameLogic.Instance.IsGameRunning(), 300));
     }
 
-    static PlayerLogic Player { get { return (PlayerLogic)CardGameLogic.Instance.Player1; } }
-    static PlayerLogic Bot { get { return (PlayerLogic)CardGameLogic.Instance.Player2; } }
+    void NoErrors() {
+        Assert.True(errors.Count == 0, string.Join("\n", errors.Take(3)));
+    }
+
+    // ---- the player's input ----
 
     /// <summary>
     /// A touch on an input receiver: down, one drag, then up where it ends.
@@ -93,8 +91,8 @@ public class BattleTests : GameTest
         return item.GetComponent<Gfx2DRect>().GetRect().center;
     }
 
-    static void Press(Component button) {
-        button.GetComponent<Gfx2DWindowButton>().OnReceiveInput(new Gfx2DInputManager.InputChannel(), Center(button), Gfx2DInputTypeEnum.click);
+    static void Tap(Component item) {
+        item.GetComponent<Gfx2DInputReceiverBase>().OnReceiveInput(new Gfx2DInputManager.InputChannel(), Center(item), Gfx2DInputTypeEnum.click);
     }
 
     /// <summary>
@@ -106,11 +104,16 @@ public class BattleTests : GameTest
     }
 
     /// <summary>
-    /// The player's ally dragged onto the enemy's hero.
+    /// The player's ally dragged onto an enemy (its hero by default).
     /// </summary>
-    static void Attack(CardInstance ally) {
+    static void Attack(CardInstance ally, EntityInstance target = null) {
         Component allyItem = Player.FindCardWidget(ally);
-        Touch(allyItem.GetComponent<CardAbility>(), Center(allyItem), Center(Bot.characters.ItemList[0]));
+        Component targetItem = target == null ? Bot.characters.ItemList[0] : (Component)Bot.FindCardWidget((CardInstance)target);
+        Touch(allyItem.GetComponent<CardAbility>(), Center(allyItem), Center(targetItem));
+    }
+
+    static void EndTurn() {
+        Tap(Table.endTurnButton);
     }
 
     /// <summary>
@@ -126,41 +129,208 @@ public class BattleTests : GameTest
     /// The player plays what it can, attacks the enemy hero with every ready ally and ends its
     /// turn, until the battle ends.
     /// </summary>
-    void PlayToTheEnd() {
-        for (int moves = 0; moves < 300 && PlayersMove() && !CardGameLogic.Instance.IsBattleFinished(); moves++) {
+    static void PlayToTheEnd() {
+        for (int moves = 0; moves < 400 && PlayersMove() && !CardGameLogic.Instance.IsBattleFinished(); moves++) {
             CardInstance card = Player.hand.ValidItems.FirstOrDefault();
             CardInstance ally = Player.ingame.ValidAttackItems.FirstOrDefault();
             if (card != null) PlayFromHand(card);
             else if (ally != null) Attack(ally);
-            else Press(CardGameLogic.Instance.widget.endTurnButton);
+            else EndTurn();
             EngineHost.Step();
         }
     }
 
     /// <summary>
-    /// The mulligan as the player sees it: once the cards are dealt, the first is marked and the
-    /// redraw confirmed.
+    /// Once the mulligan's cards are dealt the player marks the first and confirms the redraw.
     /// </summary>
-    MulliganWidget Mulligan() {
+    static CardInstance Mulligan() {
         MulliganWidget mulligan = Player.Widget.mulligan.GetComponent<MulliganWidget>();
-        Assert.True(EngineHost.RunUntil(() => mulligan.mulliganCardItemsList != null && mulligan.mulliganCardItemsList.Count > 0 && mulligan.mulliganCardItemsList.TrueForAll(i => i.mulliganCard.isSelectable), 600));
-        mulligan.mulliganCardItemsList[0].mulliganCard.GetComponent<Gfx2DInputReceiverGeneric>().onPointerClick.Invoke();
-        Press(mulligan.buttonContinue);
-        return mulligan;
+        Assert.True(EngineHost.RunUntil(() => mulligan.mulliganCardItemsList != null && mulligan.mulliganCardItemsList.Count > 0
+            && mulligan.mulliganCardItemsList.TrueForAll(i => i.mulliganCard.isSelectable), 600));
+        CardInstance marked = Player.mulligan[0];
+        Tap(mulligan.mulliganCardItemsList[0].mulliganCard);
+        Tap(mulligan.buttonContinue);
+        Assert.True(EngineHost.RunUntil(() => !Player.m_ShowMulligan.Value, 600));
+        return marked;
+    }
+
+    /// <summary>
+    /// A card of the player's hand, made for the test: its actions are a card ability of the
+    /// game's ability table.
+    /// </summary>
+    static CardInstance InHand<T>(string name, int cost, params CardAction[] actions) where T : CardAsset {
+        T asset = ScriptableObject.CreateInstance<T>();
+        asset.displayName = name;
+        asset.cost = cost;
+        if (actions.Length > 0) {
+            CardAbilityEntity ability = ScriptableObject.CreateInstance<CardAbilityEntity>();
+            List<CardAbilityEntity> entities = CardAbilityManager.Instance.cardAbilityManagerAsset.entities;
+            ability.cardAbilityId = asset.cardAbilityID = 10000 + entities.Count;
+            ability.actions.AddRange(actions);
+            entities.Add(ability);
+        }
+        CardInstance card = asset.CreateInstance(Player, -1);
+        Player.hand.Add(card);
+        return card;
+    }
+
+    static CardActionModAtt ModAtt(SideType side, CardTarget target, ChooseType choose, int value, TimeScope scope = TimeScope.END_GAME) {
+        CardActionModAtt action = ScriptableObject.CreateInstance<CardActionModAtt>();
+        action.actionPoint = ActionPoint.INSTANT;
+        action.targetSide = side;
+        action.target = target;
+        action.chooseType = choose;
+        action.targetAttribute = AttType.HEALTH;
+        action.modSign = value < 0 ? AttSign.NEGATIVE : AttSign.POSITIVE;
+        action.value = Math.Abs(value);
+        action.timeScope = scope;
+        return action;
+    }
+
+    static CardInstance Ally(PlayerLogic side, string name) {
+        CardInstance ally = CardManager.Instance.FindAvailableCardByName(name).CreateInstance(side, -1);
+        side.EnterIngame(ally);
+        return ally;
+    }
+
+    static int Health(EntityInstance entity) {
+        return entity.FindAttribute(AttType.HEALTH).Value;
+    }
+
+    static int Mana(PlayerLogic side) {
+        return side.m_SideInst.FindAttribute(AttType.MANA).Value;
+    }
+
+    // ---- the battle ----
+
+    [Fact]
+    public void ABattleAgainstTheBotRunsFromTheMenusStartToTheWinScreenAndTheServersRewards() {
+        StartSagaBattle();
+        Mulligan();
+        int xp = User.Instance.XP, gold = User.Instance.GetInventory.currency_inventory.GetEntityAmount(5);
+
+        PlayToTheEnd();
+        Assert.True(EngineHost.RunUntil(() => WindowManager.Instance.GetCurrentWindowId() == "winMenu" && !LevelManager.Instance.RequestInProgress, 600));
+        Assert.Equal(SideType.PLAYER_VSB, CardGameLogic.Instance.GameTypeObject.GetWinner());
+        Assert.Contains(CardGameLogic.Instance.cardsPlayed, c => c.sideLogic == Bot);
+        Assert.Equal(xp + 60, User.Instance.XP);
+        Assert.Equal(gold + 100, User.Instance.GetInventory.currency_inventory.GetEntityAmount(5));
+        Assert.Equal(ScenarioState.WON, ScenarioManager.Instance.SelectedBattle.state);
+        NoErrors();
     }
 
     [Fact]
-    public void Explore() {
-        Boot();
-        errors.Clear();
-        StartSagaBattle(1, 2);
-        Mulligan();
-        Assert.True(EngineHost.RunUntil(() => !Player.m_ShowMulligan.Value, 600));
-        output.WriteLine("hand " + Player.hand.Count + " bot " + Bot.hand.Count + " first " + CardGameLogic.Instance.IsPlayerFirst());
-        PlayToTheEnd();
-        output.WriteLine("frame " + EngineHost.frameCount + " finished " + CardGameLogic.Instance.IsBattleFinished() + " turn " + Player.CurrentTurn + " hp " + Player.characters[0].FindAttribute(AttType.HEALTH).Value + " bot " + Bot.characters[0].FindAttribute(AttType.HEALTH).Value);
-        output.WriteLine("log " + string.Join(", ", CardGameLogic.Instance.logLines.Select(l => l.text)));
-        output.WriteLine("window " + WindowManager.Instance.GetCurrentWindowId());
-        Assert.Empty(errors);
+    public void TheMulliganRedrawsTheMarkedCardAndTheSecondPlayerGetsAnExtraCardAndTheBonusCard() {
+        StartSagaBattle(ScenarioBattleChooseFirstType.PLAYER_IS_SECOND);
+        MulliganWidget widget = Player.Widget.mulligan.GetComponent<MulliganWidget>();
+        Assert.True(EngineHost.RunUntil(() => Player.mulligan.Count == 4, 600));
+        List<CardInstance> offered = new List<CardInstance>(Player.mulligan);
+        Assert.Equal(3, Bot.hand.Count);
+
+        CardInstance marked = Mulligan();
+        List<CardInstance> hand = Player.hand.Items;
+        Assert.Equal(5, hand.Count);
+        Assert.DoesNotContain(marked, hand);
+        Assert.True(offered.Skip(1).All(hand.Contains));
+        Assert.Contains(hand, c => c.asset == CardManager.Instance.cardManagerAsset.MulliganBonusCards[0]);
+        Assert.Contains(marked, ((CardDeckSimple)Player.deck.Deck).cards);
+        Assert.False(widget.gameObject.activeSelf);
+
+        // The bot starts; the player's turn follows, and its coin gives one more mana this turn.
+        Assert.True(PlayersMove());
+        CardInstance coin = Player.hand.Items.First(c => c.asset.displayName == "Coin");
+        int mana = Mana(Player);
+        PlayFromHand(coin);
+        Assert.True(PlayersMove());
+        Assert.Equal(mana + 1, Mana(Player));
+        NoErrors();
+    }
+
+    [Fact]
+    public void PauseStopsTheBattleTogglesTheSoundResumesKeepsPlayingOnRestartOnlineAndQuitAbandons() {
+        StartSagaBattle(mulligan: false);
+        Assert.True(PlayersMove());
+        Tap(Table.pauseButton);
+        PauseWndContent pause = GameObject.Find("pauseMenu").GetComponent<PauseWndContent>();
+        Assert.False(CardGameLogic.Instance.IsGameRunning());
+        bool music = AudioManager.musicIsOn;
+        Tap(pause.menuMusic);
+        Assert.Equal(!music, AudioManager.musicIsOn);
+        Tap(pause.transform.Find("Resume"));
+        Assert.Null(WindowManager.Instance.GetCurrentWindowId());
+        Assert.True(CardGameLogic.Instance.IsGameRunning());
+
+        // Restart is an offline feature: online the press does nothing.
+        Tap(Table.pauseButton);
+        pause = GameObject.Find("pauseMenu").GetComponent<PauseWndContent>();
+        Tap(pause.transform.Find("Restart"));
+        Assert.Equal("pauseMenu", WindowManager.Instance.GetCurrentWindowId());
+
+        Tap(pause.quitButton);
+        Assert.True(EngineHost.RunUntil(() => CardGameLogic.Instance == null, 300));
+        Assert.Equal(LevelManager.ExitGameState.Abandon, ScenarioManager.Instance.lastBattleExitState);
+        Assert.True(WindowManager.Instance.IsWindowIdFirst("sagaBattlesMenu"));
+        NoErrors();
+    }
+
+    [Fact]
+    public void TheLogAndTheCardsPlayedFillAsCardsArePlayedAndTheBannerShowsWhoseTurnItIs() {
+        StartSagaBattle(mulligan: false);
+        Assert.True(EngineHost.RunUntil(() => Player.CurrentTurn == 1, 100));
+        Assert.True(Player.IsPlayingEffects);
+        Assert.True(Table.turnNotifier.playerNotifier.activeSelf && !Table.turnNotifier.enemyNotifier.activeSelf);
+        Assert.True(PlayersMove());
+
+        CardInstance card = InHand<CardAllyAsset>("Squire", 0);
+        PlayFromHand(card);
+        Assert.True(PlayersMove());
+        Assert.Equal("Squire", Table.logLine.lineText.text);
+        Assert.Equal(Player.logLineColor, CardGameLogic.Instance.GetLastLogLineColor());
+        Assert.Single(Table.log.list.itemList);
+        Assert.Same(card, ((CardListItemData)Table.cardsPlayed.cardsPlayedList.itemList.Single().data).cardInst);
+
+        EndTurn();
+        Assert.True(EngineHost.RunUntil(() => Bot.IsCurrent(), 100));
+        Assert.True(Table.turnNotifier.enemyNotifier.activeSelf && !Table.turnNotifier.playerNotifier.activeSelf);
+        Assert.True(PlayersMove());
+        int played = CardGameLogic.Instance.cardsPlayed.Count;
+        Assert.Equal(Math.Min(played, Table.cardsPlayed.historyTurns), Table.cardsPlayed.cardsPlayedList.itemList.Count);
+        Assert.Equal(CardGameLogic.Instance.logLines.Count, Table.log.list.itemList.Count);
+        NoErrors();
+    }
+
+    // ---- the rules ----
+
+    [Fact]
+    public void OnlyCardsTheRulesAllowArePlayed() {
+        StartSagaBattle(mulligan: false);
+        Assert.True(PlayersMove());
+        CardInstance dear = InHand<CardAllyAsset>("Knight", Mana(Player) + 1);
+        Assert.Equal(SideLogic.PlayCardStatus.NO_MANA, Player.CanPlayCard(dear));
+        PlayFromHand(dear);
+        Assert.True(PlayersMove());
+        Assert.Contains(dear, Player.hand.Items);
+
+        // Two cards a turn; an ally cannot attack in the turn it comes in.
+        CardInstance first = InHand<CardAllyAsset>("Page", 0), second = InHand<CardAllyAsset>("Page", 0), third = InHand<CardAllyAsset>("Page", 0);
+        PlayFromHand(first);
+        Assert.True(PlayersMove());
+        PlayFromHand(second);
+        Assert.True(PlayersMove());
+        Assert.Equal(SideLogic.PlayCardStatus.NOT_ALLOWED_BY_ACTIONS, Player.CanPlayCard(third));
+        Assert.Equal(SideLogic.PlayCardStatus.STUNNED, Player.CanPlayCard(first, SideLogic.PlayCardPurpose.MANUAL_ATTACK));
+        CardInstance harmless = Ally(Player, "Recruit");
+        harmless.AddAttrModfication(AttType.STUN_TTL, null, null, TimeScope.END_GAME, ModificationType.VALUE_DELTA, -1);
+        harmless.AddAttrModfication(AttType.ATTACK, null, null, TimeScope.END_GAME, ModificationType.VALUE_DELTA, -1);
+        Assert.Equal(SideLogic.PlayCardStatus.ALLY_ATTACK_ZERO, Player.CanPlayCard(harmless, SideLogic.PlayCardPurpose.MANUAL_ATTACK));
+
+        // A full board takes no more allies; in the bot's turn the player's drop does nothing.
+        Ally(Player, "Recruit");
+        Assert.Equal(SideLogic.PlayCardStatus.NO_INGAME_SLOTS, Player.CanPlayCard(third));
+        EndTurn();
+        Assert.True(EngineHost.RunUntil(() => Bot.IsCurrent(), 100));
+        PlayFromHand(third);
+        Assert.Null(Player.CurrentCard);
+        NoErrors();
     }
 }

@@ -82,7 +82,7 @@ public class CardMenuTests : MenuTest
         }
         Window<Gfx2DWindowContent>("genericPopup");
         FiltersWindow();
-        Window<Gfx2DWindowContent>("deckInfoMenu");
+        Window<MenuDeckInfoWndContent>("deckInfoMenu");
         Window<Gfx2DWindowContent>("cardCollectionMenu");
         DetailsWindow();
 
@@ -203,8 +203,10 @@ public class CardMenuTests : MenuTest
 
         // The deck info window renames it.
         edit.OnDeckInfoIconPressed();
-        MenuDeckInfoWndContext info = Context<MenuDeckInfoWndContext>();
-        info.onDeckNameChanged.Invoke("Renamed");
+        MenuDeckInfoWndContent info = Top<MenuDeckInfoWndContent>();
+        Assert.Equal("10", info.cardsCountText.text);
+        info.OnRenameBtnPressed();
+        info.nameField.OnKeyboardDone(" Renamed ");
         windows.CloseWindow(true);
         Assert.Equal("Renamed", edit.deckName.text);
 
