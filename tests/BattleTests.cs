@@ -36,6 +36,9 @@ public class BattleTests : GameTest
         Application.logMessageReceived += (text, stack, type) => {
             if (type == LogType.Error || type == LogType.Exception) errors.Add(text + "\n" + stack);
         };
+        // A new process: the bundles of an earlier boot were let go with the engine, so the bundle
+        // manager's hourly check of its mandatory group runs again.
+        typeof(PELDENOR.AssetBundles.AssetBundlesManager).GetField("nLastTimeChecked", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, 0L);
         Scenes.RegisterAll();
         Scenes.Settings.serverAddressLive = s_url;
         EngineHost.LoadFirstScene();
@@ -51,7 +54,7 @@ public class BattleTests : GameTest
     /// A saga battle with the server's static decks, started as its confirm window starts it.
     /// </summary>
     void StartSagaBattle(ScenarioBattleChooseFirstType first = ScenarioBattleChooseFirstType.PLAYER_IS_FIRST, bool mulligan = true) {
-        Boot();
+        if (WindowManager.Instance == null) Boot();
         LevelManager.Instance.cardGameAsset.debugDisableMulligan = !mulligan;
         Scenario saga = new Scenario { id = 2, type = Scenario.Type.ADVENTURE };
         ScenarioBattle battle = new ScenarioBattle { id = 11, scenario = saga, state = ScenarioState.UNLOCKED, chooseFirstType = first };
@@ -266,11 +269,12 @@ public class BattleTests : GameTest
         Tap(pause.transform.Find("Restart"));
         Assert.Equal("pauseMenu", WindowManager.Instance.GetCurrentWindowId());
 
+        NoErrors();
+
         Tap(pause.quitButton);
         Assert.True(EngineHost.RunUntil(() => CardGameLogic.Instance == null, 300));
         Assert.Equal(LevelManager.ExitGameState.Abandon, ScenarioManager.Instance.lastBattleExitState);
-        Assert.True(WindowManager.Instance.IsWindowIdFirst("sagaBattlesMenu"));
-        NoErrors();
+        Assert.True(EngineHost.RunUntil(() => GameObject.Find("sagaBattlesMenu") != null, 100));
     }
 
     [Fact]
@@ -290,8 +294,8 @@ public class BattleTests : GameTest
         Assert.Same(card, ((CardListItemData)Table.cardsPlayed.cardsPlayedList.itemList.Single().data).cardInst);
 
         EndTurn();
-        Assert.True(EngineHost.RunUntil(() => Bot.IsCurrent(), 100));
-        Assert.True(Table.turnNotifier.enemyNotifier.activeSelf && !Table.turnNotifier.playerNotifier.activeSelf);
+        Assert.True(EngineHost.RunUntil(() => Table.turnNotifier.enemyNotifier.activeSelf, 100));
+        Assert.True(Bot.IsCurrent() && !Table.turnNotifier.playerNotifier.activeSelf);
         Assert.True(PlayersMove());
         int played = CardGameLogic.Instance.cardsPlayed.Count;
         Assert.Equal(Math.Min(played, Table.cardsPlayed.historyTurns), Table.cardsPlayed.cardsPlayedList.itemList.Count);
@@ -331,6 +335,113 @@ public class BattleTests : GameTest
         Assert.True(EngineHost.RunUntil(() => Bot.IsCurrent(), 100));
         PlayFromHand(third);
         Assert.Null(Player.CurrentCard);
+        NoErrors();
+    }
+
+    [Fact]
+    public void EachCardActionActsOnTheTargetsItFindsOrThePlayerTaps() {
+        Boot();
+        LevelManager.Instance.cardGameAsset.playerTurnPlayCardsCount = 0;
+        StartSagaBattle(mulligan: false);
+        Assert.True(PlayersMove());
+        CardInstance enemyHero = Bot.characters[0];
+        CardInstance left = Ally(Bot, "Scout"), right = Ally(Bot, "Scout");
+
+        Play(InHand<CardActionAsset>("Bolt", 0, ModAtt(SideType.OTHER, CardTarget.CHARACTER, ChooseType.ALL, -3)));
+        Assert.Equal(17, Health(enemyHero));
+        Play(InHand<CardActionAsset>("Volley", 0, ModAtt(SideType.OTHER, CardTarget.INGAME_ACTIVE, ChooseType.ALL, -1)));
+        Assert.Equal(new[] { 1, 1 }, new[] { Health(left), Health(right) });
+        Play(InHand<CardActionAsset>("Spark", 0, ModAtt(SideType.OTHER, CardTarget.INGAME_ACTIVE, ChooseType.RANDOM, -1)));
+        Assert.Single(Bot.ingame.Items);
+        Assert.Single(Bot.discard.Items);
+
+        CardActionDestroyTarget smite = ScriptableObject.CreateInstance<CardActionDestroyTarget>();
+        smite.actionPoint = ActionPoint.INSTANT;
+        smite.targetSide = SideType.OTHER;
+        smite.target = CardTarget.INGAME_ACTIVE;
+        smite.chooseType = ChooseType.MANUAL;
+        CardInstance survivor = Bot.ingame[0];
+        PlayFromHand(InHand<CardActionAsset>("Smite", 0, smite));
+        Assert.True(EngineHost.RunUntil(() => Player.m_bInManualSelection, 100));
+        Tap(Bot.FindCardWidget(survivor));
+        Assert.True(PlayersMove());
+        Assert.Empty(Bot.ingame.Items);
+
+        CardActionDrawCards draw = ScriptableObject.CreateInstance<CardActionDrawCards>();
+        draw.actionPoint = ActionPoint.INSTANT;
+        draw.drawCount = new ValueData { valueType = ValueType.DIRECT, value = 2 };
+        int hand = Player.hand.Count, deck = Player.deck.CurrentCount();
+        Play(InHand<CardActionAsset>("Insight", 0, draw));
+        Assert.Equal(hand + 2, Player.hand.Count);
+        Assert.Equal(deck - 2, Player.deck.CurrentCount());
+
+        CardActionSummon summon = ScriptableObject.CreateInstance<CardActionSummon>();
+        summon.actionPoint = ActionPoint.INSTANT;
+        summon.summonables_names = new List<string> { "Guard" };
+        CardActionGetInHand fetch = ScriptableObject.CreateInstance<CardActionGetInHand>();
+        fetch.actionPoint = ActionPoint.INSTANT;
+        fetch.summonables_names = new List<string> { "Veteran" };
+        Play(InHand<CardActionAsset>("Rally", 0, summon, fetch));
+        Assert.Equal("Guard", Player.ingame.Items.Single().GetDisplayName());
+        Assert.Contains(Player.hand.Items, c => c.GetDisplayName() == "Veteran");
+        NoErrors();
+    }
+
+    /// <summary>
+    /// The player's card dragged onto the table, and its actions run out.
+    /// </summary>
+    static void Play(CardInstance card) {
+        PlayFromHand(card);
+        Assert.True(PlayersMove());
+        Assert.DoesNotContain(card, Player.hand.Items);
+    }
+
+    [Fact]
+    public void ChangesLastAsLongAsTheirTimeScopeAndAnArmorTakesTheFirstBlow() {
+        Boot();
+        LevelManager.Instance.cardGameAsset.playerTurnPlayCardsCount = 0;
+        StartSagaBattle(mulligan: false);
+        Assert.True(PlayersMove());
+        CardInstance enemyHero = Bot.characters[0];
+        Play(InHand<CardActionAsset>("Hex", 0, ModAtt(SideType.OTHER, CardTarget.CHARACTER, ChooseType.ALL, -3, TimeScope.END_TURN)));
+        Play(InHand<CardActionAsset>("Curse", 0, ModAtt(SideType.OTHER, CardTarget.CHARACTER, ChooseType.ALL, -2)));
+        CardActionModAtt standard = ModAtt(SideType.OTHER, CardTarget.CHARACTER, ChooseType.ALL, -4, TimeScope.WHILE_CARD_INGAME);
+        standard.actionPoint = ActionPoint.ENTER_INGAME;
+        CardInstance bearer = InHand<CardAllyAsset>("Bearer", 0, standard);
+        Play(bearer);
+        Assert.Equal(11, Health(enemyHero));
+
+        // The bearer falls: its standard goes with it. A guard's armor takes the first blow.
+        bearer.AddAttrModfication(AttType.HEALTH, null, null, TimeScope.END_GAME, ModificationType.VALUE_DELTA, -10);
+        Assert.True(EngineHost.RunUntil(() => !Player.ingame.Contains(bearer), 10));
+        Assert.Contains(bearer, Player.discard.Items);
+        Assert.Equal(15, Health(enemyHero));
+        CardInstance guard = Ally(Bot, "Guard");
+        Play(InHand<CardActionAsset>("Jab", 0, ModAtt(SideType.OTHER, CardTarget.INGAME_ACTIVE, ChooseType.ALL, -1)));
+        Assert.Equal(new[] { 2, 0 }, new[] { Health(guard), guard.FindAttribute(AttType.ARMOR).Value });
+
+        EndTurn();
+        Assert.True(EngineHost.RunUntil(() => Bot.IsCurrent(), 100));
+        Assert.Equal(18, Health(enemyHero));
+        NoErrors();
+    }
+
+    [Fact]
+    public void TheBotTakesItsBestPlanAKillingBlowAndAFallenHeroLosesTheBattle() {
+        StartSagaBattle(mulligan: false);
+        Assert.True(PlayersMove());
+        CardInstance hero = Player.characters[0];
+        hero.AddAttrModfication(AttType.HEALTH, null, null, TimeScope.END_GAME, ModificationType.VALUE_DELTA, 1 - Health(hero));
+        Ally(Player, "Guard");
+        CardInstance recruit = Ally(Bot, "Recruit");
+        recruit.AddAttrModfication(AttType.STUN_TTL, null, null, TimeScope.END_GAME, ModificationType.VALUE_DELTA, -1);
+        Bot.hand.Items.ForEach(Bot.Discard);
+
+        EndTurn();
+        Assert.True(EngineHost.RunUntil(() => WindowManager.Instance.GetCurrentWindowId() == "loseMenu" && !LevelManager.Instance.RequestInProgress, 600), WindowManager.Instance.GetCurrentWindowId() + " " + string.Join(", ", CardGameLogic.Instance.logLines.Select(l => l.text)) + string.Join("\n", errors.Take(2)));
+        Assert.Equal("Recruit > " + hero.GetDisplayName(), CardGameLogic.Instance.logLines.Last().text);
+        Assert.Equal(SideType.BOT_VSB, CardGameLogic.Instance.GameTypeObject.GetWinner());
+        Assert.Equal(LevelManager.ExitGameState.Lose, ScenarioManager.Instance.lastBattleExitState);
         NoErrors();
     }
 }

@@ -3,7 +3,6 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
-using System.Security.Cryptography;
 using System.Text.Json.Nodes;
 using Legal;
 using MelmeVio.Data;
@@ -11,6 +10,7 @@ using MelmeVio.User;
 using PELDENOR.AssetBundles;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
@@ -104,7 +104,10 @@ public class StartTests : GameTest, IClassFixture<StartTests.Server>
     }
 
     static bool RunToScene(string scene) {
-        return EngineHost.RunUntil(() => SceneManager.GetActiveScene().name == scene, 200);
+        return EngineHost.RunUntil(() => {
+            Scenes.AgreeLegal();
+            return SceneManager.GetActiveScene().name == scene;
+        }, 200);
     }
 
     /// <summary>
@@ -137,8 +140,7 @@ public class StartTests : GameTest, IClassFixture<StartTests.Server>
         Assert.Equal("tutorialIntroMenu", Window());
         Assert.True(StaticDataManager.Instance.IsInited());
         Assert.False(StaticDataManager.Instance.HadError());
-        Credentials credentials = User.Instance.GetUserCredentials;
-        Assert.True(credentials.id > 0);
+        Assert.True(User.Instance.GetUserCredentials.id > 0);
         Assert.True(File.Exists(Path.Combine(dataPath, "credentials.txt")));
         Assert.Equal(500, User.Instance.GetInventory.currency_inventory.GetEntityAmount(5));
         Assert.True(User.Instance.HasBattleProgressDownload);
@@ -171,9 +173,9 @@ public class StartTests : GameTest, IClassFixture<StartTests.Server>
         Assert.Equal(LegalManager.LegalStartCheck.FAILED, LegalManager.HasPassedPreload);
         Assert.False(LegalManager.Instance.legalPanel.gameObject.activeSelf);
         UnityGenericPopup popup = UnityEngine.Object.FindObjectOfType<UnityGenericPopup>();
-        Assert.Contains(popup.GetComponentsInChildren<UnityEngine.UI.Text>(), t => t.text == Scenes.Settings.errorNoSpace);
-        UnityEngine.UI.Button close = Assert.Single(popup.GetComponentsInChildren<UnityEngine.UI.Button>());
-        Assert.Equal("Close App", close.GetComponentInChildren<UnityEngine.UI.Text>().text);
+        Assert.Contains(popup.GetComponentsInChildren<Text>(), t => t.text == Scenes.Settings.errorNoSpace);
+        Button close = Assert.Single(popup.GetComponentsInChildren<Button>());
+        Assert.Equal("Close App", close.GetComponentInChildren<Text>().text);
 
         close.OnPointerClick(null);
         EngineHost.Step();
@@ -183,11 +185,12 @@ public class StartTests : GameTest, IClassFixture<StartTests.Server>
     [Fact]
     public void TheMandatoryBundleIsDownloadedCheckedAndReDownloadedWhenTheServerChangesIt() {
         Launch();
-        Assert.True(RunToWindow());
-        string listed = Md5(File.ReadAllBytes(Path.Combine(server.data, "bundles", "MANDATORY", "main_bundle_scene")));
-        Assert.Equal(listed, Md5(File.ReadAllBytes(bundleFile)));
+        Assert.True(RunToScene(Scenes.MainScene));
+        string served = File.ReadAllText(Path.Combine(server.data, "bundles", "MANDATORY", "main_bundle_scene"));
+        Assert.Equal(served, File.ReadAllText(bundleFile));
 
-        string changed = "{\"scenes\": [\"Assets/Scenes/MainScene.unity\"], \"assets\": [\"LoadingImage.prefab\"]}";
+        // A new build of the bundle on the server: its hash in the list changes.
+        string changed = served + "\n";
         using (ServerFile("bundles/MANDATORY/main_bundle_scene", changed)) {
             Launch();
             Assert.True(RunToScene(Scenes.MainScene));
@@ -209,7 +212,7 @@ public class StartTests : GameTest, IClassFixture<StartTests.Server>
         }
         Assert.False(File.Exists(bundleFile));
         UnityGenericPopup popup = UnityEngine.Object.FindObjectOfType<UnityGenericPopup>();
-        Assert.Equal("Restart App", Assert.Single(popup.GetComponentsInChildren<UnityEngine.UI.Button>()).GetComponentInChildren<UnityEngine.UI.Text>().text);
+        Assert.Equal("Restart App", Assert.Single(popup.GetComponentsInChildren<Button>()).GetComponentInChildren<Text>().text);
         EngineHost.Step(30);
         Assert.Equal(Scenes.LoaderScene, SceneManager.GetActiveScene().name);
     }
@@ -226,6 +229,8 @@ public class StartTests : GameTest, IClassFixture<StartTests.Server>
         Launch();
         Assert.True(RunToWindow(false));
         Assert.Equal("tutorialIntroMenu", Window());
+        // The bundle, unchanged on the server, is not fetched again.
+        Assert.False(AssetBundlesManager.downloadAssetStarted);
         Assert.Equal(id, User.Instance.GetUserCredentials.id);
         Assert.Equal(players, server.PlayerCount());
         Assert.True(LevelManager.Instance.GetBoolKey("startTest"));
@@ -249,9 +254,5 @@ public class StartTests : GameTest, IClassFixture<StartTests.Server>
         // The failed loading opens no menu.
         EngineHost.Step(100);
         Assert.Equal("genericIconPopup", Window());
-    }
-
-    static string Md5(byte[] data) {
-        return Convert.ToHexString(MD5.HashData(data)).ToLowerInvariant();
     }
 }
