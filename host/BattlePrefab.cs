@@ -95,27 +95,6 @@ public static class BattlePrefab
     }
 
     // ---- the table ----
-    /// <summary>
-    /// The editor saves every event of a prefab, listened to or not.
-    /// </summary>
-    static GameObject Saved(GameObject root)
-    {
-        foreach (MonoBehaviour c in root.GetComponentsInChildren<MonoBehaviour>(true))
-        {
-            for (Type t = c.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
-            {
-                foreach (System.Reflection.FieldInfo f in t.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.DeclaredOnly))
-                {
-                    if (typeof(UnityEventBase).IsAssignableFrom(f.FieldType) && f.GetValue(c) == null)
-                    {
-                        f.SetValue(c, Activator.CreateInstance(f.FieldType));
-                    }
-                }
-            }
-        }
-        return root;
-    }
-
     static GameObject BuildCardGame()
     {
         Gfx2DRect root = Rect("CardGame", null, 0, 0, 1920, 1080);
@@ -164,6 +143,7 @@ public static class BattlePrefab
         line.text = line.gameObject.AddComponent<Gfx2DMesh_Text>();
         widget.log.list.templateItem = line;
         widget.cardsPlayed = CardsPlayed(root.transform);
+        Tutorial(root.transform);
         // Saved inactive: it wakes once LevelManager has put it on the screen, so the game types
         // go beside it.
         root.gameObject.SetActive(false);
@@ -185,6 +165,25 @@ public static class BattlePrefab
             banner.SetActive(false);
         }
         return notifier;
+    }
+
+    /// <summary>
+    /// The tutorial's messages over the table and the hints on what to touch.
+    /// </summary>
+    static void Tutorial(Transform parent)
+    {
+        TutorialWidget tutorial = Rect("Tutorial", parent, 0, 0, 1920, 1080).gameObject.AddComponent<TutorialWidget>();
+        tutorial.thisWidget = tutorial.GetComponent<Gfx2DRect>();
+        tutorial.selectionWidget = Rect("Hints", tutorial.transform, 0, 0, 1920, 1080).gameObject.AddComponent<TutorialSelectionWidget>();
+        tutorial.selectionWidget.tutorialWidget = tutorial;
+        tutorial.messageWidget = Rect("Message", tutorial.transform, 560, 600, 800, 200);
+        tutorial.message = tutorial.messageWidget.gameObject.AddComponent<Gfx2DMesh_Text>();
+        tutorial.inputReceiver = Rect("Input", tutorial.transform, 0, 0, 1920, 1080).gameObject.AddComponent<TutorialInputReceiver>();
+        tutorial.inputReceiver.gameObject.SetActive(false);
+        tutorial.tapToContinue = Rect("TapToContinue", tutorial.transform, 760, 100, 400, 60).gameObject.AddComponent<Gfx2DMesh_Text>();
+        tutorial.mesageBottom = Rect("MessageBottom", tutorial.transform, 560, 200, 800, 100).gameObject.AddComponent<Gfx2DMesh_Text>();
+        tutorial.mesageBottom.gameObject.AddComponent<Gfx2DAnimate_Alpha>();
+        tutorial.mesageBottom.gameObject.AddComponent<Animator>();
     }
 
     /// <summary>
@@ -387,6 +386,27 @@ public static class BattlePrefab
     }
 
     // ---- helpers ----
+    /// <summary>
+    /// The editor saves every event of a prefab, listened to or not.
+    /// </summary>
+    static GameObject Saved(GameObject root)
+    {
+        foreach (MonoBehaviour c in root.GetComponentsInChildren<MonoBehaviour>(true))
+        {
+            for (Type t = c.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+            {
+                foreach (System.Reflection.FieldInfo f in t.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.DeclaredOnly))
+                {
+                    if (typeof(UnityEventBase).IsAssignableFrom(f.FieldType) && f.GetValue(c) == null)
+                    {
+                        f.SetValue(c, Activator.CreateInstance(f.FieldType));
+                    }
+                }
+            }
+        }
+        return root;
+    }
+
     /// <summary>
     /// The battle's own content for a window id (a plain one the scene listed gives way).
     /// </summary>

@@ -174,6 +174,12 @@ public static class Scenes
         add("goToShopMenu", typeof(MenuGoToShopWndContent));
         // Static texts; back closes it.
         add("aboutMenu", typeof(MenuWindowContent));
+        MenuStarterPackWndContent starterPack = (MenuStarterPackWndContent)add("starterPackMenu", typeof(MenuStarterPackWndContent));
+        UnityEditor.Events.UnityEventTools.AddPersistentListener(starterPack.onCloseWindow, starterPack.OnKeyBackPressed);
+        // The profile's pages (the MenuProfile button's window): the player's avatar.
+        MenuProfileTabPageList profile = Child<MenuProfileTabPageList>(add("profileMenu", typeof(MenuWindowContent)), "Pages");
+        profile.pages.Add(Child<MenuProfileTabPage>(profile, "Avatar"));
+        profile.pages[0].userAvatarHolder = Child<Gfx2DRect>(profile.pages[0], "AvatarHolder").gameObject;
         add("currencyRewardCardDetailsMenu", typeof(MenuCurrencyRewardCardDetailsWndContent));
         add("questCompleted", typeof(QuestCompletedWndContent));
         add("winMenu", typeof(WinMenuWndContent));

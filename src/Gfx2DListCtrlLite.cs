@@ -26,7 +26,8 @@ using System.Collections.Generic;
 
 		/// <summary>
 		/// contentRect is fetched again so Clear works even if Awake has not run. Items are
-		/// destroyed, not pooled. Null entries are skipped.
+		/// destroyed, not pooled, and hidden at once so the layout no longer counts them. Null
+		/// entries are skipped.
 		/// </summary>
 		public void Clear()
 		{
@@ -35,6 +36,7 @@ using System.Collections.Generic;
 			{	
 				if (item != null)
 				{
+					item.gameObject.SetActive(false);
 					Util.Destroy(item.gameObject);
 				}
 				

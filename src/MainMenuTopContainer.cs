@@ -3,8 +3,8 @@ using MelmeVio;
 using MelmeVio.User;
 
 /// <summary>
-/// The bar with the player's coins, diamonds, energy and level. DoUpdateInterface refreshes every
-/// bar showing.
+/// The bar with the player's coins, diamonds, energy and level, and the starter pack's icon while
+/// the pack is on offer. DoUpdateInterface refreshes every bar showing.
 /// </summary>
 [UnityEngine.RequireComponent(typeof(Gfx2DRect))]
 public class MainMenuTopContainer : Gfx2DComponent
@@ -16,6 +16,8 @@ public class MainMenuTopContainer : Gfx2DComponent
 	public Gfx2DMesh_Text energyText;
 
 	public Gfx2DMesh_Text levelText;
+
+	public UnityEngine.GameObject starterPackIcon;
 
 	private static List<MainMenuTopContainer> ms_shown = new List<MainMenuTopContainer>();
 
@@ -44,6 +46,15 @@ public class MainMenuTopContainer : Gfx2DComponent
 		this.diamondsText.SetText(inventory.currency_inventory.CurrencyDiamondsAmount.ToString());
 		this.energyText.SetText(UserEnergyManager.Instance.GetEnergy.ToString());
 		this.levelText.SetText(User.Instance.Level.ToString());
+		this.starterPackIcon.SetActive(User.Instance.GetStarterPackManager().Offer != null);
 		base.Rect2D.RefreshLayout();
+	}
+
+	/// <summary>
+	/// The starter pack icon's press.
+	/// </summary>
+	public void OnStarterPackPressed()
+	{
+		User.Instance.GetStarterPackManager().OpenWindow();
 	}
 }

@@ -3,8 +3,9 @@ using MelmeVio.Time;
 
 /// <summary>
 /// The saga menu ("sagaBattlesMenu"), the menus' home. Once per opening it shows, one after the
-/// other, the day's login reward (when due), a gift box and the announcements. A battle's button
-/// selects the battle and opens its confirmation ("sagaConfirmBattleMenu").
+/// other, the day's login reward (when due), a gift box, the starter pack offer (the first time)
+/// and the announcements. A battle's button selects the battle and opens its confirmation
+/// ("sagaConfirmBattleMenu").
 /// </summary>
 public class MenuSagaBattlesWndContent : MainFrameTemplateWndContent
 {
@@ -63,13 +64,21 @@ public class MenuSagaBattlesWndContent : MainFrameTemplateWndContent
         GachaGift gift = User.Instance.GetCurrentGifts();
         if (gift == null)
         {
-            ShowAnnouncements();
+            ShowStarterPack();
             return;
         }
         gift.GetFirstReward(delegate (int boxId)
         {
-            WindowManager.Instance.OpenWindow("openBoxMenu", false, new OpenBoxWndContext(boxId, OpenBoxWndContext.Origin.GIFT_BOX, ShowAnnouncements, gift.description));
+            WindowManager.Instance.OpenWindow("openBoxMenu", false, new OpenBoxWndContext(boxId, OpenBoxWndContext.Origin.GIFT_BOX, ShowStarterPack, gift.description));
         });
+    }
+
+    /// <summary>
+    /// While the starter pack's window shows, the announcements wait for the next opening.
+    /// </summary>
+    private void ShowStarterPack()
+    {
+        User.Instance.GetStarterPackManager().Check(ShowAnnouncements);
     }
 
     private void ShowAnnouncements()

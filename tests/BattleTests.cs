@@ -42,34 +42,43 @@ public class BattleTests : GameTest
         Scenes.RegisterAll();
         Scenes.Settings.serverAddressLive = s_url;
         EngineHost.LoadFirstScene();
-        bool ok = EngineHost.RunUntil(() => {
+        Assert.True(EngineHost.RunUntil(() => {
             Scenes.AgreeLegal();
             return WindowManager.Instance != null && WindowManager.Instance.GetCurrentWindowId() != null;
-        }, 3000);
-        Assert.True(ok, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name + "\n" + string.Join("\n", errors.Where(e => !e.Contains("AssetBundleCycleImages")).Take(3)));
+        }, 3000));
         errors.Clear();
     }
 
     /// <summary>
-    /// A saga battle with the server's static decks, started as its confirm window starts it.
+    /// A battle of the server's static decks, started as the saga's confirm window starts it (a
+    /// tutorial battle as the tutorial flow does), the scenarios holding only it.
     /// </summary>
-    void StartSagaBattle(ScenarioBattleChooseFirstType first = ScenarioBattleChooseFirstType.PLAYER_IS_FIRST, bool mulligan = true) {
+    void StartSagaBattle(ScenarioBattleChooseFirstType first = ScenarioBattleChooseFirstType.PLAYER_IS_FIRST, bool mulligan = true, CardGameType type = CardGameType.VSBOT) {
         if (WindowManager.Instance == null) Boot();
         LevelManager.Instance.cardGameAsset.debugDisableMulligan = !mulligan;
+        // The same shuffles and choices whatever ran before.
+        UnityEngine.Random.InitState(6);
         Scenario saga = new Scenario { id = 2, type = Scenario.Type.ADVENTURE };
         ScenarioBattle battle = new ScenarioBattle { id = 11, scenario = saga, state = ScenarioState.UNLOCKED, chooseFirstType = first };
         battle.playerDeck = CardMetaManager.Instance.FindPlayableDeckByStaticId(1);
         battle.enemyDeck = CardMetaManager.Instance.FindPlayableDeckByStaticId(2);
         saga.battles.Add(battle);
+        ScenarioManager.Instance.scenarioManagerAsset.Scenarios.Clear();
         ScenarioManager.Instance.scenarioManagerAsset.Scenarios.Add(saga);
         ScenarioManager.Instance.SelectedBattle = battle;
-        LevelManager.Instance.GameType = CardGameType.VSBOT;
+        LevelManager.Instance.GameType = type;
         LevelManager.Instance.PlayerHumanDeck = battle.playerDeck;
         LevelManager.Instance.Player2HumanDeck = battle.enemyDeck;
-        LevelManager.MakeRequestStartBattle(() => {
-            WindowManager.Instance.CloseAllWindows();
-            LevelManager.Instance.EnterGame();
-        });
+        if (type == CardGameType.TUTORIAL) {
+            saga.type = Scenario.Type.TUTORIAL;
+            battle.id = 1;
+            UICamera.Instance.EnterTutorialFlow();
+        } else {
+            LevelManager.MakeRequestStartBattle(() => {
+                WindowManager.Instance.CloseAllWindows();
+                LevelManager.Instance.EnterGame();
+            });
+        }
         Assert.True(EngineHost.RunUntil(() => CardGameLogic.Instance != null && CardGameLogic.Instance.IsGameRunning(), 300));
     }
 
@@ -107,12 +116,11 @@ public class BattleTests : GameTest
     }
 
     /// <summary>
-    /// The player's ally dragged onto an enemy (its hero by default).
+    /// An ally dragged onto the enemy's hero.
     /// </summary>
-    static void Attack(CardInstance ally, EntityInstance target = null) {
-        Component allyItem = Player.FindCardWidget(ally);
-        Component targetItem = target == null ? Bot.characters.ItemList[0] : (Component)Bot.FindCardWidget((CardInstance)target);
-        Touch(allyItem.GetComponent<CardAbility>(), Center(allyItem), Center(targetItem));
+    static void Attack(CardInstance ally) {
+        Component allyItem = ally.sideLogic.FindCardWidget(ally);
+        Touch(allyItem.GetComponent<CardAbility>(), Center(allyItem), Center(CardGameLogic.Instance.GetOtherPlayer(ally.sideLogic).characters.ItemList[0]));
     }
 
     static void EndTurn() {
@@ -165,16 +173,20 @@ public class BattleTests : GameTest
         T asset = ScriptableObject.CreateInstance<T>();
         asset.displayName = name;
         asset.cost = cost;
-        if (actions.Length > 0) {
-            CardAbilityEntity ability = ScriptableObject.CreateInstance<CardAbilityEntity>();
-            List<CardAbilityEntity> entities = CardAbilityManager.Instance.cardAbilityManagerAsset.entities;
-            ability.cardAbilityId = asset.cardAbilityID = 10000 + entities.Count;
-            ability.actions.AddRange(actions);
-            entities.Add(ability);
-        }
+        Ability(asset, actions);
         CardInstance card = asset.CreateInstance(Player, -1);
         Player.hand.Add(card);
         return card;
+    }
+
+    static void Ability(CardAsset card, params CardAction[] actions) {
+        if (actions.Length > 0) {
+            CardAbilityEntity ability = ScriptableObject.CreateInstance<CardAbilityEntity>();
+            List<CardAbilityEntity> entities = CardAbilityManager.Instance.cardAbilityManagerAsset.entities;
+            ability.cardAbilityId = card.cardAbilityID = 10000 + entities.Count;
+            ability.actions.AddRange(actions);
+            entities.Add(ability);
+        }
     }
 
     static CardActionModAtt ModAtt(SideType side, CardTarget target, ChooseType choose, int value, TimeScope scope = TimeScope.END_GAME) {
@@ -256,9 +268,10 @@ public class BattleTests : GameTest
         Tap(Table.pauseButton);
         PauseWndContent pause = GameObject.Find("pauseMenu").GetComponent<PauseWndContent>();
         Assert.False(CardGameLogic.Instance.IsGameRunning());
-        bool music = AudioManager.musicIsOn;
+        bool music = AudioManager.musicIsOn, sfx = AudioManager.sfxIsOn;
         Tap(pause.menuMusic);
-        Assert.Equal(!music, AudioManager.musicIsOn);
+        Tap(pause.menuSFX);
+        Assert.Equal(new[] { !music, !sfx }, new[] { AudioManager.musicIsOn, AudioManager.sfxIsOn });
         Tap(pause.transform.Find("Resume"));
         Assert.Null(WindowManager.Instance.GetCurrentWindowId());
         Assert.True(CardGameLogic.Instance.IsGameRunning());
@@ -339,9 +352,10 @@ public class BattleTests : GameTest
     }
 
     [Fact]
-    public void EachCardActionActsOnTheTargetsItFindsOrThePlayerTaps() {
+    public void EachCardActionActsOnTheTargetsItFindsOrThePlayerTapsAndSoDoesTheHerosAbility() {
         Boot();
         LevelManager.Instance.cardGameAsset.playerTurnPlayCardsCount = 0;
+        Ability(CardMetaManager.Instance.FindPlayableDeckByStaticId(1).characters[0], ModAtt(SideType.OTHER, CardTarget.CHARACTER, ChooseType.ALL, -2));
         StartSagaBattle(mulligan: false);
         Assert.True(PlayersMove());
         CardInstance enemyHero = Bot.characters[0];
@@ -384,6 +398,16 @@ public class BattleTests : GameTest
         Play(InHand<CardActionAsset>("Rally", 0, summon, fetch));
         Assert.Equal("Guard", Player.ingame.Items.Single().GetDisplayName());
         Assert.Contains(Player.hand.Items, c => c.GetDisplayName() == "Veteran");
+
+        // The hero's ability button, tapped: used once a turn, paid in mana.
+        Player.m_SideInst.AddAttrModfication(AttType.MANA, null, null, TimeScope.END_TURN, ModificationType.VALUE_DELTA_NOBOUND, 2);
+        int mana = Mana(Player);
+        CardAbility button = ((CharacterListItem)Player.characters.ItemList[0]).cardAbility;
+        Touch(button, Center(button), Center(button));
+        Assert.True(PlayersMove());
+        Assert.Equal(15, Health(enemyHero));
+        Assert.Equal(mana - Player.characters[0].asset.cost, Mana(Player));
+        Assert.Equal(SideLogic.PlayCardStatus.STUNNED, Player.CanPlayCard(Player.characters[0]));
         NoErrors();
     }
 
@@ -438,10 +462,63 @@ public class BattleTests : GameTest
         Bot.hand.Items.ForEach(Bot.Discard);
 
         EndTurn();
-        Assert.True(EngineHost.RunUntil(() => WindowManager.Instance.GetCurrentWindowId() == "loseMenu" && !LevelManager.Instance.RequestInProgress, 600), WindowManager.Instance.GetCurrentWindowId() + " " + string.Join(", ", CardGameLogic.Instance.logLines.Select(l => l.text)) + string.Join("\n", errors.Take(2)));
+        Assert.True(EngineHost.RunUntil(() => WindowManager.Instance.GetCurrentWindowId() == "loseMenu" && !LevelManager.Instance.RequestInProgress, 600));
         Assert.Equal("Recruit > " + hero.GetDisplayName(), CardGameLogic.Instance.logLines.Last().text);
         Assert.Equal(SideType.BOT_VSB, CardGameLogic.Instance.GameTypeObject.GetWinner());
         Assert.Equal(LevelManager.ExitGameState.Lose, ScenarioManager.Instance.lastBattleExitState);
+        NoErrors();
+    }
+
+    [Fact]
+    public void AHotSeatBattleTakesTurnsBetweenTwoPeopleAtOneTable() {
+        StartSagaBattle(mulligan: false, type: CardGameType.SYMMETRICAL);
+        PlayerLogic second = Bot;
+        Assert.False(second.IsBot());
+        Assert.True(PlayersMove());
+        CardInstance card = InHand<CardAllyAsset>("Squire", 0);
+        PlayFromHand(card);
+        Assert.True(PlayersMove());
+        Assert.Contains(card, Player.ingame.Items);
+        EndTurn();
+
+        // The other person's ally, dragged onto the first's hero; then its end of turn.
+        CardInstance raider = Ally(second, "Scout");
+        raider.AddAttrModfication(AttType.STUN_TTL, null, null, TimeScope.END_GAME, ModificationType.VALUE_DELTA, -1);
+        Assert.True(EngineHost.RunUntil(() => second.IsCurrent() && second.IsIdle() && second.stateMachineInstance.m_currentState.state.stateName == "SidePlayCardInput", 300));
+        Attack(raider);
+        Assert.True(EngineHost.RunUntil(() => Health(Player.characters[0]) == 19 && second.IsIdle(), 100));
+        EndTurn();
+        Assert.True(PlayersMove());
+        Assert.Equal(2, Player.CurrentTurn);
+
+        second.characters[0].AddAttrModfication(AttType.HEALTH, null, null, TimeScope.END_GAME, ModificationType.VALUE_DELTA, -20);
+        Assert.True(EngineHost.RunUntil(() => WindowManager.Instance.GetCurrentWindowId() == "winMenu", 300));
+        Assert.Equal(SideType.PLAYER_SYM1, CardGameLogic.Instance.GameTypeObject.GetWinner());
+        NoErrors();
+    }
+
+    [Fact]
+    public void ATutorialBattleShowsItsStagesWaitsForThePlayerToFollowThemAndEndsOnTheWinScreen() {
+        Boot();
+        TutorialBattle.StagePlayer endTurn = new TutorialBattle.StagePlayer {
+            text = "End your turn", textBottom = "Press the button", validateType = TutorialBattle.ValidateTypes.PRESSED_BUTTON,
+            stageMoment = TutorialBattle.Trigger.ALWAYS, missteps = new List<TutorialBattle.MisstepEntry>(), detailedTargets = new List<TutorialBattle.DetailEntry>() };
+        TutorialBattle.Turn turn = new TutorialBattle.Turn { playerStage = new List<TutorialBattle.StagePlayer> { endTurn }, enemystage = new List<TutorialBattle.StageEnemy>() };
+        TutorialManager.Instance.tutorialAsset = ScriptableObject.CreateInstance<TutorialAsset>();
+        TutorialManager.Instance.tutorialAsset.tutorialBattles = new List<TutorialBattle> {
+            new TutorialBattle { turns = new List<TutorialBattle.Turn> { turn }, battleTutorialFeatures = new List<TutorialManager.ProgressiveFeature>() } };
+        StartSagaBattle(mulligan: false, type: CardGameType.TUTORIAL);
+
+        TutorialWidget tutorial = Table.GetComponentInChildren<TutorialWidget>(true);
+        Assert.True(EngineHost.RunUntil(() => tutorial.inputReceiver.gameObject.activeSelf, 100));
+        Assert.Equal("Press the button", tutorial.mesageBottom.text);
+        Assert.True(PlayersMove());
+        EndTurn();
+        Assert.True(EngineHost.RunUntil(() => !tutorial.inputReceiver.gameObject.activeSelf && Bot.IsCurrent(), 100));
+
+        PlayToTheEnd();
+        Assert.True(EngineHost.RunUntil(() => WindowManager.Instance.GetCurrentWindowId() == "winMenu" && !LevelManager.Instance.RequestInProgress, 600));
+        Assert.True(TutorialManager.Instance.IsTutorialCompleted());
         NoErrors();
     }
 }

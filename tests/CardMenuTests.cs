@@ -455,4 +455,36 @@ public class CardMenuTests : MenuTest
         Assert.Equal(1000, Currency(Gold));
         Assert.False(LocalSettings.ShowStarterPackIcon);
     }
+
+    [Fact]
+    public void TheSagaMenuOffersTheStarterPackOnceThenTheTopBarIconOffersItUntilItsTimeRunsOut() {
+        Boot();
+        Window<MenuSagaBattlesWndContent>("sagaBattlesMenu");
+        Window<MenuStarterPackWndContent>("starterPackMenu");
+        User.Instance.nextDailyLoginDate = DateTime.MaxValue;
+        User.Instance.GetCurrentGifts();
+        GenericAnnouncementManager.Instance.HasAnnouncements = false;
+        MainMenuTopContainer bar = new GameObject("bar", typeof(Gfx2DRect)).AddComponent<MainMenuTopContainer>();
+
+        windows.OpenWindow("sagaBattlesMenu", true);
+        Assert.True(Run(() => windows.GetCurrentWindowId() == "starterPackMenu"));
+        Assert.Equal("Starter pack", Top<MenuStarterPackWndContent>().packName.text);
+        Assert.True(bar.starterPackIcon.activeSelf);
+
+        // Shown once: the next opening leaves it to the icon.
+        windows.CloseAllWindows();
+        windows.OpenWindow("sagaBattlesMenu", true);
+        EngineHost.Step(30);
+        Assert.Equal("sagaBattlesMenu", windows.GetCurrentWindowId());
+        bar.OnStarterPackPressed();
+        Assert.Equal("starterPackMenu", windows.GetCurrentWindowId());
+        windows.CloseWindow();
+
+        // Four days on, its three days have run out.
+        User.Instance.lastUserGetShopAvailable = User.Instance.lastUserGetShopAvailable.AddDays(-4);
+        bar.UpdateInterface();
+        bar.OnStarterPackPressed();
+        Assert.False(bar.starterPackIcon.activeSelf);
+        Assert.Equal("sagaBattlesMenu", windows.GetCurrentWindowId());
+    }
 }

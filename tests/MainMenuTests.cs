@@ -271,6 +271,8 @@ public class MainMenuTests : MenuTest
         Window<GenericAnnouncementPopup>("genericAnnouncement");
         User.Instance.nextDailyLoginDate = System.DateTime.MaxValue;
         User.Instance.GetCurrentGifts();
+        // The starter pack's offer was shown on an earlier opening.
+        LocalSettings.ShowStarterPackDetails = false;
 
         windows.OpenWindow("sagaBattlesMenu", true);
         Assert.True(Run(() => windows.GetCurrentWindowId() == "genericAnnouncement"));
@@ -518,17 +520,22 @@ public class MainMenuTests : MenuTest
     }
 
     [Fact]
-    public void TheProfilePageShownRefreshesThePlayersAvatar() {
+    public void TheProfileButtonOpensTheProfileOnItsCurrentPageWhichShowsThePlayersAvatar() {
         Boot("avatar_1");
         Art("avatar_1");
-        MenuProfileTabPageList list = new GameObject("profile").AddComponent<MenuProfileTabPageList>();
+        MenuProfileTabPageList list = Child<MenuProfileTabPageList>(Window<MenuWindowContent>("profileMenu"), "pages");
         foreach (string name in new[] { "avatars", "items" }) {
-            MenuProfileTabPage page = Child<MenuProfileTabPage>(Child<Gfx2DRect>(windows, "profile"), name);
+            MenuProfileTabPage page = Child<MenuProfileTabPage>(list, name);
             page.userAvatarHolder = Child<Gfx2DRect>(page, "avatar").gameObject;
             list.pages.Add(page);
         }
+        list.currentPage = 1;
+        MainMenuButton button = new GameObject("profile").AddComponent<MainMenuButton>();
+        button.mainMenubuttonType = MainMenuItemType.MenuProfile;
+        button.windowId = "profileMenu";
 
-        list.ShowPage(1);
+        button.OnPressed();
+        list = Top<MenuWindowContent>().GetComponentInChildren<MenuProfileTabPageList>(true);
         Assert.False(list.pages[0].gameObject.activeSelf);
         // The player starts with avatar 1 of the avatars table.
         Assert.Equal("avatar_1(Clone)", list.pages[1].userAvatarHolder.transform.GetChild(0).name);

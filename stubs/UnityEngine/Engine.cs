@@ -94,6 +94,7 @@ namespace UnityEngine
             Assets.Reset();
             WebRequests.Reset();
             PlayerPrefs.Reset();
+            Random.InitState(0);
             Application.Reset(persistentDataPath);
         }
 

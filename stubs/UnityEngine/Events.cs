@@ -13,29 +13,38 @@ namespace UnityEngine.Events
     [Serializable]
     public abstract class UnityEventBase
     {
+        // Wired in the scene or prefab (UnityEventTools): a method, with the argument the inspector gives it or the event's own.
+        internal class PersistentCall { public Delegate call; public object[] args; }
+
         [NonSerialized] internal List<Delegate> m_calls = new List<Delegate>();
-        // Wired in the scene or prefab (UnityEventTools.AddPersistentListener): Instantiate copies them, pointed at the clones.
-        [NonSerialized] internal List<Delegate> m_persistent = new List<Delegate>();
+        // Instantiate copies the persistent calls, pointed at the clones.
+        [NonSerialized] internal List<PersistentCall> m_persistent = new List<PersistentCall>();
 
         internal List<Delegate> Calls { get { return m_calls ?? (m_calls = new List<Delegate>()); } }
         internal void Add(Delegate d) { Calls.Add(d); }
         internal void Remove(Delegate d) { int i = Calls.LastIndexOf(d); if (i >= 0) Calls.RemoveAt(i); }
         public void RemoveAllListeners() { Calls.Clear(); }
-        // Persistent listeners run first. Listeners added or removed while the event runs take effect from the next Invoke.
-        internal Delegate[] Snapshot()
+        public int GetPersistentEventCount() { return m_persistent == null ? 0 : m_persistent.Count; }
+
+        // Persistent calls run first. Listeners added or removed while the event runs take effect from the next Invoke.
+        internal Delegate[] Snapshot(params object[] eventArgs)
         {
-            List<Delegate> all = new List<Delegate>(m_persistent ?? new List<Delegate>());
-            all.AddRange(Calls);
-            return all.ToArray();
+            foreach (PersistentCall p in (m_persistent ?? new List<PersistentCall>()).ToArray())
+            {
+                try { p.call.DynamicInvoke(p.args ?? eventArgs); }
+                catch (System.Reflection.TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
+            }
+            return Calls.ToArray();
         }
 
         internal void CopyPersistent(UnityEventBase from, Func<Object, Object> remap)
         {
-            m_persistent = new List<Delegate>();
-            foreach (Delegate d in from.m_persistent ?? new List<Delegate>())
+            m_persistent = new List<PersistentCall>();
+            foreach (PersistentCall p in from.m_persistent ?? new List<PersistentCall>())
             {
-                Object target = d.Target as Object;
-                m_persistent.Add((object)target == null ? d : Delegate.CreateDelegate(d.GetType(), remap(target), d.Method));
+                Object target = p.call.Target as Object;
+                Delegate call = (object)target == null ? p.call : Delegate.CreateDelegate(p.call.GetType(), remap(target), p.call.Method);
+                m_persistent.Add(new PersistentCall { call = call, args = p.args });
             }
         }
     }
@@ -53,7 +62,7 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction<T0> call) { Add(call); }
         public void RemoveListener(UnityAction<T0> call) { Remove(call); }
-        public void Invoke(T0 arg0) { foreach (Delegate d in Snapshot()) ((UnityAction<T0>)d)(arg0); }
+        public void Invoke(T0 arg0) { foreach (Delegate d in Snapshot(arg0)) ((UnityAction<T0>)d)(arg0); }
     }
 
     [Serializable]
@@ -61,7 +70,7 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction<T0, T1> call) { Add(call); }
         public void RemoveListener(UnityAction<T0, T1> call) { Remove(call); }
-        public void Invoke(T0 arg0, T1 arg1) { foreach (Delegate d in Snapshot()) ((UnityAction<T0, T1>)d)(arg0, arg1); }
+        public void Invoke(T0 arg0, T1 arg1) { foreach (Delegate d in Snapshot(arg0, arg1)) ((UnityAction<T0, T1>)d)(arg0, arg1); }
     }
 
     [Serializable]
@@ -69,7 +78,7 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction<T0, T1, T2> call) { Add(call); }
         public void RemoveListener(UnityAction<T0, T1, T2> call) { Remove(call); }
-        public void Invoke(T0 arg0, T1 arg1, T2 arg2) { foreach (Delegate d in Snapshot()) ((UnityAction<T0, T1, T2>)d)(arg0, arg1, arg2); }
+        public void Invoke(T0 arg0, T1 arg1, T2 arg2) { foreach (Delegate d in Snapshot(arg0, arg1, arg2)) ((UnityAction<T0, T1, T2>)d)(arg0, arg1, arg2); }
     }
 
     [Serializable]
@@ -77,7 +86,7 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction<T0, T1, T2, T3> call) { Add(call); }
         public void RemoveListener(UnityAction<T0, T1, T2, T3> call) { Remove(call); }
-        public void Invoke(T0 arg0, T1 arg1, T2 arg2, T3 arg3) { foreach (Delegate d in Snapshot()) ((UnityAction<T0, T1, T2, T3>)d)(arg0, arg1, arg2, arg3); }
+        public void Invoke(T0 arg0, T1 arg1, T2 arg2, T3 arg3) { foreach (Delegate d in Snapshot(arg0, arg1, arg2, arg3)) ((UnityAction<T0, T1, T2, T3>)d)(arg0, arg1, arg2, arg3); }
     }
 }
 
@@ -87,7 +96,13 @@ namespace UnityEditor.Events
 
     public static class UnityEventTools
     {
-        public static void AddPersistentListener(UnityEvent unityEvent, UnityAction call) { unityEvent.m_persistent.Add(call); }
-        public static void AddPersistentListener<T0>(UnityEvent<T0> unityEvent, UnityAction<T0> call) { unityEvent.m_persistent.Add(call); }
+        public static void AddPersistentListener(UnityEvent unityEvent, UnityAction call) { Add(unityEvent, call, null); }
+        public static void AddPersistentListener<T0>(UnityEvent<T0> unityEvent, UnityAction<T0> call) { Add(unityEvent, call, null); }
+        public static void AddBoolPersistentListener(UnityEventBase unityEvent, UnityAction<bool> call, bool argument) { Add(unityEvent, call, new object[] { argument }); }
+
+        static void Add(UnityEventBase unityEvent, Delegate call, object[] args)
+        {
+            unityEvent.m_persistent.Add(new UnityEventBase.PersistentCall { call = call, args = args });
+        }
     }
 }

@@ -15,6 +15,10 @@ namespace MelmeVio.Data
         public string name;
         public string productKey = string.Empty;
         public string category;
+        /// <summary>
+        /// What the offer is; the player's starter pack is their shop's PACK.
+        /// </summary>
+        public ShopItem_Type type;
         public ShopItem_DisplayType displayType = ShopItem_DisplayType.COLUMN;
         public int displayOrder;
         public string firstRowDescription;
