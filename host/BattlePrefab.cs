@@ -364,6 +364,8 @@ public static class BattlePrefab
         mulligan.buttonContinue = Button(rect.transform, "Continue", mulligan.OnMulliganRedraw).Rect2D;
         Saved(rect.gameObject);
         UnityEventTools.AddPersistentListener(mulligan.onMoveCardsInHand, mulligan.DisableAnimator);
+        // The dealt cards show the confirm button.
+        UnityEventTools.AddBoolPersistentListener(mulligan.onDrawCardsFinished, mulligan.SetBtnConfirmActive, true);
         rect.gameObject.SetActive(false);
         return rect;
     }

@@ -112,7 +112,7 @@ public static class Scenes
         Manager<CardMetaManager>(42).cardMetaAsset = EngineHost.LoadAsset<CardMetaAsset>("Cards/CardMetaAsset");
         Manager<CardViewManager>(43);
         Manager<ScenarioManager>(50).scenarioManagerAsset = EngineHost.LoadAsset<ScenarioManagerAsset>("Scenarios/ScenarioManagerAsset");
-        Manager<TutorialManager>(51);
+        Manager<TutorialManager>(51).tutorialAsset = EngineHost.LoadAsset<TutorialAsset>("Tutorial/TutorialAsset");
         Manager<StoryManager>(52);
         Manager<QuestsManager>(60);
         Manager<ShopManager>(61);
@@ -122,6 +122,7 @@ public static class Scenes
         Manager<BattleStatisticsManager>(80);
 
         new GameObject("UserEnergyManager", typeof(UserEnergyManager));
+        new GameObject("MenuNotificationsManager", typeof(MelmeVio.Managers.MenuNotificationsManager));
         new GameObject("LocalNotificationManager", typeof(LocalNotidicationManager_Specific));
         BattlePrefab.AddToMainScene();
         new GameObject("GameApp", typeof(GameApp));
@@ -175,6 +176,7 @@ public static class Scenes
         // Static texts; back closes it.
         add("aboutMenu", typeof(MenuWindowContent));
         MenuStarterPackWndContent starterPack = (MenuStarterPackWndContent)add("starterPackMenu", typeof(MenuStarterPackWndContent));
+        starterPack.onCloseWindow = new UnityEngine.Events.UnityEvent();
         UnityEditor.Events.UnityEventTools.AddPersistentListener(starterPack.onCloseWindow, starterPack.OnKeyBackPressed);
         // The profile's pages (the MenuProfile button's window): the player's avatar.
         MenuProfileTabPageList profile = Child<MenuProfileTabPageList>(add("profileMenu", typeof(MenuWindowContent)), "Pages");

@@ -3,20 +3,24 @@ using MelmeVio.Data;
 
 /// <summary>
 /// The box details popup ("gachaDetailsPopup", MenuGachaDetailsWndContext): the shop offer's box,
-/// how many cards it holds and a row per rarity. Its buy button closes the popup and opens the box
-/// ("openBoxMenu"), which the server opens for the player; back only closes it.
+/// how many cards it holds, a row per rarity and its price. Its buy button buys the offer on the
+/// server, then closes the popup and opens the box ("openBoxMenu"), which the server opens for the
+/// player; a player short of the price is sent to the shop ("goToShopMenu"); back only closes it.
 /// </summary>
 public class MenuGachaDetailsWndContent : MenuWindowContent
 {
     public Gfx2DMesh_Text title;
     public Gfx2DMesh_Text cardsCountText;
     public Gfx2DListCtrlLite cardsPerRarityList;
+    public MelmeVio.UI.UICost price;
+    public string noCurrencyLocalizedText;
 
     public override void OnOpen()
     {
         base.OnOpen();
         ShopServer offer = GetContext<MenuGachaDetailsWndContext>().gachaBoxShop;
         title.SetText(offer.name);
+        price.Init((Reward)offer.price);
         GachaBoxElement box = StaticDataManager.Instance.GetGachaBoxTableData.GetGachaDefinitionForId(offer.FirstGachaId);
         cardsCountText.SetText(string.Format(LocalizedTextsManager.Instance.GetLocalizedText("TXT_GACHA_CARDS"), box.totalCards));
 
@@ -35,8 +39,14 @@ public class MenuGachaDetailsWndContent : MenuWindowContent
 
     public void OnBuyBtnPressed()
     {
-        int boxId = GetContext<MenuGachaDetailsWndContext>().gachaBoxShop.FirstGachaId;
-        WindowManager.Instance.CloseWindow();
-        WindowManager.Instance.OpenWindow("openBoxMenu", false, new OpenBoxWndContext(boxId, OpenBoxWndContext.Origin.SHOP_BOUGHT_BOX));
+        ShopServer offer = GetContext<MenuGachaDetailsWndContext>().gachaBoxShop;
+        if (!offer.TryBuyWithCurrency(delegate
+        {
+            WindowManager.Instance.CloseWindow();
+            WindowManager.Instance.OpenWindow("openBoxMenu", false, new OpenBoxWndContext(offer.FirstGachaId, OpenBoxWndContext.Origin.SHOP_BOUGHT_BOX));
+        }))
+        {
+            WindowManager.Instance.OpenWindow("goToShopMenu", false, new MenuGoToShopContext(noCurrencyLocalizedText));
+        }
     }
 }

@@ -16,6 +16,7 @@ public class ShopListItem : Gfx2DListItem
 		public Gfx2DMesh_Text nameText;
 		public Gfx2DMesh_Text descriptionText;
 		public Gfx2DMesh_Text priceText;
+		public MelmeVio.UI.UICost cost;
 		public Gfx2DWindowButton buyButton;
 
 		[NonSerialized]
@@ -59,7 +60,7 @@ public class ShopListItem : Gfx2DListItem
 
 	/// <summary>
 	/// Shows the offers' names, descriptions and, for store products, their store prices, which the
-	/// offers keep for the purchase.
+	/// offers keep for the purchase; an offer bought with in-game currency shows its cost.
 	/// </summary>
 	public void RefreshItem()
 	{
@@ -77,6 +78,11 @@ public class ShopListItem : Gfx2DListItem
 				slot.product.iapPrice = price;
 			}
 			slot.priceText.SetText((price == null) ? string.Empty : (price.displayCurrency + price.cost));
+			slot.cost.gameObject.SetActive(slot.product.priceType == ShopItem_PriceType.IN_GAME_CURRENCY);
+			if (slot.cost.gameObject.activeSelf)
+			{
+				slot.cost.Init((Reward)slot.product.price);
+			}
 		}
 	}
 

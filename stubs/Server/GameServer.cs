@@ -380,6 +380,16 @@ namespace GameServerStandIn
                     return Open(player, int.Parse(id));
                 case "GET shop":
                     return Table("shop");
+                case "PUT shop":
+                    // Sells an offer priced in game currency (priceType 2) for its price, answering the
+                    // inventory after the sale; store offers are bought through the store.
+                    JsonNode offer = Find("shop", "id", int.Parse(id));
+                    if ((int)offer["priceType"] != 2 || !Pay(inventory, offer["price"]))
+                    {
+                        return Refuse(ref code, "notEnoughCurrency");
+                    }
+                    Give(player, (JsonArray)offer["rewards"]);
+                    goto case "GET inventory";
                 case "GET daily_deals":
                     JsonArray deals = Table("daily_deals");
                     foreach (JsonNode d in deals)

@@ -5,7 +5,7 @@ using GaltanoNativeIAP;
 namespace MelmeVio.Data
 {
     /// <summary>
-    /// A shop offer: a store product when productKey is set, otherwise bought with currency.
+    /// A shop offer: a store product (IAP, productKey set) or bought with in-game currency (price).
     /// remaining is how many seconds it was still on offer when the player's shop was fetched.
     /// </summary>
     [Serializable]
@@ -28,6 +28,11 @@ namespace MelmeVio.Data
         public float multiplier = 1f;
         public long remaining;
         public List<ServerReward> rewards = new List<ServerReward>();
+        public ShopItem_PriceType priceType = ShopItem_PriceType.NONE;
+        /// <summary>
+        /// The price of an IN_GAME_CURRENCY offer, a cost as the server gives one.
+        /// </summary>
+        public ServerReward price = new ServerReward();
 
         /// <summary>
         /// The store's price, filled from the store on display.
@@ -79,6 +84,28 @@ namespace MelmeVio.Data
             double elapsed = (MelmeVio.Time.ServerTime.Instance.GetServerTime() - MelmeVio.User.User.Instance.lastUserGetShopAvailable).TotalSeconds;
             seconds = (float)(remaining - elapsed);
             return seconds > 0f;
+        }
+
+        /// <summary>
+        /// Buys the offer for its price on the server (PUT of its id), which answers the player's
+        /// inventory after the sale; the client's inventory takes it before onBought runs. False,
+        /// sending nothing, when the player holds less than the price.
+        /// </summary>
+        public bool TryBuyWithCurrency(Action onBought)
+        {
+            if (!MelmeVio.User.User.Instance.GetInventory.HasItemsInInventory(price))
+            {
+                return false;
+            }
+            RequestUserShopBundlesAvailable request = new RequestUserShopBundlesAvailable(RequestManagerPlayer.Instance);
+            request.Init(RequestBase.MethodEnum.put, id);
+            request.SetCallbacks((RequestBase r) =>
+            {
+                MelmeVio.User.User.Instance.GetInventory.OnReceivedUserInventory(r.GetResponsePayload());
+                onBought();
+            });
+            RequestManagerPlayer.Instance.MakeRequest(request);
+            return true;
         }
 
         /// <summary>
