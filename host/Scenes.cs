@@ -173,6 +173,7 @@ public static class Scenes
         gachaDetails.cardsPerRarityList = List<GachaCardRarityListElem>(gachaDetails, "Rarities");
         ((GachaCardRarityListElem)gachaDetails.cardsPerRarityList.templateItem).colorsForRarity = new List<GachaCardRarityListElem.RarityColorPair>();
         add("goToShopMenu", typeof(MenuGoToShopWndContent));
+        add("shopBuyBundleMenu", typeof(MenuShopBuyBundleWndContent));
         // Static texts; back closes it.
         add("aboutMenu", typeof(MenuWindowContent));
         MenuStarterPackWndContent starterPack = (MenuStarterPackWndContent)add("starterPackMenu", typeof(MenuStarterPackWndContent));

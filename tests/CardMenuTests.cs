@@ -164,7 +164,7 @@ public class CardMenuTests : MenuTest
         cards.mainMenubuttonType = MainMenuItemType.MenuCards;
         shop.m_bottomContainer.buttons.Add(cards);
         Window<Gfx2DWindowContent>("gachaDetailsPopup");
-        Window<Gfx2DWindowContent>("shopBuyBundleMenu");
+        Window<MenuShopBuyBundleWndContent>("shopBuyBundleMenu");
         Window<Gfx2DWindowContent>("genericPopup");
         Window<Gfx2DWindowContent>("openBoxMenu");
         Window<MenuDailyDealsDetailsWndContent>("dailyDealsConfirmPopup");
@@ -369,7 +369,7 @@ public class CardMenuTests : MenuTest
     }
 
     [Fact]
-    public void ShopShowsTheOffersAndAStorePurchaseStaysUnpaid() {
+    public void ShopShowsTheOffersAStorePurchaseStaysUnpaidAndABundleIsPaidWithCurrency() {
         Boot();
         MenuShopWndContent shop = ShopWindow();
         Assert.Equal(new[] { "deals 2", "Basic box", "Gold pack", "Starter pack" }, shop.shopList.itemList.ConvertAll(Column));
@@ -380,6 +380,15 @@ public class CardMenuTests : MenuTest
         Assert.Equal(new[] { "com.example.gold_pack" }, GaltanoNativeIAP.IAPManager.Instance.purchaseRequests);
         Assert.False(UIManager.Instance.IsConnectingFeedbackOnScreen());
         Assert.Equal(500, Currency(Gold));
+
+        // A bundle is bought with its currency price in its popup, which then reopens the shop.
+        ShopListItem.ProductSlot chest = ((ShopListItem)shop.shopList.itemList[2]).rowSlot2;
+        Assert.Equal("5", chest.cost.costText.text);
+        chest.buyButton.onClick.Invoke();
+        Top<MenuShopBuyBundleWndContent>().OnBuyBtnPressed();
+        shop = Reopened(shop);
+        Assert.Equal(800, Currency(Gold));
+        Assert.Equal(5, Currency(Diamonds));
 
         // A box is bought with currency in its details popup.
         ((ShopListItem)shop.shopList.itemList[1]).columnSlot.buyButton.onClick.Invoke();

@@ -81,8 +81,8 @@ public class WindowTests : MenuTest
     }
 
     [Fact]
-    public void ABoxOfferShowsItsCardsByRarityAndItsBuyOpensTheBox() {
-        Boot();
+    public void ABoxOfferShowsItsCardsByRarityAndPriceAndItsBuyPaysAndOpensTheBoxElseLeadsToTheShop() {
+        Boot("currency_gold");
         MenuGachaDetailsWndContent details = Window<MenuGachaDetailsWndContent>("gachaDetailsPopup");
         details.cardsPerRarityList = Child<Gfx2DListCtrlLite>(details, "rarities");
         GachaCardRarityListElem row = Child<GachaCardRarityListElem>(details.cardsPerRarityList, "rarity");
@@ -97,14 +97,25 @@ public class WindowTests : MenuTest
         details = Top<MenuGachaDetailsWndContent>();
         Assert.Equal("Basic box", details.title.text);
         Assert.Equal(new[] { "COMMON", "RARE", "EPIC" }, details.cardsPerRarityList.itemList.ConvertAll(i => ((GachaCardRarityListElem)i).rarityTxt.text));
+        Assert.Equal("100", details.price.costText.text);
 
         details.OnBuyBtnPressed();
-        Assert.Equal("openBoxMenu", windows.GetCurrentWindowId());
+        Assert.True(Run(() => windows.GetCurrentWindowId() == "openBoxMenu"));
+        Assert.Equal(400, Currency(5));
         OpenBoxWndContext box = Context<OpenBoxWndContext>();
         Assert.Equal(1, box.productBoxId);
         Assert.Equal(OpenBoxWndContext.Origin.SHOP_BOUGHT_BOX, box.origin);
         windows.CloseWindow(true);
         Assert.Equal("shopMenu", windows.GetCurrentWindowId());
+
+        // Short of the price: the go-to-shop popup, and nothing is charged.
+        Window<Gfx2DWindowContent>("goToShopMenu");
+        User.Instance.GetInventory.currency_inventory.RemoveEntityOfId(5, 350);
+        windows.OpenWindow("gachaDetailsPopup", false, new MenuGachaDetailsWndContext { gachaBoxShop = offer });
+        Top<MenuGachaDetailsWndContent>().OnBuyBtnPressed();
+        EngineHost.Step(10);
+        Assert.Equal("goToShopMenu", windows.GetCurrentWindowId());
+        Assert.Equal(50, Currency(5));
     }
 
     [Fact]
