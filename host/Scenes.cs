@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
+using UnityEngine.Events;
+using UnityEditor.Events;
 using Legal;
 using MelmeVio;
 using PELDENOR.AssetBundles;
@@ -31,6 +33,15 @@ public static class Scenes
         EngineHost.RegisterPrefab("Resources/UnityGenericPopup", UnityGenericPopupPrefab<UnityGenericPopup>);
         EngineHost.RegisterPrefab("Resources/UnityGenericIconPopup", UnityGenericPopupPrefab<UnityGenericIconPopup>);
         EngineHost.RegisterPrefab("Resources/LoadingImage", () => new GameObject("LoadingImage", typeof(Gfx2DMesh_Sprite)));
+        // The art the products name (ProductAsset.uiPrefabRes) and the daily login's reward icons (its items' clientIds, in the mandatory bundle).
+        foreach (string box in new[] { "box_basic", "box_gift" })
+        {
+            EngineHost.RegisterPrefab("Resources/Boxes/" + box, () => BoxArt(box));
+        }
+        foreach (string currency in new[] { "currency_gold", "currency_diamond" })
+        {
+            EngineHost.RegisterPrefab("Bundles/DailyLogin/" + currency, () => new GameObject(currency, typeof(Gfx2DRect), typeof(DailyLoginSmallItemUI)));
+        }
     }
 
     public static SystemSettings Settings { get { return EngineHost.LoadAsset<SystemSettings>("Settings/SystemSettings"); } }
@@ -82,7 +93,7 @@ public static class Scenes
         uiCamera.uiParent = Child<Gfx2DRect>(canvas, "UI");
         WindowManager windows = uiCamera.uiParent.gameObject.AddComponent<WindowManager>();
         windows.windowsParent = uiCamera.uiParent;
-        windows.windows = Windows();
+        windows.windows = Windows(windows);
 
         LoadingScreen loading = Child<LoadingScreen>(canvas, "LoadingScreen");
         loading.gameObject.AddComponent<Gfx2DRect>();
@@ -94,6 +105,7 @@ public static class Scenes
         UIManager ui = new GameObject("UIManager").AddComponent<UIManager>();
         ui.canvas = canvas;
         ui.uiCamera = uiCamera;
+        ui.connectionWidget = ConnectingWidget(canvas);
 
         AudioManager audio = new GameObject("AudioManager").AddComponent<AudioManager>();
         audio.audioSource1 = Child<AudioSource>(audio, "Music1");
@@ -112,8 +124,11 @@ public static class Scenes
         Manager<CardMetaManager>(42).cardMetaAsset = EngineHost.LoadAsset<CardMetaAsset>("Cards/CardMetaAsset");
         Manager<CardViewManager>(43);
         Manager<ScenarioManager>(50).scenarioManagerAsset = EngineHost.LoadAsset<ScenarioManagerAsset>("Scenarios/ScenarioManagerAsset");
-        Manager<TutorialManager>(51).tutorialAsset = EngineHost.LoadAsset<TutorialAsset>("Tutorial/TutorialAsset");
-        Manager<StoryManager>(52);
+        TutorialManager tutorial = Manager<TutorialManager>(51);
+        tutorial.tutorialAsset = EngineHost.LoadAsset<TutorialAsset>("Tutorial/TutorialAsset");
+        tutorial.tutorialMenuAsset = EngineHost.LoadAsset<TutorialMenuAsset>("Tutorial/TutorialMenuAsset");
+        tutorial.menuTutorialHandPrefab = Prefab("TutorialHand", typeof(Gfx2DRect));
+        Manager<StoryManager>(52).storyWidget = StoryWidget(canvas);
         Manager<QuestsManager>(60);
         Manager<ShopManager>(61);
         Manager<UnlockManager>(62);
@@ -129,49 +144,128 @@ public static class Scenes
     }
 
     /// <summary>
-    /// Window ids as the code opens them, each with the content its window shows.
+    /// Window ids as the code opens them, each with the content its window shows: templates kept
+    /// in the scene under an inactive object, so only the copies the window manager opens wake.
     /// </summary>
-    static List<WindowManager.WindowDef> Windows()
+    static List<WindowManager.WindowDef> Windows(WindowManager manager)
     {
+        Transform templates = new GameObject("WindowTemplates").transform;
+        templates.gameObject.SetActive(false);
+        CardInfoAsset cardInfo = EngineHost.LoadAsset<CardInfoAsset>("Cards/CardInfoAsset");
         List<WindowManager.WindowDef> list = new List<WindowManager.WindowDef>();
         Func<string, Type, Gfx2DWindowContent> add = (id, content) =>
         {
-            WindowManager.WindowDef def = new WindowManager.WindowDef { id = id, content = (Gfx2DWindowContent)Prefab(id, content).GetComponent(content) };
+            WindowManager.WindowDef def = new WindowManager.WindowDef { id = id, content = (Gfx2DWindowContent)Child<Gfx2DRect>(templates, id).gameObject.AddComponent(content) };
             list.Add(def);
             return def.content;
         };
-        add("sagaBattlesMenu", typeof(MenuSagaBattlesWndContent));
+        BottomBar((MainFrameTemplateWndContent)add("sagaBattlesMenu", typeof(MenuSagaBattlesWndContent)), manager);
         add("sagaIntroVideoMenu", typeof(MenuSagaIntroVideoWndContent));
-        add("tutorialIntroMenu", typeof(MenuTutorialIntroWndContent));
+        // The intro's animation starts the dialogue, whose end lets it go on to the name entry or the first tutorial battle.
+        MenuTutorialIntroWndContent intro = (MenuTutorialIntroWndContent)add("tutorialIntroMenu", typeof(MenuTutorialIntroWndContent));
+        intro.gameObject.AddComponent<Animator>();
+        intro.dialogueDismissed = new UnityEvent();
+        UnityEventTools.AddPersistentListener(intro.dialogueDismissed, intro.DialogueFinished);
         add("sagaConfirmBattleMenu", typeof(MenuSagaConfirmBattleWndContent));
-        add("tutorialBattlesMenu", typeof(TutorialBattleWndContent));
-        add("phonecallsMenu", typeof(MenuPhonecallsWndContent));
+        TutorialBattleWndContent tutorialBattles = (TutorialBattleWndContent)add("tutorialBattlesMenu", typeof(TutorialBattleWndContent));
+        tutorialBattles.battlesCtrl = UI<Gfx2DListCtrl>(tutorialBattles, "Battles");
+        tutorialBattles.battlesCtrl.templateItem = UI<TutorialBattleItem>(tutorialBattles.battlesCtrl, "Battle");
+        MenuPhonecallsWndContent phonecalls = (MenuPhonecallsWndContent)add("phonecallsMenu", typeof(MenuPhonecallsWndContent));
+        BottomBar(phonecalls, manager);
+        // The time left before the next call; its lock shows or hides the call.
+        phonecalls.counterComp = UI<TimeLockedComponent>(phonecalls, "Counter");
+        phonecalls.counterComp.mainMenubuttonType = MainMenuItemType.MenuPhonecalls;
+        phonecalls.counterComp.onStateChanged = new UnityEvent();
+        UnityEventTools.AddPersistentListener(phonecalls.counterComp.onStateChanged, phonecalls.UpdateTimeLockedComponent);
         add("enterNameMenu", typeof(EnterNameWndContent));
         MenuDailyLoginWndContent dailyLogin = (MenuDailyLoginWndContent)add("dailyLoginMenu", typeof(MenuDailyLoginWndContent));
         dailyLogin.dailyLoginItemsList = List<DailyLoginItem>(dailyLogin, "Days");
+        dailyLogin.myAgendaTabPrefab = Prefab<MyAgendaTabsContainer>("AgendaTabs", agenda =>
+        {
+            MyAgentaTab tab = UI<MyAgentaTab>(agenda, "DailyLogin");
+            tab.windowId = "dailyLoginMenu";
+            agenda.tabs.Add(tab);
+        }).gameObject;
         add("energyRefillPopup", typeof(MenuEnergyRefillWndContent));
-        add("shopMenu", typeof(MenuShopWndContent));
+        MenuShopWndContent shop = (MenuShopWndContent)add("shopMenu", typeof(MenuShopWndContent));
+        BottomBar(shop, manager);
+        shop.shopList = UI<ShopCtrlList>(shop, "Offers");
+        ShopListItem column = UI<ShopListItem>(shop.shopList, "Column");
+        column.dealsList = List<ItemDailyDeal>(column, "Deals");
+        shop.shopList.templateItem = column;
         add("dailyDealsConfirmPopup", typeof(MenuDailyDealsDetailsWndContent));
-        add("openBoxMenu", typeof(OpenBoxWndContent));
+        // The box's reveal and summary lists show its rewards; the box's own art (its product's) animates the opening.
+        OpenBoxWndContent openBox = (OpenBoxWndContent)add("openBoxMenu", typeof(OpenBoxWndContent));
+        openBox.rewardsItemsList = UI<Gfx2DListCtrlLite>(openBox, "Reveal");
+        openBox.rewardsItemsList.templateItem = Prefab<OpenBoxRewardTemplateItem>("BoxReward", reward =>
+        {
+            reward.cardItemPrefab = CardPrefab().gameObject;
+            reward.cardInfoAsset = cardInfo;
+            reward.cardGameAsset = EngineHost.LoadAsset<CardGameAsset>("Battle/CardGameAsset");
+        });
+        openBox.summaryList = UI<Gfx2DListCtrl>(openBox, "Summary");
+        openBox.summaryList.templateItem = openBox.rewardsItemsList.templateItem;
+        openBox.tapToContinue = UI<Gfx2DRect>(openBox, "TapToContinue").gameObject;
+        UI<LocalizedTextsComponent>(openBox.tapToContinue.transform, "Text");
+        openBox.giftMessage = UI<Gfx2DMesh_TextNoColor>(UI<Gfx2DRect>(openBox, "Gift"), "Message");
         add("openRewardsBoxesMenu", typeof(OpenRewardsBoxesWndContent));
-        add("cardDetailsMenu", typeof(MenuCardDetailsWndContent));
-        add("cardUpgradeMenu", typeof(MenuCardUpgradeWndContent));
-        add("cardsFiltersMenu", typeof(MenuCardsFiltersWndContent));
+        MenuCardDetailsWndContent details = (MenuCardDetailsWndContent)add("cardDetailsMenu", typeof(MenuCardDetailsWndContent));
+        details.cardUiDetailsPrefab = CardPrefab().gameObject;
+        details.cardPrefab = CardPrefab().cardInfoPrefab;
+        MenuCardUpgradeWndContent upgrade = (MenuCardUpgradeWndContent)add("cardUpgradeMenu", typeof(MenuCardUpgradeWndContent));
+        upgrade.cardPrefab = CardPrefab().gameObject;
+        upgrade.upgradeCostUI = new List<MelmeVio.UI.UICost> { UI<MelmeVio.UI.UICost>(upgrade, "Cost") };
+        // One button per mana cost, card type and rarity; a press selects it in its row.
+        MenuCardsFiltersWndContent filters = (MenuCardsFiltersWndContent)add("cardsFiltersMenu", typeof(MenuCardsFiltersWndContent));
+        filters.manaList = UI<ManaFiltersList>(filters, "Mana");
+        filters.manaList.itemsList = FilterButtons<ManaFiltersItem>(filters.manaList, filters.manaList.SelectItem, 7, (b, i) => b.manaValue = i + 1);
+        CardType[] types = { CardType.ACTION, CardType.ENCOUNTER, CardType.ALLY };
+        filters.typeList = UI<TypeFiltersList>(filters, "Type");
+        filters.typeList.itemsList = FilterButtons<TypeFiltersItem>(filters.typeList, filters.typeList.SelectItem, types.Length, (b, i) => b.typeValue = types[i]);
+        filters.rarityList = UI<RarityFiltersList>(filters, "Rarity");
+        filters.rarityList.itemsList = FilterButtons<RarityFiltersItem>(filters.rarityList, filters.rarityList.SelectItem, 4, (b, i) => b.rarityValue = Rarity.COMMON + i);
         MenuCardCollectionWndContent collection = (MenuCardCollectionWndContent)add("cardCollectionMenu", typeof(MenuCardCollectionWndContent));
-        collection.cardsCollectionPage = Child<CardsCollectionCommonPage>(collection, "Page");
-        collection.cardsCollectionPage.cardsListDraw = Child<Gfx2DListCtrlLiteDrag>(collection.cardsCollectionPage, "Cards");
-        collection.cardsCollectionPage.cardsListDraw.templateItem = Child<Gfx2DListItem>(collection.cardsCollectionPage.cardsListDraw, "Card");
-        collection.cardsCollectionPage.cardsListDraw.templateItem.gameObject.AddComponent<Gfx2DRect>();
-        collection.cardsCollectionCommon = Child<CardsCollectionCommon>(collection, "Collection");
-        collection.cardsCollectionCommon.classFilterPrefab = Prefab("ClassBookmarks", typeof(Gfx2DRect), typeof(ClassBookmarkList));
+        BottomBar(collection, manager);
+        (collection.cardsCollectionPage, collection.cardsCollectionCommon) = Collection(collection);
+        MenuDeckEditWndContent deckEdit = (MenuDeckEditWndContent)add("deckEditMenu", typeof(MenuDeckEditWndContent));
+        deckEdit.cardInfoAsset = cardInfo;
+        (deckEdit.cardsCollectionPage, deckEdit.cardsCollectionCommon) = Collection(deckEdit);
+        deckEdit.cardsCountTotalText = UI<Gfx2DMesh_Text>(deckEdit, "CardsTotal");
+        // Its text is the deck's size, formatted by the window.
+        LocalizedTextsComponent total = deckEdit.cardsCountTotalText.gameObject.AddComponent<LocalizedTextsComponent>();
+        total.textId = "TXT_DECK_CARDS_TOTAL";
+        total.setTextAtStart = false;
+        deckEdit.deckEditCardsList = UI<DeckEditCardsList>(deckEdit, "Deck");
+        Gfx2DListCtrlDrag rows = deckEdit.deckEditCardsList.listCtrl = UI<Gfx2DListCtrlDrag>(deckEdit.deckEditCardsList, "Rows");
+        rows.gameObject.AddComponent<Gfx2DLayoutGroup>();
+        rows.templateItem = rows.dragItemPrefab = Prefab<DeckEditCardItem>("DeckRow", row => row.cardInfoAsset = cardInfo);
+        deckEdit.onDeckNameChangedEvent = new StringEvent();
+        UnityEventTools.AddPersistentListener(deckEdit.onDeckNameChangedEvent, deckEdit.OnDeckNameChanged);
+        GenericPopupHelper.PopupDefinitionButton discard = PopupButton("TXT_DISCARD", manager.CloseWindow);
+        UnityEventTools.AddBoolPersistentListener(discard.onClick, deckEdit.OnDiscardChanges, false);
+        deckEdit.popUpsHandler = Child<GenericPopupHelperLocalized>(deckEdit, "Popups");
+        deckEdit.popUpsHandler.popupDef = new List<GenericPopupHelper.PopupDefinition>
+        {
+            Popup("deck_full", "TXT_DECK_FULL", false, PopupButton("TXT_OK", manager.CloseWindow)),
+            Popup("insuficient_cards", "TXT_DECK_INSUFFICIENT_CARDS", true, PopupButton("TXT_OK", manager.CloseWindow)),
+            Popup("discard_changes", "TXT_DECK_DISCARD_CHANGES", false, PopupButton("TXT_CANCEL", manager.CloseWindow), discard),
+        };
         MenuDecksCollectionWndContent decks = (MenuDecksCollectionWndContent)add("decksCollectionMenu", typeof(MenuDecksCollectionWndContent));
+        BottomBar(decks, manager);
         decks.decksList = List<MenuDeckItem>(decks, "Decks");
         MenuDeckSelectWndContent deckSelect = (MenuDeckSelectWndContent)add("deckSelectMenu", typeof(MenuDeckSelectWndContent));
         deckSelect.decksList = List<MenuDeckItem>(deckSelect, "Decks");
         add("deckInfoMenu", typeof(MenuDeckInfoWndContent));
         MenuGachaDetailsWndContent gachaDetails = (MenuGachaDetailsWndContent)add("gachaDetailsPopup", typeof(MenuGachaDetailsWndContent));
         gachaDetails.cardsPerRarityList = List<GachaCardRarityListElem>(gachaDetails, "Rarities");
-        ((GachaCardRarityListElem)gachaDetails.cardsPerRarityList.templateItem).colorsForRarity = new List<GachaCardRarityListElem.RarityColorPair>();
+        // Each rarity's row in its colour.
+        ((GachaCardRarityListElem)gachaDetails.cardsPerRarityList.templateItem).colorsForRarity = new List<GachaCardRarityListElem.RarityColorPair>
+        {
+            new GachaCardRarityListElem.RarityColorPair { rarity = Rarity.COMMON, color = Color.white },
+            new GachaCardRarityListElem.RarityColorPair { rarity = Rarity.RARE, color = new Color(0.2f, 0.5f, 1f) },
+            new GachaCardRarityListElem.RarityColorPair { rarity = Rarity.EPIC, color = new Color(0.7f, 0.3f, 1f) },
+            new GachaCardRarityListElem.RarityColorPair { rarity = Rarity.LEGENDARY, color = new Color(1f, 0.6f, 0f) },
+        };
         add("goToShopMenu", typeof(MenuGoToShopWndContent));
         add("shopBuyBundleMenu", typeof(MenuShopBuyBundleWndContent));
         // Static texts; back closes it.
@@ -183,16 +277,165 @@ public static class Scenes
         MenuProfileTabPageList profile = Child<MenuProfileTabPageList>(add("profileMenu", typeof(MenuWindowContent)), "Pages");
         profile.pages.Add(Child<MenuProfileTabPage>(profile, "Avatar"));
         profile.pages[0].userAvatarHolder = Child<Gfx2DRect>(profile.pages[0], "AvatarHolder").gameObject;
+        profile.pages[0].tabPageList = profile;
         add("currencyRewardCardDetailsMenu", typeof(MenuCurrencyRewardCardDetailsWndContent));
-        add("questCompleted", typeof(QuestCompletedWndContent));
-        add("winMenu", typeof(WinMenuWndContent));
-        add("battleRewardCardUnlockMenu", typeof(BattleRewardCardUnlockWndContent));
-        add("nextLevelUnlocksMenu", typeof(BattleRewardNextCardUnlockWndContent));
-        // The popups dim the screen through a renderer on their own object.
-        add("genericPopup", typeof(GenericPopup)).gameObject.AddComponent<MeshRenderer>();
-        add("genericIconPopup", typeof(GenericIconPopup)).gameObject.AddComponent<MeshRenderer>();
+        QuestCompletedWndContent quest = (QuestCompletedWndContent)add("questCompleted", typeof(QuestCompletedWndContent));
+        quest.questItemPrefab = Prefab<MenuQuestsItem>("QuestItem", item => item.QuestDescPart = UI<Gfx2DMesh_Text>(item, "Description").gameObject).gameObject;
+        quest.questItemBackground = UI<Gfx2DRect>(quest, "Background").gameObject;
+        quest.templateItemSizeFactor = 0.9f;
+        // The cards a level or battle unlocks, one slot each.
+        BattleRewardCardUnlockWndContent unlock = (BattleRewardCardUnlockWndContent)add("battleRewardCardUnlockMenu", typeof(BattleRewardCardUnlockWndContent));
+        unlock.elems = Array.ConvertAll(new[] { "Slot1", "Slot2", "Slot3" }, slot => UI<Gfx2DRect>(unlock, slot).gameObject);
+        unlock.cardPrefab = CardPrefab();
+        BattleRewardNextCardUnlockWndContent next = (BattleRewardNextCardUnlockWndContent)add("nextLevelUnlocksMenu", typeof(BattleRewardNextCardUnlockWndContent));
+        next.elems = Array.ConvertAll(new[] { "Slot1", "Slot2", "Slot3" }, slot => UI<Gfx2DRect>(next, slot).gameObject);
+        next.cardPrefab = CardPrefab();
+        // The popups dim the screen through a renderer on their own object; a press outside or on a button without action of its own dismisses them.
+        foreach (GenericPopup popup in new[] { (GenericPopup)add("genericPopup", typeof(GenericPopup)), (GenericPopup)add("genericIconPopup", typeof(GenericIconPopup)) })
+        {
+            popup.gameObject.AddComponent<MeshRenderer>();
+            popup.gameObject.AddComponent<Gfx2DInputReceiverGeneric>();
+            popup.dismissPopupEvent = new UnityEvent();
+            UnityEventTools.AddPersistentListener(popup.dismissPopupEvent, manager.CloseWindow);
+        }
         add("genericAnnouncement", typeof(GenericAnnouncementPopup));
         return list;
+    }
+
+    // ---- MainScene's prefabs and parts ----
+    /// <summary>
+    /// A card of the menus: the card page (its view and its info box) in the frame that shows the
+    /// player's copies and badges.
+    /// </summary>
+    static CardFullWithUIDetailsItem CardPrefab()
+    {
+        CardInfoAsset cardInfo = EngineHost.LoadAsset<CardInfoAsset>("Cards/CardInfoAsset");
+        return Prefab<CardFullWithUIDetailsItem>("Card", card =>
+        {
+            card.gameObject.AddComponent<Gfx2DInputReceiverGeneric>();
+            card.cardInfoAssetRepresentation = cardInfo;
+            card.cardInfoPrefab = Prefab<CardFullItem>("CardPage", page =>
+            {
+                page.gameObject.AddComponent<Gfx2DInputReceiverGeneric>();
+                page.cardViewSelector = UI<CardViewSelector>(page, "View");
+                page.cardViewSelector.localView = UI<CardViewDetail>(page.cardViewSelector, "Detail");
+                page.cardInfoBox = UI<CardFullItemInfoBox>(page, "InfoBox");
+                page.cardInfoBox.cardInfoAssetRepresentation = cardInfo;
+                page.cardInfoBox.cardActionsDescriptionAssets = EngineHost.LoadAsset<CardActionsDescriptionAssets>("Cards/CardActionsDescriptionAssets");
+            }).gameObject;
+        });
+    }
+
+    /// <summary>
+    /// A card collection: its page (a list of the menus' cards), its class bookmarks, and its
+    /// filters, whose choice and clearing reach the collection.
+    /// </summary>
+    static (CardsCollectionCommonPage, CardsCollectionCommon) Collection(Component window)
+    {
+        CardsCollectionCommonPage page = UI<CardsCollectionCommonPage>(window, "Page");
+        page.cardsListDraw = UI<Gfx2DListCtrlLiteDrag>(page, "Cards");
+        page.cardsListDraw.templateItem = page.cardsListDraw.dragItemPrefab = CardPrefab();
+        CardsCollectionCommon collection = UI<CardsCollectionCommon>(window, "Collection");
+        collection.classFilterPrefab = Prefab<ClassBookmarkList>("ClassBookmarks", bookmarks =>
+        {
+            foreach (ClassBookmarkType type in new[] { ClassBookmarkType.AGENCY, ClassBookmarkType.UNIT, ClassBookmarkType.THE_CULT, ClassBookmarkType.CHURCH, ClassBookmarkType.NEUTRALS })
+            {
+                UI<ClassBookmarkItem>(bookmarks, type.ToString()).type = type;
+            }
+            bookmarks.bookmarks.AddRange(bookmarks.GetComponentsInChildren<ClassBookmarkItem>(true));
+        }).gameObject;
+        collection.onCardsFiltersChosen = new CardsFiltersUnityEvent();
+        UnityEventTools.AddPersistentListener(collection.onCardsFiltersChosen, collection.OnCardsFiltersChosen);
+        collection.onClearFiltersBtnPressed = new UnityEvent();
+        UnityEventTools.AddPersistentListener(collection.onClearFiltersBtnPressed, collection.ClearFilters);
+        return (page, collection);
+    }
+
+    /// <summary>
+    /// count filter buttons, each set by set(button, index); a press selects the button in its row.
+    /// </summary>
+    static List<T> FilterButtons<T>(Component row, UnityAction<MonoBehaviour> select, int count, Action<T, int> set) where T : CardsFilterItemBase
+    {
+        List<T> buttons = new List<T>();
+        for (int i = 0; i < count; i++)
+        {
+            T button = UI<T>(row, "Filter" + i);
+            set(button, i);
+            UnityEventTools.AddObjectPersistentListener<MonoBehaviour>(button.onClick, select, button);
+            buttons.Add(button);
+        }
+        return buttons;
+    }
+
+    /// <summary>
+    /// The main menus' bottom bar: a button per main menu, each opening its window (the shop
+    /// fetches its offers first); the phone calls' follows the features table.
+    /// </summary>
+    static void BottomBar(MainFrameTemplateWndContent menu, WindowManager manager)
+    {
+        menu.m_bottomContainer = UI<MainMenuBottomContainer>(menu, "BottomBar");
+        foreach (var (type, id) in new[] { (MainMenuItemType.MenuPlay, "sagaBattlesMenu"), (MainMenuItemType.MenuCards, "cardCollectionMenu"),
+            (MainMenuItemType.MenuShop, "shopMenu"), (MainMenuItemType.MenuPhonecalls, "phonecallsMenu") })
+        {
+            MainMenuButton button = UI<MainMenuButton>(menu.m_bottomContainer, type.ToString());
+            button.mainMenubuttonType = type;
+            button.windowId = id;
+            Gfx2DInputReceiverGeneric input = button.gameObject.AddComponent<Gfx2DInputReceiverGeneric>();
+            input.onPointerClick = new UnityEvent();
+            UnityEventTools.AddPersistentListener(input.onPointerClick, type == MainMenuItemType.MenuShop ? (UnityAction)manager.OpenShopMenuAsync : button.OnPressed);
+            if (type == MainMenuItemType.MenuPhonecalls)
+            {
+                button.gameObject.AddComponent<UnlockComponent>().mainMenuItemType = type;
+            }
+            menu.m_bottomContainer.buttons.Add(button);
+        }
+    }
+
+    static GenericPopupHelper.PopupDefinition Popup(string id, string body, bool format, params GenericPopupHelper.PopupDefinitionButton[] buttons)
+    {
+        return new GenericPopupHelper.PopupDefinition { definitionId = id, bodyText = body, hasFormatString = format,
+            type = buttons.Length == 2 ? GenericPopupLayoutEnum.TWO_BUTTONS : GenericPopupLayoutEnum.MESSAGE_BUTTONS, buttons = new List<GenericPopupHelper.PopupDefinitionButton>(buttons) };
+    }
+
+    static GenericPopupHelper.PopupDefinitionButton PopupButton(string text, UnityAction call)
+    {
+        GenericPopupHelper.PopupDefinitionButton button = new GenericPopupHelper.PopupDefinitionButton { buttonText = text, onClick = new UnityEvent() };
+        UnityEventTools.AddPersistentListener(button.onClick, call);
+        return button;
+    }
+
+    /// <summary>
+    /// The connecting feedback a waiting request shows: hidden, with its loading icon and tips.
+    /// </summary>
+    static ConnectionWidget ConnectingWidget(Component canvas)
+    {
+        ConnectionWidget widget = UI<ConnectionWidget>(canvas, "ConnectionWidget");
+        widget.loadingIconHolder = UI<Gfx2DRect>(widget, "LoadingIcon");
+        widget.loadingIconPrefab = Prefab("LoadingIcon", typeof(Gfx2DRect));
+        widget.notificationWidget = UI<NotificationWidget>(widget, "Tips");
+        widget.gameObject.SetActive(false);
+        return widget;
+    }
+
+    /// <summary>
+    /// The talking heads' widget the stories show in: the speaker's line with its title.
+    /// </summary>
+    static GameObject StoryWidget(Component canvas)
+    {
+        StoryWidget widget = UI<StoryWidget>(canvas, "StoryWidget");
+        widget.storyLine = UI<StoryLineComponent>(widget, "StoryLine");
+        widget.storyLine.boxTitle = UI<Gfx2DMesh_Text>(UI<Gfx2DRect>(widget.storyLine, "TitleFrame"), "Title");
+        return widget.gameObject;
+    }
+
+    /// <summary>
+    /// A box's art, whose animation events drive its opening.
+    /// </summary>
+    static GameObject BoxArt(string name)
+    {
+        BoxAnimationsComponent box = new GameObject(name, typeof(Gfx2DRect)).AddComponent<BoxAnimationsComponent>();
+        box.animEvents.Add(new BoxAnimationsComponent.BoxAnimEvent { type = BoxAnimationsComponent.BoxAnimType.OPEN_BOX });
+        return box.gameObject;
     }
 
     /// <summary>
@@ -222,6 +465,15 @@ public static class Scenes
         GameObject go = new GameObject(name);
         go.transform.SetParent(parent.transform, false);
         return go.AddComponent<T>();
+    }
+
+    /// <summary>
+    /// A UI element: a child with its rect and the component.
+    /// </summary>
+    static T UI<T>(Component parent, string name) where T : Component
+    {
+        Gfx2DRect rect = Child<Gfx2DRect>(parent, name);
+        return rect as T ?? rect.gameObject.AddComponent<T>();
     }
 
     /// <summary>
@@ -267,9 +519,27 @@ public static class Scenes
     /// </summary>
     static GameObject Prefab(string name, params Type[] components)
     {
+        return Prefab(name, () => new GameObject(name, components));
+    }
+
+    static GameObject Prefab(string name, Func<GameObject> build)
+    {
         string path = "Prefabs/" + name;
-        EngineHost.RegisterPrefab(path, () => new GameObject(name, components));
+        EngineHost.RegisterPrefab(path, build);
         return Resources.Load<GameObject>(path);
+    }
+
+    /// <summary>
+    /// A UI prefab: its rect and the component, which build wires.
+    /// </summary>
+    static T Prefab<T>(string name, Action<T> build) where T : Component
+    {
+        return Prefab(name, () =>
+        {
+            T component = new GameObject(name, typeof(Gfx2DRect)).AddComponent<T>();
+            build(component);
+            return component.gameObject;
+        }).GetComponent<T>();
     }
 
     /// <summary>

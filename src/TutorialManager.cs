@@ -270,8 +270,48 @@ public class TutorialManager : GenericComponent, IManager
             unlockedFeatures.UnionWith(stage.tutorialFeatures);
         }
         TutorialBattle.StagePlayer playerStage = stage as TutorialBattle.StagePlayer;
+        if (stage is TutorialBattle.StageEnemy)
+        {
+            QueueBotPlan(((TutorialBattle.StageEnemy)stage).action);
+        }
         ShowStage(stage, playerStage != null ? playerStage.selectType : TutorialBattle.SelectType.NONE);
         Onboarding.SendEventStartIngameSequentialTutorialStep(stage, tutorialBattleIndex, TurnIndex, stageIndex, IsPlayerSide(stageSide), stageIndex == 0);
+    }
+
+    /// <summary>
+    /// Queues the enemy stage's action as the bot's next move, taken before its own decision: the
+    /// first hand card of the named kind it can play, the first ally able to attack (the player's
+    /// first ally or hero), or its hero ability. DO_NOTHING, or nothing that fits, queues none.
+    /// </summary>
+    private void QueueBotPlan(TutorialBattle.EnemyAction action)
+    {
+        BotVSBLogic bot = (BotVSBLogic)stageSide;
+        SideLogic player = CardGameLogic.Instance.GetSideLogicOther(bot.SideType);
+        BotAttackPlan plan = null;
+        if (action == TutorialBattle.EnemyAction.USE_ABILITY)
+        {
+            plan = bot.CanPlayCard(bot.characters[0]) != SideLogic.PlayCardStatus.OK ? null
+                : new BotAttackPlan(BotAttackPlan.AttackType.HERO_ABILITY, bot.characters[0], player.characters[0]);
+        }
+        else if (action == TutorialBattle.EnemyAction.ATTACK_ALLY_WITH_ALLY || action == TutorialBattle.EnemyAction.ATTACK_HERO_WITH_ALLY)
+        {
+            CardInstance attacker = bot.ingame.Items.Find(c => bot.CanPlayCard(c, SideLogic.PlayCardPurpose.MANUAL_ATTACK) == SideLogic.PlayCardStatus.OK);
+            CardInstance target = action == TutorialBattle.EnemyAction.ATTACK_HERO_WITH_ALLY ? player.characters[0] : player.ingame.Items.Count > 0 ? player.ingame.Items[0] : null;
+            plan = (attacker == null || target == null) ? null : new BotAttackPlan(BotAttackPlan.AttackType.ALLY_ATTACK, attacker, target);
+        }
+        else if (action == TutorialBattle.EnemyAction.PLAY_HAND_CARD || action >= TutorialBattle.EnemyAction.PLAY_HAND_CARD_ALLY)
+        {
+            CardType kind = action == TutorialBattle.EnemyAction.PLAY_HAND_CARD_ALLY ? CardType.ALLY
+                : action == TutorialBattle.EnemyAction.PLAY_HAND_CARD_ENCOUNTER ? CardType.ENCOUNTER
+                : action == TutorialBattle.EnemyAction.PLAY_HAND_CARD_ACTION ? CardType.ACTION : CardType.NONE;
+            CardInstance card = bot.hand.ValidItems.Find(c => (kind == CardType.NONE || c.asset.cardType == kind)
+                && !BotUtils.IsManaBonusCard(c) && bot.CanPlayCard(c) == SideLogic.PlayCardStatus.OK);
+            plan = card == null ? null : new BotAttackPlan(BotAttackPlan.AttackType.CARD_PLAY, card, null);
+        }
+        if (plan != null)
+        {
+            bot.BotDecisionPlayCard.forcedAttackPlans.Add(plan);
+        }
     }
 
     private void ShowStage(TutorialBattle.Stage stage, TutorialBattle.SelectType selectType)

@@ -503,10 +503,16 @@ public class BattleTests : GameTest
         TutorialBattle.StagePlayer endTurn = new TutorialBattle.StagePlayer {
             text = "End your turn", textBottom = "Press the button", validateType = TutorialBattle.ValidateTypes.PRESSED_BUTTON,
             stageMoment = TutorialBattle.Trigger.ALWAYS, missteps = new List<TutorialBattle.MisstepEntry>(), detailedTargets = new List<TutorialBattle.DetailEntry>() };
+        // On its second turn (its first holds no card it can pay) the enemy's stage plays a hand card when the bot
+        // comes to move; its own decision plays none in a tutorial.
+        TutorialBattle.StageEnemy botPlays = new TutorialBattle.StageEnemy {
+            text = "The enemy plays a card", textBottom = "It plays a card", action = TutorialBattle.EnemyAction.PLAY_HAND_CARD, validateType = TutorialBattle.ValidateTypes.TIMER,
+            stageMoment = TutorialBattle.Trigger.ON_MAIN_INPUT, missteps = new List<TutorialBattle.MisstepEntry>(), detailedTargets = new List<TutorialBattle.DetailEntry>() };
         TutorialBattle.Turn turn = new TutorialBattle.Turn { playerStage = new List<TutorialBattle.StagePlayer> { endTurn }, enemystage = new List<TutorialBattle.StageEnemy>() };
+        TutorialBattle.Turn nextTurn = new TutorialBattle.Turn { playerStage = new List<TutorialBattle.StagePlayer>(), enemystage = new List<TutorialBattle.StageEnemy> { botPlays } };
         TutorialManager.Instance.tutorialAsset = ScriptableObject.CreateInstance<TutorialAsset>();
         TutorialManager.Instance.tutorialAsset.tutorialBattles = new List<TutorialBattle> {
-            new TutorialBattle { turns = new List<TutorialBattle.Turn> { turn }, battleTutorialFeatures = new List<TutorialManager.ProgressiveFeature>() } };
+            new TutorialBattle { turns = new List<TutorialBattle.Turn> { turn, nextTurn }, battleTutorialFeatures = new List<TutorialManager.ProgressiveFeature>() } };
         StartSagaBattle(mulligan: false, type: CardGameType.TUTORIAL);
 
         TutorialWidget tutorial = Table.GetComponentInChildren<TutorialWidget>(true);
@@ -515,6 +521,11 @@ public class BattleTests : GameTest
         Assert.True(PlayersMove());
         EndTurn();
         Assert.True(EngineHost.RunUntil(() => !tutorial.inputReceiver.gameObject.activeSelf && Bot.IsCurrent(), 100));
+        Assert.True(PlayersMove());
+        EndTurn();
+        Assert.True(EngineHost.RunUntil(() => Bot.IsCurrent() && Bot.hand.Items.Count == 2, 300));
+        Assert.True(EngineHost.RunUntil(() => Bot.hand.Items.Count == 1, 600));
+        Assert.Equal("It plays a card", tutorial.mesageBottom.text);
 
         PlayToTheEnd();
         Assert.True(EngineHost.RunUntil(() => WindowManager.Instance.GetCurrentWindowId() == "winMenu" && !LevelManager.Instance.RequestInProgress, 600));

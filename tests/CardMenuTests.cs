@@ -15,20 +15,11 @@ public class CardMenuTests : MenuTest
     const int Gold = 5, Diamonds = 8;
 
     /// <summary>
-    /// The menus' scene, with the managers of the cards' badges, the shop and its notifications,
-    /// and a connecting widget that shows while a purchase waits.
+    /// The program up to its first menu; the starter deck's ten cards make a full deck.
     /// </summary>
-    void Boot() {
-        AddManager<NewObjectManager>("NewObjects");
-        AddManager<ShopManager>("Shop");
-        AddManager<MelmeVio.Managers.MenuNotificationsManager>("Notifications");
-        Boot("currency_gold", "currency_diamond", "card_veteran");
-        // The starter deck's ten cards make a full deck.
+    new void Boot() {
+        base.Boot();
         SystemSettings.Instance.maxCardsInDeck = 10;
-        ConnectionWidget connecting = new GameObject("Connecting", typeof(Gfx2DRect)).AddComponent<ConnectionWidget>();
-        connecting.loadingIconPrefab = Prefab<Gfx2DRect>("loading").gameObject;
-        connecting.gameObject.SetActive(false);
-        UIManager.Instance.connectionWidget = connecting;
     }
 
     public override void Dispose() {
@@ -36,64 +27,9 @@ public class CardMenuTests : MenuTest
         base.Dispose();
     }
 
-    /// <summary>
-    /// A card of the collection lists: the card page inside its details frame.
-    /// </summary>
-    CardFullWithUIDetailsItem CardPrefab() {
-        CardFullWithUIDetailsItem item = Prefab<CardFullWithUIDetailsItem>("card");
-        item.gameObject.AddComponent<Gfx2DInputReceiverGeneric>();
-        item.cardInfoAssetRepresentation = ScriptableObject.CreateInstance<CardInfoAsset>();
-        CardFullItem page = Prefab<CardFullItem>("cardPage");
-        page.gameObject.AddComponent<Gfx2DInputReceiverGeneric>();
-        page.cardViewSelector = Child<CardViewSelector>(page, "selector");
-        page.cardViewSelector.localView = Child<CardViewDetail>(page.cardViewSelector, "view");
-        page.cardInfoBox = Child<CardFullItemInfoBox>(page, "info");
-        page.cardInfoBox.cardInfoAssetRepresentation = item.cardInfoAssetRepresentation;
-        page.cardInfoBox.cardActionsDescriptionAssets = ScriptableObject.CreateInstance<CardActionsDescriptionAssets>();
-        item.cardInfoPrefab = page.gameObject;
-        return item;
-    }
-
     MenuDeckEditWndContent OpenDeckEdit(Deck deck) {
-        MenuDeckEditWndContent edit = Window<MenuDeckEditWndContent>("deckEditMenu");
-        edit.cardInfoAsset = ScriptableObject.CreateInstance<CardInfoAsset>();
-        edit.cardsCountTotalText = Child<Gfx2DMesh_Text>(edit, "total");
-        edit.cardsCountTotalText.gameObject.AddComponent<LocalizedTextsComponent>();
-        edit.cardsCollectionPage = Child<CardsCollectionCommonPage>(edit, "page");
-        Gfx2DListCtrlLiteDrag cards = edit.cardsCollectionPage.cardsListDraw = Child<Gfx2DListCtrlLiteDrag>(edit.cardsCollectionPage, "cards");
-        cards.templateItem = cards.dragItemPrefab = CardPrefab();
-        edit.cardsCollectionCommon = Child<CardsCollectionCommon>(edit, "collection");
-        ClassBookmarkList bookmarks = Prefab<ClassBookmarkList>("bookmarks");
-        foreach (ClassBookmarkType type in new[] { ClassBookmarkType.AGENCY, ClassBookmarkType.NEUTRALS }) {
-            Child<ClassBookmarkItem>(bookmarks, type.ToString()).type = type;
-        }
-        bookmarks.bookmarks.AddRange(bookmarks.GetComponentsInChildren<ClassBookmarkItem>(true));
-        edit.cardsCollectionCommon.classFilterPrefab = bookmarks.gameObject;
-        edit.deckEditCardsList = Child<DeckEditCardsList>(edit, "deck");
-        Gfx2DListCtrlDrag rows = edit.deckEditCardsList.listCtrl = Child<Gfx2DListCtrlDrag>(edit.deckEditCardsList, "rows");
-        rows.gameObject.AddComponent<Gfx2DLayoutGroup>();
-        DeckEditCardItem row = Prefab<DeckEditCardItem>("row");
-        row.cardInfoAsset = edit.cardInfoAsset;
-        rows.templateItem = rows.dragItemPrefab = row;
-        edit.popUpsHandler = Child<GenericPopupHelperLocalized>(edit, "popups");
-        edit.popUpsHandler.popupDef = new List<GenericPopupHelper.PopupDefinition>();
-        foreach (string popup in new[] { "deck_full", "insuficient_cards", "discard_changes" }) {
-            edit.popUpsHandler.popupDef.Add(new GenericPopupHelper.PopupDefinition { definitionId = popup, bodyText = popup, buttons = new List<GenericPopupHelper.PopupDefinitionButton>() });
-        }
-        Window<Gfx2DWindowContent>("genericPopup");
-        FiltersWindow();
-        Window<MenuDeckInfoWndContent>("deckInfoMenu");
-        Window<Gfx2DWindowContent>("cardCollectionMenu");
-        DetailsWindow();
-
         windows.OpenWindow("deckEditMenu", true, new MenuDeckEditWndContext { deckItem = deck });
-        edit = Top<MenuDeckEditWndContent>();
-        // The scene's wiring of the window's events.
-        edit.onDeckNameChangedEvent.AddListener(edit.OnDeckNameChanged);
-        CardsCollectionCommon collection = edit.cardsCollectionCommon;
-        collection.onCardsFiltersChosen.AddListener(collection.OnCardsFiltersChosen);
-        collection.onClearFiltersBtnPressed.AddListener(collection.ClearFilters);
-        return edit;
+        return Top<MenuDeckEditWndContent>();
     }
 
     /// <summary>
@@ -104,45 +40,14 @@ public class CardMenuTests : MenuTest
     }
 
     /// <summary>
-    /// The filters window: one button per mana cost 1-3, per card type and per rarity.
+    /// A press on the filter button that matches.
     /// </summary>
-    void FiltersWindow() {
-        MenuCardsFiltersWndContent filters = Window<MenuCardsFiltersWndContent>("cardsFiltersMenu");
-        filters.manaList = Child<ManaFiltersList>(filters, "mana");
-        for (int mana = 1; mana <= 3; mana++) {
-            Child<ManaFiltersItem>(filters.manaList, "mana" + mana).manaValue = mana;
-        }
-        filters.manaList.itemsList = new List<ManaFiltersItem>(filters.manaList.GetComponentsInChildren<ManaFiltersItem>(true));
-        filters.typeList = Child<TypeFiltersList>(filters, "type");
-        foreach (CardType type in new[] { CardType.ACTION, CardType.ALLY }) {
-            Child<TypeFiltersItem>(filters.typeList, type.ToString()).typeValue = type;
-        }
-        filters.typeList.itemsList = new List<TypeFiltersItem>(filters.typeList.GetComponentsInChildren<TypeFiltersItem>(true));
-        filters.rarityList = Child<RarityFiltersList>(filters, "rarity");
-        foreach (Rarity rarity in new[] { Rarity.COMMON, Rarity.RARE }) {
-            Child<RarityFiltersItem>(filters.rarityList, rarity.ToString()).rarityValue = rarity;
-        }
-        filters.rarityList.itemsList = new List<RarityFiltersItem>(filters.rarityList.GetComponentsInChildren<RarityFiltersItem>(true));
-    }
-
-    /// <summary>
-    /// A press on a filter button, each wired as the scene does to its list's SelectItem.
-    /// </summary>
-    static void Press(CardsFilterItemBase item, Action<MonoBehaviour> selectItem) {
-        item.onClick.AddListener(() => selectItem(item));
-        item.onClick.Invoke();
+    static void Press<T>(List<T> row, Predicate<T> match) where T : CardsFilterItemBase {
+        row.Find(match).onClick.Invoke();
     }
 
     static string[] Cards(CardsCollectionCommonPage page) {
         return page.cardsListDraw.itemList.ConvertAll(i => ((CardFullItemData)i.data).cardAsset.displayName).ToArray();
-    }
-
-    void DetailsWindow() {
-        MenuCardDetailsWndContent details = Window<MenuCardDetailsWndContent>("cardDetailsMenu");
-        details.cardUiDetailsPrefab = CardPrefab().gameObject;
-        details.cardPrefab = CardPrefab().cardInfoPrefab;
-        Window<Gfx2DWindowContent>("shopMenu");
-        Window<Gfx2DWindowContent>("goToShopMenu");
     }
 
     /// <summary>
@@ -153,21 +58,6 @@ public class CardMenuTests : MenuTest
     }
 
     MenuShopWndContent ShopWindow() {
-        MenuShopWndContent shop = Window<MenuShopWndContent>("shopMenu");
-        shop.shopList = Child<ShopCtrlList>(shop, "list");
-        ShopListItem column = Prefab<ShopListItem>("column");
-        column.dealsList = Child<Gfx2DListCtrlLite>(column, "deals");
-        column.dealsList.templateItem = Prefab<ItemDailyDeal>("deal");
-        shop.shopList.templateItem = column;
-        shop.m_bottomContainer = Child<MainMenuBottomContainer>(shop, "bottom");
-        MainMenuButton cards = Child<MainMenuButton>(shop.m_bottomContainer, "cards");
-        cards.mainMenubuttonType = MainMenuItemType.MenuCards;
-        shop.m_bottomContainer.buttons.Add(cards);
-        Window<Gfx2DWindowContent>("gachaDetailsPopup");
-        Window<MenuShopBuyBundleWndContent>("shopBuyBundleMenu");
-        Window<Gfx2DWindowContent>("genericPopup");
-        Window<Gfx2DWindowContent>("openBoxMenu");
-        Window<MenuDailyDealsDetailsWndContent>("dailyDealsConfirmPopup");
         windows.OpenShopMenuAsync();
         Assert.True(Run(() => windows.GetCurrentWindowId() == "shopMenu"));
         return Top<MenuShopWndContent>();
@@ -232,7 +122,7 @@ public class CardMenuTests : MenuTest
 
         edit.cardsCollectionCommon.OnCardsFiltersBtnPressed();
         MenuCardsFiltersWndContent filters = Top<MenuCardsFiltersWndContent>();
-        Press(filters.manaList.itemsList[1], filters.manaList.SelectItem);
+        Press(filters.manaList.itemsList, b => b.manaValue == 2);
         filters.OnDoneBtnPressed();
         Assert.Equal(new[] { "Scout", "Strike" }, Cards(page));
         Assert.True(edit.cardsCollectionCommon.filtersBtn.clearButton.gameObject.activeSelf);
@@ -241,9 +131,9 @@ public class CardMenuTests : MenuTest
         edit.cardsCollectionCommon.OnCardsFiltersBtnPressed();
         filters = Top<MenuCardsFiltersWndContent>();
         Assert.True(filters.manaList.itemsList[1].isSelected);
-        Press(filters.manaList.itemsList[1], filters.manaList.SelectItem);
-        Press(filters.typeList.itemsList[1], filters.typeList.SelectItem);
-        Press(filters.rarityList.itemsList[1], filters.rarityList.SelectItem);
+        Press(filters.manaList.itemsList, b => b.manaValue == 2);
+        Press(filters.typeList.itemsList, b => b.typeValue == CardType.ALLY);
+        Press(filters.rarityList.itemsList, b => b.rarityValue == Rarity.RARE);
         filters.OnDoneBtnPressed();
         Assert.Equal(new[] { "Guard" }, Cards(page));
 
@@ -271,13 +161,13 @@ public class CardMenuTests : MenuTest
         rows.FakeEndDragItem();
         Assert.Equal("9", edit.cardsCountText.text);
         edit.OnDoneBtnPressed();
-        Assert.Equal("insuficient_cards", Context<GenericPopupContext>().popupText.Replace("TEXT NOT FOUND! ", ""));
+        Assert.Equal("A deck needs 10 cards.", Context<GenericPopupContext>().popupText);
         windows.CloseWindow(true);
 
         // All three Scouts owned are in the deck already.
         cards.FakeStartDragItem(1);
         edit.AddCardInDeck();
-        Assert.Equal("deck_full", Context<GenericPopupContext>().popupText.Replace("TEXT NOT FOUND! ", ""));
+        Assert.Equal("The deck can take no more of this card.", Context<GenericPopupContext>().popupText);
         windows.CloseWindow(true);
 
         cards.FakeStartDragItem(3);
@@ -312,18 +202,9 @@ public class CardMenuTests : MenuTest
         Assert.Equal("deckEditMenu", windows.GetCurrentWindowId());
     }
 
-    MenuCardUpgradeWndContent UpgradeWindow() {
-        MenuCardUpgradeWndContent upgrade = Window<MenuCardUpgradeWndContent>("cardUpgradeMenu");
-        upgrade.cardPrefab = CardPrefab().gameObject;
-        upgrade.upgradeCostUI = new List<MelmeVio.UI.UICost> { Child<MelmeVio.UI.UICost>(upgrade, "cost") };
-        DetailsWindow();
-        return upgrade;
-    }
-
     [Fact]
     public void CardUpgradeTradesTheCopiesAndGoldForTheNextLevelInInventoryAndDecks() {
         Boot();
-        UpgradeWindow();
         CardAsset recruit = CardManager.Instance.FindAvailableCard(101);
         UnityEventWithCardAsset done = new UnityEventWithCardAsset();
         CardAsset upgraded = null;
@@ -349,7 +230,7 @@ public class CardMenuTests : MenuTest
     [Fact]
     public void CardUpgradeNeedsTheGoldFirstAndThenTheCopiesElseItSendsThePlayerToTheShop() {
         Boot();
-        MenuCardUpgradeWndContent template = UpgradeWindow();
+        MenuCardUpgradeWndContent template = Template<MenuCardUpgradeWndContent>("cardUpgradeMenu");
         template.noGoldLocalizedText = "NO_GOLD";
         template.noCopiesLocalizedText = "NO_COPIES";
         Inventory inventory = User.Instance.GetInventory;
@@ -437,13 +318,11 @@ public class CardMenuTests : MenuTest
     [Fact]
     public void StarterPackShowsItsOfferAndIsBoughtOnlyThroughTheStore() {
         Boot();
-        Window<MenuStarterPackWndContent>("starterPackMenu");
         ShopWindow();
         ShopServer offer = User.Instance.GetShopInventory.AsCollection().collection_dict[3];
         offer.remaining = 3600;
         windows.OpenWindow("starterPackMenu", false, new MenuStarterPackWndContext { starterPackBoxShop = offer });
         MenuStarterPackWndContent pack = Top<MenuStarterPackWndContent>();
-        pack.onCloseWindow.AddListener(windows.CloseWindow);
         EngineHost.Step();
         Assert.Equal("Starter pack", pack.packName.text);
         Assert.StartsWith("00h59m", pack.timer.text);
@@ -468,8 +347,6 @@ public class CardMenuTests : MenuTest
     [Fact]
     public void TheSagaMenuOffersTheStarterPackOnceThenTheTopBarIconOffersItUntilItsTimeRunsOut() {
         Boot();
-        Window<MenuSagaBattlesWndContent>("sagaBattlesMenu");
-        Window<MenuStarterPackWndContent>("starterPackMenu");
         User.Instance.nextDailyLoginDate = DateTime.MaxValue;
         User.Instance.GetCurrentGifts();
         GenericAnnouncementManager.Instance.HasAnnouncements = false;

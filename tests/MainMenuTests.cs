@@ -3,7 +3,6 @@ using System.Linq;
 using MelmeVio;
 using MelmeVio.Data;
 using MelmeVio.User;
-using PELDENOR.AssetBundles;
 using UnityEngine;
 using Xunit;
 
@@ -18,11 +17,7 @@ public class MainMenuTests : MenuTest
 
     [Fact]
     public void TheSagaMenuOffersTheDailyRewardWhoseCollectClaimsItAndShowsTheCurrency() {
-        Boot("currency_gold", "currency_diamond", "box_gift");
-        Window<MenuSagaBattlesWndContent>("sagaBattlesMenu");
-        DailyLoginWindow();
-        Window<MenuCurrencyRewardCardDetailsWndContent>("currencyRewardCardDetailsMenu");
-        Window<Gfx2DWindowContent>("openBoxMenu");
+        Boot();
         int gold = Currency(Gold);
         LocalSettings.SagaIntroMovieShown = true;
 
@@ -43,8 +38,7 @@ public class MainMenuTests : MenuTest
 
     [Fact]
     public void TheAgendaTabBrowsesTheCalendarWithItsDayStatesAndCollectsNothing() {
-        Boot("currency_gold", "currency_diamond");
-        DailyLoginWindow();
+        Boot();
         User.Instance.GetUserDailyLoginSettings.OnReceivedUserDailyLoginSettings("{\"dailySetId\": 1, \"currentDay\": 3, \"missedDays\": 2, \"claim\": true}");
         MyAgentaTab tab = new GameObject("tab").AddComponent<MyAgentaTab>();
         tab.windowId = "dailyLoginMenu";
@@ -66,8 +60,7 @@ public class MainMenuTests : MenuTest
 
     [Fact]
     public void ATutorialRewardBoxOpensOnTapRevealsItsRewardsThenSkipsTheRestToTheSummary() {
-        Boot("currency_gold", "currency_diamond", "box_basic", "box_gift");
-        OpenBoxWindow();
+        Boot();
         BattleCardRewardItem item = Child<BattleCardRewardItem>(windows, "reward");
         item.cardBack = Child<Gfx2DRect>(item, "back");
         item.cardBack.gameObject.AddComponent<ActiveTutorialComponent>();
@@ -96,14 +89,8 @@ public class MainMenuTests : MenuTest
 
     [Fact]
     public void AWonBattleCompletesTheVictoryQuestWhoseWindowClaimsItsReward() {
-        Boot("currency_gold", "currency_diamond");
-        Scenarios();
-        QuestCompletedWndContent window = Window<QuestCompletedWndContent>("questCompleted");
-        MenuQuestsItem quest = Prefab<MenuQuestsItem>("quest");
-        quest.QuestDescPart = Child<Gfx2DMesh_Text>(quest, "description").gameObject;
-        window.questItemPrefab = quest.gameObject;
-        window.questItemBackground = Child<Gfx2DRect>(window, "background").gameObject;
-        AddManager<BattleStatisticsManager>("Statistics");
+        Boot();
+        TutorialWon();
         ScenarioManager.Instance.SelectedBattle = ScenarioManager.Instance.FindScenarioBattle(11);
         int gold = Currency(Gold);
 
@@ -112,7 +99,7 @@ public class MainMenuTests : MenuTest
         // The win menu asks for the quests.
         QuestsManager.Instance.mustRequestQuests = true;
         Assert.True(Run(() => windows.GetCurrentWindowId() == "questCompleted"));
-        window = Top<QuestCompletedWndContent>();
+        QuestCompletedWndContent window = Top<QuestCompletedWndContent>();
         Assert.Equal("Win a battle", window.GetComponentInChildren<Gfx2DMesh_Text>().text);
         window.CloseMenu();
         Assert.Null(windows.GetCurrentWindowId());
@@ -127,7 +114,6 @@ public class MainMenuTests : MenuTest
     [Fact]
     public void ASagaBattleWithoutEnoughEnergyStartsOnceTheRefillIsPaidInDiamonds() {
         MenuSagaConfirmBattleWndContent confirm = ConfirmSagaBattle(11);
-        Window<MenuEnergyRefillWndContent>("energyRefillPopup");
         int diamonds = Currency(Diamonds);
 
         confirm.OnPlayBattleConfirmed();
@@ -143,8 +129,6 @@ public class MainMenuTests : MenuTest
     [Fact]
     public void WithoutEnergyOrDiamondsTheBattleIsNotStartedAndThePopupLeadsToTheShop() {
         MenuSagaConfirmBattleWndContent confirm = ConfirmSagaBattle(12);
-        PopupWindow();
-        Window<Gfx2DWindowContent>("shopMenu");
         User.Instance.GetInventory.currency_inventory.RemoveEntityOfId(Diamonds, Currency(Diamonds));
 
         confirm.OnPlayBattleConfirmed();
@@ -160,10 +144,8 @@ public class MainMenuTests : MenuTest
     /// confirmation; the energy bar is empty.
     /// </summary>
     MenuSagaConfirmBattleWndContent ConfirmSagaBattle(int battleId) {
-        Boot("currency_gold", "currency_diamond");
-        Scenarios();
-        Window<MenuSagaBattlesWndContent>("sagaBattlesMenu");
-        Window<MenuSagaConfirmBattleWndContent>("sagaConfirmBattleMenu");
+        Boot();
+        TutorialWon();
         User.Instance.nextDailyLoginDate = System.DateTime.MaxValue;
         User.Instance.GetCurrentGifts();
         GenericAnnouncementManager.Instance.HasAnnouncements = false;
@@ -178,19 +160,15 @@ public class MainMenuTests : MenuTest
 
     [Fact]
     public void ThePhoneCallBattleHidesWhileTheIntervalSinceTheLastCallRuns() {
-        Boot("currency_gold", "currency_diamond");
-        Scenarios();
+        Boot();
+        TutorialWon();
         // Phone calls open at level 2.
         User.Instance.Level = 2;
-        MenuPhonecallsWndContent phonecalls = Window<MenuPhonecallsWndContent>("phonecallsMenu");
-        phonecalls.counterComp = Child<TimeLockedComponent>(phonecalls, "counter");
-        phonecalls.counterComp.mainMenubuttonType = MainMenuItemType.MenuPhonecalls;
         System.DateTime now = MelmeVio.Time.ServerTime.Instance.GetServerTime();
         ScenarioManager.Instance.phonecallStartDate = now;
 
         windows.OpenWindow("phonecallsMenu", true);
-        phonecalls = Top<MenuPhonecallsWndContent>();
-        phonecalls.counterComp.onStateChanged.AddListener(phonecalls.UpdateTimeLockedComponent);
+        MenuPhonecallsWndContent phonecalls = Top<MenuPhonecallsWndContent>();
         Assert.True(phonecalls.counterComp.IsLocked);
         Assert.False(phonecalls.holderBattle.gameObject.activeSelf);
         EngineHost.Step();
@@ -207,12 +185,11 @@ public class MainMenuTests : MenuTest
 
     [Fact]
     public void MainMenuButtonsStayLockedUntilTheBattleUnlockingThemOrTheirFeatureLevel() {
-        Boot("currency_gold", "currency_diamond");
-        Scenarios();
+        Boot();
+        TutorialWon();
         ScenarioBattle battle = ScenarioManager.Instance.FindScenarioBattle(12);
         battle.state = ScenarioState.LOCKED;
         battle.unlocks.Add(MainMenuItemType.MenuShop);
-        Window<Gfx2DWindowContent>("shopMenu");
         MainMenuBottomContainer bar = new GameObject("bar").AddComponent<MainMenuBottomContainer>();
         foreach (MainMenuItemType type in new[] { MainMenuItemType.MenuShop, MainMenuItemType.MenuPhonecalls }) {
             MainMenuButton button = new GameObject(type.ToString()).AddComponent<MainMenuButton>();
@@ -239,8 +216,12 @@ public class MainMenuTests : MenuTest
     [Fact]
     public void TheOptionsToggleTheMusicAndOpenTheAccountProfileLink() {
         Boot();
-        AudioManager audio = new GameObject("Audio").AddComponent<AudioManager>();
-        MenuOptionsWndContent options = Window<MenuOptionsWndContent>("optionsMenu");
+        AudioManager audio = AudioManager.Instance;
+        // The options window, under the id its menu button names (none in the code).
+        GameObject templates = new GameObject("Templates", typeof(Gfx2DRect));
+        templates.SetActive(false);
+        MenuOptionsWndContent options = Child<MenuOptionsWndContent>(templates.GetComponent<Gfx2DRect>(), "optionsMenu");
+        windows.windows.Add(new WindowManager.WindowDef { id = "optionsMenu", content = options });
         options.menuMusic = Child<MenuOptionsMenuEntry>(options, "music");
         options.menuMusic.menuType = MenuOptionsMenuEntry.OptionsMenuType.MUSIC_MENU;
         options.menuMusic.menuBtnContentType = MenuOptionsMenuEntry.OptionsMenuBtnContentType.ON_OFF_MENU;
@@ -266,9 +247,7 @@ public class MainMenuTests : MenuTest
 
     [Fact]
     public void TheSagaMenuShowsEachUnseenAnnouncementOnce() {
-        Boot("currency_gold", "currency_diamond");
-        Window<MenuSagaBattlesWndContent>("sagaBattlesMenu");
-        Window<GenericAnnouncementPopup>("genericAnnouncement");
+        Boot();
         User.Instance.nextDailyLoginDate = System.DateTime.MaxValue;
         User.Instance.GetCurrentGifts();
         // The starter pack's offer was shown on an earlier opening.
@@ -303,7 +282,6 @@ public class MainMenuTests : MenuTest
     [Fact]
     public void PopupLayoutsShowTheirButtonsAndAButtonWithoutActionDismisses() {
         Boot();
-        PopupWindow().gameObject.AddComponent<Gfx2DInputReceiverGeneric>();
         bool no = false, yes = false;
         windows.ShowGenericPopup(new GenericPopupContext(GenericPopupLayoutEnum.TWO_BUTTONS, "Sure?",
             new List<GenericPopupButton> { new GenericPopupButton("NO", () => no = true), new GenericPopupButton("YES", () => yes = true) }, false));
@@ -316,15 +294,12 @@ public class MainMenuTests : MenuTest
 
         windows.ShowGenericPopup(new GenericPopupContext(GenericPopupLayoutEnum.MESSAGE_BUTTONS, "No news available", new List<GenericPopupButton> { new GenericPopupButton("OK") }, true));
         popup = Top<GenericPopup>();
-        // The scene wires the dismissal to closing the window.
-        popup.dismissPopupEvent.AddListener(windows.CloseWindow);
         Assert.False(popup.btnLeft.gameObject.activeSelf);
         popup.btnRight.onClick.Invoke();
         Assert.Null(windows.GetCurrentWindowId());
 
         windows.ShowGenericPopup(new GenericPopupContext(GenericPopupLayoutEnum.NO_BUTTONS, "Connecting", new List<GenericPopupButton>(), true) { dismissOnPressOutside = true });
         popup = Top<GenericPopup>();
-        popup.dismissPopupEvent.AddListener(windows.CloseWindow);
         Assert.False(popup.buttonsArea.activeSelf);
         popup.GetComponent<Gfx2DInputReceiverGeneric>().onPointerClick.Invoke();
         Assert.Null(windows.GetCurrentWindowId());
@@ -332,15 +307,10 @@ public class MainMenuTests : MenuTest
 
     [Fact]
     public void TheTutorialIntroTellsItsStoryAsksTheNameThenStartsTheFirstTutorialBattle() {
-        Boot("currency_gold", "currency_diamond");
-        Scenarios();
-        ScenarioManager.Instance.FindScenarioBattle(2).state = ScenarioState.UNLOCKED;
+        Boot();
+        ScenarioManager.Instance.FindScenarioBattle(1).state = ScenarioState.WON;
         StoryWidget widget = Story("intro", "Guide", "Ship");
-        MenuTutorialIntroWndContent intro = Window<MenuTutorialIntroWndContent>("tutorialIntroMenu");
-        intro.storyId = new StoryIdEnum { m_value = "intro" };
-        intro.gameObject.AddComponent<Animator>();
-        EnterNameWndContent enterName = Window<EnterNameWndContent>("enterNameMenu");
-        enterName.nameField = Child<FakeInputField>(enterName, "name");
+        Template<MenuTutorialIntroWndContent>("tutorialIntroMenu").storyId = new StoryIdEnum { m_value = "intro" };
 
         // A player who has not named himself yet.
         User.Instance.Name = string.Empty;
@@ -348,8 +318,7 @@ public class MainMenuTests : MenuTest
         // The end of the loading.
         windows.StartCoroutine(UICamera.Instance.EndLoading(null));
         Assert.True(Run(() => windows.GetCurrentWindowId() == "tutorialIntroMenu"));
-        intro = Top<MenuTutorialIntroWndContent>();
-        intro.dialogueDismissed.AddListener(intro.DialogueFinished);
+        MenuTutorialIntroWndContent intro = Top<MenuTutorialIntroWndContent>();
         intro.StartDialogue();
         Assert.Equal("Guide", widget.storyLine.boxTitle.text);
         widget.OnTap();
@@ -367,50 +336,39 @@ public class MainMenuTests : MenuTest
     }
 
     /// <summary>
-    /// The story manager's widget, and a story of one line per speaker.
+    /// A story of one line per speaker, and the story manager's widget it shows in.
     /// </summary>
-    StoryWidget Story(string id, params string[] speakers) {
-        StoryManager stories = AddManager<StoryManager>("Stories");
-        StoryWidget widget = new GameObject("StoryWidget", typeof(Gfx2DRect)).AddComponent<StoryWidget>();
-        widget.storyLine = Child<StoryLineComponent>(widget, "line");
-        widget.storyLine.boxTitle = Child<Gfx2DMesh_Text>(Child<Gfx2DRect>(widget.storyLine, "titleFrame"), "title");
-        stories.storyWidget = widget.gameObject;
+    static StoryWidget Story(string id, params string[] speakers) {
         StoryManager.Story story = new StoryManager.Story();
         story.id.m_value = id;
         foreach (string speaker in speakers) {
             story.lines.Add(new DialogueLine { displayName = speaker, textId = speaker });
         }
-        stories.stories.Add(story);
-        stories.GetComponent<ManagerComponent>().OnInit();
-        return widget;
+        StoryManager.Instance.stories.Add(story);
+        return StoryManager.Instance.storyWidget.GetComponent<StoryWidget>();
     }
 
     [Fact]
     public void ALevelUpShowsItsUnlockedCardsAndTheNextLevelsThenTheFirstWonBattlesUnlocks() {
-        Boot("currency_gold", "currency_diamond");
-        Scenarios();
-        BattleRewardCardUnlockWndContent unlock = Window<BattleRewardCardUnlockWndContent>("battleRewardCardUnlockMenu");
-        BattleRewardNextCardUnlockWndContent next = Window<BattleRewardNextCardUnlockWndContent>("nextLevelUnlocksMenu");
-        unlock.elems = new[] { Child<Gfx2DRect>(unlock, "slot1").gameObject, Child<Gfx2DRect>(unlock, "slot2").gameObject };
-        next.elems = new[] { Child<Gfx2DRect>(next, "slot1").gameObject };
-        unlock.cardPrefab = next.cardPrefab = CardPrefab();
+        Boot();
+        TutorialWon();
         User.Instance.Level = 2;
         LevelManager.Instance.IsLevelUp = true;
         LevelManager.Instance.IsFirstBattleWin = true;
         ScenarioManager.Instance.SelectedBattle = ScenarioManager.Instance.FindScenarioBattle(12);
 
         Assert.True(BattleRewardCardUnlockWndContent.TryShowLevelUnlock());
-        unlock = Top<BattleRewardCardUnlockWndContent>();
+        BattleRewardCardUnlockWndContent unlock = Top<BattleRewardCardUnlockWndContent>();
         Assert.Equal(("LEVEL 2", "LEVEL 3 UNLOCK"), (unlock.title.text, unlock.btnText.text));
         Assert.Equal(new[] { 106 }, UnlockedCards(unlock));
         unlock.OnNextLevel();
-        next = Top<BattleRewardNextCardUnlockWndContent>();
+        BattleRewardNextCardUnlockWndContent next = Top<BattleRewardNextCardUnlockWndContent>();
         // Level 3 unlocks nothing.
         Assert.False(next.elems[0].activeSelf);
         next.OnBtnClose();
         unlock.OnTapToContinue();
         unlock = Top<BattleRewardCardUnlockWndContent>();
-        Assert.Equal("BATTLE 12", unlock.title.text);
+        Assert.Equal("THE CROSSING", unlock.title.text);
         Assert.Equal(new[] { 104 }, UnlockedCards(unlock));
     }
 
@@ -418,24 +376,9 @@ public class MainMenuTests : MenuTest
         return unlock.elems.Where(e => e.activeSelf).Select(e => ((CardFullItemData)e.GetComponentInChildren<CardFullWithUIDetailsItem>().data).cardAsset.id).ToArray();
     }
 
-    /// <summary>
-    /// A card of the unlock screens: the card page inside its details frame.
-    /// </summary>
-    CardFullWithUIDetailsItem CardPrefab() {
-        CardFullWithUIDetailsItem item = Prefab<CardFullWithUIDetailsItem>("card");
-        item.gameObject.AddComponent<Gfx2DInputReceiverGeneric>();
-        item.cardInfoAssetRepresentation = ScriptableObject.CreateInstance<CardInfoAsset>();
-        CardFullItem page = Prefab<CardFullItem>("cardPage");
-        page.gameObject.AddComponent<Gfx2DInputReceiverGeneric>();
-        item.cardInfoPrefab = page.gameObject;
-        return item;
-    }
-
     [Fact]
     public void TheRewardBoxesOfABattleOpenOneAfterTheOtherThenTheQueuedLevelUpBoxes() {
-        Boot("currency_gold", "currency_diamond", "box_basic", "box_gift");
-        OpenBoxWindow();
-        Window<OpenRewardsBoxesWndContent>("openRewardsBoxesMenu");
+        Boot();
         Reward gold = (Reward)new ServerReward { type = ServerRewardType.Currency, referenceId = Gold, count = 100 };
         Reward giftBox = (Reward)new ServerReward { type = ServerRewardType.GachaBox, referenceId = 2, count = 1 };
         Reward basicBox = (Reward)new ServerReward { type = ServerRewardType.GachaBox, referenceId = 1, count = 1 };
@@ -452,9 +395,7 @@ public class MainMenuTests : MenuTest
     [Fact]
     public void TheFirstSagaOpeningPlaysTheIntroVideoWhoseSkipLeadsToTheSagaMenu() {
         Boot();
-        AudioManager audio = new GameObject("Audio").AddComponent<AudioManager>();
-        Window<MenuSagaIntroVideoWndContent>("sagaIntroVideoMenu");
-        Window<Gfx2DWindowContent>("sagaBattlesMenu");
+        AudioManager audio = AudioManager.Instance;
 
         windows.OpenSagaBattlesMenuAsync();
         Assert.True(Run(() => windows.GetCurrentWindowId() == "sagaIntroVideoMenu"));
@@ -473,7 +414,6 @@ public class MainMenuTests : MenuTest
         Boot();
         StoryWidget widget = Story("shop_tutorial", "Guide");
         TutorialManager tutorial = TutorialManager.Instance;
-        tutorial.menuTutorialHandPrefab = Prefab<Gfx2DRect>("hand").gameObject;
         tutorial.tutorialMenuAsset.stages = new List<TutorialMenuAsset.Stage> { new TutorialMenuAsset.Stage {
             current = TutorialMenuStep.SHOP_FREE_BOX_DONE, next = TutorialMenuStep.NONE, storyId = new StoryIdEnum { m_value = "shop_tutorial" },
             currentElementTutorialized = ActiveTutorialTargetIdEnum.MainMenuShop, handType = TutorialManager.MenuTutorialHandType.HAND_TAP,
@@ -491,7 +431,7 @@ public class MainMenuTests : MenuTest
         tutorial.StartFirstStage(TutorialMenuStep.SHOP_FREE_BOX_DONE, () => finished = true);
         EngineHost.Step();
         Assert.True(tutorial.IsMenuTutorialOnScreen() && widget.gameObject.activeSelf);
-        Assert.Equal(shop.position, UnityEngine.Object.FindObjectsOfType<Gfx2DRect>().First(r => r.name.StartsWith("hand")).position);
+        Assert.Equal(shop.position, UnityEngine.Object.FindObjectsOfType<Gfx2DRect>().First(r => r.name.StartsWith(tutorial.menuTutorialHandPrefab.name)).position);
         tutorial.ValidateStep(TutorialMenuStep.SHOP_FREE_BOX_DONE);
         Assert.True(finished && !tutorial.IsMenuTutorialActive() && !widget.gameObject.activeSelf);
         Assert.True(LevelManager.Instance.GetBoolKey("TutorialMenuStep_SHOP_FREE_BOX_DONE"));
@@ -501,12 +441,8 @@ public class MainMenuTests : MenuTest
     public void ASlowRequestShowsTheConnectionWidgetWithATipUntilItIsAnswered() {
         Boot();
         ConnectionWidget widget = UIManager.Instance.connectionWidget;
-        widget.gameObject.SetActive(false);
-        widget.gameObject.AddComponent<Gfx2DRect>();
         widget.tooltipAsset = ScriptableObject.CreateInstance<TextsTooltipsAsset>();
         widget.tooltipAsset.texts = new List<string> { "Decks hold ten cards." };
-        widget.loadingIconPrefab = Prefab<Gfx2DRect>("loading").gameObject;
-        widget.notificationWidget = Child<NotificationWidget>(widget, "tips");
         RequestBase request = Util.GetStubRequestWait1Sec();
         request.showConnectingFeedback = true;
         bool answered = false;
@@ -521,26 +457,18 @@ public class MainMenuTests : MenuTest
 
     [Fact]
     public void TheProfileButtonOpensTheProfileOnItsCurrentPageWhichShowsThePlayersAvatar() {
-        Boot("avatar_1");
+        Boot();
         Art("avatar_1");
-        MenuProfileTabPageList list = Child<MenuProfileTabPageList>(Window<MenuWindowContent>("profileMenu"), "pages");
-        foreach (string name in new[] { "avatars", "items" }) {
-            MenuProfileTabPage page = Child<MenuProfileTabPage>(list, name);
-            page.userAvatarHolder = Child<Gfx2DRect>(page, "avatar").gameObject;
-            list.pages.Add(page);
-        }
-        list.currentPage = 1;
         MainMenuButton button = new GameObject("profile").AddComponent<MainMenuButton>();
         button.mainMenubuttonType = MainMenuItemType.MenuProfile;
         button.windowId = "profileMenu";
 
         button.OnPressed();
-        list = Top<MenuWindowContent>().GetComponentInChildren<MenuProfileTabPageList>(true);
-        Assert.False(list.pages[0].gameObject.activeSelf);
+        MenuProfileTabPageList list = Top<MenuWindowContent>().GetComponentInChildren<MenuProfileTabPageList>(true);
         // The player starts with avatar 1 of the avatars table.
-        Assert.Equal("avatar_1(Clone)", list.pages[1].userAvatarHolder.transform.GetChild(0).name);
-        list.ShowPage(1);
-        Assert.Equal(1, list.pages[1].userAvatarHolder.transform.childCount);
+        Assert.Equal("avatar_1(Clone)", list.pages[0].userAvatarHolder.transform.GetChild(0).name);
+        list.ShowPage(0);
+        Assert.Equal(1, list.pages[0].userAvatarHolder.transform.childCount);
     }
 
     [Fact]
@@ -564,63 +492,21 @@ public class MainMenuTests : MenuTest
         Assert.Equal(new[] { "QUIT", "OK" }, pressed);
     }
 
-    GenericPopup PopupWindow() {
-        GenericPopup popup = Window<GenericPopup>("genericPopup");
-        popup.gameObject.AddComponent<MeshRenderer>();
-        return popup;
-    }
-
     /// <summary>
-    /// The scenarios as the server numbers them: the tutorial (won), the saga and the phone calls,
-    /// their battles' energy costs as in the server's table.
+    /// The tutorial won: the saga and phone-call battles are open.
     /// </summary>
-    static void Scenarios() {
-        List<Scenario> scenarios = ScenarioManager.Instance.scenarioManagerAsset.Scenarios;
-        Deck deck = User.Instance.GetDefaultDeck();
-        foreach (var (id, type, battles) in new[] { (1, Scenario.Type.TUTORIAL, new[] { 1, 2 }), (2, Scenario.Type.ADVENTURE, new[] { 11, 12, 13 }), (3, Scenario.Type.PHONECALLS, new[] { 21, 22 }) }) {
-            Scenario scenario = new Scenario { id = id, type = type, state = ScenarioState.UNLOCKED };
-            foreach (int battle in battles) {
-                scenario.battles.Add(new ScenarioBattle { id = battle, name = "battle " + battle, energyCost = type == Scenario.Type.PHONECALLS ? 3 : 5, scenario = scenario,
-                    playerDeck = deck, enemyDeck = deck,
-                    state = type == Scenario.Type.TUTORIAL ? ScenarioState.WON : ScenarioState.UNLOCKED });
+    static void TutorialWon() {
+        foreach (Scenario scenario in ScenarioManager.Instance.scenarioManagerAsset.Scenarios) {
+            foreach (ScenarioBattle battle in scenario.battles) {
+                battle.state = scenario.type == Scenario.Type.TUTORIAL ? ScenarioState.WON : ScenarioState.UNLOCKED;
             }
-            scenarios.Add(scenario);
         }
     }
 
     /// <summary>
-    /// The box window with its reveal and summary lists, and the art of the gift box: a prefab
-    /// with its opening animation.
-    /// </summary>
-    void OpenBoxWindow() {
-        OpenBoxWndContent box = Window<OpenBoxWndContent>("openBoxMenu");
-        OpenBoxRewardTemplateItem reward = Prefab<OpenBoxRewardTemplateItem>("reward");
-        reward.cardItemPrefab = Prefab<Gfx2DRect>("card").gameObject;
-        reward.cardInfoAsset = ScriptableObject.CreateInstance<CardInfoAsset>();
-        reward.cardGameAsset = ScriptableObject.CreateInstance<CardGameAsset>();
-        UnityEngine.Object.FindObjectOfType<CardViewManager>().cardViewConfigDetailAlly = new CardViewConfig { cardSelectionPrefab = Prefab<CardViewColorSelection>("selection").gameObject };
-        box.rewardsItemsList = Child<Gfx2DListCtrlLite>(box, "reveal");
-        box.rewardsItemsList.templateItem = reward;
-        box.summaryList = Child<Gfx2DListCtrl>(box, "summary");
-        box.summaryList.templateItem = reward;
-        box.tapToContinue = Child<Gfx2DRect>(box, "tap").gameObject;
-        Child<LocalizedTextsComponent>(box.tapToContinue.GetComponent<Gfx2DRect>(), "text");
-        box.giftMessage = Child<Gfx2DMesh_TextNoColor>(Child<Gfx2DRect>(box, "gift"), "message");
-        foreach (string id in new[] { "box_basic", "box_gift" }) {
-            Art(id).AddComponent<BoxAnimationsComponent>().animEvents.Add(new BoxAnimationsComponent.BoxAnimEvent { type = BoxAnimationsComponent.BoxAnimType.OPEN_BOX });
-        }
-    }
-
-    /// <summary>
-    /// A product's art: the prefab its resource names, loaded as the bundle manager loads art
-    /// kept under Resources.
+    /// A product's art: a prefab under Resources, which its resource names.
     /// </summary>
     static GameObject Art(string productId) {
-        if (AssetBundlesManager.Instance == null) {
-            GameObject bundles = new GameObject("Bundles");
-            bundles.SetActive(false);
-            AssetBundlesManager.Instance = bundles.AddComponent<AssetBundlesManager>();
-        }
         GameObject art = new GameObject(productId, typeof(Gfx2DRect));
         art.SetActive(false);
         EngineHost.RegisterPrefab(productId, () => art);
@@ -639,15 +525,5 @@ public class MainMenuTests : MenuTest
         box.AddSummaryRewardItem((OpenBoxRewardTemplateItem)box.rewardsItemsList.itemList[0]);
         box.OnBtnSkip();
         box.OnTapToContinue(true);
-    }
-
-    /// <summary>
-    /// The daily login window: its calendar's days and the agenda tabs.
-    /// </summary>
-    void DailyLoginWindow() {
-        MenuDailyLoginWndContent login = Window<MenuDailyLoginWndContent>("dailyLoginMenu");
-        login.dailyLoginItemsList = Child<Gfx2DListCtrlLite>(login, "days");
-        login.dailyLoginItemsList.templateItem = Prefab<Gfx2DListItem>("day");
-        login.myAgendaTabPrefab = Prefab<MyAgendaTabsContainer>("agenda").gameObject;
     }
 }

@@ -15,32 +15,16 @@ public class WindowTests : MenuTest
         return GameObject.Find(WindowManager.Instance.GetCurrentWindowId()).GetComponent<Gfx2DWindowContextHolder>().context as T;
     }
 
-    static Gfx2DListCtrlLite DecksList(Component window) {
-        Gfx2DListCtrlLite list = Child<Gfx2DListCtrlLite>(window, "decks");
-        list.templateItem = Child<MenuDeckItem>(list, "deck");
-        return list;
-    }
-
     static string[] Names(Gfx2DListCtrlLite list) {
         return list.itemList.ConvertAll(i => ((MenuDeckItem)i).deckName.text).ToArray();
     }
 
     [Fact]
     public void TheCollectionShowsThePlayersCardsAndLeadsThroughTheDecksToTheDeckEditor() {
-        AddManager<NewObjectManager>("NewObjects");
         Boot();
-        MenuCardCollectionWndContent collection = Window<MenuCardCollectionWndContent>("cardCollectionMenu");
-        collection.cardsCollectionPage = Child<CardsCollectionCommonPage>(collection, "page");
-        collection.cardsCollectionPage.cardsListDraw = Child<Gfx2DListCtrlLiteDrag>(collection.cardsCollectionPage, "cards");
-        collection.cardsCollectionPage.cardsListDraw.templateItem = Child<Gfx2DListItem>(collection.cardsCollectionPage.cardsListDraw, "card");
-        collection.cardsCollectionCommon = Child<CardsCollectionCommon>(collection, "common");
-        collection.cardsCollectionCommon.classFilterPrefab = Prefab<ClassBookmarkList>("bookmarks").gameObject;
-        MenuDecksCollectionWndContent decks = Window<MenuDecksCollectionWndContent>("decksCollectionMenu");
-        decks.decksList = DecksList(decks);
-        Window<Gfx2DWindowContent>("deckEditMenu");
 
         windows.OpenWindow("cardCollectionMenu", true);
-        collection = Top<MenuCardCollectionWndContent>();
+        MenuCardCollectionWndContent collection = Top<MenuCardCollectionWndContent>();
         Assert.Equal(new[] { "Recruit", "Scout", "Strike", "Guard" },
             collection.cardsCollectionPage.cardsListDraw.itemList.ConvertAll(i => ((CardFullItemData)i.data).cardAsset.displayName));
 
@@ -58,12 +42,10 @@ public class WindowTests : MenuTest
     [Fact]
     public void TheDeckChosenBeforeABattleBecomesTheDefaultDeckOnTheServer() {
         Boot();
-        MenuDeckSelectWndContent select = Window<MenuDeckSelectWndContent>("deckSelectMenu");
-        select.decksList = DecksList(select);
-        Window<Gfx2DWindowContent>("sagaConfirmBattleMenu");
         Deck first = User.Instance.GetDefaultDeck();
         Deck second = CardMetaManager.Instance.AddEmptyDeck("Second");
 
+        ScenarioManager.Instance.SelectedBattle = ScenarioManager.Instance.FindScenarioBattle(11);
         windows.OpenWindow("sagaConfirmBattleMenu");
         windows.OpenWindow("deckSelectMenu");
         Gfx2DListCtrlLite list = Top<MenuDeckSelectWndContent>().decksList;
@@ -82,19 +64,12 @@ public class WindowTests : MenuTest
 
     [Fact]
     public void ABoxOfferShowsItsCardsByRarityAndPriceAndItsBuyPaysAndOpensTheBoxElseLeadsToTheShop() {
-        Boot("currency_gold");
-        MenuGachaDetailsWndContent details = Window<MenuGachaDetailsWndContent>("gachaDetailsPopup");
-        details.cardsPerRarityList = Child<Gfx2DListCtrlLite>(details, "rarities");
-        GachaCardRarityListElem row = Child<GachaCardRarityListElem>(details.cardsPerRarityList, "rarity");
-        row.colorsForRarity = new[] { Rarity.COMMON, Rarity.RARE, Rarity.EPIC }.Select(r => new GachaCardRarityListElem.RarityColorPair { rarity = r }).ToList();
-        details.cardsPerRarityList.templateItem = row;
-        Window<Gfx2DWindowContent>("shopMenu");
-        Window<Gfx2DWindowContent>("openBoxMenu");
+        Boot();
         ShopServer offer = StaticDataManager.Instance.GetShopTableData.collection_dict[1];
 
         windows.OpenWindow("shopMenu", true);
         windows.OpenWindow("gachaDetailsPopup", false, new MenuGachaDetailsWndContext { gachaBoxShop = offer });
-        details = Top<MenuGachaDetailsWndContent>();
+        MenuGachaDetailsWndContent details = Top<MenuGachaDetailsWndContent>();
         Assert.Equal("Basic box", details.title.text);
         Assert.Equal(new[] { "COMMON", "RARE", "EPIC" }, details.cardsPerRarityList.itemList.ConvertAll(i => ((GachaCardRarityListElem)i).rarityTxt.text));
         Assert.Equal("100", details.price.costText.text);
@@ -109,7 +84,6 @@ public class WindowTests : MenuTest
         Assert.Equal("shopMenu", windows.GetCurrentWindowId());
 
         // Short of the price: the go-to-shop popup, and nothing is charged.
-        Window<Gfx2DWindowContent>("goToShopMenu");
         User.Instance.GetInventory.currency_inventory.RemoveEntityOfId(5, 350);
         windows.OpenWindow("gachaDetailsPopup", false, new MenuGachaDetailsWndContext { gachaBoxShop = offer });
         Top<MenuGachaDetailsWndContent>().OnBuyBtnPressed();
@@ -121,8 +95,6 @@ public class WindowTests : MenuTest
     [Fact]
     public void GoToShopSaysWhatIsMissingAndOpensTheShop() {
         Boot();
-        Window<MenuGoToShopWndContent>("goToShopMenu");
-        Window<Gfx2DWindowContent>("shopMenu");
         LocalizedTextsAsset.LocalizedText text = new LocalizedTextsAsset.LocalizedText { textId = "NO_GOLD" };
         text.localizations.Add(new LocalizedTextsAsset.TextForLanguage { language = SystemLanguage.English, text = "Not enough gold" });
         LocalizedTextsManager.Instance.asset.text_data.Add(text);

@@ -44,7 +44,8 @@ namespace UnityEngine.Events
             {
                 Object target = p.call.Target as Object;
                 Delegate call = (object)target == null ? p.call : Delegate.CreateDelegate(p.call.GetType(), remap(target), p.call.Method);
-                m_persistent.Add(new PersistentCall { call = call, args = p.args });
+                object[] args = p.args == null ? null : Array.ConvertAll(p.args, a => a is Object ? remap((Object)a) : a);
+                m_persistent.Add(new PersistentCall { call = call, args = args });
             }
         }
     }
@@ -98,7 +99,9 @@ namespace UnityEditor.Events
     {
         public static void AddPersistentListener(UnityEvent unityEvent, UnityAction call) { Add(unityEvent, call, null); }
         public static void AddPersistentListener<T0>(UnityEvent<T0> unityEvent, UnityAction<T0> call) { Add(unityEvent, call, null); }
+        public static void AddPersistentListener<T0, T1, T2>(UnityEvent<T0, T1, T2> unityEvent, UnityAction<T0, T1, T2> call) { Add(unityEvent, call, null); }
         public static void AddBoolPersistentListener(UnityEventBase unityEvent, UnityAction<bool> call, bool argument) { Add(unityEvent, call, new object[] { argument }); }
+        public static void AddObjectPersistentListener<T>(UnityEventBase unityEvent, UnityAction<T> call, T argument) where T : UnityEngine.Object { Add(unityEvent, call, new object[] { argument }); }
 
         static void Add(UnityEventBase unityEvent, Delegate call, object[] args)
         {
