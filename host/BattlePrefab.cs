@@ -460,6 +460,10 @@ public class AnimationClipEvent : MonoBehaviour
 {
     public float time = 1.0f;
     public UnityEvent onEvent = new UnityEvent();
+    /// <summary>
+    /// For a clip of a later state: the Animator's bool that leads to it; its time runs once the bool is set.
+    /// </summary>
+    public string afterBool;
 
     float elapsed;
 
@@ -470,6 +474,10 @@ public class AnimationClipEvent : MonoBehaviour
 
     void Update()
     {
+        if (!string.IsNullOrEmpty(afterBool) && !GetComponent<Animator>().GetBool(afterBool))
+        {
+            return;
+        }
         if (elapsed < time && (elapsed += Time.deltaTime) >= time)
         {
             onEvent.Invoke();

@@ -128,7 +128,10 @@ public static class Scenes
         tutorial.tutorialAsset = EngineHost.LoadAsset<TutorialAsset>("Tutorial/TutorialAsset");
         tutorial.tutorialMenuAsset = EngineHost.LoadAsset<TutorialMenuAsset>("Tutorial/TutorialMenuAsset");
         tutorial.menuTutorialHandPrefab = Prefab("TutorialHand", typeof(Gfx2DRect));
-        Manager<StoryManager>(52).storyWidget = StoryWidget(canvas);
+        StoryManager stories = Manager<StoryManager>(52);
+        // The stories the scene's StoryManager holds.
+        JsonUtility.FromJsonOverwrite(EngineHost.LoadAsset<TextAsset>("Stories/StoryManager").text, stories);
+        stories.storyWidget = StoryWidget(canvas);
         Manager<QuestsManager>(60);
         Manager<ShopManager>(61);
         Manager<UnlockManager>(62);
@@ -164,8 +167,14 @@ public static class Scenes
         // The intro's animation starts the dialogue, whose end lets it go on to the name entry or the first tutorial battle.
         MenuTutorialIntroWndContent intro = (MenuTutorialIntroWndContent)add("tutorialIntroMenu", typeof(MenuTutorialIntroWndContent));
         intro.gameObject.AddComponent<Animator>();
+        intro.storyId = new StoryIdEnum { m_value = "tutorialIntro" };
         intro.dialogueDismissed = new UnityEvent();
         UnityEventTools.AddPersistentListener(intro.dialogueDismissed, intro.DialogueFinished);
+        // Its clip's events: the dialogue once the intro has shown; in the state "DialogueComplete" leads to, the next step.
+        UnityEventTools.AddPersistentListener(intro.gameObject.AddComponent<AnimationClipEvent>().onEvent, intro.StartDialogue);
+        AnimationClipEvent outro = intro.gameObject.AddComponent<AnimationClipEvent>();
+        outro.afterBool = "DialogueComplete";
+        UnityEventTools.AddPersistentListener(outro.onEvent, intro.StartTutorial);
         add("sagaConfirmBattleMenu", typeof(MenuSagaConfirmBattleWndContent));
         TutorialBattleWndContent tutorialBattles = (TutorialBattleWndContent)add("tutorialBattlesMenu", typeof(TutorialBattleWndContent));
         tutorialBattles.battlesCtrl = UI<Gfx2DListCtrl>(tutorialBattles, "Battles");
