@@ -50,5 +50,6 @@ public class BotVSBLogic : PlayerSymLogic {
 	public override void Exit(bool isMulliganScreen = false) {
 		base.Exit(isMulliganScreen);
 		this.BotDecisionPlayCard.forcedSelectables.Clear();
+		this.BotDecisionPlayCard.forcedAttackPlans.Clear();
 	}
 }
