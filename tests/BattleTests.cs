@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using MelmeVio.User;
 using UnityEngine;
 using Xunit;
@@ -25,27 +23,12 @@ public class BattleTests : GameTest
 
     void Boot() {
         if (s_url == null) {
-            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-            free.Start();
-            int port = ((IPEndPoint)free.LocalEndpoint).Port;
-            free.Stop();
-            string data = Path.Combine(EngineHost.assetsPath, "..", "stubs", "Server", "data");
-            GameServerStandIn.GameServer.Start(port, data, Path.Combine(Path.GetTempPath(), "battle-server-" + port + ".json"));
-            s_url = "http://127.0.0.1:" + port + "/";
+            s_url = StartServer(ServerData, Path.Combine(Path.GetTempPath(), "battle-server-" + Guid.NewGuid().ToString("N") + ".json"));
         }
         Application.logMessageReceived += (text, stack, type) => {
             if (type == LogType.Error || type == LogType.Exception) errors.Add(text + "\n" + stack);
         };
-        // A new process: the bundles of an earlier boot were let go with the engine, so the bundle
-        // manager's hourly check of its mandatory group runs again.
-        typeof(PELDENOR.AssetBundles.AssetBundlesManager).GetField("nLastTimeChecked", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, 0L);
-        Scenes.RegisterAll();
-        Scenes.Settings.serverAddressLive = s_url;
-        EngineHost.LoadFirstScene();
-        Assert.True(EngineHost.RunUntil(() => {
-            Scenes.AgreeLegal();
-            return WindowManager.Instance != null && WindowManager.Instance.GetCurrentWindowId() != null;
-        }, 3000));
+        LaunchToFirstWindow(s_url);
         errors.Clear();
     }
 

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Text.Json.Nodes;
 using MelmeVio.User;
@@ -23,17 +21,10 @@ public class HostBattleTests : GameTest
     /// </summary>
     void Launch(string url) {
         EngineHost.Reset(dataPath);
-        typeof(AssetBundlesManager).GetField("nLastTimeChecked", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, 0L);
         Application.logMessageReceived += (text, stack, type) => {
             if (type == LogType.Error || type == LogType.Exception) errors.Add(text + "\n" + stack);
         };
-        Scenes.RegisterAll();
-        Scenes.Settings.serverAddressLive = url;
-        EngineHost.LoadFirstScene();
-        Assert.True(EngineHost.RunUntil(() => {
-            Scenes.AgreeLegal();
-            return WindowManager.Instance != null && WindowManager.Instance.GetCurrentWindowId() != null;
-        }, 3000));
+        LaunchToFirstWindow(url);
     }
 
     static T Window<T>(string id) where T : Component {
@@ -46,13 +37,7 @@ public class HostBattleTests : GameTest
 
     [Fact]
     public void TheTutorialBattleStartsFromItsIntroAndASagaBattleFromTheSagaMenuRunsToItsEndWindow() {
-        TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-        free.Start();
-        int port = ((IPEndPoint)free.LocalEndpoint).Port;
-        free.Stop();
-        GameServerStandIn.GameServer.Start(port, Path.Combine(EngineHost.assetsPath, "..", "stubs", "Server", "data"),
-            Path.Combine(Path.GetTempPath(), "hostbattle-server-" + port + ".json"));
-        string url = "http://127.0.0.1:" + port + "/";
+        string url = StartServer(ServerData, Path.Combine(Path.GetTempPath(), "hostbattle-server-" + System.Guid.NewGuid().ToString("N") + ".json"));
         Launch(url);
         Assert.Equal("tutorialIntroMenu", WindowManager.Instance.GetCurrentWindowId());
         UICamera.Instance.EnterTutorialFlow();

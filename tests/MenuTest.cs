@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using MelmeVio;
 using MelmeVio.User;
 using UnityEngine;
@@ -19,23 +17,9 @@ public abstract class MenuTest : GameTest
 
     protected void Boot() {
         if (s_url == null) {
-            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-            free.Start();
-            int port = ((IPEndPoint)free.LocalEndpoint).Port;
-            free.Stop();
-            string data = Path.Combine(EngineHost.assetsPath, "..", "stubs", "Server", "data");
-            GameServerStandIn.GameServer.Start(port, data, Path.Combine(Path.GetTempPath(), "menus-server-" + port + ".json"));
-            s_url = "http://127.0.0.1:" + port + "/";
+            s_url = StartServer(ServerData, Path.Combine(Path.GetTempPath(), "menus-server-" + Guid.NewGuid().ToString("N") + ".json"));
         }
-        // A new process: the bundles' hourly check runs again.
-        typeof(PELDENOR.AssetBundles.AssetBundlesManager).GetField("nLastTimeChecked", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, 0L);
-        Scenes.RegisterAll();
-        Scenes.Settings.serverAddressLive = s_url;
-        EngineHost.LoadFirstScene();
-        Assert.True(EngineHost.RunUntil(() => {
-            Scenes.AgreeLegal();
-            return WindowManager.Instance != null && WindowManager.Instance.GetCurrentWindowId() != null;
-        }, 3000));
+        LaunchToFirstWindow(s_url);
         windows = WindowManager.Instance;
         windows.CloseAllWindows();
     }

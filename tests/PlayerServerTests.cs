@@ -22,13 +22,7 @@ public class PlayerServerTests : GameTest
 
     static string ServerUrl() {
         if (s_url == null) {
-            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-            free.Start();
-            int port = ((IPEndPoint)free.LocalEndpoint).Port;
-            free.Stop();
-            string data = Path.Combine(EngineHost.assetsPath, "..", "stubs", "Server", "data");
-            GameServerStandIn.GameServer.Start(port, data, Path.Combine(Path.GetTempPath(), "services-server-" + port + ".json"));
-            s_url = "http://127.0.0.1:" + port + "/";
+            s_url = StartServer(ServerData, Path.Combine(Path.GetTempPath(), "services-server-" + Guid.NewGuid().ToString("N") + ".json"));
         }
         return s_url;
     }

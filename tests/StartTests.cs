@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Text.Json.Nodes;
 using Legal;
@@ -26,19 +24,14 @@ public class StartTests : GameTest, IClassFixture<StartTests.Server>
         public readonly string url;
 
         public Server() {
-            string source = Path.Combine(EngineHost.assetsPath, "..", "stubs", "Server", "data");
+            string source = ServerData;
             foreach (string file in Directory.GetFiles(source, "*", SearchOption.AllDirectories)) {
                 string copy = Path.Combine(data, Path.GetRelativePath(source, file));
                 Directory.CreateDirectory(Path.GetDirectoryName(copy));
                 File.Copy(file, copy);
             }
-            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-            free.Start();
-            int port = ((IPEndPoint)free.LocalEndpoint).Port;
-            free.Stop();
             // Other test classes' servers share the stand-in's data and state: both stay in place.
-            GameServerStandIn.GameServer.Start(port, data, Path.Combine(data, "state.json"));
-            url = "http://127.0.0.1:" + port + "/";
+            url = StartServer(data, Path.Combine(data, "state.json"));
         }
 
         public JsonNode Player(int id) {
