@@ -210,7 +210,7 @@ public static class BattlePrefab
         CardDetailsWidget details = Rect(name, parent, 0, 0, 1920, 1080).gameObject.AddComponent<CardDetailsWidget>();
         Gfx2DRect card = Rect("Card", details.transform, 0, 0, CardSize.x * 2, CardSize.y * 2);
         details.card = card.gameObject.AddComponent<CardFullItem>();
-        card.gameObject.AddComponent<Gfx2DInputReceiverGeneric>();
+        Scenes.Tappable(card);
         details.card.cardViewSelector = card.gameObject.AddComponent<CardViewSelector>();
         details.card.cardViewSelector.localView = Rect("View", card.transform, 0, 0, CardSize.x * 2, CardSize.y * 2).gameObject.AddComponent<CardView>();
         card.gameObject.SetActive(false);
@@ -315,9 +315,7 @@ public static class BattlePrefab
     /// </summary>
     static void Tappable(GameObject card)
     {
-        Gfx2DInputReceiverGeneric receiver = card.AddComponent<Gfx2DInputReceiverGeneric>();
-        receiver.onPointerClick = new UnityEvent();
-        UnityEventTools.AddPersistentListener(receiver.onPointerClick, card.AddComponent<UISelectable>().OnSelect);
+        Scenes.Tappable(card.transform, card.AddComponent<UISelectable>().OnSelect);
     }
 
     /// <summary>

@@ -303,7 +303,7 @@ public static class Scenes
         foreach (GenericPopup popup in new[] { (GenericPopup)add("genericPopup", typeof(GenericPopup)), (GenericPopup)add("genericIconPopup", typeof(GenericIconPopup)) })
         {
             popup.gameObject.AddComponent<MeshRenderer>();
-            popup.gameObject.AddComponent<Gfx2DInputReceiverGeneric>();
+            Tappable(popup);
             popup.dismissPopupEvent = new UnityEvent();
             UnityEventTools.AddPersistentListener(popup.dismissPopupEvent, manager.CloseWindow);
         }
@@ -321,11 +321,11 @@ public static class Scenes
         CardInfoAsset cardInfo = EngineHost.LoadAsset<CardInfoAsset>("Cards/CardInfoAsset");
         return Prefab<CardFullWithUIDetailsItem>("Card", card =>
         {
-            card.gameObject.AddComponent<Gfx2DInputReceiverGeneric>();
+            Tappable(card);
             card.cardInfoAssetRepresentation = cardInfo;
             card.cardInfoPrefab = Prefab<CardFullItem>("CardPage", page =>
             {
-                page.gameObject.AddComponent<Gfx2DInputReceiverGeneric>();
+                Tappable(page);
                 page.cardViewSelector = UI<CardViewSelector>(page, "View");
                 page.cardViewSelector.localView = UI<CardViewDetail>(page.cardViewSelector, "Detail");
                 page.cardInfoBox = UI<CardFullItemInfoBox>(page, "InfoBox");
@@ -389,9 +389,7 @@ public static class Scenes
             MainMenuButton button = UI<MainMenuButton>(menu.m_bottomContainer, type.ToString());
             button.mainMenubuttonType = type;
             button.windowId = id;
-            Gfx2DInputReceiverGeneric input = button.gameObject.AddComponent<Gfx2DInputReceiverGeneric>();
-            input.onPointerClick = new UnityEvent();
-            UnityEventTools.AddPersistentListener(input.onPointerClick, type == MainMenuItemType.MenuShop ? (UnityAction)manager.OpenShopMenuAsync : button.OnPressed);
+            Tappable(button, type == MainMenuItemType.MenuShop ? (UnityAction)manager.OpenShopMenuAsync : button.OnPressed);
             if (type == MainMenuItemType.MenuPhonecalls)
             {
                 button.gameObject.AddComponent<UnlockComponent>().mainMenuItemType = type;
@@ -461,6 +459,30 @@ public static class Scenes
     }
 
     // ---- helpers ----
+    /// <summary>
+    /// An object a tap reaches: its input receiver takes clicks and, given a call, hands each to it
+    /// through a persistent listener.
+    /// </summary>
+    internal static Gfx2DInputReceiverGeneric Tappable(Component owner, UnityAction call = null)
+    {
+        Gfx2DInputReceiverGeneric input = owner.gameObject.AddComponent<Gfx2DInputReceiverGeneric>();
+        input.pointerClick = true;
+        input.onPointerClick = new UnityEvent();
+        if (call != null)
+        {
+            UnityEventTools.AddPersistentListener(input.onPointerClick, call);
+        }
+        return input;
+    }
+
+    /// <summary>
+    /// A button of a window: a child rect whose tap calls call.
+    /// </summary>
+    internal static Gfx2DInputReceiverGeneric TapButton(Component parent, string name, UnityAction call)
+    {
+        return Tappable(UI<Gfx2DRect>(parent, name), call);
+    }
+
     static T Manager<T>(int priority) where T : Component
     {
         GameObject go = new GameObject(typeof(T).Name);

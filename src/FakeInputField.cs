@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// A text field filled from the on-screen keyboard: ShowKeyboard opens it with a starting text, and
-/// the keyboard hands the typed text to OnKeyboardDone, which shows it and reports it.
+/// once the keyboard is done its text goes to OnKeyboardDone, which shows it and reports it.
 /// </summary>
 public class FakeInputField : MonoBehaviour
 {
@@ -14,11 +14,24 @@ public class FakeInputField : MonoBehaviour
 
 	private OnEndInputField m_onEnd;
 
+	private TouchScreenKeyboard m_keyboard;
+
 	public void ShowKeyboard(string initialText, OnEndInputField onEnd)
 	{
 		this.m_onEnd = onEnd;
 		this.isKeyboardOpen = true;
 		this.SetText(initialText);
+		this.m_keyboard = TouchScreenKeyboard.Open(this.text);
+	}
+
+	private void Update()
+	{
+		if (this.m_keyboard != null && this.m_keyboard.status == TouchScreenKeyboard.Status.Done)
+		{
+			TouchScreenKeyboard keyboard = this.m_keyboard;
+			this.m_keyboard = null;
+			this.OnKeyboardDone(keyboard.text);
+		}
 	}
 
 	public void OnKeyboardDone(string typedText)

@@ -72,25 +72,6 @@ public class BattleTests : GameTest
     // ---- the player's input ----
 
     /// <summary>
-    /// A touch on an input receiver: down, one drag, then up where it ends.
-    /// </summary>
-    static void Touch(Gfx2DInputReceiverBase receiver, Vector2 from, Vector2 to) {
-        Gfx2DInputManager.InputChannel channel = new Gfx2DInputManager.InputChannel { position = from, startPosition = from };
-        receiver.OnReceiveInput(channel, from, Gfx2DInputTypeEnum.down);
-        channel.position = to;
-        receiver.OnReceiveInput(channel, to, Gfx2DInputTypeEnum.drag);
-        receiver.OnReceiveInput(channel, to, Gfx2DInputTypeEnum.up);
-    }
-
-    static Vector2 Center(Component item) {
-        return item.GetComponent<Gfx2DRect>().GetRect().center;
-    }
-
-    static void Tap(Component item) {
-        item.GetComponent<Gfx2DInputReceiverBase>().OnReceiveInput(new Gfx2DInputManager.InputChannel(), Center(item), Gfx2DInputTypeEnum.click);
-    }
-
-    /// <summary>
     /// The player's card dragged from the hand onto the table.
     /// </summary>
     static void PlayFromHand(CardInstance card) {

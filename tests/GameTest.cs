@@ -52,6 +52,50 @@ public abstract class GameTest : IDisposable
         }, 3000));
     }
 
+    // ---- a person's input on what the scenes hold ----
+
+    /// <summary>
+    /// A tap on a shown object: the input receiver it sits in gets the press, the release and the
+    /// click at the object's center, as the input manager hands them on; a UI button or toggle gets
+    /// its click. Then a frame runs.
+    /// </summary>
+    protected static void Tap(Component item) {
+        Assert.True(item != null && item.gameObject.activeInHierarchy, "nothing shown to tap: " + (item == null ? "null" : item.name));
+        Gfx2DInputReceiverBase receiver = item.GetComponentInParent<Gfx2DInputReceiverBase>();
+        if (receiver != null) {
+            Vector2 at = Center(item);
+            Gfx2DInputManager.InputChannel channel = new Gfx2DInputManager.InputChannel { position = at, startPosition = at, lastPosition = at };
+            foreach (Gfx2DInputTypeEnum type in new[] { Gfx2DInputTypeEnum.down, Gfx2DInputTypeEnum.up, Gfx2DInputTypeEnum.click }) {
+                if (receiver.RegisteredForEvent(type)) receiver.OnReceiveInput(channel, at, type);
+            }
+        } else {
+            item.GetComponentInParent<UnityEngine.EventSystems.IPointerClickHandler>().OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));
+        }
+        EngineHost.Step();
+    }
+
+    /// <summary>
+    /// A touch on an input receiver: down, one drag, then up where it ends.
+    /// </summary>
+    protected static void Touch(Gfx2DInputReceiverBase receiver, Vector2 from, Vector2 to) {
+        Gfx2DInputManager.InputChannel channel = new Gfx2DInputManager.InputChannel { position = from, startPosition = from };
+        receiver.OnReceiveInput(channel, from, Gfx2DInputTypeEnum.down);
+        channel.position = to;
+        receiver.OnReceiveInput(channel, to, Gfx2DInputTypeEnum.drag);
+        receiver.OnReceiveInput(channel, to, Gfx2DInputTypeEnum.up);
+    }
+
+    protected static Vector2 Center(Component item) {
+        Gfx2DRect rect = item.GetComponent<Gfx2DRect>();
+        return rect == null ? Vector2.zero : rect.GetRect().center;
+    }
+
+    /// <summary>The device's back key, pressed for one frame.</summary>
+    protected static void PressBack() {
+        EngineHost.PressKey(KeyCode.Escape);
+        EngineHost.Step();
+    }
+
     public virtual void Dispose() {
         EngineHost.Reset(dataPath);
         try { Directory.Delete(dataPath, true); } catch (IOException) { }

@@ -31,10 +31,6 @@ public class HostBattleTests : GameTest
         return GameObject.Find(id).GetComponent<T>();
     }
 
-    static void Tap(Component item) {
-        item.GetComponent<Gfx2DInputReceiverBase>().OnReceiveInput(new Gfx2DInputManager.InputChannel(), item.GetComponent<Gfx2DRect>().GetRect().center, Gfx2DInputTypeEnum.click);
-    }
-
     [Fact]
     public void TheTutorialBattleStartsFromItsIntroAndASagaBattleFromTheSagaMenuRunsToItsEndWindow() {
         string url = StartServer(ServerData, Path.Combine(Path.GetTempPath(), "hostbattle-server-" + System.Guid.NewGuid().ToString("N") + ".json"));

@@ -164,9 +164,14 @@ namespace UnityEngine
         Mouse0 = 323, Mouse1 = 324, Mouse2 = 325, Menu = 319
     }
 
-    /// <summary>The host has no input device: a mouse that never moves or presses, no touches, no keys.</summary>
+    /// <summary>
+    /// The host has no pointer device: a mouse that never moves or presses, no touches. Keys are
+    /// pressed through EngineHost.PressKey: down, and held, for the one frame that follows.
+    /// </summary>
     public static class Input
     {
+        internal static readonly HashSet<KeyCode> s_pressed = new HashSet<KeyCode>(), s_down = new HashSet<KeyCode>();
+
         public static Vector3 mousePosition { get { return Vector3.zero; } }
         public static bool mousePresent { get { return true; } }
         public static bool multiTouchEnabled { get; set; }
@@ -174,12 +179,43 @@ namespace UnityEngine
         public static Touch[] touches { get { return new Touch[0]; } }
         public static Touch GetTouch(int index) { throw new ArgumentException("Index out of bounds."); }
         public static bool GetMouseButton(int button) { return false; }
-        public static bool GetKey(KeyCode key) { return false; }
-        public static bool GetKeyDown(KeyCode key) { return false; }
+        public static bool GetKey(KeyCode key) { return s_down.Contains(key); }
+        public static bool GetKeyDown(KeyCode key) { return s_down.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return false; }
         public static bool GetKey(string name) { return false; }
         public static bool GetKeyDown(string name) { return false; }
         public static bool GetKeyUp(string name) { return false; }
+    }
+
+    /// <summary>
+    /// The on-screen keyboard: one open at a time, which EngineHost.TypeOnKeyboard types into and
+    /// closes with Done.
+    /// </summary>
+    public class TouchScreenKeyboard
+    {
+        public enum Status { Visible, Done, Canceled, LostFocus }
+
+        internal static TouchScreenKeyboard s_open;
+
+        public string text { get; set; }
+        public Status status { get; private set; }
+        public bool active { get { return s_open == this; } set { if (!value && s_open == this) { s_open = null; status = Status.LostFocus; } } }
+
+        public static TouchScreenKeyboard Open(string text)
+        {
+            s_open = new TouchScreenKeyboard { text = text ?? string.Empty, status = Status.Visible };
+            return s_open;
+        }
+
+        internal static bool Type(string text)
+        {
+            TouchScreenKeyboard keyboard = s_open;
+            if (keyboard == null) return false;
+            keyboard.text = text;
+            keyboard.status = Status.Done;
+            s_open = null;
+            return true;
+        }
     }
 
     public static class QualitySettings

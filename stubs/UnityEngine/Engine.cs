@@ -46,6 +46,10 @@ namespace UnityEngine
             return done();
         }
         /// <summary>Sends OnApplicationPause(paused) to every active behaviour, as Unity does when the app loses or regains focus.</summary>
+        /// <summary>A key press (the back key is KeyCode.Escape): Input.GetKeyDown and GetKey report it during the next frame.</summary>
+        public static void PressKey(KeyCode key) { Input.s_pressed.Add(key); }
+        /// <summary>Types text on the open on-screen keyboard and presses its Done key; false when no keyboard is open.</summary>
+        public static bool TypeOnKeyboard(string text) { return TouchScreenKeyboard.Type(text); }
         public static void SendApplicationPause(bool paused) { Engine.Broadcast("OnApplicationPause", paused); }
         /// <summary>Loads a data asset from a JSON file, path relative to Assets/.</summary>
         /// <summary>The builder of a prefab the game loads by path (Resources.Load, Resource.Acquire, an asset bundle's asset name).</summary>
@@ -91,6 +95,7 @@ namespace UnityEngine
             s_coroutines.Clear(); s_invokes.Clear(); s_destroys.Clear(); s_batch.Clear(); s_batchDepth = 0;
             s_frame = 0; s_time = s_delta = s_unscaledTime = 0f; s_timeScale = 1f; s_quit = s_quitSent = false;
             Scenes.Reset();
+            Input.s_pressed.Clear(); Input.s_down.Clear(); TouchScreenKeyboard.s_open = null;
             Assets.Reset();
             WebRequests.Reset();
             PlayerPrefs.Reset();
@@ -105,6 +110,7 @@ namespace UnityEngine
             s_delta = EngineHost.fixedDeltaTime * s_timeScale;
             s_time += s_delta;
             s_unscaledTime += EngineHost.fixedDeltaTime;
+            Input.s_down.Clear(); Input.s_down.UnionWith(Input.s_pressed); Input.s_pressed.Clear();
             Scenes.ProcessPending();
             WebRequests.CompleteFinished();
             Assets.CompletePending();
