@@ -186,7 +186,10 @@ public static class Scenes
         phonecalls.counterComp.mainMenubuttonType = MainMenuItemType.MenuPhonecalls;
         phonecalls.counterComp.onStateChanged = new UnityEvent();
         UnityEventTools.AddPersistentListener(phonecalls.counterComp.onStateChanged, phonecalls.UpdateTimeLockedComponent);
-        add("enterNameMenu", typeof(EnterNameWndContent));
+        // The name typed on the on-screen keyboard.
+        EnterNameWndContent enterName = (EnterNameWndContent)add("enterNameMenu", typeof(EnterNameWndContent));
+        enterName.nameField = UI<FakeInputField>(enterName, "NameField");
+        enterName.nameField.textField = UI<Gfx2DMesh_Text>(enterName.nameField, "Text");
         MenuDailyLoginWndContent dailyLogin = (MenuDailyLoginWndContent)add("dailyLoginMenu", typeof(MenuDailyLoginWndContent));
         dailyLogin.dailyLoginItemsList = List<DailyLoginItem>(dailyLogin, "Days");
         dailyLogin.myAgendaTabPrefab = Prefab<MyAgendaTabsContainer>("AgendaTabs", agenda =>
@@ -425,13 +428,15 @@ public static class Scenes
     }
 
     /// <summary>
-    /// The talking heads' widget the stories show in: the speaker's line with its title.
+    /// The talking heads' widget the stories show in: the speaker's line with its title; a tap on it
+    /// dismisses the line.
     /// </summary>
     static GameObject StoryWidget(Component canvas)
     {
         StoryWidget widget = UI<StoryWidget>(canvas, "StoryWidget");
         widget.storyLine = UI<StoryLineComponent>(widget, "StoryLine");
         widget.storyLine.boxTitle = UI<Gfx2DMesh_Text>(UI<Gfx2DRect>(widget.storyLine, "TitleFrame"), "Title");
+        Tappable(widget, widget.OnTap);
         return widget.gameObject;
     }
 

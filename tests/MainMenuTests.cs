@@ -307,31 +307,23 @@ public class MainMenuTests : MenuTest
 
     [Fact]
     public void TheTutorialIntroTellsItsStoryAsksTheNameThenStartsTheFirstTutorialBattle() {
-        Boot();
-        ScenarioManager.Instance.FindScenarioBattle(1).state = ScenarioState.WON;
-        StoryWidget widget = Story("intro", "Guide", "Ship");
-        Template<MenuTutorialIntroWndContent>("tutorialIntroMenu").storyId = new StoryIdEnum { m_value = "intro" };
-
-        // A player who has not named himself yet.
-        User.Instance.Name = string.Empty;
-
-        // The end of the loading.
-        windows.StartCoroutine(UICamera.Instance.EndLoading(null));
-        Assert.True(Run(() => windows.GetCurrentWindowId() == "tutorialIntroMenu"));
-        MenuTutorialIntroWndContent intro = Top<MenuTutorialIntroWndContent>();
-        intro.StartDialogue();
-        Assert.Equal("Guide", widget.storyLine.boxTitle.text);
-        widget.OnTap();
-        Assert.Equal("Ship", widget.storyLine.boxTitle.text);
-        widget.OnTap();
-        Assert.False(widget.gameObject.activeSelf);
-        Assert.True(intro.GetComponent<Animator>().GetBool("DialogueComplete"));
-        // The intro animation's last event.
-        intro.StartTutorial();
-        Top<EnterNameWndContent>().nameField.OnKeyboardDone(" Ann ");
-        Assert.Equal("Ann", User.Instance.Name);
+        Launch();
+        Assert.Equal("tutorialIntroMenu", windows.GetCurrentWindowId());
+        StoryWidget widget = StoryManager.Instance.storyWidget.GetComponent<StoryWidget>();
+        Assert.True(Run(() => widget.gameObject.activeInHierarchy));
+        // Each tap dismisses a line; after the last the intro goes on to the name.
+        for (int i = 0; i < 20 && widget.gameObject.activeInHierarchy; i++) {
+            Tap(widget);
+        }
+        Assert.True(Run(() => windows.GetCurrentWindowId() == "enterNameMenu"));
+        // An empty name opens the keyboard again.
+        Assert.True(EngineHost.TypeOnKeyboard("  "));
+        EngineHost.Step();
+        Assert.Equal("enterNameMenu", windows.GetCurrentWindowId());
+        Assert.True(EngineHost.TypeOnKeyboard(" Ann "));
         Assert.True(Run(() => windows.GetCurrentWindowId() == null));
-        Assert.Equal(2, ScenarioManager.Instance.SelectedBattle.id);
+        Assert.Equal("Ann", User.Instance.Name);
+        Assert.Equal(1, ScenarioManager.Instance.SelectedBattle.id);
         Assert.Equal(CardGameType.TUTORIAL, LevelManager.Instance.GameType);
     }
 

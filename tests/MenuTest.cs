@@ -16,12 +16,19 @@ public abstract class MenuTest : GameTest
     protected WindowManager windows;
 
     protected void Boot() {
+        Launch();
+        windows.CloseAllWindows();
+    }
+
+    /// <summary>
+    /// A new player's first run, up to the first window it shows.
+    /// </summary>
+    protected void Launch() {
         if (s_url == null) {
             s_url = StartServer(ServerData, Path.Combine(Path.GetTempPath(), "menus-server-" + Guid.NewGuid().ToString("N") + ".json"));
         }
         LaunchToFirstWindow(s_url);
         windows = WindowManager.Instance;
-        windows.CloseAllWindows();
     }
 
     /// <summary>
