@@ -162,8 +162,16 @@ public static class Scenes
             list.Add(def);
             return def.content;
         };
-        BottomBar((MainFrameTemplateWndContent)add("sagaBattlesMenu", typeof(MenuSagaBattlesWndContent)), manager);
-        add("sagaIntroVideoMenu", typeof(MenuSagaIntroVideoWndContent));
+        MenuSagaBattlesWndContent saga = (MenuSagaBattlesWndContent)add("sagaBattlesMenu", typeof(MenuSagaBattlesWndContent));
+        BottomBar(saga, manager);
+        // A button per battle of the adventure scenario, each handing its battle id to the menu.
+        foreach (ScenarioBattle battle in EngineHost.LoadAsset<ScenarioManagerAsset>("Scenarios/ScenarioManagerAsset").Scenarios.Find(s => s.type == Scenario.Type.ADVENTURE).battles)
+        {
+            UnityEventTools.AddIntPersistentListener(Tappable(UI<Gfx2DRect>(saga, "Battle" + battle.id)).onPointerClick, saga.OnBattlePressed, battle.id);
+        }
+        // A tap skips the video.
+        MenuSagaIntroVideoWndContent video = (MenuSagaIntroVideoWndContent)add("sagaIntroVideoMenu", typeof(MenuSagaIntroVideoWndContent));
+        Tappable(video, video.OnTouch);
         // The intro's animation starts the dialogue, whose end lets it go on to the name entry or the first tutorial battle.
         MenuTutorialIntroWndContent intro = (MenuTutorialIntroWndContent)add("tutorialIntroMenu", typeof(MenuTutorialIntroWndContent));
         intro.gameObject.AddComponent<Animator>();
@@ -175,7 +183,12 @@ public static class Scenes
         AnimationClipEvent outro = intro.gameObject.AddComponent<AnimationClipEvent>();
         outro.afterBool = "DialogueComplete";
         UnityEventTools.AddPersistentListener(outro.onEvent, intro.StartTutorial);
-        add("sagaConfirmBattleMenu", typeof(MenuSagaConfirmBattleWndContent));
+        // Play, close, and the deck change in its section (shown where the battle lets the deck be chosen).
+        MenuSagaConfirmBattleWndContent confirm = (MenuSagaConfirmBattleWndContent)add("sagaConfirmBattleMenu", typeof(MenuSagaConfirmBattleWndContent));
+        TapButton(confirm, "Play", confirm.OnPlayBattleConfirmed);
+        TapButton(confirm, "Close", confirm.CloseWindow);
+        confirm.changeDeckSection = UI<Gfx2DRect>(confirm, "ChangeDeckSection");
+        TapButton(confirm.changeDeckSection, "ChangeDeck", confirm.OnBtnChangeDeck);
         TutorialBattleWndContent tutorialBattles = (TutorialBattleWndContent)add("tutorialBattlesMenu", typeof(TutorialBattleWndContent));
         tutorialBattles.battlesCtrl = UI<Gfx2DListCtrl>(tutorialBattles, "Battles");
         tutorialBattles.battlesCtrl.templateItem = UI<TutorialBattleItem>(tutorialBattles.battlesCtrl, "Battle");
@@ -186,6 +199,10 @@ public static class Scenes
         phonecalls.counterComp.mainMenubuttonType = MainMenuItemType.MenuPhonecalls;
         phonecalls.counterComp.onStateChanged = new UnityEvent();
         UnityEventTools.AddPersistentListener(phonecalls.counterComp.onStateChanged, phonecalls.UpdateTimeLockedComponent);
+        // The call's slot: play it, or change the deck.
+        phonecalls.holderBattle = UI<Gfx2DRect>(phonecalls, "Call");
+        TapButton(phonecalls.holderBattle, "Play", phonecalls.OnPlayBtnPressed);
+        phonecalls.btnChangeDeck = TapButton(phonecalls.holderBattle, "ChangeDeck", phonecalls.OnSelectDeckBtnPressed).GetComponent<Gfx2DRect>();
         // The name typed on the on-screen keyboard.
         EnterNameWndContent enterName = (EnterNameWndContent)add("enterNameMenu", typeof(EnterNameWndContent));
         enterName.nameField = UI<FakeInputField>(enterName, "NameField");
@@ -198,7 +215,9 @@ public static class Scenes
             tab.windowId = "dailyLoginMenu";
             agenda.tabs.Add(tab);
         }).gameObject;
-        add("energyRefillPopup", typeof(MenuEnergyRefillWndContent));
+        MenuEnergyRefillWndContent refill = (MenuEnergyRefillWndContent)add("energyRefillPopup", typeof(MenuEnergyRefillWndContent));
+        TapButton(refill, "Refill", refill.OnBtnRefill);
+        TapButton(refill, "Close", manager.CloseWindow);
         MenuShopWndContent shop = (MenuShopWndContent)add("shopMenu", typeof(MenuShopWndContent));
         BottomBar(shop, manager);
         shop.shopList = UI<ShopCtrlList>(shop, "Offers");
@@ -295,6 +314,7 @@ public static class Scenes
         quest.questItemPrefab = Prefab<MenuQuestsItem>("QuestItem", item => item.QuestDescPart = UI<Gfx2DMesh_Text>(item, "Description").gameObject).gameObject;
         quest.questItemBackground = UI<Gfx2DRect>(quest, "Background").gameObject;
         quest.templateItemSizeFactor = 0.9f;
+        TapButton(quest, "Claim", quest.CloseMenu);
         // The cards a level or battle unlocks, one slot each.
         BattleRewardCardUnlockWndContent unlock = (BattleRewardCardUnlockWndContent)add("battleRewardCardUnlockMenu", typeof(BattleRewardCardUnlockWndContent));
         unlock.elems = Array.ConvertAll(new[] { "Slot1", "Slot2", "Slot3" }, slot => UI<Gfx2DRect>(unlock, slot).gameObject);
@@ -310,7 +330,8 @@ public static class Scenes
             popup.dismissPopupEvent = new UnityEvent();
             UnityEventTools.AddPersistentListener(popup.dismissPopupEvent, manager.CloseWindow);
         }
-        add("genericAnnouncement", typeof(GenericAnnouncementPopup));
+        GenericAnnouncementPopup announcement = (GenericAnnouncementPopup)add("genericAnnouncement", typeof(GenericAnnouncementPopup));
+        TapButton(announcement, "OK", announcement.OnBtnOk);
         return list;
     }
 
@@ -385,6 +406,7 @@ public static class Scenes
     /// </summary>
     static void BottomBar(MainFrameTemplateWndContent menu, WindowManager manager)
     {
+        SideBar(menu);
         menu.m_bottomContainer = UI<MainMenuBottomContainer>(menu, "BottomBar");
         foreach (var (type, id) in new[] { (MainMenuItemType.MenuPlay, "sagaBattlesMenu"), (MainMenuItemType.MenuCards, "cardCollectionMenu"),
             (MainMenuItemType.MenuShop, "shopMenu"), (MainMenuItemType.MenuPhonecalls, "phonecallsMenu") })
@@ -399,6 +421,20 @@ public static class Scenes
             }
             menu.m_bottomContainer.buttons.Add(button);
         }
+    }
+
+    /// <summary>
+    /// The main menus' side bar: the player's coins, diamonds, energy and level, and the starter
+    /// pack's icon, whose tap opens the offer.
+    /// </summary>
+    static void SideBar(MainFrameTemplateWndContent menu)
+    {
+        MainMenuTopContainer bar = menu.m_sideContainer = UI<MainMenuTopContainer>(menu, "SideBar");
+        bar.coinsText = UI<Gfx2DMesh_Text>(bar, "Coins");
+        bar.diamondsText = UI<Gfx2DMesh_Text>(bar, "Diamonds");
+        bar.energyText = UI<Gfx2DMesh_Text>(bar, "Energy");
+        bar.levelText = UI<Gfx2DMesh_Text>(bar, "Level");
+        bar.starterPackIcon = TapButton(bar, "StarterPack", bar.OnStarterPackPressed).gameObject;
     }
 
     static GenericPopupHelper.PopupDefinition Popup(string id, string body, bool format, params GenericPopupHelper.PopupDefinitionButton[] buttons)

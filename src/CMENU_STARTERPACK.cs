@@ -372,6 +372,7 @@ private void Init1()
         {
             LocalSettings.ShowStarterPackIcon = false;
             onCloseWindow.Invoke();
+            MainMenuTopContainer.DoUpdateInterface();
             this.timer.SetText(string.Empty);
         }
     }

@@ -65,6 +65,8 @@ public class MenuSagaIntroVideoWndContent : MenuWindowContent
         }
 
         
+        // The video's window closes (OnClose saves that it was shown) and the saga menu takes its place.
+        WindowManager.Instance.CloseWindow();
         WindowManager.Instance.OpenWindow("sagaBattlesMenu", true, null);
         
     }

@@ -77,7 +77,8 @@ public class QuestCompletedWndContent : Gfx2DWindowContent
         // Give reward to player!
         MelmeVio.User.User.Instance.GetInventory.GiveRewards(activeQuest.data.rewards);
         
-        WindowManager.Instance.CloseWindow();
+        // The window below resumes, so its side bar shows the rewards.
+        WindowManager.Instance.CloseWindow(true);
         
         // While QuestsManager reports another completed quest, "questCompleted" is reopened to
         // show it.

@@ -346,31 +346,22 @@ public class CardMenuTests : MenuTest
 
     [Fact]
     public void TheSagaMenuOffersTheStarterPackOnceThenTheTopBarIconOffersItUntilItsTimeRunsOut() {
-        Boot();
-        User.Instance.nextDailyLoginDate = DateTime.MaxValue;
-        User.Instance.GetCurrentGifts();
-        GenericAnnouncementManager.Instance.HasAnnouncements = false;
-        MainMenuTopContainer bar = new GameObject("bar", typeof(Gfx2DRect)).AddComponent<MainMenuTopContainer>();
-
-        windows.OpenWindow("sagaBattlesMenu", true);
+        LaunchSagaPlayer(player => LocalSettings.SagaIntroMovieShown = true);
         Assert.True(Run(() => windows.GetCurrentWindowId() == "starterPackMenu"));
         Assert.Equal("Starter pack", Top<MenuStarterPackWndContent>().packName.text);
+        MainMenuTopContainer bar = GameObject.Find("sagaBattlesMenu").GetComponent<MenuSagaBattlesWndContent>().m_sideContainer;
         Assert.True(bar.starterPackIcon.activeSelf);
 
-        // Shown once: the next opening leaves it to the icon.
-        windows.CloseAllWindows();
-        windows.OpenWindow("sagaBattlesMenu", true);
-        EngineHost.Step(30);
+        // Shown once: from then on the icon offers it.
+        PressBack();
         Assert.Equal("sagaBattlesMenu", windows.GetCurrentWindowId());
-        bar.OnStarterPackPressed();
+        Tap(bar.starterPackIcon.transform);
         Assert.Equal("starterPackMenu", windows.GetCurrentWindowId());
-        windows.CloseWindow();
 
-        // Four days on, its three days have run out.
+        // Four days on, its three days have run out: the offer closes and the icon hides.
         User.Instance.lastUserGetShopAvailable = User.Instance.lastUserGetShopAvailable.AddDays(-4);
-        bar.UpdateInterface();
-        bar.OnStarterPackPressed();
-        Assert.False(bar.starterPackIcon.activeSelf);
+        EngineHost.Step();
         Assert.Equal("sagaBattlesMenu", windows.GetCurrentWindowId());
+        Assert.False(bar.starterPackIcon.activeSelf);
     }
 }

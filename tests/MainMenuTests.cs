@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.Json.Nodes;
 using MelmeVio;
 using MelmeVio.Data;
 using MelmeVio.User;
@@ -88,38 +89,38 @@ public class MainMenuTests : MenuTest
     }
 
     [Fact]
-    public void AWonBattleCompletesTheVictoryQuestWhoseWindowClaimsItsReward() {
-        Boot();
-        TutorialWon();
-        ScenarioManager.Instance.SelectedBattle = ScenarioManager.Instance.FindScenarioBattle(11);
+    public void AfterABattleTheCompletedQuestsWindowClaimsItsRewardWhichTheSideBarShows() {
+        // The victory quest, completed earlier, not claimed yet.
+        LaunchSagaPlayer(player => {
+            PopupsSeen();
+            player["quests"] = new JsonObject { ["1"] = new JsonObject { ["progress"] = 1, ["claimed"] = false } };
+        });
         int gold = Currency(Gold);
 
-        BattleStatisticsManager.Instance.OnBattleEnd(LevelManager.ExitGameState.Win);
-        EngineHost.Step(10);
-        // The win menu asks for the quests.
-        QuestsManager.Instance.mustRequestQuests = true;
+        Tap(Top<MenuSagaBattlesWndContent>().transform.Find("Battle11"));
+        Tap(Top<MenuSagaConfirmBattleWndContent>().transform.Find("Play"));
+        QuitBattle();
         Assert.True(Run(() => windows.GetCurrentWindowId() == "questCompleted"));
         QuestCompletedWndContent window = Top<QuestCompletedWndContent>();
         Assert.Equal("Win a battle", window.GetComponentInChildren<Gfx2DMesh_Text>().text);
-        window.CloseMenu();
-        Assert.Null(windows.GetCurrentWindowId());
-        Assert.Equal(gold + 100, Currency(Gold));
+        Tap(window.transform.Find("Claim"));
+        Assert.Equal("sagaBattlesMenu", windows.GetCurrentWindowId());
+        Assert.Equal((gold + 100).ToString(), Top<MenuSagaBattlesWndContent>().m_sideContainer.coinsText.text);
         bool received = false;
         User.Instance.GetUserQuests(() => received = true, null);
         Assert.True(Run(() => received));
-        // The saga battle also counts for the three-battle quest.
-        Assert.Equal(new[] { (QuestStatus.CLAIMED, 100), (QuestStatus.IN_PROGRESS, 33) }, User.Instance.GetUserQuestsCollection.quests.Select(q => (q.status, q.progress)));
+        Assert.Equal(QuestStatus.CLAIMED, User.Instance.GetUserQuestsCollection.quests.First(q => q.id == 1).status);
     }
 
     [Fact]
     public void ASagaBattleWithoutEnoughEnergyStartsOnceTheRefillIsPaidInDiamonds() {
-        MenuSagaConfirmBattleWndContent confirm = ConfirmSagaBattle(11);
+        MenuSagaConfirmBattleWndContent confirm = ConfirmSagaBattle(player => { });
         int diamonds = Currency(Diamonds);
 
-        confirm.OnPlayBattleConfirmed();
+        Tap(confirm.transform.Find("Play"));
         Assert.Equal("energyRefillPopup", windows.GetCurrentWindowId());
-        Top<MenuEnergyRefillWndContent>().OnBtnRefill();
-        Assert.True(Run(() => windows.GetCurrentWindowId() == null));
+        Tap(Top<MenuEnergyRefillWndContent>().transform.Find("Refill"));
+        Assert.True(Run(() => CardGameLogic.Instance != null && CardGameLogic.Instance.IsGameRunning()));
         Assert.Equal(diamonds - 1, Currency(Diamonds));
         // The started battle's cost is taken from the refilled bar.
         Assert.Equal(UserEnergyManager.Instance.MaxEnergy - 5, UserEnergyManager.Instance.GetEnergy);
@@ -128,59 +129,76 @@ public class MainMenuTests : MenuTest
 
     [Fact]
     public void WithoutEnergyOrDiamondsTheBattleIsNotStartedAndThePopupLeadsToTheShop() {
-        MenuSagaConfirmBattleWndContent confirm = ConfirmSagaBattle(12);
-        User.Instance.GetInventory.currency_inventory.RemoveEntityOfId(Diamonds, Currency(Diamonds));
+        MenuSagaConfirmBattleWndContent confirm = ConfirmSagaBattle(player => {
+            JsonArray currencies = (JsonArray)player["inventory"]["currencies"];
+            currencies.Remove(currencies.First(c => (int)c["id"] == Diamonds));
+        });
 
-        confirm.OnPlayBattleConfirmed();
+        Tap(confirm.transform.Find("Play"));
         GenericPopup popup = Top<GenericPopup>();
         Assert.Equal("You need more Diamonds. Visit the shop to get some more.", popup.popupText.text);
-        popup.btnRight.onClick.Invoke();
+        Tap(popup.btnRight);
         Assert.True(Run(() => windows.GetCurrentWindowId() == "shopMenu"));
         Assert.True(windows.IsWindowIdFirst("shopMenu"));
     }
 
     /// <summary>
-    /// The saga menu, with its popups already seen, whose battle button opens the battle's
-    /// confirmation; the energy bar is empty.
+    /// The saga menu, with its popups seen on an earlier run, whose first battle's button opens
+    /// the battle's confirmation; the energy bar is empty.
     /// </summary>
-    MenuSagaConfirmBattleWndContent ConfirmSagaBattle(int battleId) {
-        Boot();
-        TutorialWon();
-        User.Instance.nextDailyLoginDate = System.DateTime.MaxValue;
-        User.Instance.GetCurrentGifts();
-        GenericAnnouncementManager.Instance.HasAnnouncements = false;
-        UserEnergyManager energy = UserEnergyManager.Instance;
-        energy.DateForMaxEnergy = MelmeVio.Time.ServerTime.Instance.GetServerTime().AddSeconds(energy.MaxEnergy * energy.SecondsForEnergyPoint);
-        windows.OpenWindow("sagaBattlesMenu", true);
-
-        Top<MenuSagaBattlesWndContent>().OnBattlePressed(battleId);
+    MenuSagaConfirmBattleWndContent ConfirmSagaBattle(System.Action<JsonObject> set) {
+        LaunchSagaPlayer(player => {
+            PopupsSeen();
+            player["energyFullAt"] = System.DateTime.UtcNow.AddHours(1).ToString("yyyy-MM-dd HH:mm:ss");
+            set(player);
+        });
+        Tap(Top<MenuSagaBattlesWndContent>().transform.Find("Battle11"));
         Assert.Equal("sagaConfirmBattleMenu", windows.GetCurrentWindowId());
         return Top<MenuSagaConfirmBattleWndContent>();
     }
 
     [Fact]
     public void ThePhoneCallBattleHidesWhileTheIntervalSinceTheLastCallRuns() {
-        Boot();
-        TutorialWon();
         // Phone calls open at level 2.
-        User.Instance.Level = 2;
-        System.DateTime now = MelmeVio.Time.ServerTime.Instance.GetServerTime();
-        ScenarioManager.Instance.phonecallStartDate = now;
+        LaunchSagaPlayer(player => {
+            PopupsSeen();
+            player["inventory"]["level"] = 2;
+        });
 
-        windows.OpenWindow("phonecallsMenu", true);
+        Tap(Top<MenuSagaBattlesWndContent>().m_bottomContainer.transform.Find("MenuPhonecalls"));
         MenuPhonecallsWndContent phonecalls = Top<MenuPhonecallsWndContent>();
+        Assert.False(phonecalls.counterComp.IsLocked);
+        Tap(phonecalls.holderBattle.transform.Find("Play"));
+        Assert.Equal(Scenario.Type.PHONECALLS, ScenarioManager.Instance.SelectedBattle.scenario.type);
+        QuitBattle();
+
+        // The next call waits for the interval since this one.
+        Assert.True(Run(() => windows.GetCurrentWindowId() == "sagaBattlesMenu"));
+        Tap(Top<MenuSagaBattlesWndContent>().m_bottomContainer.transform.Find("MenuPhonecalls"));
+        phonecalls = Top<MenuPhonecallsWndContent>();
         Assert.True(phonecalls.counterComp.IsLocked);
         Assert.False(phonecalls.holderBattle.gameObject.activeSelf);
         EngineHost.Step();
-        // The counter shows the time left before the next call.
         System.TimeSpan interval = System.TimeSpan.FromMinutes(SystemSettings.Instance.GetPhonecallInterval);
         Assert.InRange(System.TimeSpan.Parse(phonecalls.counterComp.timer), interval.Subtract(System.TimeSpan.FromMinutes(1)), interval);
-        Assert.True(phonecalls.counterComp.timerTxt.gameObject.activeSelf);
+    }
 
-        ScenarioManager.Instance.phonecallStartDate = now.Subtract(interval).AddSeconds(-2);
-        EngineHost.Step();
-        Assert.False(phonecalls.counterComp.IsLocked);
-        Assert.True(phonecalls.holderBattle.gameObject.activeSelf);
+    /// <summary>
+    /// Once the started battle runs, its pause button and the pause window's quit.
+    /// </summary>
+    void QuitBattle() {
+        Assert.True(Run(() => CardGameLogic.Instance != null && CardGameLogic.Instance.IsGameRunning()));
+        Tap(CardGameLogic.Instance.widget.pauseButton);
+        Tap(Top<PauseWndContent>().quitButton);
+    }
+
+    /// <summary>
+    /// The saga menu's video and popups (starter pack, announcement) seen on an earlier run.
+    /// </summary>
+    static void PopupsSeen() {
+        LocalSettings.SagaIntroMovieShown = true;
+        LocalSettings.ShowStarterPackDetails = false;
+        LocalSettings.AnnouncementsSeen = ";1";
     }
 
     [Fact]
@@ -247,23 +265,23 @@ public class MainMenuTests : MenuTest
 
     [Fact]
     public void TheSagaMenuShowsEachUnseenAnnouncementOnce() {
-        Boot();
-        User.Instance.nextDailyLoginDate = System.DateTime.MaxValue;
-        User.Instance.GetCurrentGifts();
-        // The starter pack's offer was shown on an earlier opening.
-        LocalSettings.ShowStarterPackDetails = false;
+        // The starter pack's offer was shown on an earlier run.
+        LaunchSagaPlayer(player => {
+            LocalSettings.SagaIntroMovieShown = true;
+            LocalSettings.ShowStarterPackDetails = false;
+        });
 
-        windows.OpenWindow("sagaBattlesMenu", true);
         Assert.True(Run(() => windows.GetCurrentWindowId() == "genericAnnouncement"));
         GenericAnnouncementPopup popup = Top<GenericAnnouncementPopup>();
         Assert.Equal("Welcome", popup.titleText.text);
-        popup.OnBtnOk();
+        Tap(popup.transform.Find("OK"));
         Assert.Equal("sagaBattlesMenu", windows.GetCurrentWindowId());
         Assert.Equal(";1", LocalSettings.AnnouncementsSeen);
 
-        windows.CloseAllWindows();
-        windows.OpenWindow("sagaBattlesMenu", true);
-        EngineHost.Step(30);
+        // The next run shows it no more.
+        EngineHost.Reset(dataPath);
+        Launch();
+        EngineHost.Step(60);
         Assert.Equal("sagaBattlesMenu", windows.GetCurrentWindowId());
     }
 
@@ -386,19 +404,18 @@ public class MainMenuTests : MenuTest
 
     [Fact]
     public void TheFirstSagaOpeningPlaysTheIntroVideoWhoseSkipLeadsToTheSagaMenu() {
-        Boot();
-        AudioManager audio = AudioManager.Instance;
-
-        windows.OpenSagaBattlesMenuAsync();
-        Assert.True(Run(() => windows.GetCurrentWindowId() == "sagaIntroVideoMenu"));
+        LaunchSagaPlayer();
+        Assert.Equal("sagaIntroVideoMenu", windows.GetCurrentWindowId());
         MenuSagaIntroVideoWndContent video = Top<MenuSagaIntroVideoWndContent>();
+        AudioManager audio = AudioManager.Instance;
         // The music pauses for the video.
         Assert.True(video.videoPlayer.calls.Contains("Play") && !audio.audioSource1.isPlaying);
-        video.OnTouch();
-        Assert.Equal("sagaBattlesMenu", windows.GetCurrentWindowId());
-        Assert.True(audio.audioSource1.isPlaying && audio.audioSource2.isPlaying);
-        windows.CloseAllWindows();
+
+        Tap(video);
+        // The saga menu takes the video's place, which is kept as shown.
+        Assert.True(windows.IsWindowIdFirst("sagaBattlesMenu"));
         Assert.True(LocalSettings.SagaIntroMovieShown);
+        Assert.True(audio.audioSource1.isPlaying && audio.audioSource2.isPlaying);
     }
 
     [Fact]

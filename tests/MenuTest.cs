@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Reflection;
+using System.Text.Json.Nodes;
 using MelmeVio;
 using MelmeVio.User;
 using UnityEngine;
@@ -29,6 +31,24 @@ public abstract class MenuTest : GameTest
         }
         LaunchToFirstWindow(s_url);
         windows = WindowManager.Instance;
+    }
+
+    /// <summary>
+    /// A player who has won the tutorial battles and claimed today's login reward and the gift, on
+    /// a new run of the app, whose first window is the saga menu (or, the first time, its video).
+    /// before runs between the runs, on the player's state on the server.
+    /// </summary>
+    protected void LaunchSagaPlayer(Action<JsonObject> before = null) {
+        Launch();
+        JsonObject state = (JsonObject)typeof(GameServerStandIn.GameServer).GetField("state", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+        JsonObject player = (JsonObject)state["players"][User.Instance.GetUserCredentials.id.ToString()];
+        player["wonBattles"] = new JsonArray(1, 2);
+        player["giftsOpened"] = new JsonArray(1);
+        player["dailyLoginDays"] = 1;
+        player["dailyLoginLast"] = DateTime.UtcNow.Date.ToString("yyyy-MM-dd HH:mm:ss");
+        if (before != null) before(player);
+        EngineHost.Reset(dataPath);
+        Launch();
     }
 
     /// <summary>
