@@ -30,7 +30,7 @@ public class MainMenuBottomContainer : MonoBehaviour
 
 	/// <summary>
 	/// Starts the first menu tutorial not yet done that leads away from currentMenu through one of
-	/// these buttons; true when one started.
+	/// these buttons, unless the button is locked; true when one started.
 	/// </summary>
 	public bool CheckMenuTutorial(MainMenuItemType currentMenu)
 	{
@@ -40,7 +40,8 @@ public class MainMenuBottomContainer : MonoBehaviour
 		}
 		foreach (MainMenuButton button in this.buttons)
 		{
-			if (button.mainMenubuttonType == currentMenu)
+			UnlockComponent unlock = button.GetComponent<UnlockComponent>();
+			if (button.mainMenubuttonType == currentMenu || (unlock != null && unlock.IsLocked))
 			{
 				continue;
 			}

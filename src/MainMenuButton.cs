@@ -52,7 +52,8 @@ public class MainMenuButton : MonoBehaviour
 
 	/// <summary>
 	/// The button's press: opens its menu as the only window, unless that menu already shows or
-	/// the button is locked.
+	/// the button is locked. A menu tutorial step that sends the player here is done; its next
+	/// step shows in the menu.
 	/// </summary>
 	public void OnPressed()
 	{
@@ -60,6 +61,11 @@ public class MainMenuButton : MonoBehaviour
 		if ((unlock != null && unlock.IsLocked) || WindowManager.Instance.IsWindowIdFirst(this.windowId))
 		{
 			return;
+		}
+		TutorialMenuStep step = TutorialManager.Instance.CurrentMenuTutorialStep;
+		if (this.menuTutorialSteps.Contains(step))
+		{
+			TutorialManager.Instance.ValidateStep(step);
 		}
 		WindowManager.Instance.CloseAllWindows();
 		WindowManager.Instance.OpenWindow(this.windowId, true, null);

@@ -491,7 +491,13 @@ public class TutorialManager : GenericComponent, IManager
         Onboarding.SendEventStartMenuTutorialStep(stage);
         if (StoryManager.Instance.IsStoryValid(stage.storyId))
         {
-            StoryManager.Instance.ShowStory(stage.storyId, null, storyEntryAnimFinished, null, false, true, stage.changeStoryPosY >= 0f, stage.changeStoryPosY);
+            // A stage with no element to tap ends once its story is dismissed.
+            Action dismissed = null;
+            if (stage.currentElementTutorialized == ActiveTutorialTargetIdEnum.None)
+            {
+                dismissed = () => ValidateStep(stage.current);
+            }
+            StoryManager.Instance.ShowStory(stage.storyId, null, storyEntryAnimFinished, dismissed, false, true, stage.changeStoryPosY >= 0f, stage.changeStoryPosY);
         }
         if (!StoryManager.Instance.IsStoryOnScreen())
         {
