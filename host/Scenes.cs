@@ -167,7 +167,9 @@ public static class Scenes
         // A button per battle of the adventure scenario, each handing its battle id to the menu.
         foreach (ScenarioBattle battle in EngineHost.LoadAsset<ScenarioManagerAsset>("Scenarios/ScenarioManagerAsset").Scenarios.Find(s => s.type == Scenario.Type.ADVENTURE).battles)
         {
-            UnityEventTools.AddIntPersistentListener(Tappable(UI<Gfx2DRect>(saga, "Battle" + battle.id)).onPointerClick, saga.OnBattlePressed, battle.id);
+            Gfx2DInputReceiverGeneric button = Tappable(UI<Gfx2DRect>(saga, "Battle" + battle.id));
+            UnityEventTools.AddIntPersistentListener(button.onPointerClick, saga.OnBattlePressed, battle.id);
+            TutorialTarget(button, ActiveTutorialTargetIdEnum.SagaBattleItem);
         }
         // A tap skips the video.
         MenuSagaIntroVideoWndContent video = (MenuSagaIntroVideoWndContent)add("sagaIntroVideoMenu", typeof(MenuSagaIntroVideoWndContent));
@@ -185,7 +187,7 @@ public static class Scenes
         UnityEventTools.AddPersistentListener(outro.onEvent, intro.StartTutorial);
         // Play, close, and the deck change in its section (shown where the battle lets the deck be chosen).
         MenuSagaConfirmBattleWndContent confirm = (MenuSagaConfirmBattleWndContent)add("sagaConfirmBattleMenu", typeof(MenuSagaConfirmBattleWndContent));
-        TapButton(confirm, "Play", confirm.OnPlayBattleConfirmed);
+        TutorialTarget(TapButton(confirm, "Play", confirm.OnPlayBattleConfirmed), ActiveTutorialTargetIdEnum.SagaStartBattleButton);
         TapButton(confirm, "Close", confirm.CloseWindow);
         confirm.changeDeckSection = UI<Gfx2DRect>(confirm, "ChangeDeckSection");
         TapButton(confirm.changeDeckSection, "ChangeDeck", confirm.OnBtnChangeDeck);
@@ -201,7 +203,7 @@ public static class Scenes
         UnityEventTools.AddPersistentListener(phonecalls.counterComp.onStateChanged, phonecalls.UpdateTimeLockedComponent);
         // The call's slot: play it, or change the deck.
         phonecalls.holderBattle = UI<Gfx2DRect>(phonecalls, "Call");
-        TapButton(phonecalls.holderBattle, "Play", phonecalls.OnPlayBtnPressed);
+        TutorialTarget(TapButton(phonecalls.holderBattle, "Play", phonecalls.OnPlayBtnPressed), ActiveTutorialTargetIdEnum.PhonecallsBattleButton);
         phonecalls.btnChangeDeck = TapButton(phonecalls.holderBattle, "ChangeDeck", phonecalls.OnSelectDeckBtnPressed).GetComponent<Gfx2DRect>();
         // The name typed on the on-screen keyboard.
         EnterNameWndContent enterName = (EnterNameWndContent)add("enterNameMenu", typeof(EnterNameWndContent));
@@ -269,7 +271,11 @@ public static class Scenes
         deckEdit.deckEditCardsList = UI<DeckEditCardsList>(deckEdit, "Deck");
         Gfx2DListCtrlDrag rows = deckEdit.deckEditCardsList.listCtrl = UI<Gfx2DListCtrlDrag>(deckEdit.deckEditCardsList, "Rows");
         rows.gameObject.AddComponent<Gfx2DLayoutGroup>();
-        rows.templateItem = rows.dragItemPrefab = Prefab<DeckEditCardItem>("DeckRow", row => row.cardInfoAsset = cardInfo);
+        rows.templateItem = rows.dragItemPrefab = Prefab<DeckEditCardItem>("DeckRow", row =>
+        {
+            row.cardInfoAsset = cardInfo;
+            TutorialTarget(row, ActiveTutorialTargetIdEnum.DeckEditDeckCard);
+        });
         deckEdit.onDeckNameChangedEvent = new StringEvent();
         UnityEventTools.AddPersistentListener(deckEdit.onDeckNameChangedEvent, deckEdit.OnDeckNameChanged);
         GenericPopupHelper.PopupDefinitionButton discard = PopupButton("TXT_DISCARD", manager.CloseWindow);
@@ -314,7 +320,7 @@ public static class Scenes
         quest.questItemPrefab = Prefab<MenuQuestsItem>("QuestItem", item => item.QuestDescPart = UI<Gfx2DMesh_Text>(item, "Description").gameObject).gameObject;
         quest.questItemBackground = UI<Gfx2DRect>(quest, "Background").gameObject;
         quest.templateItemSizeFactor = 0.9f;
-        TapButton(quest, "Claim", quest.CloseMenu);
+        TutorialTarget(TapButton(quest, "Claim", quest.CloseMenu), ActiveTutorialTargetIdEnum.QuestsClaimButton);
         // The cards a level or battle unlocks, one slot each.
         BattleRewardCardUnlockWndContent unlock = (BattleRewardCardUnlockWndContent)add("battleRewardCardUnlockMenu", typeof(BattleRewardCardUnlockWndContent));
         unlock.elems = Array.ConvertAll(new[] { "Slot1", "Slot2", "Slot3" }, slot => UI<Gfx2DRect>(unlock, slot).gameObject);
@@ -514,6 +520,14 @@ public static class Scenes
             UnityEventTools.AddPersistentListener(input.onPointerClick, call);
         }
         return input;
+    }
+
+    /// <summary>
+    /// An element a menu tutorial stage can point the hand at or switch off.
+    /// </summary>
+    internal static void TutorialTarget(Component element, ActiveTutorialTargetIdEnum id)
+    {
+        element.gameObject.AddComponent<ActiveTutorialComponent>().activeTutorialTargetId = id;
     }
 
     /// <summary>
