@@ -90,6 +90,8 @@ public static class Scenes
         UICamera uiCamera = cameraObject.AddComponent<UICamera>();
         Gfx2DCanvas canvas = Child<Gfx2DCanvas>(uiCamera, "Canvas");
         canvas.theCamera = cameraObject.GetComponent<Camera>();
+        // The canvas' input: the receivers that may take a tap now.
+        canvas.gameObject.AddComponent<Gfx2DInputManager>();
         uiCamera.uiParent = Child<Gfx2DRect>(canvas, "UI");
         WindowManager windows = uiCamera.uiParent.gameObject.AddComponent<WindowManager>();
         windows.windowsParent = uiCamera.uiParent;

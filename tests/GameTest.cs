@@ -55,14 +55,19 @@ public abstract class GameTest : IDisposable
     // ---- a person's input on what the scenes hold ----
 
     /// <summary>
-    /// A tap on a shown object: the input receiver it sits in gets the press, the release and the
-    /// click at the object's center, as the input manager hands them on; a UI button or toggle gets
-    /// its click. Then a frame runs.
+    /// A tap on a shown object: the input receiver it sits in, if the input manager has it, gets the
+    /// press, the release and the click at the object's center, as the input manager hands them on;
+    /// a UI button or toggle gets its click. Then a frame runs.
     /// </summary>
     protected static void Tap(Component item) {
         Assert.True(item != null && item.gameObject.activeInHierarchy, "nothing shown to tap: " + (item == null ? "null" : item.name));
         Gfx2DInputReceiverBase receiver = item.GetComponentInParent<Gfx2DInputReceiverBase>();
         if (receiver != null) {
+            // The canvas' input manager hands a tap only to the receivers registered with it (a menu tutorial switches others off).
+            if (Gfx2DInputManager.Instance != null) {
+                var registered = (System.Collections.Generic.List<Gfx2DInputReceiverBase>)typeof(Gfx2DInputManager).GetField("m_receiverList", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Gfx2DInputManager.Instance);
+                Assert.True(registered.Contains(receiver), receiver.name + " takes no input now");
+            }
             Vector2 at = Center(item);
             Gfx2DInputManager.InputChannel channel = new Gfx2DInputManager.InputChannel { position = at, startPosition = at, lastPosition = at };
             foreach (Gfx2DInputTypeEnum type in new[] { Gfx2DInputTypeEnum.down, Gfx2DInputTypeEnum.up, Gfx2DInputTypeEnum.click }) {
