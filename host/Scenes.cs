@@ -33,11 +33,12 @@ public static class Scenes
         EngineHost.RegisterPrefab("Resources/UnityGenericPopup", UnityGenericPopupPrefab<UnityGenericPopup>);
         EngineHost.RegisterPrefab("Resources/UnityGenericIconPopup", UnityGenericPopupPrefab<UnityGenericIconPopup>);
         EngineHost.RegisterPrefab("Resources/LoadingImage", () => new GameObject("LoadingImage", typeof(Gfx2DMesh_Sprite)));
-        // The art the products name (ProductAsset.uiPrefabRes) and the daily login's reward icons (its items' clientIds, in the mandatory bundle).
+        // The art the products name (ProductAsset.uiPrefabRes: boxes, the avatar) and the daily login's reward icons (its items' clientIds, in the mandatory bundle).
         foreach (string box in new[] { "box_basic", "box_gift" })
         {
             EngineHost.RegisterPrefab("Resources/Boxes/" + box, () => BoxArt(box));
         }
+        EngineHost.RegisterPrefab("Resources/Avatars/avatar_1", () => new GameObject("avatar_1", typeof(Gfx2DRect)));
         foreach (string currency in new[] { "currency_gold", "currency_diamond" })
         {
             EngineHost.RegisterPrefab("Bundles/DailyLogin/" + currency, () => new GameObject(currency, typeof(Gfx2DRect), typeof(DailyLoginSmallItemUI)));
@@ -64,6 +65,18 @@ public static class Scenes
         legal.legalPanel.gameObject.SetActive(false);
         legal.continueButton = Child<Button>(legal.legalPanel, "ContinueButton");
         legal.continueButton.onClick.AddListener(legal.OnPlay);
+        // The agree box: ticked, Play shows in place of its greyed twin; each document clears it.
+        legal.dummyButton = Child<Button>(legal.legalPanel, "DummyButton");
+        legal.continueButton.gameObject.SetActive(false);
+        legal.eulaAgreeToggle = Child<Toggle>(legal.legalPanel, "AgreeToggle");
+        ToggleHelper agree = legal.eulaAgreeToggle.gameObject.AddComponent<ToggleHelper>();
+        agree.checkEvent = new UnityEvent();
+        UnityEventTools.AddBoolPersistentListener(agree.checkEvent, legal.continueButton.gameObject.SetActive, true);
+        UnityEventTools.AddBoolPersistentListener(agree.checkEvent, legal.dummyButton.gameObject.SetActive, false);
+        agree.uncheckEvent = new UnityEvent();
+        UnityEventTools.AddBoolPersistentListener(agree.uncheckEvent, legal.continueButton.gameObject.SetActive, false);
+        UnityEventTools.AddBoolPersistentListener(agree.uncheckEvent, legal.dummyButton.gameObject.SetActive, true);
+        UnityEventTools.AddVoidPersistentListener(legal.eulaAgreeToggle.onValueChanged, agree.OnToggle);
         legal.loadingGameText = Child<Text>(legal.legalPanel, "LoadingGameText");
         legal.loadingGameText.gameObject.SetActive(false);
         legal.playTextList = new List<Text> { Child<Text>(legal.continueButton, "PlayText") };
@@ -280,8 +293,21 @@ public static class Scenes
         };
         add("goToShopMenu", typeof(MenuGoToShopWndContent));
         add("shopBuyBundleMenu", typeof(MenuShopBuyBundleWndContent));
-        // Static texts; back closes it.
-        add("aboutMenu", typeof(MenuWindowContent));
+        // The options (the MenuSettings button's window): the toggles, about, the links and the account's profile link; back closes it.
+        MenuOptionsWndContent options = (MenuOptionsWndContent)add("optionsMenu", typeof(MenuOptionsWndContent));
+        options.menuMusic = OptionsEntry(options, "Music", MenuOptionsMenuEntry.OptionsMenuType.MUSIC_MENU, true);
+        options.menuSFX = OptionsEntry(options, "Sound", MenuOptionsMenuEntry.OptionsMenuType.SFX_MENU, true);
+        options.menuNotifications = OptionsEntry(options, "Notifications", MenuOptionsMenuEntry.OptionsMenuType.NOTIFICATIONS_MENU, true);
+        foreach (var (name, type) in new[] { ("About", MenuOptionsMenuEntry.OptionsMenuType.ABOUT_MENU), ("Support", MenuOptionsMenuEntry.OptionsMenuType.SUPPORT_MENU),
+            ("PrivacyPolicy", MenuOptionsMenuEntry.OptionsMenuType.PRIVACY_POLICY_MENU), ("Eula", MenuOptionsMenuEntry.OptionsMenuType.EULA_MENU),
+            ("Account", MenuOptionsMenuEntry.OptionsMenuType.JALVABEX_ACCOUNT_MENU) })
+        {
+            OptionsEntry(options, name, type, false);
+        }
+        options.userID = UI<Gfx2DMesh_TextNoColor>(options, "UserId");
+        options.version = UI<Gfx2DMesh_TextNoColor>(options, "Version");
+        // Static texts; its close or back closes it.
+        TapButton(add("aboutMenu", typeof(MenuWindowContent)), "Close", manager.CloseWindow);
         MenuStarterPackWndContent starterPack = (MenuStarterPackWndContent)add("starterPackMenu", typeof(MenuStarterPackWndContent));
         starterPack.onCloseWindow = new UnityEngine.Events.UnityEvent();
         UnityEditor.Events.UnityEventTools.AddPersistentListener(starterPack.onCloseWindow, starterPack.OnKeyBackPressed);
@@ -381,24 +407,45 @@ public static class Scenes
 
     /// <summary>
     /// The main menus' bottom bar: a button per main menu, each opening its window (the shop
-    /// fetches its offers first); the phone calls' follows the features table.
+    /// fetches its offers first) and locked, under its lock, until the battle listing it (the
+    /// phone calls': the features table) opens it.
     /// </summary>
     static void BottomBar(MainFrameTemplateWndContent menu, WindowManager manager)
     {
         menu.m_bottomContainer = UI<MainMenuBottomContainer>(menu, "BottomBar");
         foreach (var (type, id) in new[] { (MainMenuItemType.MenuPlay, "sagaBattlesMenu"), (MainMenuItemType.MenuCards, "cardCollectionMenu"),
-            (MainMenuItemType.MenuShop, "shopMenu"), (MainMenuItemType.MenuPhonecalls, "phonecallsMenu") })
+            (MainMenuItemType.MenuShop, "shopMenu"), (MainMenuItemType.MenuPhonecalls, "phonecallsMenu"),
+            (MainMenuItemType.MenuProfile, "profileMenu"), (MainMenuItemType.MenuSettings, "optionsMenu") })
         {
             MainMenuButton button = UI<MainMenuButton>(menu.m_bottomContainer, type.ToString());
             button.mainMenubuttonType = type;
             button.windowId = id;
             Tappable(button, type == MainMenuItemType.MenuShop ? (UnityAction)manager.OpenShopMenuAsync : button.OnPressed);
-            if (type == MainMenuItemType.MenuPhonecalls)
-            {
-                button.gameObject.AddComponent<UnlockComponent>().mainMenuItemType = type;
-            }
+            UnlockComponent unlock = button.gameObject.AddComponent<UnlockComponent>();
+            unlock.mainMenuItemType = type;
+            unlock.lockObject = UI<Gfx2DRect>(button, "Lock");
             menu.m_bottomContainer.buttons.Add(button);
         }
+    }
+
+    /// <summary>
+    /// An entry of the options: pressed, it shows so; a tap hands it to the window; a toggle's
+    /// entry shows its state as ON or OFF.
+    /// </summary>
+    static MenuOptionsMenuEntry OptionsEntry(MenuOptionsWndContent options, string name, MenuOptionsMenuEntry.OptionsMenuType type, bool toggle)
+    {
+        MenuOptionsMenuEntry entry = UI<MenuOptionsMenuEntry>(options, name);
+        entry.menuType = type;
+        if (toggle)
+        {
+            entry.menuBtnContentType = MenuOptionsMenuEntry.OptionsMenuBtnContentType.ON_OFF_MENU;
+            entry.onOffText = UI<Gfx2DMesh_Text>(entry, "OnOff");
+            (entry.onText, entry.offText, entry.txtONColor, entry.txtOFFColor) = ("ON", "OFF", Color.white, Color.gray);
+        }
+        UnityEventTools.AddPersistentListener(entry.onPressed, entry.OnBtnPressed);
+        UnityEventTools.AddPersistentListener(entry.onReleased, entry.OnBtnReleased);
+        UnityEventTools.AddObjectPersistentListener(entry.onClick, options.OnBtnPressed, entry);
+        return entry;
     }
 
     static GenericPopupHelper.PopupDefinition Popup(string id, string body, bool format, params GenericPopupHelper.PopupDefinitionButton[] buttons)
@@ -423,6 +470,7 @@ public static class Scenes
         widget.loadingIconHolder = UI<Gfx2DRect>(widget, "LoadingIcon");
         widget.loadingIconPrefab = Prefab("LoadingIcon", typeof(Gfx2DRect));
         widget.notificationWidget = UI<NotificationWidget>(widget, "Tips");
+        widget.tooltipAsset = EngineHost.LoadAsset<TextsTooltipsAsset>("Texts/TextsTooltipsAsset");
         widget.gameObject.SetActive(false);
         return widget;
     }
@@ -456,10 +504,13 @@ public static class Scenes
     public static void AgreeLegal()
     {
         LegalManager legal = LegalManager.Instance;
-        if (legal != null && legal.continueButton.gameObject.activeInHierarchy)
+        if (legal != null && legal.eulaAgreeToggle.gameObject.activeInHierarchy)
         {
-            legal.eulaAgreeToggle.isOn = true;
-            legal.continueButton.OnPointerClick(null);
+            if (!legal.eulaAgreeToggle.isOn)
+            {
+                legal.eulaAgreeToggle.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));
+            }
+            legal.continueButton.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));
         }
     }
 
