@@ -194,6 +194,9 @@ public static class Scenes
         tutorialBattles.battlesCtrl.templateItem = UI<TutorialBattleItem>(tutorialBattles.battlesCtrl, "Battle");
         MenuPhonecallsWndContent phonecalls = (MenuPhonecallsWndContent)add("phonecallsMenu", typeof(MenuPhonecallsWndContent));
         BottomBar(phonecalls, manager);
+        // The player's standing portrait: its avatar's art, in the avatar's frame.
+        phonecalls.userPortrait = UI<MenuStandingPortrait>(phonecalls, "UserPortrait");
+        phonecalls.userPortrait.standingPortraitAvatarPrefab = Prefab<StandingPortrait>("StandingPortraitAvatar", portrait => portrait.portraitParent = UI<Gfx2DRect>(portrait, "Art"));
         // The time left before the next call; its lock shows or hides the call.
         phonecalls.counterComp = UI<TimeLockedComponent>(phonecalls, "Counter");
         phonecalls.counterComp.mainMenubuttonType = MainMenuItemType.MenuPhonecalls;

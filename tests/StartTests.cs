@@ -140,17 +140,28 @@ public class StartTests : GameTest, IClassFixture<StartTests.Server>
     }
 
     [Fact]
-    public void TheLegalDocumentsArePagedWithPlayThenTheNewPlayerIsRegisteredAndItsAcceptancePosted() {
+    public void TheLegalDocumentsArePagedWithPlayOnceAgreedThenTheNewPlayerIsRegisteredAndItsAcceptancePosted() {
         Launch();
         LegalManager legal = LegalManager.Instance;
         Assert.True(EngineHost.RunUntil(() => legal.legalPanel.gameObject.activeSelf, 100));
         Assert.StartsWith("End user licence agreement", legal.eulaText.text);
         Assert.False(RequestManagerPlayer.Instance.HasCredentials());
 
-        legal.continueButton.OnPointerClick(null);
+        // Unticked, Play shows greyed and does nothing; ticked and unticked again, the same.
+        Tap(legal.dummyButton);
+        Tap(legal.eulaAgreeToggle);
+        Tap(legal.eulaAgreeToggle);
+        Assert.False(legal.continueButton.gameObject.activeSelf);
+        Tap(legal.dummyButton);
+        Assert.StartsWith("End user licence agreement", legal.eulaText.text);
+        Tap(legal.eulaAgreeToggle);
+        Tap(legal.continueButton);
         Assert.StartsWith("Privacy policy", legal.eulaText.text);
         Assert.Equal("PLAY", legal.playTextList[0].text);
-        legal.continueButton.OnPointerClick(null);
+        // Each document is agreed on its own.
+        Assert.False(legal.eulaAgreeToggle.isOn || legal.continueButton.gameObject.activeSelf);
+        Tap(legal.eulaAgreeToggle);
+        Tap(legal.continueButton);
         Assert.False(legal.continueButton.gameObject.activeSelf);
 
         Assert.True(RunToScene(Scenes.LoaderScene));
