@@ -296,12 +296,12 @@ public static class Scenes
         };
         add("goToShopMenu", typeof(MenuGoToShopWndContent));
         add("shopBuyBundleMenu", typeof(MenuShopBuyBundleWndContent));
-        // The options (the MenuSettings button's window): the toggles, about, the links and the account's profile link; back closes it.
+        // The options (the MenuSettings button's window): the toggles, news, about, the links and the account's profile link; back closes it.
         MenuOptionsWndContent options = (MenuOptionsWndContent)add("optionsMenu", typeof(MenuOptionsWndContent));
         options.menuMusic = OptionsEntry(options, "Music", MenuOptionsMenuEntry.OptionsMenuType.MUSIC_MENU, true);
         options.menuSFX = OptionsEntry(options, "Sound", MenuOptionsMenuEntry.OptionsMenuType.SFX_MENU, true);
         options.menuNotifications = OptionsEntry(options, "Notifications", MenuOptionsMenuEntry.OptionsMenuType.NOTIFICATIONS_MENU, true);
-        foreach (var (name, type) in new[] { ("About", MenuOptionsMenuEntry.OptionsMenuType.ABOUT_MENU), ("Support", MenuOptionsMenuEntry.OptionsMenuType.SUPPORT_MENU),
+        foreach (var (name, type) in new[] { ("News", MenuOptionsMenuEntry.OptionsMenuType.NEWS_MENU), ("About", MenuOptionsMenuEntry.OptionsMenuType.ABOUT_MENU), ("Support", MenuOptionsMenuEntry.OptionsMenuType.SUPPORT_MENU),
             ("PrivacyPolicy", MenuOptionsMenuEntry.OptionsMenuType.PRIVACY_POLICY_MENU), ("Eula", MenuOptionsMenuEntry.OptionsMenuType.EULA_MENU),
             ("Account", MenuOptionsMenuEntry.OptionsMenuType.JALVABEX_ACCOUNT_MENU) })
         {

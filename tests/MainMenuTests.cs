@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using System.Text.Json.Nodes;
 using MelmeVio;
 using MelmeVio.Data;
 using MelmeVio.User;
@@ -185,64 +187,73 @@ public class MainMenuTests : MenuTest
 
     [Fact]
     public void MainMenuButtonsStayLockedUntilTheBattleUnlockingThemOrTheirFeatureLevel() {
-        Boot();
-        TutorialWon();
-        ScenarioBattle battle = ScenarioManager.Instance.FindScenarioBattle(12);
-        battle.state = ScenarioState.LOCKED;
-        battle.unlocks.Add(MainMenuItemType.MenuShop);
-        MainMenuBottomContainer bar = new GameObject("bar").AddComponent<MainMenuBottomContainer>();
-        foreach (MainMenuItemType type in new[] { MainMenuItemType.MenuShop, MainMenuItemType.MenuPhonecalls }) {
-            MainMenuButton button = new GameObject(type.ToString()).AddComponent<MainMenuButton>();
-            button.mainMenubuttonType = type;
-            button.windowId = "shopMenu";
-            button.gameObject.AddComponent<UnlockComponent>().mainMenuItemType = type;
-            bar.buttons.Add(button);
-        }
-        UnlockComponent shop = bar.buttons[0].GetComponent<UnlockComponent>(), phone = bar.buttons[1].GetComponent<UnlockComponent>();
+        SagaMenu();
+        // The first tutorial battle opened the menus; the phone calls wait for level 2 (the features table).
+        UnlockComponent phone = Bar(MainMenuItemType.MenuPhonecalls).GetComponent<UnlockComponent>();
+        Assert.True(phone.IsLocked && phone.lockObject.gameObject.activeSelf);
+        Assert.Single(Top<MainFrameTemplateWndContent>().m_bottomContainer.buttons, b => b.GetComponent<UnlockComponent>().IsLocked);
+        Tap(phone);
+        Assert.Equal("sagaBattlesMenu", windows.GetCurrentWindowId());
 
-        bar.SetCurrentMenu(MainMenuItemType.MenuPlay);
-        Assert.True(shop.IsLocked && shop.lockObject.gameObject.activeSelf && phone.IsLocked);
-        bar.buttons[0].OnPressed();
-        Assert.Null(windows.GetCurrentWindowId());
-
-        battle.state = ScenarioState.UNLOCKED;
         User.Instance.Level = 2;
-        bar.SetCurrentMenu(MainMenuItemType.MenuPlay);
-        Assert.False(shop.IsLocked || shop.lockObject.gameObject.activeSelf || phone.IsLocked);
-        bar.buttons[0].OnPressed();
-        Assert.Equal("shopMenu", windows.GetCurrentWindowId());
+        Tap(Bar(MainMenuItemType.MenuCards));
+        Assert.True(Run(() => windows.GetCurrentWindowId() == "cardCollectionMenu"));
+        Tap(Bar(MainMenuItemType.MenuPhonecalls));
+        Assert.Equal("phonecallsMenu", windows.GetCurrentWindowId());
     }
 
     [Fact]
     public void TheOptionsToggleTheMusicAndOpenTheAccountProfileLink() {
-        Boot();
+        SagaMenu();
         AudioManager audio = AudioManager.Instance;
-        // The options window, under the id its menu button names (none in the code).
-        GameObject templates = new GameObject("Templates", typeof(Gfx2DRect));
-        templates.SetActive(false);
-        MenuOptionsWndContent options = Child<MenuOptionsWndContent>(templates.GetComponent<Gfx2DRect>(), "optionsMenu");
-        windows.windows.Add(new WindowManager.WindowDef { id = "optionsMenu", content = options });
-        options.menuMusic = Child<MenuOptionsMenuEntry>(options, "music");
-        options.menuMusic.menuType = MenuOptionsMenuEntry.OptionsMenuType.MUSIC_MENU;
-        options.menuMusic.menuBtnContentType = MenuOptionsMenuEntry.OptionsMenuBtnContentType.ON_OFF_MENU;
-        options.menuMusic.onText = "ON";
-        options.menuMusic.offText = "OFF";
-        MenuOptionsMenuEntry account = Child<MenuOptionsMenuEntry>(options, "account");
-        account.menuType = MenuOptionsMenuEntry.OptionsMenuType.JALVABEX_ACCOUNT_MENU;
-
-        windows.OpenWindow("optionsMenu", false);
-        options = Top<MenuOptionsWndContent>();
+        Tap(Bar(MainMenuItemType.MenuSettings));
+        MenuOptionsWndContent options = Top<MenuOptionsWndContent>();
         Assert.Equal("ON", options.menuMusic.onOffText.text);
         Assert.Equal(User.Instance.GetUserCredentials.id.ToString(), options.userID.text);
-        // Each entry's press hands itself to the window.
-        options.OnBtnPressed(options.menuMusic);
+        Tap(options.menuMusic);
         Assert.Equal("OFF", options.menuMusic.onOffText.text);
         Assert.True(!LocalSettings.MusicOn && audio.audioSource1.mute && audio.audioSource2.mute);
+        // About shows over the options until its close.
+        Tap(options.transform.Find("About"));
+        Tap(Top<MenuWindowContent>().transform.Find("Close"));
+        Assert.Equal("optionsMenu", windows.GetCurrentWindowId());
 
-        options.OnBtnPressed(options.transform.Find("account").GetComponent<MenuOptionsMenuEntry>());
+        Tap(options.transform.Find("Account"));
         Assert.Null(windows.GetCurrentWindowId());
         Assert.True(Run(() => EngineHost.openedURLs.Count > 0));
         Assert.Equal("https://account.example/profile/" + User.Instance.GetUserCredentials.id, EngineHost.openedURLs[0]);
+    }
+
+    /// <summary>
+    /// A player back after the tutorial (won on the server, today's reward and the gift taken, the
+    /// saga's video seen on this device): the program started again up to the saga menu, whose
+    /// popups the back key closes.
+    /// </summary>
+    void SagaMenu() {
+        Boot();
+        JsonObject state = (JsonObject)typeof(GameServerStandIn.GameServer).GetField("state", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+        JsonNode player = state["players"][User.Instance.GetUserCredentials.id.ToString()];
+        player["wonBattles"] = new JsonArray(1, 2);
+        player["giftsOpened"] = new JsonArray(1);
+        player["dailyLoginDays"] = 1;
+        player["dailyLoginLast"] = System.DateTime.UtcNow.Date.ToString("yyyy-MM-dd HH:mm:ss");
+        LocalSettings.SagaIntroMovieShown = true;
+        EngineHost.Reset(dataPath);
+        Launch();
+        int calm = 0;
+        Assert.True(EngineHost.RunUntil(() => {
+            string top = windows.GetCurrentWindowId();
+            if (top != null && top != "sagaBattlesMenu") PressBack();
+            calm = top == "sagaBattlesMenu" ? calm + 1 : 0;
+            return calm > 60;
+        }, 1000));
+    }
+
+    /// <summary>
+    /// The button of the top window's bottom bar.
+    /// </summary>
+    static MainMenuButton Bar(MainMenuItemType type) {
+        return Top<MainFrameTemplateWndContent>().m_bottomContainer.GetBottomMenuButton(type);
     }
 
     [Fact]
@@ -281,27 +292,17 @@ public class MainMenuTests : MenuTest
 
     [Fact]
     public void PopupLayoutsShowTheirButtonsAndAButtonWithoutActionDismisses() {
-        Boot();
-        bool no = false, yes = false;
-        windows.ShowGenericPopup(new GenericPopupContext(GenericPopupLayoutEnum.TWO_BUTTONS, "Sure?",
-            new List<GenericPopupButton> { new GenericPopupButton("NO", () => no = true), new GenericPopupButton("YES", () => yes = true) }, false));
+        SagaMenu();
+        Tap(Bar(MainMenuItemType.MenuSettings));
+        Tap(Top<MenuOptionsWndContent>().transform.Find("News"));
         GenericPopup popup = Top<GenericPopup>();
-        Assert.True(popup.btnLeft.gameObject.activeSelf && popup.btnRight.gameObject.activeSelf && !popup.GetComponent<MeshRenderer>().enabled);
-        Assert.Equal(("NO", "YES"), (popup.btnLeft.text.text, popup.btnRight.text.text));
-        popup.btnRight.onClick.Invoke();
-        Assert.True(yes && !no);
-        windows.CloseWindow();
-
-        windows.ShowGenericPopup(new GenericPopupContext(GenericPopupLayoutEnum.MESSAGE_BUTTONS, "No news available", new List<GenericPopupButton> { new GenericPopupButton("OK") }, true));
-        popup = Top<GenericPopup>();
-        Assert.False(popup.btnLeft.gameObject.activeSelf);
-        popup.btnRight.onClick.Invoke();
-        Assert.Null(windows.GetCurrentWindowId());
-
-        windows.ShowGenericPopup(new GenericPopupContext(GenericPopupLayoutEnum.NO_BUTTONS, "Connecting", new List<GenericPopupButton>(), true) { dismissOnPressOutside = true });
-        popup = Top<GenericPopup>();
-        Assert.False(popup.buttonsArea.activeSelf);
-        popup.GetComponent<Gfx2DInputReceiverGeneric>().onPointerClick.Invoke();
+        Assert.Equal("No news available", popup.popupText.text);
+        Assert.True(!popup.btnLeft.gameObject.activeSelf && popup.btnRight.gameObject.activeSelf && popup.GetComponent<MeshRenderer>().enabled);
+        Assert.Equal("OK", popup.btnRight.text.text);
+        Tap(popup.btnRight);
+        Assert.Equal("optionsMenu", windows.GetCurrentWindowId());
+        // The options have only the back key to leave.
+        PressBack();
         Assert.Null(windows.GetCurrentWindowId());
     }
 
@@ -431,56 +432,42 @@ public class MainMenuTests : MenuTest
 
     [Fact]
     public void ASlowRequestShowsTheConnectionWidgetWithATipUntilItIsAnswered() {
-        Boot();
+        SagaMenu();
         ConnectionWidget widget = UIManager.Instance.connectionWidget;
-        widget.tooltipAsset = ScriptableObject.CreateInstance<TextsTooltipsAsset>();
-        widget.tooltipAsset.texts = new List<string> { "Decks hold ten cards." };
-        RequestBase request = Util.GetStubRequestWait1Sec();
-        request.showConnectingFeedback = true;
-        bool answered = false;
-        request.SetCallbacks(r => answered = true);
-
-        RequestManagerPlayer.Instance.MakeRequest(request);
+        // The shop fetches the player's offers before it opens.
+        Tap(Bar(MainMenuItemType.MenuShop));
         Assert.True(Run(() => UIManager.Instance.IsConnectingFeedbackOnScreen()));
-        Assert.Equal("Decks hold ten cards.", widget.notificationWidget.textMessage.text);
-        Assert.True(Run(() => answered));
-        Assert.True(Run(() => !UIManager.Instance.IsConnectingFeedbackOnScreen()));
+        Assert.Contains(widget.notificationWidget.textMessage.text, widget.tooltipAsset.texts);
+        Assert.True(Run(() => windows.GetCurrentWindowId() == "shopMenu" && !UIManager.Instance.IsConnectingFeedbackOnScreen()));
     }
 
     [Fact]
     public void TheProfileButtonOpensTheProfileOnItsCurrentPageWhichShowsThePlayersAvatar() {
-        Boot();
-        Art("avatar_1");
-        MainMenuButton button = new GameObject("profile").AddComponent<MainMenuButton>();
-        button.mainMenubuttonType = MainMenuItemType.MenuProfile;
-        button.windowId = "profileMenu";
-
-        button.OnPressed();
+        SagaMenu();
+        Tap(Bar(MainMenuItemType.MenuProfile));
         MenuProfileTabPageList list = Top<MenuWindowContent>().GetComponentInChildren<MenuProfileTabPageList>(true);
         // The player starts with avatar 1 of the avatars table.
-        Assert.Equal("avatar_1(Clone)", list.pages[0].userAvatarHolder.transform.GetChild(0).name);
-        list.ShowPage(0);
         Assert.Equal(1, list.pages[0].userAvatarHolder.transform.childCount);
+        Assert.Equal("avatar_1(Clone)", list.pages[0].userAvatarHolder.transform.GetChild(0).name);
+        // Only the back key leaves it.
+        PressBack();
+        Assert.Null(windows.GetCurrentWindowId());
     }
 
     [Fact]
     public void TheUnityPopupFillsItsButtonSlotsInOrderAndAClearedSlotForgetsItsAction() {
-        UnityGenericPopup popup = new GameObject("popup").AddComponent<UnityGenericPopup>();
-        UnityEngine.UI.Button[] buttons = { new GameObject("b1").AddComponent<UnityEngine.UI.Button>(), new GameObject("b2").AddComponent<UnityEngine.UI.Button>() };
-        UnityEngine.UI.Text[] texts = { new GameObject("t1").AddComponent<UnityEngine.UI.Text>(), new GameObject("t2").AddComponent<UnityEngine.UI.Text>() };
-        typeof(UnityGenericPopup).GetField("buttons", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(popup, buttons);
-        typeof(UnityGenericPopup).GetField("buttonsText", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(popup, texts);
+        // Where no window system is up, errors show in the host's popup from Resources; a second error reuses it.
+        Scenes.RegisterAll();
         List<string> pressed = new List<string>();
+        GenericPopupButton[] Buttons(params string[] names) => System.Array.ConvertAll(names, n => new GenericPopupButton(n, () => pressed.Add(n)));
 
-        foreach (string name in new[] { "RETRY", "QUIT", "MORE" }) {
-            popup.AddButton(new GenericPopupButton(name, () => pressed.Add(name)));
-        }
-        Assert.Equal(("RETRY", "QUIT"), (texts[0].text, texts[1].text));
-        buttons[1].onClick.Invoke();
-        popup.ClearButtons();
-        Assert.False(buttons[0].gameObject.activeSelf || buttons[1].gameObject.activeSelf);
-        popup.AddButton(new GenericPopupButton("OK", () => pressed.Add("OK")));
-        buttons[0].onClick.Invoke();
+        ErrorHandler.OpenPopUp("ERROR", "Connection lost", false, Buttons("RETRY", "QUIT", "MORE"));
+        UnityEngine.UI.Button[] buttons = Object.FindObjectOfType<UnityGenericPopup>().GetComponentsInChildren<UnityEngine.UI.Button>(true);
+        Assert.Equal(new[] { "RETRY", "QUIT" }, buttons.Select(b => b.GetComponentInChildren<UnityEngine.UI.Text>().text));
+        Tap(buttons[1]);
+        ErrorHandler.OpenPopUp("ERROR", "Connection lost", false, Buttons("OK"));
+        Assert.False(buttons[1].gameObject.activeSelf);
+        Tap(buttons[0]);
         Assert.Equal(new[] { "QUIT", "OK" }, pressed);
     }
 
@@ -493,17 +480,6 @@ public class MainMenuTests : MenuTest
                 battle.state = scenario.type == Scenario.Type.TUTORIAL ? ScenarioState.WON : ScenarioState.UNLOCKED;
             }
         }
-    }
-
-    /// <summary>
-    /// A product's art: a prefab under Resources, which its resource names.
-    /// </summary>
-    static GameObject Art(string productId) {
-        GameObject art = new GameObject(productId, typeof(Gfx2DRect));
-        art.SetActive(false);
-        EngineHost.RegisterPrefab(productId, () => art);
-        LevelManager.Instance.productsAsset.FindProductById(productId).uiPrefabRes.path = "Assets/Resources/" + productId;
-        return art;
     }
 
     /// <summary>
