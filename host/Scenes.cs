@@ -224,9 +224,18 @@ public static class Scenes
         MenuCardDetailsWndContent details = (MenuCardDetailsWndContent)add("cardDetailsMenu", typeof(MenuCardDetailsWndContent));
         details.cardUiDetailsPrefab = CardPrefab().gameObject;
         details.cardPrefab = CardPrefab().cardInfoPrefab;
+        // Its buttons: close (the window below resumes), the card's upgrade, the shop.
+        UnityEventTools.AddBoolPersistentListener(TapButton(details, "Close", null).onPointerClick, manager.CloseWindow, true);
+        TapButton(details, "Upgrade", details.OnUpgradeBtnPressed);
+        TapButton(details, "GoToShop", details.OnGoToShopBtnPressed);
         MenuCardUpgradeWndContent upgrade = (MenuCardUpgradeWndContent)add("cardUpgradeMenu", typeof(MenuCardUpgradeWndContent));
         upgrade.cardPrefab = CardPrefab().gameObject;
         upgrade.upgradeCostUI = new List<MelmeVio.UI.UICost> { UI<MelmeVio.UI.UICost>(upgrade, "Cost") };
+        // What the go-to-shop window says the player lacks; the upgrade and close buttons.
+        upgrade.noGoldLocalizedText = "TXT_UPGRADE_NO_GOLD";
+        upgrade.noCopiesLocalizedText = "TXT_UPGRADE_NO_COPIES";
+        TapButton(upgrade, "Upgrade", upgrade.OnUpgradeBtnPressed);
+        TapButton(upgrade, "Close", upgrade.CloseWindow);
         // One button per mana cost, card type and rarity; a press selects it in its row.
         MenuCardsFiltersWndContent filters = (MenuCardsFiltersWndContent)add("cardsFiltersMenu", typeof(MenuCardsFiltersWndContent));
         filters.manaList = UI<ManaFiltersList>(filters, "Mana");
@@ -236,9 +245,11 @@ public static class Scenes
         filters.typeList.itemsList = FilterButtons<TypeFiltersItem>(filters.typeList, filters.typeList.SelectItem, types.Length, (b, i) => b.typeValue = types[i]);
         filters.rarityList = UI<RarityFiltersList>(filters, "Rarity");
         filters.rarityList.itemsList = FilterButtons<RarityFiltersItem>(filters.rarityList, filters.rarityList.SelectItem, 4, (b, i) => b.rarityValue = Rarity.COMMON + i);
+        TapButton(filters, "Done", filters.OnDoneBtnPressed);
         MenuCardCollectionWndContent collection = (MenuCardCollectionWndContent)add("cardCollectionMenu", typeof(MenuCardCollectionWndContent));
         BottomBar(collection, manager);
         (collection.cardsCollectionPage, collection.cardsCollectionCommon) = Collection(collection);
+        TapButton(collection, "Decks", collection.OnDecksBtnPressed);
         MenuDeckEditWndContent deckEdit = (MenuDeckEditWndContent)add("deckEditMenu", typeof(MenuDeckEditWndContent));
         deckEdit.cardInfoAsset = cardInfo;
         (deckEdit.cardsCollectionPage, deckEdit.cardsCollectionCommon) = Collection(deckEdit);
@@ -249,8 +260,38 @@ public static class Scenes
         total.setTextAtStart = false;
         deckEdit.deckEditCardsList = UI<DeckEditCardsList>(deckEdit, "Deck");
         Gfx2DListCtrlDrag rows = deckEdit.deckEditCardsList.listCtrl = UI<Gfx2DListCtrlDrag>(deckEdit.deckEditCardsList, "Rows");
-        rows.gameObject.AddComponent<Gfx2DLayoutGroup>();
-        rows.templateItem = rows.dragItemPrefab = Prefab<DeckEditCardItem>("DeckRow", row => row.cardInfoAsset = cardInfo);
+        // The deck's rows one under the other at the collection's right; a tap on one opens its card's details.
+        rows.gameObject.AddComponent<Gfx2DLayoutGroupGrid>().paddingSpacing = 10;
+        rows.Rect2D.size = new Vector2(400, 900);
+        rows.Rect2D.position = new Vector2(1650, 540);
+        rows.itemSelection = true;
+        rows.templateItem = rows.dragItemPrefab = Prefab<DeckEditCardItem>("DeckRow", row =>
+        {
+            row.cardInfoAsset = cardInfo;
+            row.Rect2D.size = new Vector2(380, 80);
+        });
+        // A card dragged between the collection and the deck: over the other list it shows as that
+        // list's item (in the holders), dropped there it is added or removed.
+        deckEdit.holderForNormalCardDrag = UI<Gfx2DRect>(deckEdit, "CardDrag");
+        deckEdit.holderForDeckEditCardDrag = UI<Gfx2DRect>(deckEdit, "RowDrag");
+        Gfx2DListCtrlLiteDrag cards = deckEdit.cardsCollectionPage.cardsListDraw;
+        foreach (var (from, other, holder, dragged) in new[] { (cards, (Gfx2DListCtrlLiteDrag)rows, deckEdit.holderForDeckEditCardDrag, (Gfx2DListItem)rows.templateItem),
+            ((Gfx2DListCtrlLiteDrag)rows, cards, deckEdit.holderForNormalCardDrag, cards.templateItem) })
+        {
+            from.dragOut = true;
+            from.dropTarget = from.Rect2D;
+            Gfx2DListItem altItem = UnityEngine.Object.Instantiate(dragged);
+            altItem.Rect2D.SetParent(holder);
+            altItem.gameObject.SetActive(false);
+            from.altDragAndDropElements = new List<DragAndDropTargetClass> { new DragAndDropTargetClass(other.Rect2D, altItem, new UnityEvent()) };
+            from.onTargetModified = new UnityEvent();
+            UnityEventTools.AddPersistentListener(from.onTargetModified, deckEdit.OnTargetModified);
+            from.onTargetDropped = new UnityEvent();
+            UnityEventTools.AddPersistentListener(from.onTargetDropped, deckEdit.OnTargetDropped);
+        }
+        TapButton(deckEdit, "Done", deckEdit.OnDoneBtnPressed);
+        TapButton(deckEdit, "DeckInfo", deckEdit.OnDeckInfoIconPressed);
+        TapButton(deckEdit, "Back", deckEdit.OnBackBtnPressed);
         deckEdit.onDeckNameChangedEvent = new StringEvent();
         UnityEventTools.AddPersistentListener(deckEdit.onDeckNameChangedEvent, deckEdit.OnDeckNameChanged);
         GenericPopupHelper.PopupDefinitionButton discard = PopupButton("TXT_DISCARD", manager.CloseWindow);
@@ -264,10 +305,16 @@ public static class Scenes
         };
         MenuDecksCollectionWndContent decks = (MenuDecksCollectionWndContent)add("decksCollectionMenu", typeof(MenuDecksCollectionWndContent));
         BottomBar(decks, manager);
-        decks.decksList = List<MenuDeckItem>(decks, "Decks");
+        decks.decksList = DeckItems(decks);
+        TapButton(decks, "Cards", decks.OnCardsBtnPressed);
         MenuDeckSelectWndContent deckSelect = (MenuDeckSelectWndContent)add("deckSelectMenu", typeof(MenuDeckSelectWndContent));
-        deckSelect.decksList = List<MenuDeckItem>(deckSelect, "Decks");
-        add("deckInfoMenu", typeof(MenuDeckInfoWndContent));
+        deckSelect.decksList = DeckItems(deckSelect);
+        // The deck's name, typed on the on-screen keyboard after a tap on rename; close resumes the editor.
+        MenuDeckInfoWndContent deckInfo = (MenuDeckInfoWndContent)add("deckInfoMenu", typeof(MenuDeckInfoWndContent));
+        deckInfo.nameField = UI<FakeInputField>(deckInfo, "NameField");
+        deckInfo.nameField.textField = UI<Gfx2DMesh_Text>(deckInfo.nameField, "Text");
+        TapButton(deckInfo, "Rename", deckInfo.OnRenameBtnPressed);
+        UnityEventTools.AddBoolPersistentListener(TapButton(deckInfo, "Close", null).onPointerClick, manager.CloseWindow, true);
         MenuGachaDetailsWndContent gachaDetails = (MenuGachaDetailsWndContent)add("gachaDetailsPopup", typeof(MenuGachaDetailsWndContent));
         gachaDetails.cardsPerRarityList = List<GachaCardRarityListElem>(gachaDetails, "Rarities");
         // Each rarity's row in its colour.
@@ -278,7 +325,8 @@ public static class Scenes
             new GachaCardRarityListElem.RarityColorPair { rarity = Rarity.EPIC, color = new Color(0.7f, 0.3f, 1f) },
             new GachaCardRarityListElem.RarityColorPair { rarity = Rarity.LEGENDARY, color = new Color(1f, 0.6f, 0f) },
         };
-        add("goToShopMenu", typeof(MenuGoToShopWndContent));
+        MenuGoToShopWndContent goToShop = (MenuGoToShopWndContent)add("goToShopMenu", typeof(MenuGoToShopWndContent));
+        TapButton(goToShop, "GoToShop", goToShop.OnGoToShopBtnPressed);
         add("shopBuyBundleMenu", typeof(MenuShopBuyBundleWndContent));
         // Static texts; back closes it.
         add("aboutMenu", typeof(MenuWindowContent));
@@ -325,6 +373,7 @@ public static class Scenes
         return Prefab<CardFullWithUIDetailsItem>("Card", card =>
         {
             Tappable(card);
+            card.Rect2D.size = new Vector2(200, 300);
             card.cardInfoAssetRepresentation = cardInfo;
             card.cardInfoPrefab = Prefab<CardFullItem>("CardPage", page =>
             {
@@ -347,6 +396,11 @@ public static class Scenes
         CardsCollectionCommonPage page = UI<CardsCollectionCommonPage>(window, "Page");
         page.cardsListDraw = UI<Gfx2DListCtrlLiteDrag>(page, "Cards");
         page.cardsListDraw.templateItem = page.cardsListDraw.dragItemPrefab = CardPrefab();
+        // The cards in rows of five left of the deck; a tap on one opens its details.
+        page.cardsListDraw.gameObject.AddComponent<Gfx2DLayoutGroupGrid>().columns = 5;
+        page.cardsListDraw.Rect2D.size = new Vector2(1100, 900);
+        page.cardsListDraw.Rect2D.position = new Vector2(650, 540);
+        page.cardsListDraw.itemSelection = true;
         CardsCollectionCommon collection = UI<CardsCollectionCommon>(window, "Collection");
         collection.classFilterPrefab = Prefab<ClassBookmarkList>("ClassBookmarks", bookmarks =>
         {
@@ -360,7 +414,23 @@ public static class Scenes
         UnityEventTools.AddPersistentListener(collection.onCardsFiltersChosen, collection.OnCardsFiltersChosen);
         collection.onClearFiltersBtnPressed = new UnityEvent();
         UnityEventTools.AddPersistentListener(collection.onClearFiltersBtnPressed, collection.ClearFilters);
+        // The filters button opens the filters window; its clear button shows while filters apply.
+        collection.filtersBtn = UI<CardsCollectionFiltersButton>(collection, "Filters");
+        Tappable(collection.filtersBtn, collection.OnCardsFiltersBtnPressed);
+        collection.filtersBtn.clearButton = UI<Gfx2DWindowButton>(collection.filtersBtn, "Clear");
         return (page, collection);
+    }
+
+    /// <summary>
+    /// A list of the player's decks, one under the other; a tap on a deck reports it.
+    /// </summary>
+    static Gfx2DListCtrlLite DeckItems(Component window)
+    {
+        Gfx2DListCtrlLite list = List<MenuDeckItem>(window, "Decks");
+        list.gameObject.AddComponent<Gfx2DLayoutGroupGrid>().paddingSpacing = 10;
+        list.templateItem.Rect2D.size = new Vector2(600, 120);
+        Tappable(list.templateItem, ((MenuDeckItem)list.templateItem).OnItemPressed);
+        return list;
     }
 
     /// <summary>

@@ -193,12 +193,16 @@ public class CardMetaManager : GenericComponent, IManager
     /// <summary>
     /// Only decks in customDecks are sent. A server_id of -1 means the deck was never uploaded, so
     /// it is POSTed. Any other value PUTs over the existing server deck. With the server part
-    /// disabled, a dummy request goes through the same callbacks.
+    /// disabled, a dummy request goes through the same callbacks. The deck's name and card links
+    /// are written to the database first.
     /// </summary>
     public void CompleteEditDeck(RequestBase.RequestCompletionDelegate _onSuccess, Action _onError, Deck d)
     {
         if (Instance.customDecks.Contains(d))
         {
+            SetDeckName(d.id, d.deckName);
+            RemoveDeckHead(d.id);
+            InsertDeckData(d);
             RequestBase request = null;
             if (SystemSettings.EnableServerPart)
                 request = new RequestUserDecks(RequestManagerPlayer.Instance);

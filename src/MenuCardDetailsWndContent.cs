@@ -93,6 +93,25 @@ public class MenuCardDetailsWndContent : MenuWindowContent
 		WindowManager.Instance.OpenShopMenuAsync();
 	}
 
+	/// <summary>
+	/// The upgrade button: a held card with a next level opens in the upgrade window.
+	/// </summary>
+	public void OnUpgradeBtnPressed()
+	{
+		if (MelmeVio.User.User.Instance.GetInventory.HasUpgradeDetailsForCard(GetContext.card.asset))
+		{
+			WindowManager.Instance.OpenWindow("cardUpgradeMenu", false, new MenuCardUpgradeWndContext { card = GetContext.card });
+		}
+	}
+
+	/// <summary>
+	/// Leaving resumes the window below, so a collection there shows its cards as they are now.
+	/// </summary>
+	public override void OnKeyBackPressed()
+	{
+		WindowManager.Instance.CloseWindow(true);
+	}
+
 	private void SetupCardUIWithDetails(UICardInstance card)
 	{
 		cardWithDetails = GameObject.Instantiate(cardUiDetailsPrefab).GetComponent<CardFullWithUIDetailsItem>();

@@ -165,13 +165,20 @@ public class MenuDeckEditWndContent : MenuWindowContent
         return false;
     }
 
+    /// <summary>
+    /// The deck keeps the name it had when the editor opened; the editor closes before its menu
+    /// opens.
+    /// </summary>
     public void OnDiscardChanges(bool goToCardsMenu = false)
     {
+        GetContext.deckItem.deckName = initialDeckName;
         if (redirectToSaga)
         {
             WindowManager.Instance.OpenSagaBattlesMenuAsync();
+            return;
         }
-        else if (goToCardsMenu)
+        WindowManager.Instance.CloseAllWindows();
+        if (goToCardsMenu)
             WindowManager.Instance.OpenWindow("cardCollectionMenu", true);
         else WindowManager.Instance.OpenWindow("decksCollectionMenu", true);
     }
@@ -557,7 +564,7 @@ public class MenuDeckEditWndContent : MenuWindowContent
                     {
                         WindowManager.Instance.OpenSagaBattlesMenuAsync();
                     }
-                    else WindowManager.Instance.OpenWindow("cardCollectionMenu", true); 
+                    else OpenCardCollection();
                 }); 
                 // Returning here keeps the navigation below from running before the sync
                 // completes.
@@ -574,6 +581,15 @@ public class MenuDeckEditWndContent : MenuWindowContent
         {
             WindowManager.Instance.OpenSagaBattlesMenuAsync();
         }
-        else WindowManager.Instance.OpenWindow("cardCollectionMenu", true);
+        else OpenCardCollection();
+    }
+
+    /// <summary>
+    /// The card collection in place of the editor.
+    /// </summary>
+    void OpenCardCollection()
+    {
+        WindowManager.Instance.CloseAllWindows();
+        WindowManager.Instance.OpenWindow("cardCollectionMenu", true);
     }
 }

@@ -55,13 +55,13 @@ public abstract class GameTest : IDisposable
     // ---- a person's input on what the scenes hold ----
 
     /// <summary>
-    /// A tap on a shown object: the input receiver it sits in gets the press, the release and the
+    /// A tap on a shown object: the enabled input receiver it sits in gets the press, the release and the
     /// click at the object's center, as the input manager hands them on; a UI button or toggle gets
     /// its click. Then a frame runs.
     /// </summary>
     protected static void Tap(Component item) {
         Assert.True(item != null && item.gameObject.activeInHierarchy, "nothing shown to tap: " + (item == null ? "null" : item.name));
-        Gfx2DInputReceiverBase receiver = item.GetComponentInParent<Gfx2DInputReceiverBase>();
+        Gfx2DInputReceiverBase receiver = Array.Find(item.GetComponentsInParent<Gfx2DInputReceiverBase>(), r => r.enabled);
         if (receiver != null) {
             Vector2 at = Center(item);
             Gfx2DInputManager.InputChannel channel = new Gfx2DInputManager.InputChannel { position = at, startPosition = at, lastPosition = at };

@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Reflection;
+using System.Text.Json.Nodes;
 using MelmeVio;
 using MelmeVio.User;
 using UnityEngine;
@@ -66,5 +68,47 @@ public abstract class MenuTest : GameTest
 
     protected static bool Run(Func<bool> done) {
         return EngineHost.RunUntil(done, 600);
+    }
+
+    /// <summary>
+    /// The player's record in the server stand-in's state: inventory, decks, battles won.
+    /// </summary>
+    protected static JsonObject ServerPlayer() {
+        JsonObject state = (JsonObject)typeof(GameServerStandIn.GameServer).GetField("state", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+        return (JsonObject)state["players"][User.Instance.GetUserCredentials.id.ToString()];
+    }
+
+    /// <summary>
+    /// A player past the tutorial battles (setup may change its server record) starts the program
+    /// again: the saga menu, the windows it opens over it first closed by the back key.
+    /// </summary>
+    protected MenuSagaBattlesWndContent SagaMenu(Action<JsonObject> setup = null) {
+        Launch();
+        JsonObject player = ServerPlayer();
+        player["wonBattles"] = new JsonArray(1, 2);
+        player["giftsOpened"] = new JsonArray(1);
+        player["dailyLoginDays"] = 1;
+        player["dailyLoginLast"] = DateTime.UtcNow.Date.ToString("yyyy-MM-dd HH:mm:ss");
+        setup?.Invoke(player);
+        LocalSettings.SagaIntroMovieShown = true;
+        EngineHost.Reset(dataPath);
+        Launch();
+        int calm = 0;
+        Assert.True(EngineHost.RunUntil(() => {
+            bool saga = windows.GetCurrentWindowId() == "sagaBattlesMenu";
+            if (!saga) EngineHost.PressKey(KeyCode.Escape);
+            calm = saga ? calm + 1 : 0;
+            return calm > 30;
+        }, 1000));
+        return Top<MenuSagaBattlesWndContent>();
+    }
+
+    /// <summary>
+    /// The card collection, from the saga menu's bottom bar.
+    /// </summary>
+    protected MenuCardCollectionWndContent Cards(Action<JsonObject> setup = null) {
+        Tap(SagaMenu(setup).m_bottomContainer.transform.Find("MenuCards"));
+        Assert.Equal("cardCollectionMenu", windows.GetCurrentWindowId());
+        return Top<MenuCardCollectionWndContent>();
     }
 }

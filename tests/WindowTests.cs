@@ -21,20 +21,17 @@ public class WindowTests : MenuTest
 
     [Fact]
     public void TheCollectionShowsThePlayersCardsAndLeadsThroughTheDecksToTheDeckEditor() {
-        Boot();
-
-        windows.OpenWindow("cardCollectionMenu", true);
-        MenuCardCollectionWndContent collection = Top<MenuCardCollectionWndContent>();
+        MenuCardCollectionWndContent collection = Cards();
         Assert.Equal(new[] { "Recruit", "Scout", "Strike", "Guard" },
             collection.cardsCollectionPage.cardsListDraw.itemList.ConvertAll(i => ((CardFullItemData)i.data).cardAsset.displayName));
 
-        collection.OnDecksBtnPressed();
+        Tap(collection.transform.Find("Decks"));
         Assert.Equal("decksCollectionMenu", windows.GetCurrentWindowId());
         Assert.True(windows.IsWindowIdFirst("decksCollectionMenu"));
         Gfx2DListCtrlLite list = Top<MenuDecksCollectionWndContent>().decksList;
         Assert.Equal(new[] { CardMetaManager.Instance.customDecks[0].deckName }, Names(list));
 
-        ((MenuDeckItem)list.itemList[0]).OnItemPressed();
+        Tap(list.itemList[0]);
         Assert.True(windows.IsWindowIdFirst("deckEditMenu"));
         Assert.Same(CardMetaManager.Instance.customDecks[0], Context<MenuDeckEditWndContext>().deckItem);
     }
