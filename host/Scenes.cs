@@ -262,8 +262,9 @@ public static class Scenes
         Gfx2DListCtrlDrag rows = deckEdit.deckEditCardsList.listCtrl = UI<Gfx2DListCtrlDrag>(deckEdit.deckEditCardsList, "Rows");
         // The deck's rows one under the other at the collection's right; a tap on one opens its card's details.
         rows.gameObject.AddComponent<Gfx2DLayoutGroupGrid>().paddingSpacing = 10;
-        rows.Rect2D.size = new Vector2(400, 900);
-        rows.Rect2D.position = new Vector2(1650, 540);
+        rows.Rect2D.size = deckEdit.deckEditCardsList.GetComponent<Gfx2DRect>().size = new Vector2(400, 900);
+        rows.Rect2D.position = deckEdit.deckEditCardsList.GetComponent<Gfx2DRect>().position = new Vector2(1400, 100);
+        rows.maskRect = deckEdit.deckEditCardsList.GetComponent<Gfx2DRect>();
         rows.itemSelection = true;
         rows.templateItem = rows.dragItemPrefab = Prefab<DeckEditCardItem>("DeckRow", row =>
         {
@@ -271,7 +272,9 @@ public static class Scenes
             row.Rect2D.size = new Vector2(380, 80);
         });
         // A card dragged between the collection and the deck: over the other list it shows as that
-        // list's item (in the holders), dropped there it is added or removed.
+        // list's item (in the holders), dropped there it is added or removed. The holders' items wake
+        // with the window (blank, taking no taps) so they hold their parts when first set; the end
+        // of a drag hides them.
         deckEdit.holderForNormalCardDrag = UI<Gfx2DRect>(deckEdit, "CardDrag");
         deckEdit.holderForDeckEditCardDrag = UI<Gfx2DRect>(deckEdit, "RowDrag");
         Gfx2DListCtrlLiteDrag cards = deckEdit.cardsCollectionPage.cardsListDraw;
@@ -282,7 +285,7 @@ public static class Scenes
             from.dropTarget = from.Rect2D;
             Gfx2DListItem altItem = UnityEngine.Object.Instantiate(dragged);
             altItem.Rect2D.SetParent(holder);
-            altItem.gameObject.SetActive(false);
+            Array.ForEach(altItem.GetComponents<Gfx2DInputReceiverBase>(), r => r.enabled = false);
             from.altDragAndDropElements = new List<DragAndDropTargetClass> { new DragAndDropTargetClass(other.Rect2D, altItem, new UnityEvent()) };
             from.onTargetModified = new UnityEvent();
             UnityEventTools.AddPersistentListener(from.onTargetModified, deckEdit.OnTargetModified);
@@ -399,7 +402,7 @@ public static class Scenes
         // The cards in rows of five left of the deck; a tap on one opens its details.
         page.cardsListDraw.gameObject.AddComponent<Gfx2DLayoutGroupGrid>().columns = 5;
         page.cardsListDraw.Rect2D.size = new Vector2(1100, 900);
-        page.cardsListDraw.Rect2D.position = new Vector2(650, 540);
+        page.cardsListDraw.Rect2D.position = new Vector2(100, 100);
         page.cardsListDraw.itemSelection = true;
         CardsCollectionCommon collection = UI<CardsCollectionCommon>(window, "Collection");
         collection.classFilterPrefab = Prefab<ClassBookmarkList>("ClassBookmarks", bookmarks =>

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json.Nodes;
 using MelmeVio.Data;
 using MelmeVio.User;
 using UnityEngine;
@@ -14,22 +16,34 @@ public class CardMenuTests : MenuTest
 {
     const int Gold = 5, Diamonds = 8;
 
-    /// <summary>
-    /// The program up to its first menu; the starter deck's ten cards make a full deck.
-    /// </summary>
-    new void Boot() {
-        base.Boot();
-        SystemSettings.Instance.maxCardsInDeck = 10;
-    }
-
     public override void Dispose() {
         GaltanoNativeIAP.IAPManager.TestAcceptPayments(false);
         base.Dispose();
     }
 
-    MenuDeckEditWndContent OpenDeckEdit(Deck deck) {
-        windows.OpenWindow("deckEditMenu", true, new MenuDeckEditWndContext { deckItem = deck });
+    /// <summary>
+    /// The deck editor on the player's first deck, from the collection through the decks window.
+    /// </summary>
+    MenuDeckEditWndContent DeckEdit(Action<JsonObject> setup = null) {
+        Tap(Cards(setup).transform.Find("Decks"));
+        Tap(Top<MenuDecksCollectionWndContent>().decksList.itemList[0]);
         return Top<MenuDeckEditWndContent>();
+    }
+
+    /// <summary>
+    /// A drag from one item to another, as the input manager hands it to the list it starts on:
+    /// down, the drag's start, a move, up.
+    /// </summary>
+    static void Drag(Gfx2DListCtrlLiteDrag list, Component from, Component to) {
+        Vector2 start = Center(from), end = Center(to);
+        Gfx2DInputManager.InputChannel channel = new Gfx2DInputManager.InputChannel { position = start, startPosition = start, lastPosition = start };
+        list.OnReceiveInput(channel, start, Gfx2DInputTypeEnum.down);
+        foreach (var (at, type) in new[] { (start + new Vector2(0, 10), Gfx2DInputTypeEnum.beginDrag), (end, Gfx2DInputTypeEnum.drag), (end, Gfx2DInputTypeEnum.up) }) {
+            channel.lastPosition = channel.position;
+            channel.position = at;
+            list.OnReceiveInput(channel, at, type);
+        }
+        EngineHost.Step();
     }
 
     /// <summary>
@@ -40,13 +54,13 @@ public class CardMenuTests : MenuTest
     }
 
     /// <summary>
-    /// A press on the filter button that matches.
+    /// A tap on the filter button that matches.
     /// </summary>
     static void Press<T>(List<T> row, Predicate<T> match) where T : CardsFilterItemBase {
-        row.Find(match).onClick.Invoke();
+        Tap(row.Find(match));
     }
 
-    static string[] Cards(CardsCollectionCommonPage page) {
+    static string[] Names(CardsCollectionCommonPage page) {
         return page.cardsListDraw.itemList.ConvertAll(i => ((CardFullItemData)i.data).cardAsset.displayName).ToArray();
     }
 
@@ -84,112 +98,135 @@ public class CardMenuTests : MenuTest
 
     [Fact]
     public void DeckEditRenamesTheDeckAndSavesItToTheServerAndTheDatabase() {
-        Boot();
+        // A Veteran takes a Guard's place.
+        MenuDeckEditWndContent edit = DeckEdit(p => SetServerCount(p, "cards", 106, 1));
         Deck deck = CardMetaManager.Instance.customDecks[0];
-        MenuDeckEditWndContent edit = OpenDeckEdit(deck);
-        Assert.Equal(new[] { "Recruit x3", "Scout x3", "Strike x2", "Guard x2" },
-            edit.deckEditCardsList.listCtrl.itemList.ConvertAll(Shown).FindAll(x => x != null));
-        Assert.Equal("10", edit.cardsCountText.text);
+        Gfx2DListCtrlLiteDrag cards = edit.cardsCollectionPage.cardsListDraw;
+        Gfx2DListCtrlDrag rows = edit.deckEditCardsList.listCtrl;
+        Assert.Equal(new[] { "Recruit x3", "Scout x3", "Strike x2", "Guard x2" }, rows.itemList.ConvertAll(Shown).FindAll(x => x != null));
+        Drag(rows, rows.itemList[3], cards);
+        Drag(cards, cards.itemList[4], rows);
+        Assert.Equal(new[] { "Recruit x3", "Scout x3", "Strike x2", "Guard x1", "Veteran x1" }, rows.itemList.ConvertAll(Shown).FindAll(x => x != null));
 
         // The deck info window renames it.
-        edit.OnDeckInfoIconPressed();
+        Tap(edit.transform.Find("DeckInfo"));
         MenuDeckInfoWndContent info = Top<MenuDeckInfoWndContent>();
         Assert.Equal("10", info.cardsCountText.text);
-        info.OnRenameBtnPressed();
-        info.nameField.OnKeyboardDone(" Renamed ");
-        windows.CloseWindow(true);
+        Tap(info.transform.Find("Rename"));
+        Assert.True(EngineHost.TypeOnKeyboard(" Renamed "));
+        EngineHost.Step();
+        Tap(info.transform.Find("Close"));
         Assert.Equal("Renamed", edit.deckName.text);
 
-        edit.OnDoneBtnPressed();
+        Tap(edit.transform.Find("Done"));
         Assert.True(Run(() => windows.GetCurrentWindowId() == "cardCollectionMenu"));
-        DataTable row = new SqliteDatabase(Statistics.databaseFileName).ExecuteQuery("SELECT DeckEditId FROM Decks WHERE Id = " + deck.id + ";");
+        Assert.True(windows.IsWindowIdFirst("cardCollectionMenu"));
+        SqliteDatabase db = new SqliteDatabase(Statistics.databaseFileName);
+        DataTable row = db.ExecuteQuery("SELECT Name, DeckEditId FROM Decks WHERE Id = " + deck.id + ";");
+        Assert.Equal("Renamed", (string)row.Rows[0]["Name"]);
         Assert.Equal(deck.id + 1, (int)row.Rows[0]["DeckEditId"]);
-        bool synced = false;
-        CardMetaManager.Instance.SyncUserDecks(() => synced = true);
-        Assert.True(Run(() => synced));
-        Assert.Equal("Renamed", User.Instance.GetInventory.decks_inventory.Data[deck.server_id].name);
+        DataTable links = db.ExecuteQuery("SELECT CardId FROM DeckCardLink WHERE DeckId = " + deck.id + " ORDER BY CardId;");
+        Assert.Equal(new[] { 101, 101, 101, 103, 103, 103, 104, 105, 105, 106 }, links.Rows.Select(r => (int)r["CardId"]));
+        JsonNode stored = ((JsonArray)ServerPlayer()["decks"]).First(d => (int)d["id"] == deck.server_id);
+        Assert.Equal("Renamed", (string)stored["name"]);
+        Assert.Equal(1, (int)((JsonArray)stored["cards"]).First(c => (int)c["id"] == 106)["count"]);
+    }
+
+    [Fact]
+    public void DiscardKeepsTheOldNameAndLeavesTheEditorForTheDecks() {
+        MenuDeckEditWndContent edit = DeckEdit();
+        Deck deck = CardMetaManager.Instance.customDecks[0];
+        string name = deck.deckName;
+        Tap(edit.transform.Find("DeckInfo"));
+        Tap(Top<MenuDeckInfoWndContent>().transform.Find("Rename"));
+        EngineHost.TypeOnKeyboard("Other name");
+        EngineHost.Step();
+        PressBack();
+        Assert.Equal("Other name", edit.deckName.text);
+
+        Tap(edit.transform.Find("Back"));
+        Tap(Top<GenericPopup>().btnRight);
+        Assert.Equal("decksCollectionMenu", windows.GetCurrentWindowId());
+        Assert.True(windows.IsWindowIdFirst("decksCollectionMenu"));
+        Assert.Equal(name, deck.deckName);
+        Assert.Equal(name, ((MenuDeckItem)Top<MenuDecksCollectionWndContent>().decksList.itemList[0]).deckName.text);
     }
 
     [Fact]
     public void CollectionFiltersByManaTypeAndRarityAndFollowsTheBookmarks() {
-        Boot();
-        MenuDeckEditWndContent edit = OpenDeckEdit(CardMetaManager.Instance.customDecks[0]);
-        CardsCollectionCommonPage page = edit.cardsCollectionPage;
-        ClassBookmarkList bookmarks = edit.cardsCollectionCommon.GetComponentInChildren<ClassBookmarkList>();
-        Assert.Equal(new[] { "Recruit", "Scout", "Strike", "Guard" }, Cards(page));
+        MenuCardCollectionWndContent collection = Cards();
+        CardsCollectionCommon common = collection.cardsCollectionCommon;
+        CardsCollectionCommonPage page = collection.cardsCollectionPage;
+        ClassBookmarkList bookmarks = common.GetComponentInChildren<ClassBookmarkList>();
+        Assert.Equal(new[] { "Recruit", "Scout", "Strike", "Guard" }, Names(page));
         Assert.Equal(ClassBookmarkType.AGENCY, bookmarks.currentFilter);
-        Assert.False(bookmarks.bookmarks.Find(b => b.type == ClassBookmarkType.NEUTRALS).interactive);
+        // The player has no neutral card: its bookmark takes no tap.
+        Tap(bookmarks.bookmarks.Find(b => b.type == ClassBookmarkType.NEUTRALS));
+        Assert.Equal(ClassBookmarkType.AGENCY, bookmarks.currentFilter);
 
-        edit.cardsCollectionCommon.OnCardsFiltersBtnPressed();
+        Tap(common.filtersBtn);
         MenuCardsFiltersWndContent filters = Top<MenuCardsFiltersWndContent>();
         Press(filters.manaList.itemsList, b => b.manaValue == 2);
-        filters.OnDoneBtnPressed();
-        Assert.Equal(new[] { "Scout", "Strike" }, Cards(page));
-        Assert.True(edit.cardsCollectionCommon.filtersBtn.clearButton.gameObject.activeSelf);
+        Tap(filters.transform.Find("Done"));
+        Assert.Equal(new[] { "Scout", "Strike" }, Names(page));
+        Assert.True(common.filtersBtn.clearButton.gameObject.activeSelf);
 
         // The menu reopens on the filters applied; a second press on mana 2 takes it off.
-        edit.cardsCollectionCommon.OnCardsFiltersBtnPressed();
+        Tap(common.filtersBtn);
         filters = Top<MenuCardsFiltersWndContent>();
         Assert.True(filters.manaList.itemsList[1].isSelected);
         Press(filters.manaList.itemsList, b => b.manaValue == 2);
         Press(filters.typeList.itemsList, b => b.typeValue == CardType.ALLY);
         Press(filters.rarityList.itemsList, b => b.rarityValue == Rarity.RARE);
-        filters.OnDoneBtnPressed();
-        Assert.Equal(new[] { "Guard" }, Cards(page));
+        Tap(filters.transform.Find("Done"));
+        Assert.Equal(new[] { "Guard" }, Names(page));
 
-        // No card of the class passes: its bookmark turns unavailable on the next frame.
-        edit.cardsCollectionCommon.OnCardsFiltersChosen(1, CardType.ACTION, Rarity.NONE);
-        Assert.Empty(Cards(page));
+        // No card of the class passes: its bookmark turns unavailable.
+        Tap(common.filtersBtn);
+        Press(Top<MenuCardsFiltersWndContent>().typeList.itemsList, b => b.typeValue == CardType.ACTION);
+        Tap(Top<MenuCardsFiltersWndContent>().transform.Find("Done"));
+        Assert.Empty(Names(page));
         EngineHost.Step();
         Assert.False(bookmarks.bookmarks.Find(b => b.type == ClassBookmarkType.AGENCY).interactive);
 
-        edit.cardsCollectionCommon.filtersBtn.clearButton.onClick.Invoke();
-        Assert.Equal(4, Cards(page).Length);
-        Assert.False(edit.cardsCollectionCommon.filtersBtn.clearButton.gameObject.activeSelf);
+        Tap(common.filtersBtn.clearButton);
+        Assert.Equal(4, Names(page).Length);
+        Assert.False(common.filtersBtn.clearButton.gameObject.activeSelf);
     }
 
     [Fact]
     public void DeckEditTakesOnlyOwnedCopiesUpToTheUpgradeMinimumAndSavesOnlyAFullDeck() {
-        Boot();
-        MenuDeckEditWndContent edit = OpenDeckEdit(CardMetaManager.Instance.customDecks[0]);
+        MenuDeckEditWndContent edit = DeckEdit();
         Gfx2DListCtrlLiteDrag cards = edit.cardsCollectionPage.cardsListDraw;
         Gfx2DListCtrlDrag rows = edit.deckEditCardsList.listCtrl;
 
         // A Guard dragged out of the deck: 9 cards, too few to save.
-        rows.FakeStartDragItem(3);
-        edit.RemoveCardFromDeck();
-        rows.FakeEndDragItem();
+        Drag(rows, rows.itemList[3], cards);
         Assert.Equal("9", edit.cardsCountText.text);
-        edit.OnDoneBtnPressed();
+        Tap(edit.transform.Find("Done"));
         Assert.Equal("A deck needs 10 cards.", Context<GenericPopupContext>().popupText);
-        windows.CloseWindow(true);
+        PressBack();
 
         // All three Scouts owned are in the deck already.
-        cards.FakeStartDragItem(1);
-        edit.AddCardInDeck();
+        Drag(cards, cards.itemList[1], rows);
         Assert.Equal("The deck can take no more of this card.", Context<GenericPopupContext>().popupText);
-        windows.CloseWindow(true);
+        PressBack();
 
-        cards.FakeStartDragItem(3);
-        edit.AddCardInDeck();
+        Drag(cards, cards.itemList[3], rows);
         Assert.Equal("10", edit.cardsCountText.text);
         CardFullWithUIDetailsItem guard = cards.itemList[3].GetComponent<CardFullWithUIDetailsItem>();
         Assert.Equal("2/2 in Deck", guard.deckEditBadgeText.text);
         Assert.True(((CardsCollectionTemplateItemData)guard.data).isGrayedOut);
         // The same cards as before: Done leaves without saving.
-        edit.OnDoneBtnPressed();
+        Tap(edit.transform.Find("Done"));
         Assert.Equal("cardCollectionMenu", windows.GetCurrentWindowId());
+        Assert.True(windows.IsWindowIdFirst("cardCollectionMenu"));
     }
 
     [Fact]
     public void ATapInTheCollectionOpensTheCardDetailsWithItsUpgradeProgress() {
-        Boot();
-        MenuDeckEditWndContent edit = OpenDeckEdit(CardMetaManager.Instance.customDecks[0]);
-        Gfx2DListCtrlLiteDrag cards = edit.cardsCollectionPage.cardsListDraw;
-        // A click on the first card: the list selects it, the card and the list report the tap.
-        cards.SelectItem(0, true);
-        cards.itemList[0].OnTap();
-        cards.onTap.Invoke();
+        MenuCardCollectionWndContent collection = Cards();
+        Tap(collection.cardsCollectionPage.cardsListDraw.itemList[0]);
 
         Assert.Equal("cardDetailsMenu", windows.GetCurrentWindowId());
         MenuCardDetailsWndContent details = Top<MenuCardDetailsWndContent>();
@@ -198,55 +235,49 @@ public class CardMenuTests : MenuTest
         Assert.False(details.cardUnlockTipObj.activeSelf);
         Assert.Equal("3/2", card.upgradeBarsComp.copiesText.text);
         Assert.True(card.upgradeBarsComp.upgradeReadyMark.activeSelf);
-        details.OnKeyBackPressed();
-        Assert.Equal("deckEditMenu", windows.GetCurrentWindowId());
+        Tap(details.transform.Find("Close"));
+        Assert.Equal("cardCollectionMenu", windows.GetCurrentWindowId());
     }
 
     [Fact]
     public void CardUpgradeTradesTheCopiesAndGoldForTheNextLevelInInventoryAndDecks() {
-        Boot();
-        CardAsset recruit = CardManager.Instance.FindAvailableCard(101);
-        UnityEventWithCardAsset done = new UnityEventWithCardAsset();
-        CardAsset upgraded = null;
-        done.AddListener(c => upgraded = c);
-        windows.OpenWindow("cardUpgradeMenu", false, new MenuCardUpgradeWndContext { card = new UICardInstance { asset = recruit }, onUpgradeComplete = done });
+        Gfx2DListCtrlLiteDrag cards = Cards().cardsCollectionPage.cardsListDraw;
+        Tap(cards.itemList[0]);
+        Tap(Top<MenuCardDetailsWndContent>().transform.Find("Upgrade"));
         MenuCardUpgradeWndContent upgrade = Top<MenuCardUpgradeWndContent>();
-        Assert.Equal("Level 2", upgrade.normalCardLevelTxt.text);
-        Assert.Equal("Level 3", upgrade.upgradedCardLevelTxt.text);
+        Assert.Equal("Level 1", upgrade.normalCardLevelTxt.text);
+        Assert.Equal("Level 2", upgrade.upgradedCardLevelTxt.text);
         Assert.Equal("50", upgrade.upgradeCostUI[0].costText.text);
         Assert.Equal("500", upgrade.coinsText.text);
 
-        upgrade.OnUpgradeBtnPressed();
+        Tap(upgrade.transform.Find("Upgrade"));
         Assert.True(Run(() => windows.GetCurrentWindowId() == "cardDetailsMenu"));
         Inventory inventory = User.Instance.GetInventory;
-        Assert.Equal(0, inventory.GetCardCnt(recruit));
+        Assert.Equal(0, inventory.GetCardCnt(CardManager.Instance.FindAvailableCard(101)));
         Assert.Equal(3, inventory.GetCardCnt(CardManager.Instance.FindAvailableCard(102)));
         Assert.Equal(450, Currency(Gold));
         Assert.Equal(3, CardMetaManager.Instance.customDecks[0].deckCards.FindAll(c => c.card.id == 102).Count);
-        Assert.Equal(102, upgraded.id);
-        Assert.Equal("Recruit", ViewName(Top<MenuCardDetailsWndContent>().cardHolder.GetComponentInChildren<CardFullWithUIDetailsItem>()));
+
+        // Back through both details windows: the collection lists the upgraded card.
+        PressBack();
+        PressBack();
+        Assert.Equal("cardCollectionMenu", windows.GetCurrentWindowId());
+        Assert.Equal(102, ((CardFullItemData)cards.itemList[0].data).cardAsset.id);
     }
 
     [Fact]
     public void CardUpgradeNeedsTheGoldFirstAndThenTheCopiesElseItSendsThePlayerToTheShop() {
-        Boot();
-        MenuCardUpgradeWndContent template = Template<MenuCardUpgradeWndContent>("cardUpgradeMenu");
-        template.noGoldLocalizedText = "NO_GOLD";
-        template.noCopiesLocalizedText = "NO_COPIES";
-        Inventory inventory = User.Instance.GetInventory;
-        CardAsset recruit = CardManager.Instance.FindAvailableCard(101);
-        inventory.card_inventory.RemoveEntityOfId(101, 2);
-        inventory.currency_inventory.RemoveEntityOfId(Gold, 460);
-        foreach (string expected in new[] { "NO_GOLD", "NO_COPIES" }) {
-            windows.OpenWindow("cardUpgradeMenu", false, new MenuCardUpgradeWndContext { card = new UICardInstance { asset = recruit } });
-            MenuCardUpgradeWndContent upgrade = Top<MenuCardUpgradeWndContent>();
-            upgrade.OnUpgradeBtnPressed();
-            Assert.Equal("goToShopMenu", windows.GetCurrentWindowId());
-            Assert.Equal(expected, Context<MenuGoToShopContext>().message);
-            windows.CloseAllWindows();
-            inventory.currency_inventory.AddEntity(Gold, 50);
-        }
-        Assert.Equal(1, inventory.GetCardCnt(recruit));
+        // Short of both: one Recruit and 40 gold.
+        MenuCardCollectionWndContent collection = Cards(p => { SetServerCount(p, "cards", 101, 1); SetServerCount(p, "currencies", Gold, 40); });
+        Tap(collection.cardsCollectionPage.cardsListDraw.itemList[0]);
+        Tap(Top<MenuCardDetailsWndContent>().transform.Find("Upgrade"));
+        Tap(Top<MenuCardUpgradeWndContent>().transform.Find("Upgrade"));
+        Assert.Equal("goToShopMenu", windows.GetCurrentWindowId());
+        Assert.Equal("Not enough gold for this upgrade.", Top<MenuGoToShopWndContent>().messageText.text);
+        PressBack();
+        Assert.Equal("cardUpgradeMenu", windows.GetCurrentWindowId());
+        Assert.Equal(1, User.Instance.GetInventory.GetCardCnt(CardManager.Instance.FindAvailableCard(101)));
+        Assert.Equal(40, Currency(Gold));
     }
 
     [Fact]

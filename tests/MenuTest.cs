@@ -79,6 +79,16 @@ public abstract class MenuTest : GameTest
     }
 
     /// <summary>
+    /// Sets the count of an entity ("cards", "currencies") in the player's server inventory.
+    /// </summary>
+    protected static void SetServerCount(JsonObject player, string kind, int id, int count) {
+        JsonArray entries = (JsonArray)player["inventory"][kind];
+        JsonNode entry = System.Linq.Enumerable.FirstOrDefault(entries, e => (int)e["id"] == id);
+        if (entry == null) entries.Add(new JsonObject { ["id"] = id, ["count"] = count });
+        else entry["count"] = count;
+    }
+
+    /// <summary>
     /// A player past the tutorial battles (setup may change its server record) starts the program
     /// again: the saga menu, the windows it opens over it first closed by the back key.
     /// </summary>

@@ -91,14 +91,15 @@ public class WindowTests : MenuTest
 
     [Fact]
     public void GoToShopSaysWhatIsMissingAndOpensTheShop() {
-        Boot();
-        LocalizedTextsAsset.LocalizedText text = new LocalizedTextsAsset.LocalizedText { textId = "NO_GOLD" };
-        text.localizations.Add(new LocalizedTextsAsset.TextForLanguage { language = SystemLanguage.English, text = "Not enough gold" });
-        LocalizedTextsManager.Instance.asset.text_data.Add(text);
+        // One Recruit: the gold for its upgrade is there, the copies are not.
+        MenuCardCollectionWndContent collection = Cards(p => SetServerCount(p, "cards", 101, 1));
+        Tap(collection.cardsCollectionPage.cardsListDraw.itemList[0]);
+        Tap(Top<MenuCardDetailsWndContent>().transform.Find("Upgrade"));
+        Tap(Top<MenuCardUpgradeWndContent>().transform.Find("Upgrade"));
+        MenuGoToShopWndContent goToShop = Top<MenuGoToShopWndContent>();
+        Assert.Equal("Not enough copies of this card for its upgrade.", goToShop.messageText.text);
 
-        windows.OpenWindow("goToShopMenu", false, new MenuGoToShopContext("NO_GOLD"));
-        Assert.Equal("Not enough gold", Top<MenuGoToShopWndContent>().messageText.text);
-        Top<MenuGoToShopWndContent>().OnGoToShopBtnPressed();
+        Tap(goToShop.transform.Find("GoToShop"));
         Assert.True(Run(() => windows.GetCurrentWindowId() == "shopMenu"));
         Assert.True(windows.IsWindowIdFirst("shopMenu"));
     }
