@@ -194,7 +194,7 @@ public class CardMetaManager : GenericComponent, IManager
     /// Only decks in customDecks are sent. A server_id of -1 means the deck was never uploaded, so
     /// it is POSTed. Any other value PUTs over the existing server deck. With the server part
     /// disabled, a dummy request goes through the same callbacks. The deck's name and card links
-    /// are written to the database first.
+    /// are written to the database first, each slot taking its new link row's id.
     /// </summary>
     public void CompleteEditDeck(RequestBase.RequestCompletionDelegate _onSuccess, Action _onError, Deck d)
     {
@@ -203,6 +203,8 @@ public class CardMetaManager : GenericComponent, IManager
             SetDeckName(d.id, d.deckName);
             RemoveDeckHead(d.id);
             InsertDeckData(d);
+            int slotId = SQLUtil.GetLastAutoIncId("DeckCardLink") - d.deckCards.Count;
+            d.deckCards.ForEach(dc => dc.slotId = ++slotId);
             RequestBase request = null;
             if (SystemSettings.EnableServerPart)
                 request = new RequestUserDecks(RequestManagerPlayer.Instance);

@@ -125,8 +125,10 @@ public class CardMenuTests : MenuTest
         DataTable row = db.ExecuteQuery("SELECT Name, DeckEditId FROM Decks WHERE Id = " + deck.id + ";");
         Assert.Equal("Renamed", (string)row.Rows[0]["Name"]);
         Assert.Equal(deck.id + 1, (int)row.Rows[0]["DeckEditId"]);
-        DataTable links = db.ExecuteQuery("SELECT CardId FROM DeckCardLink WHERE DeckId = " + deck.id + " ORDER BY CardId;");
-        Assert.Equal(new[] { 101, 101, 101, 103, 103, 103, 104, 105, 105, 106 }, links.Rows.Select(r => (int)r["CardId"]));
+        DataTable links = db.ExecuteQuery("SELECT Id, CardId FROM DeckCardLink WHERE DeckId = " + deck.id + " ORDER BY Id;");
+        Assert.Equal(new[] { 101, 101, 101, 103, 103, 103, 104, 105, 105, 106 }, links.Rows.Select(r => (int)r["CardId"]).OrderBy(id => id));
+        // Each of the deck's slots names its row.
+        Assert.Equal(links.Rows.Select(r => (int)r["Id"]), deck.deckCards.Select(c => c.slotId));
         JsonNode stored = ((JsonArray)ServerPlayer()["decks"]).First(d => (int)d["id"] == deck.server_id);
         Assert.Equal("Renamed", (string)stored["name"]);
         Assert.Equal(1, (int)((JsonArray)stored["cards"]).First(c => (int)c["id"] == 106)["count"]);

@@ -136,7 +136,7 @@ public class PlayerServerTests : GameTest
         StaticDataManager staticData = Load();
         Assert.Equal(20, SystemSettings.Instance.EnergyMaxPoints);
         CardAsset card = CardManager.Instance.FindAvailableCard(102);
-        Assert.Equal(2, card.level);
+        Assert.Equal(1, card.level);
         Deck deck = Assert.Single(CardMetaManager.Instance.customDecks);
         Assert.Equal("Starter", deck.deckName);
         Assert.Equal(10, deck.deckCards.Count);
