@@ -55,9 +55,9 @@ public abstract class GameTest : IDisposable
     // ---- a person's input on what the scenes hold ----
 
     /// <summary>
-    /// A tap on a shown object: the enabled input receiver it sits in gets the press, the release and the
-    /// click at the object's center, as the input manager hands them on; a UI button or toggle gets
-    /// its click. Then a frame runs.
+    /// A tap on a shown object: the enabled input receiver it sits in gets the press, the release
+    /// and the click at the object's center, as the input manager hands them on; a UI button or
+    /// toggle gets its click. Then a frame runs.
     /// </summary>
     protected static void Tap(Component item) {
         Assert.True(item != null && item.gameObject.activeInHierarchy, "nothing shown to tap: " + (item == null ? "null" : item.name));
