@@ -21,20 +21,17 @@ public class WindowTests : MenuTest
 
     [Fact]
     public void TheCollectionShowsThePlayersCardsAndLeadsThroughTheDecksToTheDeckEditor() {
-        Boot();
-
-        windows.OpenWindow("cardCollectionMenu", true);
-        MenuCardCollectionWndContent collection = Top<MenuCardCollectionWndContent>();
+        MenuCardCollectionWndContent collection = Cards();
         Assert.Equal(new[] { "Recruit", "Scout", "Strike", "Guard" },
             collection.cardsCollectionPage.cardsListDraw.itemList.ConvertAll(i => ((CardFullItemData)i.data).cardAsset.displayName));
 
-        collection.OnDecksBtnPressed();
+        Tap(collection.transform.Find("Decks"));
         Assert.Equal("decksCollectionMenu", windows.GetCurrentWindowId());
         Assert.True(windows.IsWindowIdFirst("decksCollectionMenu"));
         Gfx2DListCtrlLite list = Top<MenuDecksCollectionWndContent>().decksList;
         Assert.Equal(new[] { CardMetaManager.Instance.customDecks[0].deckName }, Names(list));
 
-        ((MenuDeckItem)list.itemList[0]).OnItemPressed();
+        Tap(list.itemList[0]);
         Assert.True(windows.IsWindowIdFirst("deckEditMenu"));
         Assert.Same(CardMetaManager.Instance.customDecks[0], Context<MenuDeckEditWndContext>().deckItem);
     }
@@ -94,14 +91,15 @@ public class WindowTests : MenuTest
 
     [Fact]
     public void GoToShopSaysWhatIsMissingAndOpensTheShop() {
-        Boot();
-        LocalizedTextsAsset.LocalizedText text = new LocalizedTextsAsset.LocalizedText { textId = "NO_GOLD" };
-        text.localizations.Add(new LocalizedTextsAsset.TextForLanguage { language = SystemLanguage.English, text = "Not enough gold" });
-        LocalizedTextsManager.Instance.asset.text_data.Add(text);
+        // One Recruit: the gold for its upgrade is there, the copies are not.
+        MenuCardCollectionWndContent collection = Cards(p => SetServerCount(p, "cards", 101, 1));
+        Tap(collection.cardsCollectionPage.cardsListDraw.itemList[0]);
+        Tap(Top<MenuCardDetailsWndContent>().transform.Find("Upgrade"));
+        Tap(Top<MenuCardUpgradeWndContent>().transform.Find("Upgrade"));
+        MenuGoToShopWndContent goToShop = Top<MenuGoToShopWndContent>();
+        Assert.Equal("Not enough copies of this card for its upgrade.", goToShop.messageText.text);
 
-        windows.OpenWindow("goToShopMenu", false, new MenuGoToShopContext("NO_GOLD"));
-        Assert.Equal("Not enough gold", Top<MenuGoToShopWndContent>().messageText.text);
-        Top<MenuGoToShopWndContent>().OnGoToShopBtnPressed();
+        Tap(goToShop.transform.Find("GoToShop"));
         Assert.True(Run(() => windows.GetCurrentWindowId() == "shopMenu"));
         Assert.True(windows.IsWindowIdFirst("shopMenu"));
     }
