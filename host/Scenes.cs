@@ -265,7 +265,7 @@ public static class Scenes
         details.cardPrefab = CardPrefab().cardInfoPrefab;
         // Its buttons: close (the window below resumes), the card's upgrade, the shop.
         UnityEventTools.AddBoolPersistentListener(TapButton(details, "Close", null).onPointerClick, manager.CloseWindow, true);
-        TapButton(details, "Upgrade", details.OnUpgradeBtnPressed);
+        TutorialTarget(TapButton(details, "Upgrade", details.OnUpgradeBtnPressed), ActiveTutorialTargetIdEnum.CardUpgradeButton);
         TapButton(details, "GoToShop", details.OnGoToShopBtnPressed);
         MenuCardUpgradeWndContent upgrade = (MenuCardUpgradeWndContent)add("cardUpgradeMenu", typeof(MenuCardUpgradeWndContent));
         upgrade.cardPrefab = CardPrefab().gameObject;
@@ -273,7 +273,12 @@ public static class Scenes
         // What the go-to-shop window says the player lacks; the upgrade and close buttons.
         upgrade.noGoldLocalizedText = "TXT_UPGRADE_NO_GOLD";
         upgrade.noCopiesLocalizedText = "TXT_UPGRADE_NO_COPIES";
-        TapButton(upgrade, "Upgrade", upgrade.OnUpgradeBtnPressed);
+        TutorialTarget(TapButton(upgrade, "Upgrade", upgrade.OnUpgradeBtnPressed), ActiveTutorialTargetIdEnum.CardUpgradeButton);
+        // The button's show animation: its last event tells the window the button is up.
+        upgrade.upgradeBtnAnimHandler = UI<UpgradeButtonAnimHandler>(upgrade, "UpgradeButtonAnim");
+        UnityEventTools.AddPersistentListener(upgrade.upgradeBtnAnimHandler.gameObject.AddComponent<AnimationClipEvent>().onEvent, upgrade.upgradeBtnAnimHandler.OnUpgradeBtnVisible);
+        upgrade.upgradeBtnAnimHandler.onUpgradeBtnVisible = new UnityEvent();
+        UnityEventTools.AddPersistentListener(upgrade.upgradeBtnAnimHandler.onUpgradeBtnVisible, upgrade.OnUpgradeBtnVisibleAnimFinished);
         TapButton(upgrade, "Close", upgrade.CloseWindow);
         // One button per mana cost, card type and rarity; a press selects it in its row.
         MenuCardsFiltersWndContent filters = (MenuCardsFiltersWndContent)add("cardsFiltersMenu", typeof(MenuCardsFiltersWndContent));
@@ -287,11 +292,11 @@ public static class Scenes
         TapButton(filters, "Done", filters.OnDoneBtnPressed);
         MenuCardCollectionWndContent collection = (MenuCardCollectionWndContent)add("cardCollectionMenu", typeof(MenuCardCollectionWndContent));
         BottomBar(collection, manager);
-        (collection.cardsCollectionPage, collection.cardsCollectionCommon) = Collection(collection);
-        TapButton(collection, "Decks", collection.OnDecksBtnPressed);
+        (collection.cardsCollectionPage, collection.cardsCollectionCommon) = Collection(collection, ActiveTutorialTargetIdEnum.CardsCollectionCard);
+        TutorialTarget(TapButton(collection, "Decks", collection.OnDecksBtnPressed), ActiveTutorialTargetIdEnum.CardsCollectionDecksTab);
         MenuDeckEditWndContent deckEdit = (MenuDeckEditWndContent)add("deckEditMenu", typeof(MenuDeckEditWndContent));
         deckEdit.cardInfoAsset = cardInfo;
-        (deckEdit.cardsCollectionPage, deckEdit.cardsCollectionCommon) = Collection(deckEdit);
+        (deckEdit.cardsCollectionPage, deckEdit.cardsCollectionCommon) = Collection(deckEdit, ActiveTutorialTargetIdEnum.DeckEditCollectionCard);
         deckEdit.cardsCountTotalText = UI<Gfx2DMesh_Text>(deckEdit, "CardsTotal");
         // Its text is the deck's size, formatted by the window.
         LocalizedTextsComponent total = deckEdit.cardsCountTotalText.gameObject.AddComponent<LocalizedTextsComponent>();
@@ -332,7 +337,7 @@ public static class Scenes
             from.onTargetDropped = new UnityEvent();
             UnityEventTools.AddPersistentListener(from.onTargetDropped, deckEdit.OnTargetDropped);
         }
-        TapButton(deckEdit, "Done", deckEdit.OnDoneBtnPressed);
+        TutorialTarget(TapButton(deckEdit, "Done", deckEdit.OnDoneBtnPressed), ActiveTutorialTargetIdEnum.DeckEditDoneButton);
         TapButton(deckEdit, "DeckInfo", deckEdit.OnDeckInfoIconPressed);
         TapButton(deckEdit, "Back", deckEdit.OnBackBtnPressed);
         deckEdit.onDeckNameChangedEvent = new StringEvent();
@@ -349,6 +354,7 @@ public static class Scenes
         MenuDecksCollectionWndContent decks = (MenuDecksCollectionWndContent)add("decksCollectionMenu", typeof(MenuDecksCollectionWndContent));
         BottomBar(decks, manager);
         decks.decksList = DeckItems(decks);
+        TutorialTarget(decks.decksList.templateItem, ActiveTutorialTargetIdEnum.CardsCollectionCurrentDeck);
         TapButton(decks, "Cards", decks.OnCardsBtnPressed);
         MenuDeckSelectWndContent deckSelect = (MenuDeckSelectWndContent)add("deckSelectMenu", typeof(MenuDeckSelectWndContent));
         deckSelect.decksList = DeckItems(deckSelect);
@@ -423,13 +429,17 @@ public static class Scenes
     // ---- MainScene's prefabs and parts ----
     /// <summary>
     /// A card of the menus: the card page (its view and its info box) in the frame that shows the
-    /// player's copies and badges.
+    /// player's copies and badges; in a collection, a menu tutorial's target.
     /// </summary>
-    static CardFullWithUIDetailsItem CardPrefab()
+    static CardFullWithUIDetailsItem CardPrefab(ActiveTutorialTargetIdEnum tutorialTarget = ActiveTutorialTargetIdEnum.None)
     {
         CardInfoAsset cardInfo = EngineHost.LoadAsset<CardInfoAsset>("Cards/CardInfoAsset");
-        return Prefab<CardFullWithUIDetailsItem>("Card", card =>
+        return Prefab<CardFullWithUIDetailsItem>(tutorialTarget == ActiveTutorialTargetIdEnum.None ? "Card" : "Card" + tutorialTarget, card =>
         {
+            if (tutorialTarget != ActiveTutorialTargetIdEnum.None)
+            {
+                TutorialTarget(card, tutorialTarget);
+            }
             Tappable(card);
             card.Rect2D.size = new Vector2(200, 300);
             card.cardInfoAssetRepresentation = cardInfo;
@@ -446,14 +456,14 @@ public static class Scenes
     }
 
     /// <summary>
-    /// A card collection: its page (a list of the menus' cards), its class bookmarks, and its
-    /// filters, whose choice and clearing reach the collection.
+    /// A card collection: its page (a list of the menus' cards, each the given menu tutorial
+    /// target), its class bookmarks, and its filters, whose choice and clearing reach the collection.
     /// </summary>
-    static (CardsCollectionCommonPage, CardsCollectionCommon) Collection(Component window)
+    static (CardsCollectionCommonPage, CardsCollectionCommon) Collection(Component window, ActiveTutorialTargetIdEnum cardTarget)
     {
         CardsCollectionCommonPage page = UI<CardsCollectionCommonPage>(window, "Page");
         page.cardsListDraw = UI<Gfx2DListCtrlLiteDrag>(page, "Cards");
-        page.cardsListDraw.templateItem = page.cardsListDraw.dragItemPrefab = CardPrefab();
+        page.cardsListDraw.templateItem = page.cardsListDraw.dragItemPrefab = CardPrefab(cardTarget);
         // The cards in rows of five left of the deck; a tap on one opens its details.
         page.cardsListDraw.gameObject.AddComponent<Gfx2DLayoutGroupGrid>().columns = 5;
         page.cardsListDraw.Rect2D.size = new Vector2(1100, 900);

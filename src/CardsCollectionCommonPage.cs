@@ -162,6 +162,11 @@ public class CardsCollectionCommonPage : MonoBehaviour
 		{
 			return;
 		}
+		// The upgrade tutorial's tap on a card: its next step waits in the windows the card leads to.
+		if (TutorialManager.Instance.CurrentMenuTutorialStep == TutorialMenuStep.UPGRADE_TUT_GO_TO_CARD_UPGRADE)
+		{
+			TutorialManager.Instance.ValidateStep(TutorialMenuStep.UPGRADE_TUT_GO_TO_CARD_UPGRADE);
+		}
 		if (data.onItemTap != null)
 		{
 			data.onItemTap(data.cardUIInst);

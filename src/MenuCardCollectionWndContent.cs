@@ -39,6 +39,10 @@ public class MenuCardCollectionWndContent : MainFrameTemplateWndContent
 
     public void OnDecksBtnPressed()
     {
+        if (TutorialManager.Instance.CurrentMenuTutorialStep == TutorialMenuStep.DECK_EDIT_TUT_GO_TO_DECKS)
+        {
+            TutorialManager.Instance.ValidateStep(TutorialMenuStep.DECK_EDIT_TUT_GO_TO_DECKS);
+        }
         WindowManager.Instance.CloseAllWindows();
         WindowManager.Instance.OpenWindow("decksCollectionMenu", true);
     }

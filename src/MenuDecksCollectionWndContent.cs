@@ -65,6 +65,10 @@ public class MenuDecksCollectionWndContent : MainFrameTemplateWndContent
 
     private void OnDeckPressed(Deck deck)
     {
+        if (TutorialManager.Instance.CurrentMenuTutorialStep == TutorialMenuStep.DECK_EDIT_TUT_CURRENT_DECK_BTN)
+        {
+            TutorialManager.Instance.ValidateStep(TutorialMenuStep.DECK_EDIT_TUT_CURRENT_DECK_BTN);
+        }
         WindowManager.Instance.CloseAllWindows();
         WindowManager.Instance.OpenWindow("deckEditMenu", true, new MenuDeckEditWndContext() { deckItem = deck });
     }

@@ -419,31 +419,35 @@ public class MainMenuTests : MenuTest
     }
 
     [Fact]
-    public void AMenuTutorialStageTellsItsStoryPutsTheHandOnItsElementAndIsKeptOnceValidated() {
-        Boot();
-        StoryWidget widget = Story("shop_tutorial", "Guide");
+    public void TheUpgradeTutorialLeadsFromTheShopThroughTheCardsToTheUpgradeAndIsKeptOnceDone() {
+        // A player who has seen the starter pack's offer (whose window holds the menu tutorials back).
+        MenuSagaBattlesWndContent saga = SagaMenu(p => LocalSettings.ShowStarterPackDetails = false, false);
         TutorialManager tutorial = TutorialManager.Instance;
-        tutorial.tutorialMenuAsset.stages = new List<TutorialMenuAsset.Stage> { new TutorialMenuAsset.Stage {
-            current = TutorialMenuStep.SHOP_FREE_BOX_DONE, next = TutorialMenuStep.NONE, storyId = new StoryIdEnum { m_value = "shop_tutorial" },
-            currentElementTutorialized = ActiveTutorialTargetIdEnum.MainMenuShop, handType = TutorialManager.MenuTutorialHandType.HAND_TAP,
-            inactiveElementsList = new List<ActiveTutorialTargetIdEnum>() } };
-        Gfx2DRect shop = null;
-        foreach (var (id, x) in new[] { (ActiveTutorialTargetIdEnum.MainMenuCards, 100f), (ActiveTutorialTargetIdEnum.MainMenuShop, 300f) }) {
-            shop = new GameObject(id.ToString()).AddComponent<Gfx2DRect>();
-            shop.position = new Vector2(x, 40f);
-            ActiveTutorialComponent element = shop.gameObject.AddComponent<ActiveTutorialComponent>();
-            element.activeTutorialTargetId = id;
-            element.objectRect = shop;
-        }
-        bool finished = false;
-
-        tutorial.StartFirstStage(TutorialMenuStep.SHOP_FREE_BOX_DONE, () => finished = true);
+        StoryWidget widget = StoryManager.Instance.storyWidget.GetComponent<StoryWidget>();
+        Tap(saga.m_bottomContainer.transform.Find("MenuShop"));
+        Assert.True(Run(() => windows.GetCurrentWindowId() == "shopMenu"));
         EngineHost.Step();
-        Assert.True(tutorial.IsMenuTutorialOnScreen() && widget.gameObject.activeSelf);
-        Assert.Equal(shop.position, UnityEngine.Object.FindObjectsOfType<Gfx2DRect>().First(r => r.name.StartsWith(tutorial.menuTutorialHandPrefab.name)).position);
-        tutorial.ValidateStep(TutorialMenuStep.SHOP_FREE_BOX_DONE);
-        Assert.True(finished && !tutorial.IsMenuTutorialActive() && !widget.gameObject.activeSelf);
-        Assert.True(LevelManager.Instance.GetBoolKey("TutorialMenuStep_SHOP_FREE_BOX_DONE"));
+
+        // The shop sends the player on to the cards: the story tells it, the hand points at the button, the rest of the bar takes no taps.
+        Assert.Equal(TutorialMenuStep.UPGARDE_TUT_GO_TO_CARDS, tutorial.CurrentMenuTutorialStep);
+        Assert.Equal("A card of yours can be upgraded. Open your cards.", widget.storyLine.boxText.text);
+        Transform bar = Top<MenuShopWndContent>().m_bottomContainer.transform;
+        Assert.Equal(bar.Find("MenuCards").GetComponent<Gfx2DRect>().position, UnityEngine.Object.FindObjectsOfType<Gfx2DRect>().First(r => r.name.StartsWith(tutorial.menuTutorialHandPrefab.name)).position);
+        Assert.ThrowsAny<Xunit.Sdk.XunitException>(() => Tap(bar.Find("MenuPlay")));
+        Tap(bar.Find("MenuCards"));
+        Assert.Equal(TutorialMenuStep.UPGRADE_TUT_GO_TO_CARD_UPGRADE, tutorial.CurrentMenuTutorialStep);
+        Tap(Top<MenuCardCollectionWndContent>().cardsCollectionPage.cardsListDraw.itemList[0]);
+        Tap(Top<MenuCardDetailsWndContent>().transform.Find("Upgrade"));
+        Assert.True(Run(() => tutorial.IsMenuTutorialOnScreen() && tutorial.CurrentMenuTutorialStep == TutorialMenuStep.UPGARDE_TUT_CARD_UPGRADE_BTN));
+
+        // The upgrade ends the tutorial, which leads back to the saga menu and never starts again.
+        Tap(Top<MenuCardUpgradeWndContent>().transform.Find("Upgrade"));
+        Assert.False(tutorial.IsMenuTutorialActive());
+        Assert.True(LevelManager.Instance.GetBoolKey("TutorialMenuStep_UPGARDE_TUT_CARD_UPGRADE_BTN"));
+        Assert.True(Run(() => windows.GetCurrentWindowId() == "sagaBattlesMenu"));
+        Tap(Top<MenuSagaBattlesWndContent>().m_bottomContainer.transform.Find("MenuShop"));
+        Assert.True(Run(() => windows.GetCurrentWindowId() == "shopMenu"));
+        Assert.Equal(TutorialMenuStep.DECK_EDIT_TUT_GO_TO_CARDS, tutorial.CurrentMenuTutorialStep);
     }
 
     [Fact]

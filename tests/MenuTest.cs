@@ -107,10 +107,11 @@ public abstract class MenuTest : GameTest
     }
 
     /// <summary>
-    /// A player past the tutorial battles (setup may change its server record) starts the program
-    /// again: the saga menu, the windows it opens over it first closed by the back key.
+    /// A player past the tutorial battles (setup may change its server record; the menu tutorials
+    /// done unless told) starts the program again: the saga menu, the windows it opens over it
+    /// first closed by the back key.
     /// </summary>
-    protected MenuSagaBattlesWndContent SagaMenu(Action<JsonObject> setup = null) {
+    protected MenuSagaBattlesWndContent SagaMenu(Action<JsonObject> setup = null, bool menuTutorialsDone = true) {
         Launch();
         JsonObject player = ServerPlayer();
         player["wonBattles"] = new JsonArray(1, 2);
@@ -119,7 +120,7 @@ public abstract class MenuTest : GameTest
         player["dailyLoginLast"] = DateTime.UtcNow.Date.ToString("yyyy-MM-dd HH:mm:ss");
         setup?.Invoke(player);
         LocalSettings.SagaIntroMovieShown = true;
-        MenuTutorialsDone();
+        if (menuTutorialsDone) MenuTutorialsDone();
         EngineHost.Reset(dataPath);
         Launch();
         int calm = 0;
