@@ -41,6 +41,12 @@ public static class Scenes
         foreach (string currency in new[] { "currency_gold", "currency_diamond" })
         {
             EngineHost.RegisterPrefab("Bundles/DailyLogin/" + currency, () => new GameObject(currency, typeof(Gfx2DRect), typeof(DailyLoginSmallItemUI)));
+            EngineHost.RegisterPrefab("Resources/Currencies/" + currency + "_small", () => new GameObject(currency, typeof(Gfx2DRect)));
+        }
+        // The daily deals' tiles (ProductAsset.uiFullPrefabRes) of the products they give.
+        foreach (string product in new[] { "currency_gold", "card_veteran" })
+        {
+            EngineHost.RegisterPrefab("Resources/DailyDeals/" + product, DealArt);
         }
     }
 
@@ -192,6 +198,8 @@ public static class Scenes
         enterName.nameField.textField = UI<Gfx2DMesh_Text>(enterName.nameField, "Text");
         MenuDailyLoginWndContent dailyLogin = (MenuDailyLoginWndContent)add("dailyLoginMenu", typeof(MenuDailyLoginWndContent));
         dailyLogin.dailyLoginItemsList = List<DailyLoginItem>(dailyLogin, "Days");
+        TapButton(dailyLogin, "Collect", dailyLogin.OnCollectBtnPressed);
+        dailyLogin.closeBtn = TapButton(dailyLogin, "Close", dailyLogin.OnCloseBtnPressed).gameObject;
         dailyLogin.myAgendaTabPrefab = Prefab<MyAgendaTabsContainer>("AgendaTabs", agenda =>
         {
             MyAgentaTab tab = UI<MyAgentaTab>(agenda, "DailyLogin");
@@ -204,17 +212,19 @@ public static class Scenes
         shop.shopList = UI<ShopCtrlList>(shop, "Offers");
         ShopListItem column = UI<ShopListItem>(shop.shopList, "Column");
         column.dealsList = List<ItemDailyDeal>(column, "Deals");
+        // A tap on a deal claims it, or opens its details when it gives more than currency.
+        ItemDailyDeal deal = (ItemDailyDeal)column.dealsList.templateItem;
+        UnityEventTools.AddObjectPersistentListener<Gfx2DListItem>(Tappable(deal).onPointerClick, deal.OnItemPressed, deal);
         shop.shopList.templateItem = column;
-        add("dailyDealsConfirmPopup", typeof(MenuDailyDealsDetailsWndContent));
+        MenuDailyDealsDetailsWndContent dealDetails = (MenuDailyDealsDetailsWndContent)add("dailyDealsConfirmPopup", typeof(MenuDailyDealsDetailsWndContent));
+        TapButton(dealDetails, "Collect", dealDetails.CollectDeal);
         // The box's reveal and summary lists show its rewards; the box's own art (its product's) animates the opening.
+        // A tap anywhere opens the box and reveals the next reward; the skip button moves the rest to the summary.
         OpenBoxWndContent openBox = (OpenBoxWndContent)add("openBoxMenu", typeof(OpenBoxWndContent));
+        UnityEventTools.AddBoolPersistentListener(Tappable(UI<Gfx2DRect>(openBox, "TapArea")).onPointerClick, openBox.OnTapToContinue, true);
+        openBox.btnSkip = TapButton(openBox, "Skip", openBox.OnBtnSkip).GetComponent<Gfx2DRect>();
         openBox.rewardsItemsList = UI<Gfx2DListCtrlLite>(openBox, "Reveal");
-        openBox.rewardsItemsList.templateItem = Prefab<OpenBoxRewardTemplateItem>("BoxReward", reward =>
-        {
-            reward.cardItemPrefab = CardPrefab().gameObject;
-            reward.cardInfoAsset = cardInfo;
-            reward.cardGameAsset = EngineHost.LoadAsset<CardGameAsset>("Battle/CardGameAsset");
-        });
+        openBox.rewardsItemsList.templateItem = BoxReward(openBox, cardInfo);
         openBox.summaryList = UI<Gfx2DListCtrl>(openBox, "Summary");
         openBox.summaryList.templateItem = openBox.rewardsItemsList.templateItem;
         openBox.tapToContinue = UI<Gfx2DRect>(openBox, "TapToContinue").gameObject;
@@ -270,6 +280,8 @@ public static class Scenes
         add("deckInfoMenu", typeof(MenuDeckInfoWndContent));
         MenuGachaDetailsWndContent gachaDetails = (MenuGachaDetailsWndContent)add("gachaDetailsPopup", typeof(MenuGachaDetailsWndContent));
         gachaDetails.cardsPerRarityList = List<GachaCardRarityListElem>(gachaDetails, "Rarities");
+        TapButton(gachaDetails, "Buy", gachaDetails.OnBuyBtnPressed);
+        gachaDetails.noCurrencyLocalizedText = "TXT_NO_CURRENCY_BOX";
         // Each rarity's row in its colour.
         ((GachaCardRarityListElem)gachaDetails.cardsPerRarityList.templateItem).colorsForRarity = new List<GachaCardRarityListElem.RarityColorPair>
         {
@@ -279,18 +291,33 @@ public static class Scenes
             new GachaCardRarityListElem.RarityColorPair { rarity = Rarity.LEGENDARY, color = new Color(1f, 0.6f, 0f) },
         };
         add("goToShopMenu", typeof(MenuGoToShopWndContent));
-        add("shopBuyBundleMenu", typeof(MenuShopBuyBundleWndContent));
+        MenuShopBuyBundleWndContent buyBundle = (MenuShopBuyBundleWndContent)add("shopBuyBundleMenu", typeof(MenuShopBuyBundleWndContent));
+        TapButton(buyBundle, "Buy", buyBundle.OnBuyBtnPressed);
+        buyBundle.noCurrencyLocalizedText = "TXT_NO_CURRENCY_BUNDLE";
         // Static texts; back closes it.
         add("aboutMenu", typeof(MenuWindowContent));
         MenuStarterPackWndContent starterPack = (MenuStarterPackWndContent)add("starterPackMenu", typeof(MenuStarterPackWndContent));
         starterPack.onCloseWindow = new UnityEngine.Events.UnityEvent();
         UnityEditor.Events.UnityEventTools.AddPersistentListener(starterPack.onCloseWindow, starterPack.OnKeyBackPressed);
+        // Its buy and close buttons; the box's currencies and a row per card of its rarity.
+        TapButton(starterPack, "Buy", starterPack.BuyStarterPack);
+        TapButton(starterPack, "Close", starterPack.OnKeyBackPressed);
+        starterPack.currencyList = List<RewardCurrencyItem>(starterPack, "Currencies");
+        starterPack.rarityList = List<StarterPackRarityItem>(starterPack, "Rarities");
+        ((StarterPackRarityItem)starterPack.rarityList.templateItem).iconsForRarity = new List<StarterPackRarityItem.RarityIconPair>
+        {
+            new StarterPackRarityItem.RarityIconPair { rarity = Rarity.COMMON },
+            new StarterPackRarityItem.RarityIconPair { rarity = Rarity.RARE },
+            new StarterPackRarityItem.RarityIconPair { rarity = Rarity.EPIC },
+            new StarterPackRarityItem.RarityIconPair { rarity = Rarity.LEGENDARY },
+        };
         // The profile's pages (the MenuProfile button's window): the player's avatar.
         MenuProfileTabPageList profile = Child<MenuProfileTabPageList>(add("profileMenu", typeof(MenuWindowContent)), "Pages");
         profile.pages.Add(Child<MenuProfileTabPage>(profile, "Avatar"));
         profile.pages[0].userAvatarHolder = Child<Gfx2DRect>(profile.pages[0], "AvatarHolder").gameObject;
         profile.pages[0].tabPageList = profile;
-        add("currencyRewardCardDetailsMenu", typeof(MenuCurrencyRewardCardDetailsWndContent));
+        MenuCurrencyRewardCardDetailsWndContent currencyReward = (MenuCurrencyRewardCardDetailsWndContent)add("currencyRewardCardDetailsMenu", typeof(MenuCurrencyRewardCardDetailsWndContent));
+        TapButton(currencyReward, "Close", currencyReward.OnCloseAction);
         QuestCompletedWndContent quest = (QuestCompletedWndContent)add("questCompleted", typeof(QuestCompletedWndContent));
         quest.questItemPrefab = Prefab<MenuQuestsItem>("QuestItem", item => item.QuestDescPart = UI<Gfx2DMesh_Text>(item, "Description").gameObject).gameObject;
         quest.questItemBackground = UI<Gfx2DRect>(quest, "Background").gameObject;
@@ -299,9 +326,14 @@ public static class Scenes
         BattleRewardCardUnlockWndContent unlock = (BattleRewardCardUnlockWndContent)add("battleRewardCardUnlockMenu", typeof(BattleRewardCardUnlockWndContent));
         unlock.elems = Array.ConvertAll(new[] { "Slot1", "Slot2", "Slot3" }, slot => UI<Gfx2DRect>(unlock, slot).gameObject);
         unlock.cardPrefab = CardPrefab();
+        // A tap goes on; its button shows the next level's cards, whose window closes back to it.
+        TapButton(unlock, "TapToContinue", unlock.OnTapToContinue);
+        TapButton(unlock, "NextLevel", unlock.OnNextLevel);
         BattleRewardNextCardUnlockWndContent next = (BattleRewardNextCardUnlockWndContent)add("nextLevelUnlocksMenu", typeof(BattleRewardNextCardUnlockWndContent));
         next.elems = Array.ConvertAll(new[] { "Slot1", "Slot2", "Slot3" }, slot => UI<Gfx2DRect>(next, slot).gameObject);
         next.cardPrefab = CardPrefab();
+        next.localizedTitle = "TXT_NEXT_LEVEL_UNLOCKS";
+        TapButton(next, "Close", next.OnBtnClose);
         // The popups dim the screen through a renderer on their own object; a press outside or on a button without action of its own dismisses them.
         foreach (GenericPopup popup in new[] { (GenericPopup)add("genericPopup", typeof(GenericPopup)), (GenericPopup)add("genericIconPopup", typeof(GenericIconPopup)) })
         {
@@ -438,6 +470,50 @@ public static class Scenes
         widget.storyLine.boxTitle = UI<Gfx2DMesh_Text>(UI<Gfx2DRect>(widget.storyLine, "TitleFrame"), "Title");
         Tappable(widget, widget.OnTap);
         return widget.gameObject;
+    }
+
+    /// <summary>
+    /// A reward of the open-box window, kept in its reveal list. Its reveal animation (a clip of
+    /// two seconds; at once without animation) ends by showing the copies, counting the box's cards
+    /// left and handing the reward to the summary, which lets the next tap in; its hide animation
+    /// ends by removing the card.
+    /// </summary>
+    static OpenBoxRewardTemplateItem BoxReward(OpenBoxWndContent openBox, CardInfoAsset cardInfo)
+    {
+        OpenBoxRewardTemplateItem reward = UI<OpenBoxRewardTemplateItem>(openBox.rewardsItemsList, "BoxReward");
+        reward.cardItemPrefab = CardPrefab().gameObject;
+        reward.cardInfoAsset = cardInfo;
+        reward.cardGameAsset = EngineHost.LoadAsset<CardGameAsset>("Battle/CardGameAsset");
+        AnimationClipEvent reveal = Child<AnimationClipEvent>(reward, "RevealClip");
+        reveal.time = 2f;
+        reveal.gameObject.SetActive(false);
+        UnityEvent revealed = new UnityEvent();
+        UnityEventTools.AddPersistentListener(revealed, reward.RevealCardAnimFinished);
+        UnityEventTools.AddObjectPersistentListener<OpenBoxRewardTemplateItem>(revealed, openBox.UpdateNoOfCardsInBox, reward);
+        UnityEventTools.AddObjectPersistentListener<OpenBoxRewardTemplateItem>(revealed, openBox.AddSummaryRewardItem, reward);
+        reveal.onEvent = revealed;
+        UnityEvent play = new UnityEvent(), hide = new UnityEvent();
+        UnityEventTools.AddBoolPersistentListener(play, reveal.gameObject.SetActive, true);
+        UnityEventTools.AddPersistentListener(hide, reward.HideCardAnimFinished);
+        reward.cardAnimTriggers = reward.gameObject.AddComponent<OpenBoxRewardAnimTriggers>();
+        reward.cardAnimTriggers.boxRewardTriggersList = new List<OpenBoxRewardAnimTriggers.BoxRewardTrigger>
+        {
+            new OpenBoxRewardAnimTriggers.BoxRewardTrigger { trigger = OpenBoxRewardAnimTriggers.TriggerType.REVEAL_CARD, cardRarity = Rarity.NONE, rewardEvent = play },
+            new OpenBoxRewardAnimTriggers.BoxRewardTrigger { trigger = OpenBoxRewardAnimTriggers.TriggerType.REVEAL_CARD_WITHOUT_ANIM, cardRarity = Rarity.NONE, rewardEvent = revealed },
+            new OpenBoxRewardAnimTriggers.BoxRewardTrigger { trigger = OpenBoxRewardAnimTriggers.TriggerType.HIDE_CARD, cardRarity = Rarity.NONE, rewardEvent = hide },
+        };
+        return reward;
+    }
+
+    /// <summary>
+    /// A daily deal's tile: its backgrounds and buttons by state, the reward shown as its currency
+    /// or as a card, and its price.
+    /// </summary>
+    static GameObject DealArt()
+    {
+        DailyDealsProductUI tile = new GameObject("DealTile", typeof(Gfx2DRect)).AddComponent<DailyDealsProductUI>();
+        tile.cardItemPrefab = CardPrefab().gameObject;
+        return tile.gameObject;
     }
 
     /// <summary>

@@ -497,7 +497,7 @@ public class OpenBoxWndContent : MenuWindowContent
         {
             yield return new WaitForSeconds(1.5f);
             noOfCardsHolder.gameObject.SetActive(true);
-            tapToContinue.GetComponentInChildren<LocalizedTextsComponent>().SetText("TXT_TAP_TO_REVEAL");
+            tapToContinue.GetComponentInChildren<LocalizedTextsComponent>(true).SetText("TXT_TAP_TO_REVEAL");
             tapToContinue.SetActive(true);
 
             GachaBoxElement gachaBox = StaticDataManager.Instance.GetGachaBoxTableData.GetGachaDefinitionForId(cachedContext.productBoxId);

@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using System.Text.Json.Nodes;
 using MelmeVio;
 using MelmeVio.Data;
 using MelmeVio.User;
@@ -24,13 +26,22 @@ public class MainMenuTests : MenuTest
         windows.OpenSagaBattlesMenuAsync();
         Assert.True(Run(() => windows.GetCurrentWindowId() == "dailyLoginMenu"));
         Assert.Equal(1, User.Instance.GetUserDailyLoginSettings.userDailyLogin.currentDay);
-        Top<MenuDailyLoginWndContent>().OnCollectBtnPressed();
+        Tap(Top<MenuDailyLoginWndContent>().transform.Find("Collect"));
         Assert.True(Run(() => windows.GetCurrentWindowId() == "currencyRewardCardDetailsMenu"));
         Assert.Equal(gold + 50, Currency(Gold));
 
-        // Its dismissal ends the login flow; the gift comes next.
-        Top<MenuCurrencyRewardCardDetailsWndContent>().OnCloseAction();
+        // Its dismissal ends the login flow; the gift box comes next, opened by taps to its summary.
+        Tap(Top<MenuCurrencyRewardCardDetailsWndContent>().transform.Find("Close"));
         Assert.True(Run(() => windows.GetCurrentWindowId() == "openBoxMenu"));
+        OpenBoxWndContent box = Top<OpenBoxWndContent>();
+        int diamonds = Currency(Diamonds);
+        Assert.True(Run(() => box.rewardsList.Count > 0));
+        int distinct = box.rewardsList.Select(r => r.referenceId).Distinct().Count();
+        Assert.Equal(diamonds, Currency(Diamonds) - box.rewardsList.Where(r => r.type == RewardType.PRODUCT).Sum(r => r.count));
+        OpenBoxByTaps(true);
+        Assert.Equal(distinct, box.summaryList.itemList.Count);
+        Tap(box.transform.Find("TapArea"));
+        Assert.NotEqual("openBoxMenu", windows.GetCurrentWindowId());
         bool claimed = false;
         User.Instance.GetUserDailyLogin(c => claimed = c, null);
         Assert.True(Run(() => claimed));
@@ -51,40 +62,11 @@ public class MainMenuTests : MenuTest
         Assert.Equal("2 Days until reset", login.remainingDaysText.text);
         Assert.True(login.closeBtn.activeSelf);
         int gold = Currency(Gold);
-        login.OnCollectBtnPressed();
+        Tap(login.transform.Find("Collect"));
         EngineHost.Step(30);
         Assert.Equal(gold, Currency(Gold));
-        login.OnKeyBackPressed();
+        Tap(login.closeBtn.transform);
         Assert.Null(windows.GetCurrentWindowId());
-    }
-
-    [Fact]
-    public void ATutorialRewardBoxOpensOnTapRevealsItsRewardsThenSkipsTheRestToTheSummary() {
-        Boot();
-        BattleCardRewardItem item = Child<BattleCardRewardItem>(windows, "reward");
-        item.cardBack = Child<Gfx2DRect>(item, "back");
-        item.cardBack.gameObject.AddComponent<ActiveTutorialComponent>();
-        item.SetItem(new BattleCardRewardItemData((Reward)new ServerReward { type = ServerRewardType.GachaBox, referenceId = 2, count = 1 }));
-        bool boxClosed = false;
-        item.onBoxClosed.AddListener(() => boxClosed = true);
-        int diamonds = Currency(Diamonds);
-
-        item.OnItemPressed();
-        OpenBoxWndContent box = Top<OpenBoxWndContent>();
-        Assert.True(Run(() => box.rewardsList.Count > 0));
-        int expected = diamonds + box.rewardsList.Where(r => r.type == RewardType.PRODUCT).Sum(r => r.count);
-        int distinct = box.rewardsList.Select(r => r.referenceId).Distinct().Count();
-        Assert.Equal(expected, Currency(Diamonds));
-        box.OnTapToContinue(true);
-        Assert.True(Run(() => box.rewardsItemsList.itemList.Count == 1));
-        // The reveal animation's end hands the card to the summary.
-        box.AddSummaryRewardItem((OpenBoxRewardTemplateItem)box.rewardsItemsList.itemList[0]);
-        box.OnBtnSkip();
-        Assert.Equal(distinct, box.summaryList.itemList.Count);
-        Assert.Empty(box.rewardsList);
-        box.OnTapToContinue(true);
-        Assert.Null(windows.GetCurrentWindowId());
-        Assert.True(boxClosed && ((BattleCardRewardItemData)item.data).isRevealed);
     }
 
     [Fact]
@@ -342,46 +324,79 @@ public class MainMenuTests : MenuTest
 
     [Fact]
     public void ALevelUpShowsItsUnlockedCardsAndTheNextLevelsThenTheFirstWonBattlesUnlocks() {
-        Boot();
-        TutorialWon();
-        User.Instance.Level = 2;
-        LevelManager.Instance.IsLevelUp = true;
-        LevelManager.Instance.IsFirstBattleWin = true;
-        ScenarioManager.Instance.SelectedBattle = ScenarioManager.Instance.FindScenarioBattle(12);
+        // 20 XP short of level 2, which the battle's 80 reach.
+        WinBattle(12, 80);
 
-        Assert.True(BattleRewardCardUnlockWndContent.TryShowLevelUnlock());
         BattleRewardCardUnlockWndContent unlock = Top<BattleRewardCardUnlockWndContent>();
         Assert.Equal(("LEVEL 2", "LEVEL 3 UNLOCK"), (unlock.title.text, unlock.btnText.text));
-        Assert.Equal(new[] { 106 }, UnlockedCards(unlock));
-        unlock.OnNextLevel();
+        Assert.Equal(new[] { 106 }, UnlockedCards(unlock.elems));
+        Tap(unlock.transform.Find("NextLevel"));
         BattleRewardNextCardUnlockWndContent next = Top<BattleRewardNextCardUnlockWndContent>();
-        // Level 3 unlocks nothing.
-        Assert.False(next.elems[0].activeSelf);
-        next.OnBtnClose();
-        unlock.OnTapToContinue();
+        Assert.Equal("LEVEL 3 UNLOCKS", next.title.text);
+        Assert.Equal(new[] { 103 }, UnlockedCards(next.elems));
+        Tap(next.transform.Find("Close"));
+        Tap(unlock.transform.Find("TapToContinue"));
         unlock = Top<BattleRewardCardUnlockWndContent>();
         Assert.Equal("THE CROSSING", unlock.title.text);
-        Assert.Equal(new[] { 104 }, UnlockedCards(unlock));
+        Assert.Equal(new[] { 104 }, UnlockedCards(unlock.elems));
+        // Then the boxes: the level's, then the battle's.
+        Tap(unlock.transform.Find("TapToContinue"));
+        Assert.Equal(1, Top<OpenBoxWndContent>().GetContext<OpenBoxWndContext>().productBoxId);
     }
 
-    static int[] UnlockedCards(BattleRewardCardUnlockWndContent unlock) {
-        return unlock.elems.Where(e => e.activeSelf).Select(e => ((CardFullItemData)e.GetComponentInChildren<CardFullWithUIDetailsItem>().data).cardAsset.id).ToArray();
+    static int[] UnlockedCards(GameObject[] elems) {
+        return elems.Where(e => e.activeSelf).Select(e => ((CardFullItemData)e.GetComponentInChildren<CardFullWithUIDetailsItem>().data).cardAsset.id).ToArray();
     }
 
     [Fact]
-    public void TheRewardBoxesOfABattleOpenOneAfterTheOtherThenTheQueuedLevelUpBoxes() {
-        Boot();
-        Reward gold = (Reward)new ServerReward { type = ServerRewardType.Currency, referenceId = Gold, count = 100 };
-        Reward giftBox = (Reward)new ServerReward { type = ServerRewardType.GachaBox, referenceId = 2, count = 1 };
-        Reward basicBox = (Reward)new ServerReward { type = ServerRewardType.GachaBox, referenceId = 1, count = 1 };
-        LevelManager.Instance.EnqueueShowReward(LevelManager.RewardPresentType.LEVELUP_REWARDS, new List<Reward> { basicBox });
+    public void TheRewardBoxOfAWonBattleOpensByTapsBackToTheSagaMenu() {
+        WinBattle(12, 0);
+        Tap(Top<BattleRewardCardUnlockWndContent>().transform.Find("TapToContinue"));
 
-        windows.OpenWindow("openRewardsBoxesMenu", true, new OpenRewardsBoxesWndContext { rewardsList = new List<Reward> { gold, giftBox } });
-        Assert.Equal(2, Top<OpenBoxWndContent>().GetContext<OpenBoxWndContext>().productBoxId);
-        OpenAndSkipBox();
-        Assert.Equal("openBoxMenu", windows.GetCurrentWindowId());
-        Assert.Equal(1, Top<OpenBoxWndContent>().GetContext<OpenBoxWndContext>().productBoxId);
+        // The battle's box, opened by a tap for each reward, back to the saga menu.
+        OpenBoxWndContent box = Top<OpenBoxWndContent>();
+        Assert.Equal(2, box.GetContext<OpenBoxWndContext>().productBoxId);
+        OpenBoxByTaps(false);
+        Tap(box.transform.Find("TapArea"));
+        Assert.True(Run(() => GameObject.Find("sagaBattlesMenu") != null));
         Assert.False(LevelManager.Instance.HasVisibleRewards());
+    }
+
+    /// <summary>
+    /// Battle battleId won after the player's XP on the server was set to xp: the enemy's hero
+    /// falls, and a tap on the win screen goes on to the rewards.
+    /// </summary>
+    void WinBattle(int battleId, int xp) {
+        Boot();
+        TutorialWon();
+        User.Instance.nextDailyLoginDate = System.DateTime.MaxValue;
+        User.Instance.GetCurrentGifts();
+        GenericAnnouncementManager.Instance.HasAnnouncements = false;
+        LocalSettings.ShowStarterPackDetails = false;
+        JsonObject state = (JsonObject)typeof(GameServerStandIn.GameServer).GetField("state", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+        state["players"][User.Instance.GetUserCredentials.id.ToString()]["inventory"]["xp"] = xp;
+        ScenarioManager.Instance.SelectedBattle = ScenarioManager.Instance.FindScenarioBattle(battleId);
+        windows.OpenWindow("sagaConfirmBattleMenu");
+        Top<MenuSagaConfirmBattleWndContent>().OnPlayBattleConfirmed();
+        Assert.True(EngineHost.RunUntil(() => CardGameLogic.Instance != null && CardGameLogic.Instance.IsGameRunning(), 300));
+        // The player keeps the opening hand; on the first turn the enemy's hero falls.
+        PlayerLogic side = (PlayerLogic)CardGameLogic.Instance.Player1;
+        bool struck = false;
+        EngineHost.RunUntil(() => {
+            MulliganWidget mulligan = side.Widget.mulligan.GetComponent<MulliganWidget>();
+            if (mulligan.gameObject.activeInHierarchy && mulligan.buttonContinue.gameObject.activeInHierarchy) {
+                Tap(mulligan.buttonContinue);
+            } else if (!struck && side.IsCurrent() && side.IsIdle()) {
+                CardGameLogic.Instance.Player2.characters[0].AddAttrModfication(AttType.HEALTH, null, null, TimeScope.END_GAME, ModificationType.VALUE_DELTA, -100);
+                struck = true;
+            }
+            return windows.GetCurrentWindowId() == "winMenu";
+        }, 5000);
+        // Taps on the win screen are taken once its XP bar has filled.
+        Assert.True(EngineHost.RunUntil(() => {
+            if (windows.GetCurrentWindowId() == "winMenu") Tap(Top<WinMenuWndContent>().touchArea.transform);
+            return windows.GetCurrentWindowId() != "winMenu";
+        }, 3000));
     }
 
     [Fact]
@@ -507,15 +522,22 @@ public class MainMenuTests : MenuTest
     }
 
     /// <summary>
-    /// Opens the box on top by a tap, skips its reveal and closes it.
+    /// The box on top opened by a tap; then, each once the last reveal has ended, a tap for each
+    /// reward or the skip button, up to its summary.
     /// </summary>
-    static void OpenAndSkipBox() {
+    static void OpenBoxByTaps(bool skip) {
         OpenBoxWndContent box = Top<OpenBoxWndContent>();
+        Component tap = box.transform.Find("TapArea");
         Assert.True(Run(() => box.rewardsList.Count > 0));
-        box.OnTapToContinue(true);
-        Assert.True(Run(() => box.rewardsItemsList.itemList.Count == 1));
-        box.AddSummaryRewardItem((OpenBoxRewardTemplateItem)box.rewardsItemsList.itemList[0]);
-        box.OnBtnSkip();
-        box.OnTapToContinue(true);
+        int distinct = box.rewardsList.Select(r => r.referenceId).Distinct().Count();
+        Tap(tap);
+        if (skip) {
+            Assert.True(Run(() => box.btnSkip.gameObject.activeInHierarchy));
+            Tap(box.btnSkip);
+        }
+        Assert.True(EngineHost.RunUntil(() => {
+            if (box.rewardsList.Count > 0) Tap(tap);
+            return box.rewardsList.Count == 0 && box.summaryList.itemList.Count == distinct;
+        }, 3000));
     }
 }

@@ -379,7 +379,20 @@ namespace GameServerStandIn
                     player["userData"]["battleIncentiveCount"] = (int)player["userData"]["battleIncentiveCount"] - 1;
                     return Open(player, int.Parse(id));
                 case "GET shop":
-                    return Table("shop");
+                    // An offer on sale for a time (remaining, in seconds from the player's start) is
+                    // answered with the time left, and no more once it has run out.
+                    JsonArray shop = new JsonArray();
+                    foreach (JsonNode o in Table("shop"))
+                    {
+                        int left = (int)o["remaining"] - (int)(DateTime.UtcNow - ParseDate(player["startedAt"] ?? Date(DateTime.UtcNow))).TotalSeconds;
+                        if ((int)o["remaining"] > 0 && left <= 0)
+                        {
+                            continue;
+                        }
+                        o["remaining"] = (int)o["remaining"] > 0 ? left : 0;
+                        shop.Add(Clone(o));
+                    }
+                    return shop;
                 case "PUT shop":
                     // Sells an offer priced in game currency (priceType 2) for its price, answering the
                     // inventory after the sale; store offers are bought through the store.
@@ -449,6 +462,7 @@ namespace GameServerStandIn
             player["dailyLoginDays"] = 0;
             player["dailyLoginLast"] = "";
             player["energyFullAt"] = Date(DateTime.UtcNow);
+            player["startedAt"] = Date(DateTime.UtcNow);
             player["initialized"] = true;
         }
 
