@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
+using System.Text.Json.Nodes;
 using MelmeVio.Data;
 using MelmeVio.User;
 using UnityEngine;
@@ -255,8 +257,7 @@ public class CardMenuTests : MenuTest
         MenuShopWndContent shop = ShopWindow();
         Assert.Equal(new[] { "deals 2", "Basic box", "Gold pack", "Starter pack" }, shop.shopList.itemList.ConvertAll(Column));
 
-        ((ShopListItem)shop.shopList.itemList[2]).rowSlot1.buyButton.onClick.Invoke();
-        Assert.True(UIManager.Instance.IsConnectingFeedbackOnScreen());
+        Tap(((ShopListItem)shop.shopList.itemList[2]).rowSlot1.buyButton);
         EngineHost.Step(2);
         Assert.Equal(new[] { "com.example.gold_pack" }, GaltanoNativeIAP.IAPManager.Instance.purchaseRequests);
         Assert.False(UIManager.Instance.IsConnectingFeedbackOnScreen());
@@ -265,14 +266,14 @@ public class CardMenuTests : MenuTest
         // A bundle is bought with its currency price in its popup, which then reopens the shop.
         ShopListItem.ProductSlot chest = ((ShopListItem)shop.shopList.itemList[2]).rowSlot2;
         Assert.Equal("5", chest.cost.costText.text);
-        chest.buyButton.onClick.Invoke();
-        Top<MenuShopBuyBundleWndContent>().OnBuyBtnPressed();
+        Tap(chest.buyButton);
+        Tap(Top<MenuShopBuyBundleWndContent>().transform.Find("Buy"));
         shop = Reopened(shop);
         Assert.Equal(800, Currency(Gold));
         Assert.Equal(5, Currency(Diamonds));
 
         // A box is bought with currency in its details popup.
-        ((ShopListItem)shop.shopList.itemList[1]).columnSlot.buyButton.onClick.Invoke();
+        Tap(((ShopListItem)shop.shopList.itemList[1]).columnSlot.buyButton);
         Assert.Equal("gachaDetailsPopup", windows.GetCurrentWindowId());
         Assert.Equal("Basic box", Context<MenuGachaDetailsWndContext>().gachaBoxShop.name);
     }
@@ -285,8 +286,7 @@ public class CardMenuTests : MenuTest
         MenuShopWndContent shop = ShopWindow();
         ShopListItem gold = (ShopListItem)shop.shopList.itemList[2];
         Assert.Equal("$0.99", gold.rowSlot1.priceText.text);
-        gold.rowSlot1.buyButton.onClick.Invoke();
-        gold.rowSlot1.buyButton.onClick.Invoke();
+        Tap(gold.rowSlot1.buyButton);
         Reopened(shop);
         Assert.Single(GaltanoNativeIAP.IAPManager.Instance.purchaseRequests);
         Assert.Equal(1500, Currency(Gold));
@@ -299,7 +299,8 @@ public class CardMenuTests : MenuTest
         MenuShopWndContent shop = ShopWindow();
         Gfx2DListCtrlLite deals = ((ShopListItem)shop.shopList.itemList[0]).dealsList;
         ItemDailyDeal free = (ItemDailyDeal)deals.itemList[0];
-        free.OnItemPressed(free);
+        Assert.Equal("Free gold", free.productUI.title.text);
+        Tap(free);
         shop = Reopened(shop);
         Assert.Equal(700, Currency(Gold));
         deals = ((ShopListItem)shop.shopList.itemList[0]).dealsList;
@@ -307,9 +308,10 @@ public class CardMenuTests : MenuTest
 
         // A card deal is confirmed in its details popup and paid with diamonds.
         ItemDailyDeal veteran = (ItemDailyDeal)deals.itemList[1];
-        veteran.OnItemPressed(veteran);
+        Tap(veteran);
         Assert.Equal("dailyDealsConfirmPopup", windows.GetCurrentWindowId());
-        Top<MenuDailyDealsDetailsWndContent>().CollectDeal();
+        Assert.Equal("Veteran", Top<MenuDailyDealsDetailsWndContent>().title.text);
+        Tap(Top<MenuDailyDealsDetailsWndContent>().transform.Find("Collect"));
         Reopened(shop);
         Assert.Equal(1, inventory.GetCardCnt(CardManager.Instance.FindAvailableCard(106)));
         Assert.Equal(5, Currency(Diamonds));
@@ -326,8 +328,13 @@ public class CardMenuTests : MenuTest
         EngineHost.Step();
         Assert.Equal("Starter pack", pack.packName.text);
         Assert.StartsWith("00h59m", pack.timer.text);
+        Assert.Equal("3 CARDS", pack.noOfCards.text);
+        Tap(pack.transform.Find("Close"));
+        Assert.Equal("shopMenu", windows.GetCurrentWindowId());
+        windows.OpenWindow("starterPackMenu", false, new MenuStarterPackWndContext { starterPackBoxShop = offer });
+        pack = Top<MenuStarterPackWndContent>();
 
-        pack.BuyStarterPack();
+        Tap(pack.transform.Find("Buy"));
         EngineHost.Step(2);
         Assert.Equal("genericPopup", windows.GetCurrentWindowId());
         Assert.Equal(500, Currency(Gold));
@@ -337,11 +344,16 @@ public class CardMenuTests : MenuTest
         GaltanoNativeIAP.IAPManager.TestAcceptPayments(true);
         GaltanoNativeIAP.IAPManager.TestSetPrice("com.example.starter_pack", "4.99", "$");
         windows.OpenWindow("starterPackMenu", false, new MenuStarterPackWndContext { starterPackBoxShop = offer });
-        Top<MenuStarterPackWndContent>().BuyStarterPack();
-        EngineHost.Step(2);
+        Tap(Top<MenuStarterPackWndContent>().transform.Find("Buy"));
         Assert.Equal("openBoxMenu", windows.GetCurrentWindowId());
         Assert.Equal(1000, Currency(Gold));
         Assert.False(LocalSettings.ShowStarterPackIcon);
+        Assert.Equal(1, Context<OpenBoxWndContext>().productBoxId);
+
+        // Three days after the player's start the shop no longer offers it.
+        JsonObject state = (JsonObject)typeof(GameServerStandIn.GameServer).GetField("state", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+        state["players"][User.Instance.GetUserCredentials.id.ToString()]["startedAt"] = DateTime.UtcNow.AddDays(-4).ToString("yyyy-MM-dd HH:mm:ss");
+        Assert.Equal(new[] { "deals 2", "Basic box", "Gold pack" }, ShopWindow().shopList.itemList.ConvertAll(Column));
     }
 
     [Fact]

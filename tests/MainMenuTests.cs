@@ -353,12 +353,13 @@ public class MainMenuTests : MenuTest
         WinBattle(12, 0);
         Tap(Top<BattleRewardCardUnlockWndContent>().transform.Find("TapToContinue"));
 
-        // The battle's box, opened by a tap for each reward, back to the saga menu.
+        // The battle's box, opened by a tap for each reward, back to the saga menu, which shows
+        // the quest the win completed.
         OpenBoxWndContent box = Top<OpenBoxWndContent>();
         Assert.Equal(2, box.GetContext<OpenBoxWndContext>().productBoxId);
         OpenBoxByTaps(false);
         Tap(box.transform.Find("TapArea"));
-        Assert.True(Run(() => GameObject.Find("sagaBattlesMenu") != null));
+        Assert.True(Run(() => windows.GetCurrentWindowId() == "questCompleted"));
         Assert.False(LevelManager.Instance.HasVisibleRewards());
     }
 

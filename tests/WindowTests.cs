@@ -65,30 +65,35 @@ public class WindowTests : MenuTest
     [Fact]
     public void ABoxOfferShowsItsCardsByRarityAndPriceAndItsBuyPaysAndOpensTheBoxElseLeadsToTheShop() {
         Boot();
-        ShopServer offer = StaticDataManager.Instance.GetShopTableData.collection_dict[1];
+        windows.OpenShopMenuAsync();
+        Assert.True(Run(() => windows.GetCurrentWindowId() == "shopMenu"));
+        ShopListItem.ProductSlot tile = ((ShopListItem)Top<MenuShopWndContent>().shopList.itemList[1]).columnSlot;
 
-        windows.OpenWindow("shopMenu", true);
-        windows.OpenWindow("gachaDetailsPopup", false, new MenuGachaDetailsWndContext { gachaBoxShop = offer });
+        Tap(tile.buyButton);
         MenuGachaDetailsWndContent details = Top<MenuGachaDetailsWndContent>();
         Assert.Equal("Basic box", details.title.text);
         Assert.Equal(new[] { "COMMON", "RARE", "EPIC" }, details.cardsPerRarityList.itemList.ConvertAll(i => ((GachaCardRarityListElem)i).rarityTxt.text));
         Assert.Equal("100", details.price.costText.text);
 
-        details.OnBuyBtnPressed();
+        Tap(details.transform.Find("Buy"));
         Assert.True(Run(() => windows.GetCurrentWindowId() == "openBoxMenu"));
         Assert.Equal(400, Currency(5));
         OpenBoxWndContext box = Context<OpenBoxWndContext>();
         Assert.Equal(1, box.productBoxId);
         Assert.Equal(OpenBoxWndContext.Origin.SHOP_BOUGHT_BOX, box.origin);
-        windows.CloseWindow(true);
-        Assert.Equal("shopMenu", windows.GetCurrentWindowId());
+        // Taps open the box and reveal its rewards one by one; the last closes it.
+        Transform tapArea = Top<OpenBoxWndContent>().transform.Find("TapArea");
+        Assert.True(EngineHost.RunUntil(() => {
+            if (windows.GetCurrentWindowId() == "openBoxMenu") Tap(tapArea);
+            return windows.GetCurrentWindowId() == "shopMenu";
+        }, 3000));
 
-        // Short of the price: the go-to-shop popup, and nothing is charged.
-        User.Instance.GetInventory.currency_inventory.RemoveEntityOfId(5, 350);
-        windows.OpenWindow("gachaDetailsPopup", false, new MenuGachaDetailsWndContext { gachaBoxShop = offer });
-        Top<MenuGachaDetailsWndContent>().OnBuyBtnPressed();
-        EngineHost.Step(10);
+        // Short of the price: the go-to-shop popup says so, and nothing is charged.
+        User.Instance.GetInventory.currency_inventory.RemoveEntityOfId(5, Currency(5) - 50);
+        Tap(tile.buyButton);
+        Tap(Top<MenuGachaDetailsWndContent>().transform.Find("Buy"));
         Assert.Equal("goToShopMenu", windows.GetCurrentWindowId());
+        Assert.Equal("You need more currency to buy this box.", Top<MenuGoToShopWndContent>().messageText.text);
         Assert.Equal(50, Currency(5));
     }
 
