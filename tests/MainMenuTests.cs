@@ -36,10 +36,8 @@ public class MainMenuTests : MenuTest
         OpenBoxWndContent box = Top<OpenBoxWndContent>();
         int diamonds = Currency(Diamonds);
         Assert.True(Run(() => box.rewardsList.Count > 0));
-        int distinct = box.rewardsList.Select(r => r.referenceId).Distinct().Count();
         Assert.Equal(diamonds, Currency(Diamonds) - box.rewardsList.Where(r => r.type == RewardType.PRODUCT).Sum(r => r.count));
         OpenBoxByTaps(true);
-        Assert.Equal(distinct, box.summaryList.itemList.Count);
         Tap(box.transform.Find("TapArea"));
         Assert.NotEqual("openBoxMenu", windows.GetCurrentWindowId());
         bool claimed = false;
@@ -524,7 +522,7 @@ public class MainMenuTests : MenuTest
 
     /// <summary>
     /// The box on top opened by a tap; then, each once the last reveal has ended, a tap for each
-    /// reward or the skip button, up to its summary.
+    /// reward, or the skip button, up to its summary.
     /// </summary>
     static void OpenBoxByTaps(bool skip) {
         OpenBoxWndContent box = Top<OpenBoxWndContent>();
@@ -533,12 +531,15 @@ public class MainMenuTests : MenuTest
         int distinct = box.rewardsList.Select(r => r.referenceId).Distinct().Count();
         Tap(tap);
         if (skip) {
-            Assert.True(Run(() => box.btnSkip.gameObject.activeInHierarchy));
+            // Once the first reward is shown.
+            Assert.True(Run(() => box.btnSkip.gameObject.activeInHierarchy && box.summaryList.itemList.Count == 1));
             Tap(box.btnSkip);
         }
+        // The last reward's copies show once its reveal has ended.
         Assert.True(EngineHost.RunUntil(() => {
             if (box.rewardsList.Count > 0) Tap(tap);
-            return box.rewardsList.Count == 0 && box.summaryList.itemList.Count == distinct;
+            return box.rewardsList.Count == 0 && ((OpenBoxRewardTemplateItem)box.rewardsItemsList.itemList.Last()).cardNoOfCopies.gameObject.activeSelf;
         }, 3000));
+        Assert.Equal(distinct, box.summaryList.itemList.Count);
     }
 }
