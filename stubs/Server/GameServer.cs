@@ -384,12 +384,15 @@ namespace GameServerStandIn
                     JsonArray shop = new JsonArray();
                     foreach (JsonNode o in Table("shop"))
                     {
-                        int left = (int)o["remaining"] - (int)(DateTime.UtcNow - ParseDate(player["startedAt"] ?? Date(DateTime.UtcNow))).TotalSeconds;
-                        if ((int)o["remaining"] > 0 && left <= 0)
+                        if ((int)o["remaining"] > 0)
                         {
-                            continue;
+                            int left = (int)o["remaining"] - (int)(DateTime.UtcNow - ParseDate(player["startedAt"] ?? Date(DateTime.UtcNow))).TotalSeconds;
+                            if (left <= 0)
+                            {
+                                continue;
+                            }
+                            o["remaining"] = left;
                         }
-                        o["remaining"] = (int)o["remaining"] > 0 ? left : 0;
                         shop.Add(Clone(o));
                     }
                     return shop;
