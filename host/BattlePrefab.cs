@@ -97,7 +97,9 @@ public static class BattlePrefab
     // ---- the table ----
     static GameObject BuildCardGame()
     {
-        Gfx2DRect root = Rect("CardGame", null, 0, 0, 1920, 1080);
+        // The table sits in the prefab's root, so the game types it puts beside it go with the root.
+        Gfx2DRect main = Rect("CardGameMain", null, 0, 0, 1920, 1080);
+        Gfx2DRect root = Rect("CardGame", main.transform, 0, 0, 1920, 1080);
         CardGameWidget widget = root.gameObject.AddComponent<CardGameWidget>();
         CardGameLogic logic = root.gameObject.AddComponent<CardGameLogic>();
         root.gameObject.AddComponent<MelmeVio.CameraEffectsManager>();
@@ -145,9 +147,9 @@ public static class BattlePrefab
         widget.cardsPlayed = CardsPlayed(root.transform);
         Tutorial(root.transform);
         // Saved inactive: it wakes once LevelManager has put it on the screen, so the game types
-        // go beside it.
-        root.gameObject.SetActive(false);
-        return Saved(root.gameObject);
+        // go beside the table.
+        main.gameObject.SetActive(false);
+        return Saved(main.gameObject);
     }
 
     /// <summary>

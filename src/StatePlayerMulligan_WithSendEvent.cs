@@ -34,9 +34,27 @@ public abstract class StatePlayerMulligan_WithSendEvent : StateBase
 
 	public abstract void AddMulliganCards(PlayerLogic playerLogic);
 
+	/// <summary>
+	/// A tutorial battle shows the mulligan once an earlier tutorial battle introduced it, or when
+	/// it introduces it itself (its stages then lead the player through).
+	/// </summary>
 	private static bool IsMulliganOn
 	{
-		get { return !CardGameLogic.Instance.CardGameAsset.debugDisableMulligan; }
+		get
+		{
+			if (CardGameLogic.Instance.CardGameAsset.debugDisableMulligan)
+			{
+				return false;
+			}
+			if (CardGameLogic.Instance.GameType != CardGameType.TUTORIAL)
+			{
+				return true;
+			}
+			TutorialManager tutorial = TutorialManager.Instance;
+			TutorialBattle battle = tutorial.TutorialBattle;
+			return tutorial.IsProgressiveFeaturePreviouslyUnlocked(TutorialManager.ProgressiveFeature.MULLIGAN)
+				|| (battle != null && battle.battleTutorialFeatures != null && battle.battleTutorialFeatures.Contains(TutorialManager.ProgressiveFeature.MULLIGAN));
+		}
 	}
 
 	public override void OnUpdateState(StateContext stateContext)

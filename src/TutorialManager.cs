@@ -319,6 +319,13 @@ public class TutorialManager : GenericComponent, IManager
         currentStage = stage;
         currentStageValidated = null;
         widget.Show(stage, selectType, stage.detailedTargets);
+        if (stage.validateType == TutorialBattle.ValidateTypes.PRESS_BUTTON_MULLIGAN_CONFIRM)
+        {
+            // The battle that brings the mulligan keeps its confirm button shut (MulliganWidget.
+            // SetBtnConfirmActive) until its stage leads the player to it.
+            MulliganWidget mulligan = CardGameLogic.Instance.SideLogicPlayer.Widget.mulligan.GetComponent<MulliganWidget>();
+            mulligan.buttonContinue.GetComponent<Gfx2DWindowButton>().SetInteractive(true);
+        }
         if (stage.validateType == TutorialBattle.ValidateTypes.TIMER || stage.validateType == TutorialBattle.ValidateTypes.TIMER_WITH_TAP)
         {
             StartCoroutine(ValidateAfter(stage, stage.delay));

@@ -462,37 +462,45 @@ public class BattleTests : GameTest
     }
 
     [Fact]
-    public void ATutorialBattleShowsItsStagesWaitsForThePlayerToFollowThemAndEndsOnTheWinScreen() {
+    public void ANewPlayerPlaysBothTutorialBattlesFromTheIntroToTheSagaMenuByTaps() {
         Boot();
-        TutorialBattle.StagePlayer endTurn = new TutorialBattle.StagePlayer {
-            text = "End your turn", textBottom = "Press the button", validateType = TutorialBattle.ValidateTypes.PRESSED_BUTTON,
-            stageMoment = TutorialBattle.Trigger.ALWAYS, missteps = new List<TutorialBattle.MisstepEntry>(), detailedTargets = new List<TutorialBattle.DetailEntry>() };
-        // On its second turn (its first holds no card it can pay) the enemy's stage plays a hand card when the bot
-        // comes to move; its own decision plays none in a tutorial.
-        TutorialBattle.StageEnemy botPlays = new TutorialBattle.StageEnemy {
-            text = "The enemy plays a card", textBottom = "It plays a card", action = TutorialBattle.EnemyAction.PLAY_HAND_CARD, validateType = TutorialBattle.ValidateTypes.TIMER,
-            stageMoment = TutorialBattle.Trigger.ON_MAIN_INPUT, missteps = new List<TutorialBattle.MisstepEntry>(), detailedTargets = new List<TutorialBattle.DetailEntry>() };
-        TutorialBattle.Turn turn = new TutorialBattle.Turn { playerStage = new List<TutorialBattle.StagePlayer> { endTurn }, enemystage = new List<TutorialBattle.StageEnemy>() };
-        TutorialBattle.Turn nextTurn = new TutorialBattle.Turn { playerStage = new List<TutorialBattle.StagePlayer>(), enemystage = new List<TutorialBattle.StageEnemy> { botPlays } };
-        TutorialManager.Instance.tutorialAsset = ScriptableObject.CreateInstance<TutorialAsset>();
-        TutorialManager.Instance.tutorialAsset.tutorialBattles = new List<TutorialBattle> {
-            new TutorialBattle { turns = new List<TutorialBattle.Turn> { turn, nextTurn }, battleTutorialFeatures = new List<TutorialManager.ProgressiveFeature>() } };
-        StartSagaBattle(mulligan: false, type: CardGameType.TUTORIAL);
-
-        TutorialWidget tutorial = Table.GetComponentInChildren<TutorialWidget>(true);
-        Assert.True(EngineHost.RunUntil(() => tutorial.inputReceiver.gameObject.activeSelf, 100));
-        Assert.Equal("Press the button", tutorial.mesageBottom.text);
-        Assert.True(PlayersMove());
-        EndTurn();
-        Assert.True(EngineHost.RunUntil(() => !tutorial.inputReceiver.gameObject.activeSelf && Bot.IsCurrent(), 100));
-        Assert.True(PlayersMove());
-        EndTurn();
-        Assert.True(EngineHost.RunUntil(() => Bot.IsCurrent() && Bot.hand.Items.Count == 2, 300));
-        Assert.True(EngineHost.RunUntil(() => Bot.hand.Items.Count == 1, 600));
-        Assert.Equal("It plays a card", tutorial.mesageBottom.text);
-
-        PlayToTheEnd();
-        Assert.True(EngineHost.RunUntil(() => WindowManager.Instance.GetCurrentWindowId() == "winMenu" && !LevelManager.Instance.RequestInProgress, 600));
+        StoryWidget story = StoryManager.Instance.storyWidget.GetComponent<StoryWidget>();
+        Assert.True(EngineHost.RunUntil(() => story.gameObject.activeInHierarchy, 600));
+        while (story.gameObject.activeInHierarchy) Tap(story);
+        Assert.True(EngineHost.RunUntil(() => WindowManager.Instance.GetCurrentWindowId() == "enterNameMenu", 600));
+        Assert.True(EngineHost.TypeOnKeyboard("Ann"));
+        for (int battle = 1; battle <= 2; battle++) {
+            Assert.True(EngineHost.RunUntil(() => CardGameLogic.Instance != null && CardGameLogic.Instance.IsGameRunning(), 600));
+            Assert.Equal(battle, ScenarioManager.Instance.SelectedBattle.id);
+            TutorialWidget tutorial = Table.GetComponentInChildren<TutorialWidget>(true);
+            if (battle == 2) {
+                // The battle that brings the mulligan leads the player through it.
+                MulliganWidget mulligan = Player.Widget.mulligan.GetComponent<MulliganWidget>();
+                Assert.True(EngineHost.RunUntil(() => tutorial.inputReceiver.gameObject.activeSelf && mulligan.buttonContinue.gameObject.activeInHierarchy, 600));
+                Assert.False(mulligan.buttonContinue.GetComponent<Gfx2DWindowButton>().interactive);
+                Tap(mulligan.mulliganCardItemsList[0].mulliganCard);
+                Assert.True(EngineHost.RunUntil(() => mulligan.buttonContinue.GetComponent<Gfx2DWindowButton>().interactive, 100));
+                Tap(mulligan.buttonContinue);
+            } else {
+                // The first battle, before the mulligan is brought in, has none.
+                Assert.True(PlayersMove());
+                Assert.False(Player.Widget.mulligan.gameObject.activeInHierarchy);
+            }
+            PlayToTheEnd();
+            Assert.True(EngineHost.RunUntil(() => WindowManager.Instance.GetCurrentWindowId() == "winMenu" && !LevelManager.Instance.RequestInProgress, 600));
+            // The enemy's stages play its cards.
+            Assert.Contains(CardGameLogic.Instance.cardsPlayed, c => c.sideLogic == Bot);
+            // The win screen goes on by taps to the next battle, after the last to the saga menu.
+            CardGameLogic won = CardGameLogic.Instance;
+            Assert.True(EngineHost.RunUntil(() => {
+                string top = WindowManager.Instance.GetCurrentWindowId();
+                Transform touch = top == "winMenu" ? GameObject.Find(top).transform.Find("TouchArea") : null;
+                if (touch != null && touch.gameObject.activeInHierarchy) Tap(touch);
+                // The menu's popups over it (quests) closed with the back key.
+                else if (top != null && top != "winMenu") PressBack();
+                return battle == 1 ? CardGameLogic.Instance != null && CardGameLogic.Instance != won : GameObject.Find("sagaBattlesMenu") != null;
+            }, 3000));
+        }
         Assert.True(TutorialManager.Instance.IsTutorialCompleted());
         NoErrors();
     }

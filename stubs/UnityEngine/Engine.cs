@@ -105,6 +105,8 @@ namespace UnityEngine
 
         internal static void Frame()
         {
+            // What a driver did between frames (a tap, a key) belongs to the last frame: its destroys end it.
+            DestroyDue();
             WebRequests.AwaitInFlight();
             s_frame++;
             s_delta = EngineHost.fixedDeltaTime * s_timeScale;
@@ -134,9 +136,14 @@ namespace UnityEngine
             SendToStarted("LateUpdate");
             RunCoroutines(true);
 
+            DestroyDue();
+            if (s_quit && !s_quitSent) { s_quitSent = true; Broadcast("OnApplicationQuit", null); }
+        }
+
+        static void DestroyDue()
+        {
             foreach (KeyValuePair<Object, float> d in s_destroys.ToArray())
                 if (d.Value <= s_time) { s_destroys.Remove(d); DestroyNow(d.Key); }
-            if (s_quit && !s_quitSent) { s_quitSent = true; Broadcast("OnApplicationQuit", null); }
         }
 
         static void SendToStarted(string message)
