@@ -180,6 +180,7 @@ public static class BattlePrefab
         tutorial.selectionWidget.tutorialWidget = tutorial;
         tutorial.messageWidget = Rect("Message", tutorial.transform, 560, 600, 800, 200);
         tutorial.message = tutorial.messageWidget.gameObject.AddComponent<Gfx2DMesh_Text>();
+        tutorial.messageWidget.gameObject.SetActive(false);
         tutorial.inputReceiver = Rect("Input", tutorial.transform, 0, 0, 1920, 1080).gameObject.AddComponent<TutorialInputReceiver>();
         tutorial.inputReceiver.gameObject.SetActive(false);
         tutorial.tapToContinue = Rect("TapToContinue", tutorial.transform, 760, 100, 400, 60).gameObject.AddComponent<Gfx2DMesh_Text>();

@@ -67,8 +67,8 @@ public class SideWidget : Gfx2DComponent
 	/// <summary>
 	/// A card dropped out of the hand (by the player's drag or the bot's transport) becomes the
 	/// side's current card, which the turn then plays; meanwhile it waits where it was dropped. A
-	/// drag begun in an earlier turn or input state, or a card that cannot be played, drops for
-	/// nothing.
+	/// drag begun in an earlier turn or input state drops for nothing; a card the rules refuse
+	/// stays in the hand and the battle's message tells the player why, until a card is played.
 	/// </summary>
 	public void OnHandDrop()
 	{
@@ -79,9 +79,16 @@ public class SideWidget : Gfx2DComponent
 			return;
 
 		CardInstance card = itemData.cardInst;
-		if (sideLogic.CanPlayCard(card) != SideLogic.PlayCardStatus.OK)
+		SideLogic.PlayCardStatus status = sideLogic.CanPlayCard(card);
+		if (status != SideLogic.PlayCardStatus.OK)
+		{
+			if (!sideLogic.IsBot())
+				ShowMessage(CardTools.GetCannotPlayCardMesage(status, card));
 			return;
+		}
 
+		if (!sideLogic.IsBot())
+			ShowMessage(null);
 		sideLogic.CurrentCard = card;
 		Gfx2DRect dropRect = hand.dragItem.Rect2D;
 		sideLogic.sideEntity.Add(card, dropRect.position, dropRect.size, EntityListItemData.OwnerType.TRANSFER_TO_INGAME);
@@ -112,5 +119,16 @@ public class SideWidget : Gfx2DComponent
 
 		cardDetails.ShowCardDetails(selected.Rect2D, cardDetails.Rect2D.GetRect(), null);
 		TutorialManager.Instance.OnStageValidate(TutorialBattle.ValidateTypes.HOLD);
+	}
+
+	/// <summary>
+	/// The battle's message over the table (the tutorial widget's); null hides it.
+	/// </summary>
+	void ShowMessage(string text)
+	{
+		TutorialWidget tutorial = CardGameLogic.Instance.widget.GetComponentInChildren<TutorialWidget>(true);
+		tutorial.messageWidget.gameObject.SetActive(text != null);
+		if (text != null)
+			tutorial.message.SetText(text);
 	}
 }

@@ -283,7 +283,7 @@ public class BattleTests : GameTest
     // ---- the rules ----
 
     [Fact]
-    public void OnlyCardsTheRulesAllowArePlayed() {
+    public void OnlyCardsTheRulesAllowArePlayedAndARefusedOneSaysWhy() {
         StartSagaBattle(mulligan: false);
         Assert.True(PlayersMove());
         CardInstance dear = InHand<CardAllyAsset>("Knight", Mana(Player) + 1);
@@ -291,11 +291,15 @@ public class BattleTests : GameTest
         PlayFromHand(dear);
         Assert.True(PlayersMove());
         Assert.Contains(dear, Player.hand.Items);
+        TutorialWidget messages = Table.GetComponentInChildren<TutorialWidget>(true);
+        Assert.True(messages.messageWidget.gameObject.activeInHierarchy);
+        Assert.Equal(GameText.Instance.tutorialWarningNotEnoughMana, messages.message.text);
 
         // Two cards a turn; an ally cannot attack in the turn it comes in.
         CardInstance first = InHand<CardAllyAsset>("Page", 0), second = InHand<CardAllyAsset>("Page", 0), third = InHand<CardAllyAsset>("Page", 0);
         PlayFromHand(first);
         Assert.True(PlayersMove());
+        Assert.False(messages.messageWidget.gameObject.activeInHierarchy);
         PlayFromHand(second);
         Assert.True(PlayersMove());
         Assert.Equal(SideLogic.PlayCardStatus.NOT_ALLOWED_BY_ACTIONS, Player.CanPlayCard(third));
