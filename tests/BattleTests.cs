@@ -92,23 +92,25 @@ public class BattleTests : GameTest
     }
 
     /// <summary>
-    /// Waits for the player's move: its turn, its input state, nothing under way.
+    /// Waits for the player's move: its turn, its input state, nothing under way, or a target to
+    /// choose.
     /// </summary>
     static bool PlayersMove() {
-        return EngineHost.RunUntil(() => CardGameLogic.Instance.IsBattleFinished() || (Player.IsCurrent() && Player.IsIdle()
+        return EngineHost.RunUntil(() => CardGameLogic.Instance.IsBattleFinished() || Player.m_bInManualSelection || (Player.IsCurrent() && Player.IsIdle()
             && Player.stateMachineInstance.m_currentState != null && Player.stateMachineInstance.m_currentState.state.stateName == "SidePlayCardInput"
             && Player.CurrentCard == null && !Player.m_bShouldEndTurn && !Player.PlayerActionEventQueue.HasQueueValidElements()), 3000);
     }
 
     /// <summary>
-    /// The player plays what it can, attacks the enemy hero with every ready ally and ends its
-    /// turn, until the battle ends.
+    /// The player plays what it can (a card's target chosen: the enemy hero), attacks the enemy
+    /// hero with every ready ally and ends its turn, until the battle ends.
     /// </summary>
     static void PlayToTheEnd() {
         for (int moves = 0; moves < 400 && PlayersMove() && !CardGameLogic.Instance.IsBattleFinished(); moves++) {
             CardInstance card = Player.hand.ValidItems.FirstOrDefault();
             CardInstance ally = Player.ingame.ValidAttackItems.FirstOrDefault();
-            if (card != null) PlayFromHand(card);
+            if (Player.m_bInManualSelection) Tap(Bot.FindCardWidget(Bot.characters[0]));
+            else if (card != null) PlayFromHand(card);
             else if (ally != null) Attack(ally);
             else EndTurn();
             EngineHost.Step();
@@ -337,17 +339,16 @@ public class BattleTests : GameTest
         Assert.Single(Bot.ingame.Items);
         Assert.Single(Bot.discard.Items);
 
-        CardActionDestroyTarget smite = ScriptableObject.CreateInstance<CardActionDestroyTarget>();
-        smite.actionPoint = ActionPoint.INSTANT;
-        smite.targetSide = SideType.OTHER;
-        smite.target = CardTarget.INGAME_ACTIVE;
-        smite.chooseType = ChooseType.MANUAL;
-        CardInstance survivor = Bot.ingame[0];
-        PlayFromHand(InHand<CardActionAsset>("Smite", 0, smite));
+        // The shipped Strike hits the enemy the player taps.
+        CardInstance survivor = Bot.ingame[0], strike = CardManager.Instance.FindAvailableCardByName("Strike").CreateInstance(Player, -1);
+        Player.hand.Add(strike);
+        Player.m_SideInst.AddAttrModfication(AttType.MANA, null, null, TimeScope.END_TURN, ModificationType.VALUE_DELTA_NOBOUND, strike.asset.cost);
+        PlayFromHand(strike);
         Assert.True(EngineHost.RunUntil(() => Player.m_bInManualSelection, 100));
         Tap(Bot.FindCardWidget(survivor));
         Assert.True(PlayersMove());
         Assert.Empty(Bot.ingame.Items);
+        Assert.Equal(17, Health(enemyHero));
 
         CardActionDrawCards draw = ScriptableObject.CreateInstance<CardActionDrawCards>();
         draw.actionPoint = ActionPoint.INSTANT;
