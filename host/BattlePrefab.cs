@@ -23,6 +23,10 @@ public static class BattlePrefab
         EngineHost.RegisterPrefab(CardGamePath, BuildCardGame);
         EngineHost.RegisterPrefab(DefeatedCharPath, () => Rect("DefeatedChar", null, 0, 0, HeroSize.x, HeroSize.y).gameObject.AddComponent<DefeatedChar>().gameObject);
         EngineHost.RegisterPrefab("Battle/DrawCardTransport", Transport);
+        EngineHost.RegisterPrefab("Battle/DamageFX", () => Rect("DamageFX", null, 0, 0, CardSize.x, CardSize.y).gameObject.AddComponent<SimpleCardFX>().gameObject);
+        EngineHost.RegisterPrefab("Battle/HealFX", () => Rect("HealFX", null, 0, 0, CardSize.x, CardSize.y).gameObject.AddComponent<SimpleCardFX>().gameObject);
+        EngineHost.RegisterPrefab("Battle/AttributeFX", () => Rect("AttributeFX", null, 0, 0, CardSize.x, CardSize.y).gameObject.AddComponent<SimpleCardAttributeFX>().gameObject);
+        EngineHost.RegisterPrefab("Battle/StunnedFX", () => Rect("StunnedFX", null, 0, 0, CardSize.x, CardSize.y).gameObject.AddComponent<ThresholdAttCardFx>().gameObject);
         EngineHost.RegisterPrefab("Battle/CoinHeads", () => Faded(Rect("CoinHeads", null, 0, 0, 200, 200)).gameObject);
         EngineHost.RegisterPrefab("Battle/CoinTails", () => Faded(Rect("CoinTails", null, 0, 0, 200, 200)).gameObject);
         EngineHost.RegisterPrefab("Battle/GameTypeVSBot", () => GameType<GameTypeVSBotLogic, PlayerVSBLogic, BotVSBLogic>(SideType.PLAYER_VSB, SideType.BOT_VSB));
@@ -304,13 +308,45 @@ public static class BattlePrefab
         Gfx2DRect rect = Rect(name, parent, 0, 0, CardSize.x, CardSize.y);
         Rect("Content", rect.transform, 0, 0, CardSize.x, CardSize.y);
         T item = rect.gameObject.AddComponent<T>();
-        rect.gameObject.AddComponent<CardViewSelector>().localView = Rect("View", rect.transform, 0, 0, CardSize.x, CardSize.y).gameObject.AddComponent<CardView>();
+        rect.gameObject.AddComponent<CardViewSelector>().localView = attacks ? IngameView(rect.transform) : Rect("View", rect.transform, 0, 0, CardSize.x, CardSize.y).gameObject.AddComponent<CardView>();
         Tappable(rect.gameObject);
         if (attacks)
         {
             rect.gameObject.AddComponent<CardAbility>();
         }
         return item;
+    }
+
+    /// <summary>
+    /// The view of a card on the board: its attack and health, the effects of a change, its stun
+    /// and the icons of its special effects (armor, lethal, drain, retreat, start and end of turn).
+    /// </summary>
+    static CardViewIngame IngameView(Transform parent)
+    {
+        CardViewIngame view = Rect("View", parent, 0, 0, CardSize.x, CardSize.y).gameObject.AddComponent<CardViewIngame>();
+        view.allyFearSupport = Rect("Attack", view.transform, 0, 0, 40, 40);
+        view.allyFearIcon = view.allyFearSupport.gameObject.AddComponent<Gfx2DMesh_Sprite>();
+        view.allyFearCost = Rect("Value", view.allyFearSupport.transform, 0, 0, 40, 40).gameObject.AddComponent<Gfx2DMesh_Text>();
+        view.allyMoralSupport = Rect("Health", view.transform, CardSize.x - 40, 0, 40, 40);
+        view.allyMoralIcon = view.allyMoralSupport.gameObject.AddComponent<Gfx2DMesh_Sprite>();
+        view.allyMoralCost = Rect("Value", view.allyMoralSupport.transform, CardSize.x - 40, 0, 40, 40).gameObject.AddComponent<Gfx2DMesh_Text>();
+        view.takeDamageEffectPrefab = Resources.Load<GameObject>("Battle/DamageFX");
+        view.healEffectPrefab = Resources.Load<GameObject>("Battle/HealFX");
+        view.attribOverlayEffectPrefab = Resources.Load<GameObject>("Battle/AttributeFX");
+        view.stunnedEffectPrefab = Resources.Load<GameObject>("Battle/StunnedFX");
+        Gfx2DRect effects = Row(view.transform, "Effects", 0, CardSize.y - 40, CardSize.x);
+        effects.height = 40;
+        view.specialEffectsView = effects.gameObject.AddComponent<CardIngameSpecialEffectView>();
+        view.specialEffectsView.effects_list = effects.gameObject.AddComponent<Gfx2DListCtrlLite>();
+        Gfx2DRect icon = Rect("Effect", effects.transform, 0, 0, 40, 40);
+        icon.gameObject.AddComponent<Gfx2DMesh_Sprite>();
+        view.specialEffectsView.effects_list.templateItem = icon.gameObject.AddComponent<CardIngameSpecialEffectListItem>();
+        icon.gameObject.SetActive(false);
+        foreach (CardIngameSpecialEffectView.EffectType type in Enum.GetValues(typeof(CardIngameSpecialEffectView.EffectType)))
+        {
+            view.specialEffectsView.effects.Add(new CardIngameSpecialEffectView.EffectDefinition { type = type });
+        }
+        return view;
     }
 
     /// <summary>

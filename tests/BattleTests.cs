@@ -336,7 +336,8 @@ public class BattleTests : GameTest
         Play(InHand<CardActionAsset>("Volley", 0, ModAtt(SideType.OTHER, CardTarget.INGAME_ACTIVE, ChooseType.ALL, -1)));
         Assert.Equal(new[] { 1, 1 }, new[] { Health(left), Health(right) });
         Play(InHand<CardActionAsset>("Spark", 0, ModAtt(SideType.OTHER, CardTarget.INGAME_ACTIVE, ChooseType.RANDOM, -1)));
-        Assert.Single(Bot.ingame.Items);
+        // The fallen one leaves once its damage has shown.
+        Assert.True(EngineHost.RunUntil(() => Bot.ingame.Count == 1, 100));
         Assert.Single(Bot.discard.Items);
 
         // The shipped Strike hits the enemy the player taps.
@@ -346,8 +347,7 @@ public class BattleTests : GameTest
         PlayFromHand(strike);
         Assert.True(EngineHost.RunUntil(() => Player.m_bInManualSelection, 100));
         Tap(Bot.FindCardWidget(survivor));
-        Assert.True(PlayersMove());
-        Assert.Empty(Bot.ingame.Items);
+        Assert.True(EngineHost.RunUntil(() => Bot.ingame.Count == 0, 100));
         Assert.Equal(17, Health(enemyHero));
 
         CardActionDrawCards draw = ScriptableObject.CreateInstance<CardActionDrawCards>();
@@ -406,12 +406,16 @@ public class BattleTests : GameTest
 
         // The bearer falls: its standard goes with it. A guard's armor takes the first blow.
         bearer.AddAttrModfication(AttType.HEALTH, null, null, TimeScope.END_GAME, ModificationType.VALUE_DELTA, -10);
-        Assert.True(EngineHost.RunUntil(() => !Player.ingame.Contains(bearer), 10));
+        Assert.True(EngineHost.RunUntil(() => !Player.ingame.Contains(bearer), 100));
         Assert.Contains(bearer, Player.discard.Items);
         Assert.Equal(15, Health(enemyHero));
         CardInstance guard = Ally(Bot, "Guard");
+        // Its card on the board shows the armor's icon until the armor is gone.
+        Gfx2DListCtrlLite effects = ((CardViewIngame)Bot.FindCardWidget(guard).GetComponent<CardViewSelector>().currentView).specialEffectsView.effects_list;
+        Assert.Single(effects.itemList);
         Play(InHand<CardActionAsset>("Jab", 0, ModAtt(SideType.OTHER, CardTarget.INGAME_ACTIVE, ChooseType.ALL, -1)));
         Assert.Equal(new[] { 2, 0 }, new[] { Health(guard), guard.FindAttribute(AttType.ARMOR).Value });
+        Assert.Empty(effects.itemList);
 
         EndTurn();
         Assert.True(EngineHost.RunUntil(() => Bot.IsCurrent(), 100));
