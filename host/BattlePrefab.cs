@@ -27,6 +27,9 @@ public static class BattlePrefab
         EngineHost.RegisterPrefab("Battle/HealFX", () => Rect("HealFX", null, 0, 0, CardSize.x, CardSize.y).gameObject.AddComponent<SimpleCardFX>().gameObject);
         EngineHost.RegisterPrefab("Battle/AttributeFX", () => Rect("AttributeFX", null, 0, 0, CardSize.x, CardSize.y).gameObject.AddComponent<SimpleCardAttributeFX>().gameObject);
         EngineHost.RegisterPrefab("Battle/StunnedFX", () => Rect("StunnedFX", null, 0, 0, CardSize.x, CardSize.y).gameObject.AddComponent<ThresholdAttCardFx>().gameObject);
+        EngineHost.RegisterPrefab("Battle/TutorialHint", () => Rect("TutorialHint", null, 0, 0, 120, 120).gameObject.AddComponent<Gfx2DMesh_Sprite>().gameObject);
+        EngineHost.RegisterPrefab("Battle/TutorialHandMoving", () => Rect("TutorialHandMoving", null, 0, 0, 120, 120).gameObject.AddComponent<TutorialDnDContinous>().gameObject);
+        EngineHost.RegisterPrefab("Battle/TutorialDetail", TutorialDetail);
         EngineHost.RegisterPrefab("Battle/CoinHeads", () => Faded(Rect("CoinHeads", null, 0, 0, 200, 200)).gameObject);
         EngineHost.RegisterPrefab("Battle/CoinTails", () => Faded(Rect("CoinTails", null, 0, 0, 200, 200)).gameObject);
         EngineHost.RegisterPrefab("Battle/GameTypeVSBot", () => GameType<GameTypeVSBotLogic, PlayerVSBLogic, BotVSBLogic>(SideType.PLAYER_VSB, SideType.BOT_VSB));
@@ -72,10 +75,18 @@ public static class BattlePrefab
         UnityEventTools.AddPersistentListener(pause.menuMusic.onClick, pause.OnBtnMusic);
         pause.menuSFX = Rect("Sfx", pause.transform, 0, 0, 100, 50).gameObject.AddComponent<MenuOptionsMenuEntry>();
         UnityEventTools.AddPersistentListener(pause.menuSFX.onClick, pause.OnBtnSFX);
+        // Shown only with the debug menus: win, lose, and the wipe of the progress once confirmed.
+        pause.debugButtonsList = Rect("Debug", pause.transform, 0, 0, 480, 80);
+        Button(pause.debugButtonsList.transform, "Win", pause.OnDBGWin);
+        Button(pause.debugButtonsList.transform, "Lose", pause.OnDBGLose);
+        Button(pause.debugButtonsList.transform, "Reset", pause.OnResetPressed);
+        pause.onResetOK = new UnityEvent();
+        UnityEventTools.AddPersistentListener(pause.onResetOK, pause.OnResetConfirmed);
         Window(windows, "pauseMenu", pause);
 
         WinMenuWndContent win = Rect("winMenu", holder.transform, 0, 0, 1920, 1080).gameObject.AddComponent<WinMenuWndContent>();
         win.touchArea = Button(win.transform, "TouchArea", win.OnDismiss).gameObject;
+        Button(win.transform, "Ok", win.OnOk);
         win.winAttWidget = Rect("Attributes", win.transform, 660, 300, 600, 100).gameObject.AddComponent<WinAttributesWidget>();
         win.winAttWidget.attWidgets = new List<WinAttributesWidget.WindAttribute>();
         foreach (AttType att in new[] { AttType.HEALTH, AttType.STRENGTH, AttType.DEXTERITY, AttType.WISDOM })
@@ -182,15 +193,39 @@ public static class BattlePrefab
         tutorial.thisWidget = tutorial.GetComponent<Gfx2DRect>();
         tutorial.selectionWidget = Rect("Hints", tutorial.transform, 0, 0, 1920, 1080).gameObject.AddComponent<TutorialSelectionWidget>();
         tutorial.selectionWidget.tutorialWidget = tutorial;
+        // The hints a stage puts on its targets: arrows and hands, the detail boxes with their texts.
+        TutorialSelectionWidget hints = tutorial.selectionWidget;
+        hints.squareSupport = Rect("Square", hints.transform, 0, 0, CardSize.x, CardSize.y);
+        hints.squareDetailedObjectsSupport = Rect("Details", hints.transform, 0, 0, 400, 200);
+        hints.arrowWidgetSize = new Vector2(400, 120);
+        hints.arrowPrefab = hints.handTap = hints.handTapFlipped = hints.handTapLeftPrefab = hints.handTapRightPrefab = hints.handTapHoldPrefab
+            = hints.handDragAndDrop = hints.endTurnButtonPrefab = Resources.Load<GameObject>("Battle/TutorialHint");
+        hints.handDragAndDropContinous = Resources.Load<GameObject>("Battle/TutorialHandMoving");
+        hints.highlightDetailTopRight = hints.highlightDetailTopLeft = hints.highlightDetailBottomRight = hints.highlightDetailBottomLeft
+            = hints.highlightDetailBoxLeft = hints.highlightDetailBoxRight = hints.simpleTextLeftPrefab = hints.simpleTextRightPrefab = Resources.Load<GameObject>("Battle/TutorialDetail");
         tutorial.messageWidget = Rect("Message", tutorial.transform, 560, 600, 800, 200);
         tutorial.message = tutorial.messageWidget.gameObject.AddComponent<Gfx2DMesh_Text>();
         tutorial.messageWidget.gameObject.SetActive(false);
         tutorial.inputReceiver = Rect("Input", tutorial.transform, 0, 0, 1920, 1080).gameObject.AddComponent<TutorialInputReceiver>();
         tutorial.inputReceiver.gameObject.SetActive(false);
         tutorial.tapToContinue = Rect("TapToContinue", tutorial.transform, 760, 100, 400, 60).gameObject.AddComponent<Gfx2DMesh_Text>();
+        Scenes.Tappable(tutorial.tapToContinue, tutorial.HideTapToContinue);
+        tutorial.tapToContinue.gameObject.SetActive(false);
         tutorial.mesageBottom = Rect("MessageBottom", tutorial.transform, 560, 200, 800, 100).gameObject.AddComponent<Gfx2DMesh_Text>();
         tutorial.mesageBottom.gameObject.AddComponent<Gfx2DAnimate_Alpha>();
         tutorial.mesageBottom.gameObject.AddComponent<Animator>();
+        tutorial.mesageBottom.gameObject.SetActive(false);
+    }
+
+    /// <summary>
+    /// A box of a stage's detailed target: its title and text.
+    /// </summary>
+    static GameObject TutorialDetail()
+    {
+        TutorialDetailTarget detail = Rect("TutorialDetail", null, 0, 0, 400, 200).gameObject.AddComponent<TutorialDetailTarget>();
+        detail.title = Rect("Title", detail.transform, 0, 150, 400, 50).gameObject.AddComponent<Gfx2DMesh_Text>();
+        detail.text = Rect("Text", detail.transform, 0, 0, 400, 150).gameObject.AddComponent<Gfx2DMesh_Text>();
+        return detail.gameObject;
     }
 
     /// <summary>

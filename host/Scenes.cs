@@ -178,7 +178,15 @@ public static class Scenes
         add("sagaConfirmBattleMenu", typeof(MenuSagaConfirmBattleWndContent));
         TutorialBattleWndContent tutorialBattles = (TutorialBattleWndContent)add("tutorialBattlesMenu", typeof(TutorialBattleWndContent));
         tutorialBattles.battlesCtrl = UI<Gfx2DListCtrl>(tutorialBattles, "Battles");
-        tutorialBattles.battlesCtrl.templateItem = UI<TutorialBattleItem>(tutorialBattles.battlesCtrl, "Battle");
+        // One row a battle: a tap selects it, Start enters it, Back goes to the saga menu.
+        TutorialBattleItem tutorialBattle = UI<TutorialBattleItem>(tutorialBattles.battlesCtrl, "Battle");
+        tutorialBattle.Rect2D.size = new Vector2(600, 100);
+        tutorialBattle.profileName = UI<Gfx2DMesh_Text>(tutorialBattle, "Name");
+        tutorialBattle.itemBackground = tutorialBattle.gameObject.AddComponent<Gfx2DMesh_Sprite>();
+        tutorialBattle.parentListCtrl = tutorialBattles.battlesCtrl;
+        tutorialBattles.battlesCtrl.templateItem = tutorialBattle;
+        TapButton(tutorialBattles, "Start", tutorialBattles.OnStartPress);
+        TapButton(tutorialBattles, "Back", tutorialBattles.OnBackBtnPressed);
         MenuPhonecallsWndContent phonecalls = (MenuPhonecallsWndContent)add("phonecallsMenu", typeof(MenuPhonecallsWndContent));
         BottomBar(phonecalls, manager);
         // The time left before the next call; its lock shows or hides the call.

@@ -491,7 +491,11 @@ public class BattleTests : GameTest
                 Assert.True(EngineHost.RunUntil(() => mulligan.buttonContinue.GetComponent<Gfx2DWindowButton>().interactive, 100));
                 Tap(mulligan.buttonContinue);
             } else {
-                // The first battle, before the mulligan is brought in, has none.
+                // The first battle, before the mulligan is brought in, has none; it opens with a
+                // message that waits for a tap.
+                Assert.True(EngineHost.RunUntil(() => tutorial.tapToContinue.gameObject.activeInHierarchy, 600));
+                Assert.Equal("Defeat the enemy hero to win", tutorial.mesageBottom.text);
+                Tap(tutorial.tapToContinue);
                 Assert.True(PlayersMove());
                 Assert.False(Player.Widget.mulligan.gameObject.activeInHierarchy);
             }
