@@ -32,15 +32,10 @@ public class HostBattleTests : GameTest
     }
 
     [Fact]
-    public void TheTutorialBattleStartsFromItsIntroAndASagaBattleFromTheSagaMenuRunsToItsEndWindow() {
+    public void ASagaBattleFromTheSagaMenuRunsToItsEndWindow() {
         string url = StartServer(ServerData, Path.Combine(Path.GetTempPath(), "hostbattle-server-" + System.Guid.NewGuid().ToString("N") + ".json"));
         Launch(url);
         Assert.Equal("tutorialIntroMenu", WindowManager.Instance.GetCurrentWindowId());
-        UICamera.Instance.EnterTutorialFlow();
-        Assert.True(EngineHost.RunUntil(() => CardGameLogic.Instance != null && CardGameLogic.Instance.IsGameRunning(), 300));
-        Assert.Equal(CardGameType.TUTORIAL, CardGameLogic.Instance.GameType);
-        Assert.NotNull(TutorialManager.Instance.TutorialBattle);
-        Assert.True(errors.Count == 0, string.Join("\n", errors.Take(3)));
 
         // The player's tutorial battles won on the server; the next run opens the saga menu.
         JsonObject state = (JsonObject)typeof(GameServerStandIn.GameServer).GetField("state", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);

@@ -73,6 +73,7 @@ public class PlayerServerTests : GameTest
         server.InitUser(true);
         Assert.True(Run(() => User.Instance.HasUser()));
         new GameObject("Energy").AddComponent<UserEnergyManager>();
+        AddManager<CardAbilityManager>("Abilities").cardAbilityManagerAsset = EngineHost.LoadAsset<CardAbilityManagerAsset>("Cards/CardAbilityManagerAsset");
         AddManager<CardManager>("Cards").cardManagerAsset = ScriptableObject.CreateInstance<CardManagerAsset>();
         AddManager<CardMetaManager>("Decks").cardMetaAsset = ScriptableObject.CreateInstance<CardMetaAsset>();
         AddManager<ScenarioManager>("Scenarios").scenarioManagerAsset = EngineHost.LoadAsset<ScenarioManagerAsset>("Scenarios/ScenarioManagerAsset");
