@@ -179,6 +179,11 @@ public static class Scenes
         TutorialBattleWndContent tutorialBattles = (TutorialBattleWndContent)add("tutorialBattlesMenu", typeof(TutorialBattleWndContent));
         tutorialBattles.battlesCtrl = UI<Gfx2DListCtrl>(tutorialBattles, "Battles");
         // One row a battle: a tap selects it, Start enters it, Back goes to the saga menu.
+        tutorialBattles.battlesCtrl.Rect2D.size = new Vector2(1200, 100);
+        tutorialBattles.battlesCtrl.maskRect = UI<Gfx2DRect>(tutorialBattles.battlesCtrl, "Mask");
+        tutorialBattles.battlesCtrl.maskRect.size = new Vector2(1200, 100);
+        tutorialBattles.battlesCtrl.contentRect = UI<Gfx2DRect>(tutorialBattles.battlesCtrl.maskRect, "Rows");
+        tutorialBattles.battlesCtrl.contentRect.gameObject.AddComponent<Gfx2DLayoutGroupHorizontal>();
         TutorialBattleItem tutorialBattle = UI<TutorialBattleItem>(tutorialBattles.battlesCtrl, "Battle");
         tutorialBattle.Rect2D.size = new Vector2(600, 100);
         tutorialBattle.profileName = UI<Gfx2DMesh_Text>(tutorialBattle, "Name");
