@@ -23,6 +23,13 @@ public static class BattlePrefab
         EngineHost.RegisterPrefab(CardGamePath, BuildCardGame);
         EngineHost.RegisterPrefab(DefeatedCharPath, () => Rect("DefeatedChar", null, 0, 0, HeroSize.x, HeroSize.y).gameObject.AddComponent<DefeatedChar>().gameObject);
         EngineHost.RegisterPrefab("Battle/DrawCardTransport", Transport);
+        EngineHost.RegisterPrefab("Battle/DamageFX", () => Rect("DamageFX", null, 0, 0, CardSize.x, CardSize.y).gameObject.AddComponent<SimpleCardFX>().gameObject);
+        EngineHost.RegisterPrefab("Battle/HealFX", () => Rect("HealFX", null, 0, 0, CardSize.x, CardSize.y).gameObject.AddComponent<SimpleCardFX>().gameObject);
+        EngineHost.RegisterPrefab("Battle/AttributeFX", () => Rect("AttributeFX", null, 0, 0, CardSize.x, CardSize.y).gameObject.AddComponent<SimpleCardAttributeFX>().gameObject);
+        EngineHost.RegisterPrefab("Battle/StunnedFX", () => Rect("StunnedFX", null, 0, 0, CardSize.x, CardSize.y).gameObject.AddComponent<ThresholdAttCardFx>().gameObject);
+        EngineHost.RegisterPrefab("Battle/TutorialHint", () => Rect("TutorialHint", null, 0, 0, 120, 120).gameObject.AddComponent<Gfx2DMesh_Sprite>().gameObject);
+        EngineHost.RegisterPrefab("Battle/TutorialHandMoving", () => Rect("TutorialHandMoving", null, 0, 0, 120, 120).gameObject.AddComponent<TutorialDnDContinous>().gameObject);
+        EngineHost.RegisterPrefab("Battle/TutorialDetail", TutorialDetail);
         EngineHost.RegisterPrefab("Battle/CoinHeads", () => Faded(Rect("CoinHeads", null, 0, 0, 200, 200)).gameObject);
         EngineHost.RegisterPrefab("Battle/CoinTails", () => Faded(Rect("CoinTails", null, 0, 0, 200, 200)).gameObject);
         EngineHost.RegisterPrefab("Battle/GameTypeVSBot", () => GameType<GameTypeVSBotLogic, PlayerVSBLogic, BotVSBLogic>(SideType.PLAYER_VSB, SideType.BOT_VSB));
@@ -68,10 +75,18 @@ public static class BattlePrefab
         UnityEventTools.AddPersistentListener(pause.menuMusic.onClick, pause.OnBtnMusic);
         pause.menuSFX = Rect("Sfx", pause.transform, 0, 0, 100, 50).gameObject.AddComponent<MenuOptionsMenuEntry>();
         UnityEventTools.AddPersistentListener(pause.menuSFX.onClick, pause.OnBtnSFX);
+        // Shown only with the debug menus: win, lose, and the wipe of the progress once confirmed.
+        pause.debugButtonsList = Rect("Debug", pause.transform, 0, 0, 480, 80);
+        Button(pause.debugButtonsList.transform, "Win", pause.OnDBGWin);
+        Button(pause.debugButtonsList.transform, "Lose", pause.OnDBGLose);
+        Button(pause.debugButtonsList.transform, "Reset", pause.OnResetPressed);
+        pause.onResetOK = new UnityEvent();
+        UnityEventTools.AddPersistentListener(pause.onResetOK, pause.OnResetConfirmed);
         Window(windows, "pauseMenu", pause);
 
         WinMenuWndContent win = Rect("winMenu", holder.transform, 0, 0, 1920, 1080).gameObject.AddComponent<WinMenuWndContent>();
         win.touchArea = Button(win.transform, "TouchArea", win.OnDismiss).gameObject;
+        Button(win.transform, "Ok", win.OnOk);
         win.winAttWidget = Rect("Attributes", win.transform, 660, 300, 600, 100).gameObject.AddComponent<WinAttributesWidget>();
         win.winAttWidget.attWidgets = new List<WinAttributesWidget.WindAttribute>();
         foreach (AttType att in new[] { AttType.HEALTH, AttType.STRENGTH, AttType.DEXTERITY, AttType.WISDOM })
@@ -97,7 +112,9 @@ public static class BattlePrefab
     // ---- the table ----
     static GameObject BuildCardGame()
     {
-        Gfx2DRect root = Rect("CardGame", null, 0, 0, 1920, 1080);
+        // The table sits in the prefab's root, so the game types it puts beside it go with the root.
+        Gfx2DRect main = Rect("CardGameMain", null, 0, 0, 1920, 1080);
+        Gfx2DRect root = Rect("CardGame", main.transform, 0, 0, 1920, 1080);
         CardGameWidget widget = root.gameObject.AddComponent<CardGameWidget>();
         CardGameLogic logic = root.gameObject.AddComponent<CardGameLogic>();
         root.gameObject.AddComponent<MelmeVio.CameraEffectsManager>();
@@ -145,9 +162,9 @@ public static class BattlePrefab
         widget.cardsPlayed = CardsPlayed(root.transform);
         Tutorial(root.transform);
         // Saved inactive: it wakes once LevelManager has put it on the screen, so the game types
-        // go beside it.
-        root.gameObject.SetActive(false);
-        return Saved(root.gameObject);
+        // go beside the table.
+        main.gameObject.SetActive(false);
+        return Saved(main.gameObject);
     }
 
     /// <summary>
@@ -176,14 +193,39 @@ public static class BattlePrefab
         tutorial.thisWidget = tutorial.GetComponent<Gfx2DRect>();
         tutorial.selectionWidget = Rect("Hints", tutorial.transform, 0, 0, 1920, 1080).gameObject.AddComponent<TutorialSelectionWidget>();
         tutorial.selectionWidget.tutorialWidget = tutorial;
+        // The hints a stage puts on its targets: arrows and hands, the detail boxes with their texts.
+        TutorialSelectionWidget hints = tutorial.selectionWidget;
+        hints.squareSupport = Rect("Square", hints.transform, 0, 0, CardSize.x, CardSize.y);
+        hints.squareDetailedObjectsSupport = Rect("Details", hints.transform, 0, 0, 400, 200);
+        hints.arrowWidgetSize = new Vector2(400, 120);
+        hints.arrowPrefab = hints.handTap = hints.handTapFlipped = hints.handTapLeftPrefab = hints.handTapRightPrefab = hints.handTapHoldPrefab
+            = hints.handDragAndDrop = hints.endTurnButtonPrefab = Resources.Load<GameObject>("Battle/TutorialHint");
+        hints.handDragAndDropContinous = Resources.Load<GameObject>("Battle/TutorialHandMoving");
+        hints.highlightDetailTopRight = hints.highlightDetailTopLeft = hints.highlightDetailBottomRight = hints.highlightDetailBottomLeft
+            = hints.highlightDetailBoxLeft = hints.highlightDetailBoxRight = hints.simpleTextLeftPrefab = hints.simpleTextRightPrefab = Resources.Load<GameObject>("Battle/TutorialDetail");
         tutorial.messageWidget = Rect("Message", tutorial.transform, 560, 600, 800, 200);
         tutorial.message = tutorial.messageWidget.gameObject.AddComponent<Gfx2DMesh_Text>();
+        tutorial.messageWidget.gameObject.SetActive(false);
         tutorial.inputReceiver = Rect("Input", tutorial.transform, 0, 0, 1920, 1080).gameObject.AddComponent<TutorialInputReceiver>();
         tutorial.inputReceiver.gameObject.SetActive(false);
         tutorial.tapToContinue = Rect("TapToContinue", tutorial.transform, 760, 100, 400, 60).gameObject.AddComponent<Gfx2DMesh_Text>();
+        Scenes.Tappable(tutorial.tapToContinue, tutorial.HideTapToContinue);
+        tutorial.tapToContinue.gameObject.SetActive(false);
         tutorial.mesageBottom = Rect("MessageBottom", tutorial.transform, 560, 200, 800, 100).gameObject.AddComponent<Gfx2DMesh_Text>();
         tutorial.mesageBottom.gameObject.AddComponent<Gfx2DAnimate_Alpha>();
         tutorial.mesageBottom.gameObject.AddComponent<Animator>();
+        tutorial.mesageBottom.gameObject.SetActive(false);
+    }
+
+    /// <summary>
+    /// A box of a stage's detailed target: its title and text.
+    /// </summary>
+    static GameObject TutorialDetail()
+    {
+        TutorialDetailTarget detail = Rect("TutorialDetail", null, 0, 0, 400, 200).gameObject.AddComponent<TutorialDetailTarget>();
+        detail.title = Rect("Title", detail.transform, 0, 150, 400, 50).gameObject.AddComponent<Gfx2DMesh_Text>();
+        detail.text = Rect("Text", detail.transform, 0, 0, 400, 150).gameObject.AddComponent<Gfx2DMesh_Text>();
+        return detail.gameObject;
     }
 
     /// <summary>
@@ -301,13 +343,45 @@ public static class BattlePrefab
         Gfx2DRect rect = Rect(name, parent, 0, 0, CardSize.x, CardSize.y);
         Rect("Content", rect.transform, 0, 0, CardSize.x, CardSize.y);
         T item = rect.gameObject.AddComponent<T>();
-        rect.gameObject.AddComponent<CardViewSelector>().localView = Rect("View", rect.transform, 0, 0, CardSize.x, CardSize.y).gameObject.AddComponent<CardView>();
+        rect.gameObject.AddComponent<CardViewSelector>().localView = attacks ? IngameView(rect.transform) : Rect("View", rect.transform, 0, 0, CardSize.x, CardSize.y).gameObject.AddComponent<CardView>();
         Tappable(rect.gameObject);
         if (attacks)
         {
             rect.gameObject.AddComponent<CardAbility>();
         }
         return item;
+    }
+
+    /// <summary>
+    /// The view of a card on the board: its attack and health, the effects of a change, its stun
+    /// and the icons of its special effects (armor, lethal, drain, retreat, start and end of turn).
+    /// </summary>
+    static CardViewIngame IngameView(Transform parent)
+    {
+        CardViewIngame view = Rect("View", parent, 0, 0, CardSize.x, CardSize.y).gameObject.AddComponent<CardViewIngame>();
+        view.allyFearSupport = Rect("Attack", view.transform, 0, 0, 40, 40);
+        view.allyFearIcon = view.allyFearSupport.gameObject.AddComponent<Gfx2DMesh_Sprite>();
+        view.allyFearCost = Rect("Value", view.allyFearSupport.transform, 0, 0, 40, 40).gameObject.AddComponent<Gfx2DMesh_Text>();
+        view.allyMoralSupport = Rect("Health", view.transform, CardSize.x - 40, 0, 40, 40);
+        view.allyMoralIcon = view.allyMoralSupport.gameObject.AddComponent<Gfx2DMesh_Sprite>();
+        view.allyMoralCost = Rect("Value", view.allyMoralSupport.transform, CardSize.x - 40, 0, 40, 40).gameObject.AddComponent<Gfx2DMesh_Text>();
+        view.takeDamageEffectPrefab = Resources.Load<GameObject>("Battle/DamageFX");
+        view.healEffectPrefab = Resources.Load<GameObject>("Battle/HealFX");
+        view.attribOverlayEffectPrefab = Resources.Load<GameObject>("Battle/AttributeFX");
+        view.stunnedEffectPrefab = Resources.Load<GameObject>("Battle/StunnedFX");
+        Gfx2DRect effects = Row(view.transform, "Effects", 0, CardSize.y - 40, CardSize.x);
+        effects.height = 40;
+        view.specialEffectsView = effects.gameObject.AddComponent<CardIngameSpecialEffectView>();
+        view.specialEffectsView.effects_list = effects.gameObject.AddComponent<Gfx2DListCtrlLite>();
+        Gfx2DRect icon = Rect("Effect", effects.transform, 0, 0, 40, 40);
+        icon.gameObject.AddComponent<Gfx2DMesh_Sprite>();
+        view.specialEffectsView.effects_list.templateItem = icon.gameObject.AddComponent<CardIngameSpecialEffectListItem>();
+        icon.gameObject.SetActive(false);
+        foreach (CardIngameSpecialEffectView.EffectType type in Enum.GetValues(typeof(CardIngameSpecialEffectView.EffectType)))
+        {
+            view.specialEffectsView.effects.Add(new CardIngameSpecialEffectView.EffectDefinition { type = type });
+        }
+        return view;
     }
 
     /// <summary>

@@ -214,7 +214,20 @@ public static class Scenes
         TapButton(confirm.changeDeckSection, "ChangeDeck", confirm.OnBtnChangeDeck);
         TutorialBattleWndContent tutorialBattles = (TutorialBattleWndContent)add("tutorialBattlesMenu", typeof(TutorialBattleWndContent));
         tutorialBattles.battlesCtrl = UI<Gfx2DListCtrl>(tutorialBattles, "Battles");
-        tutorialBattles.battlesCtrl.templateItem = UI<TutorialBattleItem>(tutorialBattles.battlesCtrl, "Battle");
+        // One row a battle: a tap selects it, Start enters it, Back goes to the saga menu.
+        tutorialBattles.battlesCtrl.Rect2D.size = new Vector2(1200, 100);
+        tutorialBattles.battlesCtrl.maskRect = UI<Gfx2DRect>(tutorialBattles.battlesCtrl, "Mask");
+        tutorialBattles.battlesCtrl.maskRect.size = new Vector2(1200, 100);
+        tutorialBattles.battlesCtrl.contentRect = UI<Gfx2DRect>(tutorialBattles.battlesCtrl.maskRect, "Rows");
+        tutorialBattles.battlesCtrl.contentRect.gameObject.AddComponent<Gfx2DLayoutGroupHorizontal>();
+        TutorialBattleItem tutorialBattle = UI<TutorialBattleItem>(tutorialBattles.battlesCtrl, "Battle");
+        tutorialBattle.Rect2D.size = new Vector2(600, 100);
+        tutorialBattle.profileName = UI<Gfx2DMesh_Text>(tutorialBattle, "Name");
+        tutorialBattle.itemBackground = tutorialBattle.gameObject.AddComponent<Gfx2DMesh_Sprite>();
+        tutorialBattle.parentListCtrl = tutorialBattles.battlesCtrl;
+        tutorialBattles.battlesCtrl.templateItem = tutorialBattle;
+        TapButton(tutorialBattles, "Start", tutorialBattles.OnStartPress);
+        TapButton(tutorialBattles, "Back", tutorialBattles.OnBackBtnPressed);
         MenuPhonecallsWndContent phonecalls = (MenuPhonecallsWndContent)add("phonecallsMenu", typeof(MenuPhonecallsWndContent));
         BottomBar(phonecalls, manager);
         // The player's standing portrait: its avatar's art, in the avatar's frame.

@@ -92,23 +92,25 @@ public class BattleTests : GameTest
     }
 
     /// <summary>
-    /// Waits for the player's move: its turn, its input state, nothing under way.
+    /// Waits for the player's move: its turn, its input state, nothing under way, or a target to
+    /// choose.
     /// </summary>
     static bool PlayersMove() {
-        return EngineHost.RunUntil(() => CardGameLogic.Instance.IsBattleFinished() || (Player.IsCurrent() && Player.IsIdle()
+        return EngineHost.RunUntil(() => CardGameLogic.Instance.IsBattleFinished() || Player.m_bInManualSelection || (Player.IsCurrent() && Player.IsIdle()
             && Player.stateMachineInstance.m_currentState != null && Player.stateMachineInstance.m_currentState.state.stateName == "SidePlayCardInput"
             && Player.CurrentCard == null && !Player.m_bShouldEndTurn && !Player.PlayerActionEventQueue.HasQueueValidElements()), 3000);
     }
 
     /// <summary>
-    /// The player plays what it can, attacks the enemy hero with every ready ally and ends its
-    /// turn, until the battle ends.
+    /// The player plays what it can (a card's target chosen: the enemy hero), attacks the enemy
+    /// hero with every ready ally and ends its turn, until the battle ends.
     /// </summary>
     static void PlayToTheEnd() {
         for (int moves = 0; moves < 400 && PlayersMove() && !CardGameLogic.Instance.IsBattleFinished(); moves++) {
             CardInstance card = Player.hand.ValidItems.FirstOrDefault();
             CardInstance ally = Player.ingame.ValidAttackItems.FirstOrDefault();
-            if (card != null) PlayFromHand(card);
+            if (Player.m_bInManualSelection) Tap(Bot.FindCardWidget(Bot.characters[0]));
+            else if (card != null) PlayFromHand(card);
             else if (ally != null) Attack(ally);
             else EndTurn();
             EngineHost.Step();
@@ -283,7 +285,7 @@ public class BattleTests : GameTest
     // ---- the rules ----
 
     [Fact]
-    public void OnlyCardsTheRulesAllowArePlayed() {
+    public void OnlyCardsTheRulesAllowArePlayedAndARefusedOneSaysWhy() {
         StartSagaBattle(mulligan: false);
         Assert.True(PlayersMove());
         CardInstance dear = InHand<CardAllyAsset>("Knight", Mana(Player) + 1);
@@ -291,11 +293,15 @@ public class BattleTests : GameTest
         PlayFromHand(dear);
         Assert.True(PlayersMove());
         Assert.Contains(dear, Player.hand.Items);
+        TutorialWidget messages = Table.GetComponentInChildren<TutorialWidget>(true);
+        Assert.True(messages.messageWidget.gameObject.activeInHierarchy);
+        Assert.Equal(GameText.Instance.tutorialWarningNotEnoughMana, messages.message.text);
 
         // Two cards a turn; an ally cannot attack in the turn it comes in.
         CardInstance first = InHand<CardAllyAsset>("Page", 0), second = InHand<CardAllyAsset>("Page", 0), third = InHand<CardAllyAsset>("Page", 0);
         PlayFromHand(first);
         Assert.True(PlayersMove());
+        Assert.False(messages.messageWidget.gameObject.activeInHierarchy);
         PlayFromHand(second);
         Assert.True(PlayersMove());
         Assert.Equal(SideLogic.PlayCardStatus.NOT_ALLOWED_BY_ACTIONS, Player.CanPlayCard(third));
@@ -330,20 +336,19 @@ public class BattleTests : GameTest
         Play(InHand<CardActionAsset>("Volley", 0, ModAtt(SideType.OTHER, CardTarget.INGAME_ACTIVE, ChooseType.ALL, -1)));
         Assert.Equal(new[] { 1, 1 }, new[] { Health(left), Health(right) });
         Play(InHand<CardActionAsset>("Spark", 0, ModAtt(SideType.OTHER, CardTarget.INGAME_ACTIVE, ChooseType.RANDOM, -1)));
-        Assert.Single(Bot.ingame.Items);
+        // The fallen one leaves once its damage has shown.
+        Assert.True(EngineHost.RunUntil(() => Bot.ingame.Count == 1, 100));
         Assert.Single(Bot.discard.Items);
 
-        CardActionDestroyTarget smite = ScriptableObject.CreateInstance<CardActionDestroyTarget>();
-        smite.actionPoint = ActionPoint.INSTANT;
-        smite.targetSide = SideType.OTHER;
-        smite.target = CardTarget.INGAME_ACTIVE;
-        smite.chooseType = ChooseType.MANUAL;
-        CardInstance survivor = Bot.ingame[0];
-        PlayFromHand(InHand<CardActionAsset>("Smite", 0, smite));
+        // The shipped Strike hits the enemy the player taps.
+        CardInstance survivor = Bot.ingame[0], strike = CardManager.Instance.FindAvailableCardByName("Strike").CreateInstance(Player, -1);
+        Player.hand.Add(strike);
+        Player.m_SideInst.AddAttrModfication(AttType.MANA, null, null, TimeScope.END_TURN, ModificationType.VALUE_DELTA_NOBOUND, strike.asset.cost);
+        PlayFromHand(strike);
         Assert.True(EngineHost.RunUntil(() => Player.m_bInManualSelection, 100));
         Tap(Bot.FindCardWidget(survivor));
-        Assert.True(PlayersMove());
-        Assert.Empty(Bot.ingame.Items);
+        Assert.True(EngineHost.RunUntil(() => Bot.ingame.Count == 0, 100));
+        Assert.Equal(17, Health(enemyHero));
 
         CardActionDrawCards draw = ScriptableObject.CreateInstance<CardActionDrawCards>();
         draw.actionPoint = ActionPoint.INSTANT;
@@ -401,12 +406,16 @@ public class BattleTests : GameTest
 
         // The bearer falls: its standard goes with it. A guard's armor takes the first blow.
         bearer.AddAttrModfication(AttType.HEALTH, null, null, TimeScope.END_GAME, ModificationType.VALUE_DELTA, -10);
-        Assert.True(EngineHost.RunUntil(() => !Player.ingame.Contains(bearer), 10));
+        Assert.True(EngineHost.RunUntil(() => !Player.ingame.Contains(bearer), 100));
         Assert.Contains(bearer, Player.discard.Items);
         Assert.Equal(15, Health(enemyHero));
         CardInstance guard = Ally(Bot, "Guard");
+        // Its card on the board shows the armor's icon until the armor is gone.
+        Gfx2DListCtrlLite effects = ((CardViewIngame)Bot.FindCardWidget(guard).GetComponent<CardViewSelector>().currentView).specialEffectsView.effects_list;
+        Assert.Single(effects.itemList);
         Play(InHand<CardActionAsset>("Jab", 0, ModAtt(SideType.OTHER, CardTarget.INGAME_ACTIVE, ChooseType.ALL, -1)));
         Assert.Equal(new[] { 2, 0 }, new[] { Health(guard), guard.FindAttribute(AttType.ARMOR).Value });
+        Assert.Empty(effects.itemList);
 
         EndTurn();
         Assert.True(EngineHost.RunUntil(() => Bot.IsCurrent(), 100));
@@ -462,37 +471,49 @@ public class BattleTests : GameTest
     }
 
     [Fact]
-    public void ATutorialBattleShowsItsStagesWaitsForThePlayerToFollowThemAndEndsOnTheWinScreen() {
+    public void ANewPlayerPlaysBothTutorialBattlesFromTheIntroToTheSagaMenuByTaps() {
         Boot();
-        TutorialBattle.StagePlayer endTurn = new TutorialBattle.StagePlayer {
-            text = "End your turn", textBottom = "Press the button", validateType = TutorialBattle.ValidateTypes.PRESSED_BUTTON,
-            stageMoment = TutorialBattle.Trigger.ALWAYS, missteps = new List<TutorialBattle.MisstepEntry>(), detailedTargets = new List<TutorialBattle.DetailEntry>() };
-        // On its second turn (its first holds no card it can pay) the enemy's stage plays a hand card when the bot
-        // comes to move; its own decision plays none in a tutorial.
-        TutorialBattle.StageEnemy botPlays = new TutorialBattle.StageEnemy {
-            text = "The enemy plays a card", textBottom = "It plays a card", action = TutorialBattle.EnemyAction.PLAY_HAND_CARD, validateType = TutorialBattle.ValidateTypes.TIMER,
-            stageMoment = TutorialBattle.Trigger.ON_MAIN_INPUT, missteps = new List<TutorialBattle.MisstepEntry>(), detailedTargets = new List<TutorialBattle.DetailEntry>() };
-        TutorialBattle.Turn turn = new TutorialBattle.Turn { playerStage = new List<TutorialBattle.StagePlayer> { endTurn }, enemystage = new List<TutorialBattle.StageEnemy>() };
-        TutorialBattle.Turn nextTurn = new TutorialBattle.Turn { playerStage = new List<TutorialBattle.StagePlayer>(), enemystage = new List<TutorialBattle.StageEnemy> { botPlays } };
-        TutorialManager.Instance.tutorialAsset = ScriptableObject.CreateInstance<TutorialAsset>();
-        TutorialManager.Instance.tutorialAsset.tutorialBattles = new List<TutorialBattle> {
-            new TutorialBattle { turns = new List<TutorialBattle.Turn> { turn, nextTurn }, battleTutorialFeatures = new List<TutorialManager.ProgressiveFeature>() } };
-        StartSagaBattle(mulligan: false, type: CardGameType.TUTORIAL);
-
-        TutorialWidget tutorial = Table.GetComponentInChildren<TutorialWidget>(true);
-        Assert.True(EngineHost.RunUntil(() => tutorial.inputReceiver.gameObject.activeSelf, 100));
-        Assert.Equal("Press the button", tutorial.mesageBottom.text);
-        Assert.True(PlayersMove());
-        EndTurn();
-        Assert.True(EngineHost.RunUntil(() => !tutorial.inputReceiver.gameObject.activeSelf && Bot.IsCurrent(), 100));
-        Assert.True(PlayersMove());
-        EndTurn();
-        Assert.True(EngineHost.RunUntil(() => Bot.IsCurrent() && Bot.hand.Items.Count == 2, 300));
-        Assert.True(EngineHost.RunUntil(() => Bot.hand.Items.Count == 1, 600));
-        Assert.Equal("It plays a card", tutorial.mesageBottom.text);
-
-        PlayToTheEnd();
-        Assert.True(EngineHost.RunUntil(() => WindowManager.Instance.GetCurrentWindowId() == "winMenu" && !LevelManager.Instance.RequestInProgress, 600));
+        StoryWidget story = StoryManager.Instance.storyWidget.GetComponent<StoryWidget>();
+        Assert.True(EngineHost.RunUntil(() => story.gameObject.activeInHierarchy, 600));
+        while (story.gameObject.activeInHierarchy) Tap(story);
+        Assert.True(EngineHost.RunUntil(() => WindowManager.Instance.GetCurrentWindowId() == "enterNameMenu", 600));
+        Assert.True(EngineHost.TypeOnKeyboard("Ann"));
+        for (int battle = 1; battle <= 2; battle++) {
+            Assert.True(EngineHost.RunUntil(() => CardGameLogic.Instance != null && CardGameLogic.Instance.IsGameRunning(), 600));
+            Assert.Equal(battle, ScenarioManager.Instance.SelectedBattle.id);
+            TutorialWidget tutorial = Table.GetComponentInChildren<TutorialWidget>(true);
+            if (battle == 2) {
+                // The battle that brings the mulligan leads the player through it.
+                MulliganWidget mulligan = Player.Widget.mulligan.GetComponent<MulliganWidget>();
+                Assert.True(EngineHost.RunUntil(() => tutorial.inputReceiver.gameObject.activeSelf && mulligan.buttonContinue.gameObject.activeInHierarchy, 600));
+                Assert.False(mulligan.buttonContinue.GetComponent<Gfx2DWindowButton>().interactive);
+                Tap(mulligan.mulliganCardItemsList[0].mulliganCard);
+                Assert.True(EngineHost.RunUntil(() => mulligan.buttonContinue.GetComponent<Gfx2DWindowButton>().interactive, 100));
+                Tap(mulligan.buttonContinue);
+            } else {
+                // The first battle, before the mulligan is brought in, has none; it opens with a
+                // message that waits for a tap.
+                Assert.True(EngineHost.RunUntil(() => tutorial.tapToContinue.gameObject.activeInHierarchy, 600));
+                Assert.Equal("Defeat the enemy hero to win", tutorial.mesageBottom.text);
+                Tap(tutorial.tapToContinue);
+                Assert.True(PlayersMove());
+                Assert.False(Player.Widget.mulligan.gameObject.activeInHierarchy);
+            }
+            PlayToTheEnd();
+            Assert.True(EngineHost.RunUntil(() => WindowManager.Instance.GetCurrentWindowId() == "winMenu" && !LevelManager.Instance.RequestInProgress, 600));
+            // The enemy's stages play its cards.
+            Assert.Contains(CardGameLogic.Instance.cardsPlayed, c => c.sideLogic == Bot);
+            // The win screen goes on by taps to the next battle, after the last to the saga menu.
+            CardGameLogic won = CardGameLogic.Instance;
+            Assert.True(EngineHost.RunUntil(() => {
+                string top = WindowManager.Instance.GetCurrentWindowId();
+                Transform touch = top == "winMenu" ? GameObject.Find(top).transform.Find("TouchArea") : null;
+                if (touch != null && touch.gameObject.activeInHierarchy) Tap(touch);
+                // The menu's popups over it (quests) closed with the back key.
+                else if (top != null && top != "winMenu") PressBack();
+                return battle == 1 ? CardGameLogic.Instance != null && CardGameLogic.Instance != won : GameObject.Find("sagaBattlesMenu") != null;
+            }, 3000));
+        }
         Assert.True(TutorialManager.Instance.IsTutorialCompleted());
         NoErrors();
     }
