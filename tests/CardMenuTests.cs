@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using System.Text.Json.Nodes;
 using MelmeVio.Data;
 using MelmeVio.User;
@@ -9,8 +8,8 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Card collection, details, upgrade, deck edit and shop windows, opened through WindowManager over
-/// a player the server stand-in registered and the game's own loading (as GameApp runs it).
+/// Card collection, details, upgrade, deck edit, shop and starter pack windows, reached by taps from
+/// the saga menu over a player the server stand-in registered and the game's own loading (as GameApp runs it).
 /// </summary>
 [Collection("engine")]
 public class CardMenuTests : MenuTest
@@ -72,10 +71,20 @@ public class CardMenuTests : MenuTest
         return card.GetInstatiatedCardInfo.cardViewSelector.currentView.cardName.text;
     }
 
+    /// <summary>
+    /// The shop, from the saga menu's bottom bar.
+    /// </summary>
     MenuShopWndContent ShopWindow() {
-        windows.OpenShopMenuAsync();
+        Tap(SagaMenu().m_bottomContainer.transform.Find("MenuShop"));
         Assert.True(Run(() => windows.GetCurrentWindowId() == "shopMenu"));
         return Top<MenuShopWndContent>();
+    }
+
+    /// <summary>
+    /// The player's start on the server, seconds ago (the starter pack is on offer for three days from it).
+    /// </summary>
+    static void StartedAgo(JsonObject player, int seconds) {
+        player["startedAt"] = DateTime.UtcNow.AddSeconds(-seconds).ToString("yyyy-MM-dd HH:mm:ss");
     }
 
     /// <summary>
@@ -285,7 +294,6 @@ public class CardMenuTests : MenuTest
 
     [Fact]
     public void ShopShowsTheOffersAStorePurchaseStaysUnpaidAndABundleIsPaidWithCurrency() {
-        Boot();
         MenuShopWndContent shop = ShopWindow();
         Assert.Equal(new[] { "deals 2", "Basic box", "Gold pack", "Starter pack" }, shop.shopList.itemList.ConvertAll(Column));
 
@@ -312,7 +320,6 @@ public class CardMenuTests : MenuTest
 
     [Fact]
     public void APaidStorePurchaseGivesItsRewardsOnceAndReopensTheShop() {
-        Boot();
         GaltanoNativeIAP.IAPManager.TestAcceptPayments(true);
         GaltanoNativeIAP.IAPManager.TestSetPrice("com.example.gold_pack", "0.99", "$");
         MenuShopWndContent shop = ShopWindow();
@@ -326,9 +333,8 @@ public class CardMenuTests : MenuTest
 
     [Fact]
     public void DailyDealsAreClaimedFreeOrPaidAndShowClaimedInTheReopenedShop() {
-        Boot();
-        Inventory inventory = User.Instance.GetInventory;
         MenuShopWndContent shop = ShopWindow();
+        Inventory inventory = User.Instance.GetInventory;
         Gfx2DListCtrlLite deals = ((ShopListItem)shop.shopList.itemList[0]).dealsList;
         ItemDailyDeal free = (ItemDailyDeal)deals.itemList[0];
         Assert.Equal("Free gold", free.productUI.title.text);
@@ -351,61 +357,72 @@ public class CardMenuTests : MenuTest
 
     [Fact]
     public void StarterPackShowsItsOfferAndIsBoughtOnlyThroughTheStore() {
-        Boot();
-        ShopWindow();
-        ShopServer offer = User.Instance.GetShopInventory.AsCollection().collection_dict[3];
-        offer.remaining = 3600;
-        windows.OpenWindow("starterPackMenu", false, new MenuStarterPackWndContext { starterPackBoxShop = offer });
+        // An hour of its three days left; shown once on the saga menu, then the side bar's icon offers it.
+        MenuSagaBattlesWndContent saga = SagaMenu(p => StartedAgo(p, 259200 - 3600));
+        Transform icon = saga.m_sideContainer.transform.Find("StarterPack");
+        Tap(icon);
         MenuStarterPackWndContent pack = Top<MenuStarterPackWndContent>();
         EngineHost.Step();
         Assert.Equal("Starter pack", pack.packName.text);
         Assert.StartsWith("00h59m", pack.timer.text);
         Assert.Equal("3 CARDS", pack.noOfCards.text);
         Tap(pack.transform.Find("Close"));
-        Assert.Equal("shopMenu", windows.GetCurrentWindowId());
-        windows.OpenWindow("starterPackMenu", false, new MenuStarterPackWndContext { starterPackBoxShop = offer });
-        pack = Top<MenuStarterPackWndContent>();
+        Assert.Equal("sagaBattlesMenu", windows.GetCurrentWindowId());
 
-        Tap(pack.transform.Find("Buy"));
+        Tap(icon);
+        Tap(Top<MenuStarterPackWndContent>().transform.Find("Buy"));
         EngineHost.Step(2);
         Assert.Equal("genericPopup", windows.GetCurrentWindowId());
         Assert.Equal(500, Currency(Gold));
-        Context<GenericPopupContext>().buttonsList[0].onButtonPressed.Invoke();
-        Assert.Equal("shopMenu", windows.GetCurrentWindowId());
+        Tap(Top<GenericPopup>().btnRight);
+        Assert.Equal("sagaBattlesMenu", windows.GetCurrentWindowId());
 
         GaltanoNativeIAP.IAPManager.TestAcceptPayments(true);
         GaltanoNativeIAP.IAPManager.TestSetPrice("com.example.starter_pack", "4.99", "$");
-        windows.OpenWindow("starterPackMenu", false, new MenuStarterPackWndContext { starterPackBoxShop = offer });
+        Tap(icon);
         Tap(Top<MenuStarterPackWndContent>().transform.Find("Buy"));
         Assert.Equal("openBoxMenu", windows.GetCurrentWindowId());
         Assert.Equal(1000, Currency(Gold));
         Assert.False(LocalSettings.ShowStarterPackIcon);
         Assert.Equal(1, Context<OpenBoxWndContext>().productBoxId);
 
-        // Three days after the player's start the shop no longer offers it.
-        JsonObject state = (JsonObject)typeof(GameServerStandIn.GameServer).GetField("state", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-        state["players"][User.Instance.GetUserCredentials.id.ToString()]["startedAt"] = DateTime.UtcNow.AddDays(-4).ToString("yyyy-MM-dd HH:mm:ss");
-        Assert.Equal(new[] { "deals 2", "Basic box", "Gold pack" }, ShopWindow().shopList.itemList.ConvertAll(Column));
+        // The box opened by taps; four days after the player's start the shop no longer offers the pack.
+        Transform tapArea = Top<OpenBoxWndContent>().transform.Find("TapArea");
+        Assert.True(EngineHost.RunUntil(() => {
+            if (windows.GetCurrentWindowId() == "openBoxMenu") Tap(tapArea);
+            return windows.GetCurrentWindowId() == "sagaBattlesMenu";
+        }, 3000));
+        StartedAgo(ServerPlayer(), 4 * 86400);
+        Tap(Top<MenuSagaBattlesWndContent>().m_bottomContainer.transform.Find("MenuShop"));
+        Assert.True(Run(() => windows.GetCurrentWindowId() == "shopMenu"));
+        Assert.Equal(new[] { "deals 2", "Basic box", "Gold pack" }, Top<MenuShopWndContent>().shopList.itemList.ConvertAll(Column));
     }
 
     [Fact]
-    public void TheSagaMenuOffersTheStarterPackOnceThenTheTopBarIconOffersItUntilItsTimeRunsOut() {
-        LaunchSagaPlayer(player => LocalSettings.SagaIntroMovieShown = true);
+    public void TheSagaMenuOffersTheStarterPackOnceThenTheSideBarIconOffersItUntilItsTimeRunsOut() {
+        LaunchSagaPlayer(player => { LocalSettings.SagaIntroMovieShown = true; LocalSettings.AnnouncementsSeen = ";1"; });
         Assert.True(Run(() => windows.GetCurrentWindowId() == "starterPackMenu"));
         Assert.Equal("Starter pack", Top<MenuStarterPackWndContent>().packName.text);
-        MainMenuTopContainer bar = GameObject.Find("sagaBattlesMenu").GetComponent<MenuSagaBattlesWndContent>().m_sideContainer;
-        Assert.True(bar.starterPackIcon.activeSelf);
+        MenuSagaBattlesWndContent saga = GameObject.Find("sagaBattlesMenu").GetComponent<MenuSagaBattlesWndContent>();
+        Assert.True(saga.m_sideContainer.starterPackIcon.activeSelf);
 
         // Shown once: from then on the icon offers it.
         PressBack();
         Assert.Equal("sagaBattlesMenu", windows.GetCurrentWindowId());
-        Tap(bar.starterPackIcon.transform);
+        Tap(saga.m_sideContainer.starterPackIcon.transform);
         Assert.Equal("starterPackMenu", windows.GetCurrentWindowId());
 
-        // Four days on, its three days have run out: the offer closes and the icon hides.
-        User.Instance.lastUserGetShopAvailable = User.Instance.lastUserGetShopAvailable.AddDays(-4);
-        EngineHost.Step();
-        Assert.Equal("sagaBattlesMenu", windows.GetCurrentWindowId());
-        Assert.False(bar.starterPackIcon.activeSelf);
+        // Four seconds of its three days left when the saga menu, reopened, fetches the shop: the
+        // offer shown closes once they run out, and the icon hides.
+        StartedAgo(ServerPlayer(), 259200 - 4);
+        PressBack();
+        Tap(saga.m_bottomContainer.transform.Find("MenuCards"));
+        Tap(Top<MenuCardCollectionWndContent>().m_bottomContainer.transform.Find("MenuPlay"));
+        Assert.True(Run(() => windows.GetCurrentWindowId() == "sagaBattlesMenu"));
+        saga = Top<MenuSagaBattlesWndContent>();
+        Tap(saga.m_sideContainer.starterPackIcon.transform);
+        Assert.Equal("starterPackMenu", windows.GetCurrentWindowId());
+        Assert.True(EngineHost.RunUntil(() => { System.Threading.Thread.Sleep(10); return windows.GetCurrentWindowId() == "sagaBattlesMenu"; }, 1000));
+        Assert.False(saga.m_sideContainer.starterPackIcon.activeSelf);
     }
 }

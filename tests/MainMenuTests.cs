@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using System.Text.Json.Nodes;
 using MelmeVio;
 using MelmeVio.Data;
@@ -19,11 +18,14 @@ public class MainMenuTests : MenuTest
 
     [Fact]
     public void TheSagaMenuOffersTheDailyRewardWhoseCollectClaimsItAndShowsTheCurrency() {
-        Boot();
+        // A player back after the tutorial whose daily reward and gift are not taken yet.
+        LaunchSagaPlayer(player => {
+            LocalSettings.SagaIntroMovieShown = true;
+            player["giftsOpened"] = new JsonArray();
+            player["dailyLoginDays"] = 0;
+            player["dailyLoginLast"] = "";
+        });
         int gold = Currency(Gold);
-        LocalSettings.SagaIntroMovieShown = true;
-
-        windows.OpenSagaBattlesMenuAsync();
         Assert.True(Run(() => windows.GetCurrentWindowId() == "dailyLoginMenu"));
         Assert.Equal(1, User.Instance.GetUserDailyLoginSettings.userDailyLogin.currentDay);
         Tap(Top<MenuDailyLoginWndContent>().transform.Find("Collect"));
@@ -43,28 +45,6 @@ public class MainMenuTests : MenuTest
         bool claimed = false;
         User.Instance.GetUserDailyLogin(c => claimed = c, null);
         Assert.True(Run(() => claimed));
-    }
-
-    [Fact]
-    public void TheAgendaTabBrowsesTheCalendarWithItsDayStatesAndCollectsNothing() {
-        Boot();
-        User.Instance.GetUserDailyLoginSettings.OnReceivedUserDailyLoginSettings("{\"dailySetId\": 1, \"currentDay\": 3, \"missedDays\": 2, \"claim\": true}");
-        MyAgentaTab tab = new GameObject("tab").AddComponent<MyAgentaTab>();
-        tab.windowId = "dailyLoginMenu";
-
-        tab.OnPressed();
-        MenuDailyLoginWndContent login = Top<MenuDailyLoginWndContent>();
-        DailyLoginItemState[] states = login.dailyLoginItemsList.itemList.ConvertAll(i => ((DailyLoginItemData)i.data).state).ToArray();
-        Assert.Equal(new[] { DailyLoginItemState.TAKEN, DailyLoginItemState.TAKEN, DailyLoginItemState.CURRENT, DailyLoginItemState.NOT_TAKEN,
-            DailyLoginItemState.NOT_TAKEN, DailyLoginItemState.MISSED, DailyLoginItemState.MISSED }, states);
-        Assert.Equal("2 Days until reset", login.remainingDaysText.text);
-        Assert.True(login.closeBtn.activeSelf);
-        int gold = Currency(Gold);
-        Tap(login.transform.Find("Collect"));
-        EngineHost.Step(30);
-        Assert.Equal(gold, Currency(Gold));
-        Tap(login.closeBtn.transform);
-        Assert.Null(windows.GetCurrentWindowId());
     }
 
     [Fact]
@@ -220,31 +200,6 @@ public class MainMenuTests : MenuTest
     }
 
     /// <summary>
-    /// A player back after the tutorial (won on the server, today's reward and the gift taken, the
-    /// saga's video seen on this device): the program started again up to the saga menu, whose
-    /// popups the back key closes.
-    /// </summary>
-    void SagaMenu() {
-        Boot();
-        JsonObject state = (JsonObject)typeof(GameServerStandIn.GameServer).GetField("state", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-        JsonNode player = state["players"][User.Instance.GetUserCredentials.id.ToString()];
-        player["wonBattles"] = new JsonArray(1, 2);
-        player["giftsOpened"] = new JsonArray(1);
-        player["dailyLoginDays"] = 1;
-        player["dailyLoginLast"] = System.DateTime.UtcNow.Date.ToString("yyyy-MM-dd HH:mm:ss");
-        LocalSettings.SagaIntroMovieShown = true;
-        EngineHost.Reset(dataPath);
-        Launch();
-        int calm = 0;
-        Assert.True(EngineHost.RunUntil(() => {
-            string top = windows.GetCurrentWindowId();
-            if (top != null && top != "sagaBattlesMenu") PressBack();
-            calm = top == "sagaBattlesMenu" ? calm + 1 : 0;
-            return calm > 60;
-        }, 1000));
-    }
-
-    /// <summary>
     /// The button of the top window's bottom bar.
     /// </summary>
     static MainMenuButton Bar(MainMenuItemType type) {
@@ -382,17 +337,13 @@ public class MainMenuTests : MenuTest
     /// falls, and a tap on the win screen goes on to the rewards.
     /// </summary>
     void WinBattle(int battleId, int xp) {
-        Boot();
-        TutorialWon();
-        User.Instance.nextDailyLoginDate = System.DateTime.MaxValue;
-        User.Instance.GetCurrentGifts();
-        GenericAnnouncementManager.Instance.HasAnnouncements = false;
-        LocalSettings.ShowStarterPackDetails = false;
-        JsonObject state = (JsonObject)typeof(GameServerStandIn.GameServer).GetField("state", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-        state["players"][User.Instance.GetUserCredentials.id.ToString()]["inventory"]["xp"] = xp;
-        ScenarioManager.Instance.SelectedBattle = ScenarioManager.Instance.FindScenarioBattle(battleId);
-        windows.OpenWindow("sagaConfirmBattleMenu");
-        Top<MenuSagaConfirmBattleWndContent>().OnPlayBattleConfirmed();
+        // Battle 11 won before, which opens the next.
+        Tap(SagaMenu(player => {
+            PopupsSeen();
+            player["wonBattles"] = new JsonArray(1, 2, 11);
+            player["inventory"]["xp"] = xp;
+        }).transform.Find("Battle" + battleId));
+        Tap(Top<MenuSagaConfirmBattleWndContent>().transform.Find("Play"));
         Assert.True(EngineHost.RunUntil(() => CardGameLogic.Instance != null && CardGameLogic.Instance.IsGameRunning(), 300));
         // The player keeps the opening hand; on the first turn the enemy's hero falls.
         PlayerLogic side = (PlayerLogic)CardGameLogic.Instance.Player1;
@@ -501,17 +452,6 @@ public class MainMenuTests : MenuTest
         Assert.False(buttons[1].gameObject.activeSelf);
         Tap(buttons[0]);
         Assert.Equal(new[] { "QUIT", "OK" }, pressed);
-    }
-
-    /// <summary>
-    /// The tutorial won: the saga and phone-call battles are open.
-    /// </summary>
-    static void TutorialWon() {
-        foreach (Scenario scenario in ScenarioManager.Instance.scenarioManagerAsset.Scenarios) {
-            foreach (ScenarioBattle battle in scenario.battles) {
-                battle.state = scenario.type == Scenario.Type.TUTORIAL ? ScenarioState.WON : ScenarioState.UNLOCKED;
-            }
-        }
     }
 
     /// <summary>

@@ -40,13 +40,12 @@ public abstract class MenuTest : GameTest
     /// </summary>
     protected void LaunchSagaPlayer(Action<JsonObject> before = null) {
         Launch();
-        JsonObject state = (JsonObject)typeof(GameServerStandIn.GameServer).GetField("state", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-        JsonObject player = (JsonObject)state["players"][User.Instance.GetUserCredentials.id.ToString()];
+        JsonObject player = ServerPlayer();
         player["wonBattles"] = new JsonArray(1, 2);
         player["giftsOpened"] = new JsonArray(1);
         player["dailyLoginDays"] = 1;
         player["dailyLoginLast"] = DateTime.UtcNow.Date.ToString("yyyy-MM-dd HH:mm:ss");
-        if (before != null) before(player);
+        before?.Invoke(player);
         EngineHost.Reset(dataPath);
         Launch();
     }
@@ -112,17 +111,11 @@ public abstract class MenuTest : GameTest
     /// first closed by the back key.
     /// </summary>
     protected MenuSagaBattlesWndContent SagaMenu(Action<JsonObject> setup = null, bool menuTutorialsDone = true) {
-        Launch();
-        JsonObject player = ServerPlayer();
-        player["wonBattles"] = new JsonArray(1, 2);
-        player["giftsOpened"] = new JsonArray(1);
-        player["dailyLoginDays"] = 1;
-        player["dailyLoginLast"] = DateTime.UtcNow.Date.ToString("yyyy-MM-dd HH:mm:ss");
-        setup?.Invoke(player);
-        LocalSettings.SagaIntroMovieShown = true;
-        if (menuTutorialsDone) MenuTutorialsDone();
-        EngineHost.Reset(dataPath);
-        Launch();
+        LaunchSagaPlayer(player => {
+            setup?.Invoke(player);
+            LocalSettings.SagaIntroMovieShown = true;
+            if (menuTutorialsDone) MenuTutorialsDone();
+        });
         int calm = 0;
         Assert.True(EngineHost.RunUntil(() => {
             bool saga = windows.GetCurrentWindowId() == "sagaBattlesMenu";

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Text.Json.Nodes;
 using MelmeVio.Data;
 using MelmeVio.User;
 using UnityEngine;
@@ -38,31 +39,34 @@ public class WindowTests : MenuTest
 
     [Fact]
     public void TheDeckChosenBeforeABattleBecomesTheDefaultDeckOnTheServer() {
-        Boot();
+        // A second deck on the server, a copy of the first (deck ids are the server's, far below
+        // this one's); level 2 opens the phone calls, whose battle offers the deck choice.
+        MenuSagaBattlesWndContent saga = SagaMenu(p => {
+            JsonNode copy = p["decks"][0].DeepClone();
+            copy["id"] = 1000000 + (int)copy["id"];
+            copy["name"] = "Second";
+            ((JsonArray)p["decks"]).Add(copy);
+            p["inventory"]["level"] = 2;
+        });
         Deck first = User.Instance.GetDefaultDeck();
-        Deck second = CardMetaManager.Instance.AddEmptyDeck("Second");
 
-        ScenarioManager.Instance.SelectedBattle = ScenarioManager.Instance.FindScenarioBattle(11);
-        windows.OpenWindow("sagaConfirmBattleMenu");
-        windows.OpenWindow("deckSelectMenu");
+        Tap(saga.m_bottomContainer.transform.Find("MenuPhonecalls"));
+        Tap(Top<MenuPhonecallsWndContent>().holderBattle.transform.Find("ChangeDeck"));
         Gfx2DListCtrlLite list = Top<MenuDeckSelectWndContent>().decksList;
         Assert.Equal(new[] { first.deckName, "Second" }, Names(list));
-        ((MenuDeckItem)list.itemList[1]).OnItemPressed();
-        Assert.Equal("sagaConfirmBattleMenu", windows.GetCurrentWindowId());
-        Assert.Same(second, User.Instance.GetDefaultDeck());
+        Tap(list.itemList[1]);
+        Assert.Equal("phonecallsMenu", windows.GetCurrentWindowId());
+        Deck second = User.Instance.GetDefaultDeck();
+        Assert.Equal("Second", second.deckName);
 
         // The server keeps the choice.
-        UserData stored = new UserData();
-        RequestUserData request = new RequestUserData(RequestManagerPlayer.Instance, RequestBase.MethodEnum.get, null);
-        request.SetCallbacks(r => stored.FromPayload(r.GetResponsePayload()));
-        RequestManagerPlayer.Instance.MakeRequest(request);
-        Assert.True(Run(() => stored.GetDefaultDeckId() == second.id));
+        Assert.True(Run(() => (int?)ServerPlayer()["userData"]?["defaultDeck"] == second.id));
     }
 
     [Fact]
     public void ABoxOfferShowsItsCardsByRarityAndPriceAndItsBuyPaysAndOpensTheBoxElseLeadsToTheShop() {
-        Boot();
-        windows.OpenShopMenuAsync();
+        // Gold for one box.
+        Tap(SagaMenu(p => SetServerCount(p, "currencies", 5, 150)).m_bottomContainer.transform.Find("MenuShop"));
         Assert.True(Run(() => windows.GetCurrentWindowId() == "shopMenu"));
         ShopListItem.ProductSlot tile = ((ShopListItem)Top<MenuShopWndContent>().shopList.itemList[1]).columnSlot;
 
@@ -74,7 +78,7 @@ public class WindowTests : MenuTest
 
         Tap(details.transform.Find("Buy"));
         Assert.True(Run(() => windows.GetCurrentWindowId() == "openBoxMenu"));
-        Assert.Equal(400, Currency(5));
+        Assert.Equal(50, Currency(5));
         OpenBoxWndContext box = Context<OpenBoxWndContext>();
         Assert.Equal(1, box.productBoxId);
         Assert.Equal(OpenBoxWndContext.Origin.SHOP_BOUGHT_BOX, box.origin);
@@ -86,7 +90,6 @@ public class WindowTests : MenuTest
         }, 3000));
 
         // Short of the price: the go-to-shop popup says so, and nothing is charged.
-        User.Instance.GetInventory.currency_inventory.RemoveEntityOfId(5, Currency(5) - 50);
         Tap(tile.buyButton);
         Tap(Top<MenuGachaDetailsWndContent>().transform.Find("Buy"));
         Assert.Equal("goToShopMenu", windows.GetCurrentWindowId());
