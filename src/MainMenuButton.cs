@@ -51,8 +51,8 @@ public class MainMenuButton : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The button's press: opens its menu as the only window, unless that menu already shows or
-	/// the button is locked. A menu tutorial step that sends the player here is done; its next
+	/// The button's press: opens its menu, unless that menu already shows or the button is
+	/// locked. A menu tutorial step that sends the player here is done; its next
 	/// step shows in the menu.
 	/// </summary>
 	public void OnPressed()
@@ -67,7 +67,12 @@ public class MainMenuButton : MonoBehaviour
 		{
 			TutorialManager.Instance.ValidateStep(step);
 		}
-		WindowManager.Instance.CloseAllWindows();
+		// A main menu takes the place of the windows open; a window of its own (options, profile)
+		// opens over the menu, so leaving it goes back there.
+		if (WindowManager.Instance.windows.Find(w => w.id == this.windowId).content is MainFrameTemplateWndContent)
+		{
+			WindowManager.Instance.CloseAllWindows();
+		}
 		WindowManager.Instance.OpenWindow(this.windowId, true, null);
 	}
 }

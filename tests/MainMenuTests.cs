@@ -194,7 +194,7 @@ public class MainMenuTests : MenuTest
         Assert.Equal("optionsMenu", windows.GetCurrentWindowId());
 
         Tap(options.transform.Find("Account"));
-        Assert.Null(windows.GetCurrentWindowId());
+        Assert.Equal("sagaBattlesMenu", windows.GetCurrentWindowId());
         Assert.True(Run(() => EngineHost.openedURLs.Count > 0));
         Assert.Equal("https://account.example/profile/" + User.Instance.GetUserCredentials.id, EngineHost.openedURLs[0]);
     }
@@ -251,9 +251,9 @@ public class MainMenuTests : MenuTest
         Assert.Equal("OK", popup.btnRight.text.text);
         Tap(popup.btnRight);
         Assert.Equal("optionsMenu", windows.GetCurrentWindowId());
-        // The options have only the back key to leave.
+        // The options have only the back key to leave, back to the menu below.
         PressBack();
-        Assert.Null(windows.GetCurrentWindowId());
+        Assert.Equal("sagaBattlesMenu", windows.GetCurrentWindowId());
     }
 
     [Fact]
@@ -432,9 +432,9 @@ public class MainMenuTests : MenuTest
         // The player starts with avatar 1 of the avatars table.
         Assert.Equal(1, list.pages[0].userAvatarHolder.transform.childCount);
         Assert.Equal("avatar_1(Clone)", list.pages[0].userAvatarHolder.transform.GetChild(0).name);
-        // Only the back key leaves it.
+        // Only the back key leaves it, back to the menu it opened over.
         PressBack();
-        Assert.Null(windows.GetCurrentWindowId());
+        Assert.Equal("sagaBattlesMenu", windows.GetCurrentWindowId());
     }
 
     [Fact]

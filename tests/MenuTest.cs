@@ -51,19 +51,6 @@ public abstract class MenuTest : GameTest
     }
 
     /// <summary>
-    /// The scene's template of a window, as the window manager copies it.
-    /// </summary>
-    protected T Template<T>(string id) where T : Gfx2DWindowContent {
-        return (T)windows.windows.Find(w => w.id == id).content;
-    }
-
-    protected static T Child<T>(Component parent, string name) where T : Component {
-        GameObject go = new GameObject(name);
-        go.AddComponent<Gfx2DRect>().SetParent(parent.GetComponent<Gfx2DRect>());
-        return go.AddComponent<T>();
-    }
-
-    /// <summary>
     /// The content of the window on top.
     /// </summary>
     protected static T Top<T>() where T : Gfx2DWindowContent {
