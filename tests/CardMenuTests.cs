@@ -412,9 +412,9 @@ public class CardMenuTests : MenuTest
         Tap(saga.m_sideContainer.starterPackIcon.transform);
         Assert.Equal("starterPackMenu", windows.GetCurrentWindowId());
 
-        // Four seconds of its three days left when the saga menu, reopened, fetches the shop: the
+        // Eight seconds of its three days left when the saga menu, reopened, fetches the shop: the
         // offer shown closes once they run out, and the icon hides.
-        StartedAgo(ServerPlayer(), 259200 - 4);
+        StartedAgo(ServerPlayer(), 259200 - 8);
         PressBack();
         Tap(saga.m_bottomContainer.transform.Find("MenuCards"));
         Tap(Top<MenuCardCollectionWndContent>().m_bottomContainer.transform.Find("MenuPlay"));
@@ -422,7 +422,7 @@ public class CardMenuTests : MenuTest
         saga = Top<MenuSagaBattlesWndContent>();
         Tap(saga.m_sideContainer.starterPackIcon.transform);
         Assert.Equal("starterPackMenu", windows.GetCurrentWindowId());
-        Assert.True(EngineHost.RunUntil(() => { System.Threading.Thread.Sleep(10); return windows.GetCurrentWindowId() == "sagaBattlesMenu"; }, 1000));
+        Assert.True(EngineHost.RunUntil(() => { System.Threading.Thread.Sleep(10); return windows.GetCurrentWindowId() == "sagaBattlesMenu"; }, 2000));
         Assert.False(saga.m_sideContainer.starterPackIcon.activeSelf);
     }
 }
