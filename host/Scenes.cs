@@ -515,6 +515,7 @@ public static class Scenes
         page.cardsListDraw.Rect2D.size = new Vector2(1100, 900);
         page.cardsListDraw.Rect2D.position = new Vector2(100, 100);
         page.cardsListDraw.itemSelection = true;
+        page.cardsListDraw.dropTarget = page.cardsListDraw.Rect2D;
         CardsCollectionCommon collection = UI<CardsCollectionCommon>(window, "Collection");
         collection.classFilterPrefab = Prefab<ClassBookmarkList>("ClassBookmarks", bookmarks =>
         {

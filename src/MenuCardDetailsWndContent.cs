@@ -18,6 +18,7 @@ public class MenuCardDetailsWndContent : MenuWindowContent
     CardFullWithUIDetailsItem cardWithDetails;
 
     MenuCardDetailsWndContext _context;
+    bool upgraded;
 
     /// <summary>
     /// Looked up once from the holder on this object and then cached. It stays null, and is looked
@@ -94,13 +95,25 @@ public class MenuCardDetailsWndContent : MenuWindowContent
 	}
 
 	/// <summary>
-	/// The upgrade button: a held card with a next level opens in the upgrade window.
+	/// The upgrade button: a held card with a next level opens in the upgrade window. Once upgraded,
+	/// these details of the old card close as soon as they are on top again.
 	/// </summary>
 	public void OnUpgradeBtnPressed()
 	{
 		if (MelmeVio.User.User.Instance.GetInventory.HasUpgradeDetailsForCard(GetContext.card.asset))
 		{
-			WindowManager.Instance.OpenWindow("cardUpgradeMenu", false, new MenuCardUpgradeWndContext { card = GetContext.card });
+			var context = new MenuCardUpgradeWndContext { card = GetContext.card, onUpgradeComplete = new UnityEventWithCardAsset() };
+			context.onUpgradeComplete.AddListener(card => upgraded = true);
+			WindowManager.Instance.OpenWindow("cardUpgradeMenu", false, context);
+		}
+	}
+
+	public override void OnOpenComplete()
+	{
+		base.OnOpenComplete();
+		if (upgraded)
+		{
+			WindowManager.Instance.CloseWindow(true);
 		}
 	}
 

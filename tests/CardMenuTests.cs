@@ -238,7 +238,11 @@ public class CardMenuTests : MenuTest
     [Fact]
     public void ATapInTheCollectionOpensTheCardDetailsWithItsUpgradeProgress() {
         MenuCardCollectionWndContent collection = Cards();
-        Tap(collection.cardsCollectionPage.cardsListDraw.itemList[0]);
+        Gfx2DListCtrlLiteDrag cards = collection.cardsCollectionPage.cardsListDraw;
+        Tap(cards.itemList[3]);
+        Assert.Equal("Guard", ViewName(Top<MenuCardDetailsWndContent>().cardHolder.GetComponentInChildren<CardFullWithUIDetailsItem>()));
+        PressBack();
+        Tap(cards.itemList[0]);
 
         Assert.Equal("cardDetailsMenu", windows.GetCurrentWindowId());
         MenuCardDetailsWndContent details = Top<MenuCardDetailsWndContent>();
@@ -270,9 +274,8 @@ public class CardMenuTests : MenuTest
         Assert.Equal(450, Currency(Gold));
         Assert.Equal(3, CardMetaManager.Instance.customDecks[0].deckCards.FindAll(c => c.card.id == 102).Count);
 
-        // Back through both details windows: the collection lists the upgraded card.
-        PressBack();
-        PressBack();
+        // The new details close onto the collection, which lists the upgraded card.
+        Tap(Top<MenuCardDetailsWndContent>().transform.Find("Close"));
         Assert.Equal("cardCollectionMenu", windows.GetCurrentWindowId());
         Assert.Equal(102, ((CardFullItemData)cards.itemList[0].data).cardAsset.id);
     }
