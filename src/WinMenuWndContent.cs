@@ -54,6 +54,7 @@ public class WinMenuWndContent : MenuWindowContent
             QuestsManager.Instance.mustRequestQuests = true;
             WindowManager.Instance.OpenSagaBattlesMenuAsync();
         }
+        LevelManager.Instance.ExitGame();
     }
 	
     public override void OnOpen()

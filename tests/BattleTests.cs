@@ -197,6 +197,10 @@ public class BattleTests : GameTest
         Assert.Equal(xp + 60, User.Instance.XP);
         Assert.Equal(gold + 100, User.Instance.GetInventory.currency_inventory.GetEntityAmount(5));
         Assert.Equal(ScenarioState.WON, ScenarioManager.Instance.SelectedBattle.state);
+        // Ok leaves the battle for the saga menu.
+        Tap(GameObject.Find("winMenu").transform.Find("Ok"));
+        Assert.Null(LevelManager.Instance.cardGameMainObject);
+        Assert.True(EngineHost.RunUntil(() => WindowManager.Instance.GetCurrentWindowId() != "winMenu" && CardGameLogic.Instance == null, 100));
         NoErrors();
     }
 
@@ -325,7 +329,6 @@ public class BattleTests : GameTest
     public void EachCardActionActsOnTheTargetsItFindsOrThePlayerTapsAndSoDoesTheHerosAbility() {
         Boot();
         LevelManager.Instance.cardGameAsset.playerTurnPlayCardsCount = 0;
-        Ability(CardMetaManager.Instance.FindPlayableDeckByStaticId(1).characters[0], ModAtt(SideType.OTHER, CardTarget.CHARACTER, ChooseType.ALL, -2));
         StartSagaBattle(mulligan: false);
         Assert.True(PlayersMove());
         CardInstance enemyHero = Bot.characters[0];
@@ -368,7 +371,8 @@ public class BattleTests : GameTest
         Assert.Equal("Guard", Player.ingame.Items.Single().GetDisplayName());
         Assert.Contains(Player.hand.Items, c => c.GetDisplayName() == "Veteran");
 
-        // The hero's ability button, tapped: used once a turn, paid in mana.
+        // The hero's ability button, tapped: its shipped ability hits the enemy hero, once a turn,
+        // paid in mana.
         Player.m_SideInst.AddAttrModfication(AttType.MANA, null, null, TimeScope.END_TURN, ModificationType.VALUE_DELTA_NOBOUND, 2);
         int mana = Mana(Player);
         CardAbility button = ((CharacterListItem)Player.characters.ItemList[0]).cardAbility;
