@@ -29,6 +29,9 @@ public class GenericAnnouncementManager : GenericComponent, IManager
 
     private List<int> seenIds;
 
+    // Runs once the last announcement is closed, or when there is none to show.
+    private System.Action onAnnouncementsDone;
+
     private const char announcementSeparator = ';';
 
     public static GenericAnnouncementManager Instance
@@ -220,14 +223,23 @@ public class GenericAnnouncementManager : GenericComponent, IManager
                 WindowManager.Instance.OpenWindow("genericAnnouncement", false, new GenericAnnouncementPopupContext(ac, ShowAnnouncements));
             }
         }
+        else if (onAnnouncementsDone != null)
+        {
+            onAnnouncementsDone();
+        }
     }
 
-    public void CheckAnnouncements()
+    public void CheckAnnouncements(System.Action onDone = null)
     {
+        onAnnouncementsDone = onDone;
         // Nothing is requested while HasAnnouncements is false.
         if (this.HasAnnouncements)
         {
             MakeRequestGetGenericAnnouncementContent();
+        }
+        else if (onDone != null)
+        {
+            onDone();
         }
     }
 }

@@ -4,8 +4,8 @@ using MelmeVio.Time;
 /// <summary>
 /// The saga menu ("sagaBattlesMenu"), the menus' home. Once per opening it shows, one after the
 /// other, the day's login reward (when due), a gift box, the starter pack offer (the first time)
-/// and the announcements. A battle's button selects the battle and opens its confirmation
-/// ("sagaConfirmBattleMenu").
+/// and the announcements, then starts the saga's menu tutorial, or else the bar's. An unlocked
+/// battle's button selects the battle and opens its confirmation ("sagaConfirmBattleMenu").
 /// </summary>
 public class MenuSagaBattlesWndContent : MainFrameTemplateWndContent
 {
@@ -83,7 +83,27 @@ public class MenuSagaBattlesWndContent : MainFrameTemplateWndContent
 
     private void ShowAnnouncements()
     {
-        GenericAnnouncementManager.Instance.CheckAnnouncements();
+        GenericAnnouncementManager.Instance.CheckAnnouncements(StartMenuTutorial);
+    }
+
+    private void StartMenuTutorial()
+    {
+        if (TutorialManager.canActivateTutorial && !TutorialManager.Instance.IsMenuTutorialActive())
+        {
+            TutorialManager.Instance.StartFirstStage(TutorialMenuStep.SAGA_TUT_REPEAT_CHOOSE_BATTLE, CheckOtherMenuTutorials);
+        }
+    }
+
+    private void CheckOtherMenuTutorials()
+    {
+        m_bottomContainer.CheckMenuTutorial(MainMenuItemType.MenuPlay);
+    }
+
+    /// <summary>
+    /// The menus' home stays on the back key.
+    /// </summary>
+    public override void OnKeyBackPressed()
+    {
     }
 
     /// <summary>
@@ -91,7 +111,12 @@ public class MenuSagaBattlesWndContent : MainFrameTemplateWndContent
     /// </summary>
     public void OnBattlePressed(int battleId)
     {
-        ScenarioManager.Instance.SelectedBattle = ScenarioManager.Instance.FindScenarioBattle(battleId);
+        ScenarioBattle battle = ScenarioManager.Instance.FindScenarioBattle(battleId);
+        if (battle.state == ScenarioState.LOCKED)
+        {
+            return;
+        }
+        ScenarioManager.Instance.SelectedBattle = battle;
         if (TutorialManager.Instance.CurrentMenuTutorialStep == TutorialMenuStep.SAGA_TUT_REPEAT_CHOOSE_BATTLE)
         {
             TutorialManager.Instance.ValidateStep(TutorialMenuStep.SAGA_TUT_REPEAT_CHOOSE_BATTLE);

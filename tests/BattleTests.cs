@@ -253,7 +253,8 @@ public class BattleTests : GameTest
         Tap(pause.quitButton);
         Assert.True(EngineHost.RunUntil(() => CardGameLogic.Instance == null, 300));
         Assert.Equal(LevelManager.ExitGameState.Abandon, ScenarioManager.Instance.lastBattleExitState);
-        Assert.True(EngineHost.RunUntil(() => GameObject.Find("sagaBattlesMenu") != null, 100));
+        // The saga menu, once the intro video of its first opening has played.
+        Assert.True(EngineHost.RunUntil(() => GameObject.Find("sagaBattlesMenu") != null, 300));
     }
 
     [Fact]

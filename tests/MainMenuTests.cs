@@ -111,6 +111,8 @@ public class MainMenuTests : MenuTest
             player["energyFullAt"] = System.DateTime.UtcNow.AddHours(1).ToString("yyyy-MM-dd HH:mm:ss");
             set(player);
         });
+        // A player who has done no menu tutorial is led to the battle by the saga's.
+        Assert.True(Run(() => TutorialManager.Instance.CurrentMenuTutorialStep == TutorialMenuStep.SAGA_TUT_REPEAT_CHOOSE_BATTLE));
         Tap(Top<MenuSagaBattlesWndContent>().transform.Find("Battle11"));
         Assert.Equal("sagaConfirmBattleMenu", windows.GetCurrentWindowId());
         return Top<MenuSagaConfirmBattleWndContent>();
@@ -167,7 +169,10 @@ public class MainMenuTests : MenuTest
         UnlockComponent phone = Bar(MainMenuItemType.MenuPhonecalls).GetComponent<UnlockComponent>();
         Assert.True(phone.IsLocked && phone.lockObject.gameObject.activeSelf);
         Assert.Single(Top<MainFrameTemplateWndContent>().m_bottomContainer.buttons, b => b.GetComponent<UnlockComponent>().IsLocked);
+        // Neither the back key, nor a locked button, nor a battle not yet reached leaves the saga menu.
+        PressBack();
         Tap(phone);
+        Tap(Top<MenuSagaBattlesWndContent>().transform.Find("Battle12"));
         Assert.Equal("sagaBattlesMenu", windows.GetCurrentWindowId());
 
         User.Instance.Level = 2;
@@ -374,6 +379,8 @@ public class MainMenuTests : MenuTest
         // The music pauses for the video.
         Assert.True(video.videoPlayer.calls.Contains("Play") && !audio.audioSource1.isPlaying);
 
+        // It shows until a tap skips it.
+        EngineHost.Step(60);
         Tap(video);
         // The saga menu takes the video's place, which is kept as shown.
         Assert.True(windows.IsWindowIdFirst("sagaBattlesMenu"));
@@ -383,8 +390,9 @@ public class MainMenuTests : MenuTest
 
     [Fact]
     public void TheUpgradeTutorialLeadsFromTheShopThroughTheCardsToTheUpgradeAndIsKeptOnceDone() {
-        // A player who has seen the starter pack's offer (whose window holds the menu tutorials back).
-        MenuSagaBattlesWndContent saga = SagaMenu(p => LocalSettings.ShowStarterPackDetails = false, false);
+        // A player who has seen the starter pack's offer (whose window holds the menu tutorials back) and
+        // played the saga's tutorial; the back key closing the announcement, the saga menu starts none.
+        MenuSagaBattlesWndContent saga = SagaMenu(p => { LocalSettings.ShowStarterPackDetails = false; LevelManager.Instance.SetBoolKey("TutorialMenuStep_SAGA_TUT_REPEAT_CHOOSE_BATTLE", true); }, false);
         TutorialManager tutorial = TutorialManager.Instance;
         StoryWidget widget = StoryManager.Instance.storyWidget.GetComponent<StoryWidget>();
         Tap(saga.m_bottomContainer.transform.Find("MenuShop"));
@@ -403,14 +411,11 @@ public class MainMenuTests : MenuTest
         Tap(Top<MenuCardDetailsWndContent>().transform.Find("Upgrade"));
         Assert.True(Run(() => tutorial.IsMenuTutorialOnScreen() && tutorial.CurrentMenuTutorialStep == TutorialMenuStep.UPGARDE_TUT_CARD_UPGRADE_BTN));
 
-        // The upgrade ends the tutorial, which leads back to the saga menu and never starts again.
+        // The upgrade ends the tutorial, which leads back to the saga menu and never starts again: the menu starts the bar's next.
         Tap(Top<MenuCardUpgradeWndContent>().transform.Find("Upgrade"));
         Assert.False(tutorial.IsMenuTutorialActive());
         Assert.True(LevelManager.Instance.GetBoolKey("TutorialMenuStep_UPGARDE_TUT_CARD_UPGRADE_BTN"));
-        Assert.True(Run(() => windows.GetCurrentWindowId() == "sagaBattlesMenu"));
-        Tap(Top<MenuSagaBattlesWndContent>().m_bottomContainer.transform.Find("MenuShop"));
-        Assert.True(Run(() => windows.GetCurrentWindowId() == "shopMenu"));
-        Assert.Equal(TutorialMenuStep.DECK_EDIT_TUT_GO_TO_CARDS, tutorial.CurrentMenuTutorialStep);
+        Assert.True(Run(() => windows.GetCurrentWindowId() == "sagaBattlesMenu" && tutorial.CurrentMenuTutorialStep == TutorialMenuStep.DECK_EDIT_TUT_GO_TO_CARDS));
     }
 
     [Fact]

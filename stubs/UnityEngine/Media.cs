@@ -42,9 +42,10 @@ namespace UnityEngine
 
 namespace UnityEngine.Video
 {
+    // A clip has no picture here: a blank one lasts a few seconds.
     public class VideoClip : Object
     {
-        public double length;
+        public double length = 5;
     }
 
     // "Plays" its clip in game time: after clip.length seconds loopPointReached fires (and it stops unless looping).
