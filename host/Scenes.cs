@@ -647,7 +647,17 @@ public static class Scenes
         ConnectionWidget widget = UI<ConnectionWidget>(canvas, "ConnectionWidget");
         widget.loadingIconHolder = UI<Gfx2DRect>(widget, "LoadingIcon");
         widget.loadingIconPrefab = Prefab("LoadingIcon", typeof(Gfx2DRect));
-        widget.notificationWidget = UI<NotificationWidget>(widget, "Tips");
+        NotificationWidget tips = widget.notificationWidget = UI<NotificationWidget>(widget, "Tips");
+        tips.textMessage = UI<Gfx2DMesh_Text>(tips, "Text");
+        tips.animator = tips.gameObject.AddComponent<Animator>();
+        // Its clip's events: a tip shown a while fades out, whose own clip's end lets the next one in.
+        UnityEventTools.AddPersistentListener(tips.gameObject.AddComponent<AnimationClipEvent>().onEvent, tips.NotificationFadeOutAnim);
+        AnimationClipEvent fadeOut = Child<AnimationClipEvent>(tips, "FadeOutClip");
+        fadeOut.gameObject.SetActive(false);
+        tips.onFadeOutAnim = new UnityEvent();
+        UnityEventTools.AddBoolPersistentListener(tips.onFadeOutAnim, fadeOut.gameObject.SetActive, true);
+        UnityEventTools.AddBoolPersistentListener(fadeOut.onEvent, fadeOut.gameObject.SetActive, false);
+        UnityEventTools.AddPersistentListener(fadeOut.onEvent, tips.NotificationAnimFinished);
         widget.tooltipAsset = EngineHost.LoadAsset<TextsTooltipsAsset>("Texts/TextsTooltipsAsset");
         widget.gameObject.SetActive(false);
         return widget;

@@ -23,6 +23,8 @@ public partial class ConnectionWidget
 		}
 		while (showedTextsIdx.Contains(idx));
 		showedTextsIdx.Add(idx);
+		// A tip left from an earlier wait goes, so this wait shows the one picked.
+		notificationWidget.Reset();
 		notificationWidget.SetNotificationFinishedCallback(onTextAnimFinished);
 		notificationWidget.PushMenuMessage(tooltipAsset.texts[idx]);
 	}

@@ -31,6 +31,14 @@ public class MainMenuTopContainer : Gfx2DComponent
 		ms_shown.Remove(this);
 	}
 
+	/// <summary>
+	/// The energy comes back with time, so the bar follows it while it shows.
+	/// </summary>
+	private void Update()
+	{
+		this.energyText.SetText(UserEnergyManager.Instance.GetEnergy.ToString());
+	}
+
 	public static void DoUpdateInterface()
 	{
 		foreach (MainMenuTopContainer container in ms_shown.ToArray())

@@ -99,6 +99,9 @@ public class MainMenuTests : MenuTest
         Tap(popup.btnRight);
         Assert.True(Run(() => windows.GetCurrentWindowId() == "shopMenu"));
         Assert.True(windows.IsWindowIdFirst("shopMenu"));
+        // Time brings points back, which the side bar shows while the shop stays open.
+        UserEnergyManager.Instance.DateForMaxEnergy = System.DateTime.UtcNow.AddMinutes(17.5);
+        Assert.True(Run(() => Top<MenuShopWndContent>().m_sideContainer.energyText.text == "2"));
     }
 
     /// <summary>
@@ -327,6 +330,7 @@ public class MainMenuTests : MenuTest
         OpenBoxWndContent box = Top<OpenBoxWndContent>();
         Assert.Equal(2, box.GetContext<OpenBoxWndContext>().productBoxId);
         OpenBoxByTaps(false);
+        Assert.False(box.noOfCardsHolder.gameObject.activeSelf);
         Tap(box.transform.Find("TapArea"));
         Assert.True(Run(() => windows.GetCurrentWindowId() == "questCompleted"));
         Assert.False(LevelManager.Instance.HasVisibleRewards());
@@ -422,6 +426,12 @@ public class MainMenuTests : MenuTest
         Assert.True(Run(() => UIManager.Instance.IsConnectingFeedbackOnScreen()));
         Assert.Contains(widget.notificationWidget.textMessage.text, widget.tooltipAsset.texts);
         Assert.True(Run(() => windows.GetCurrentWindowId() == "shopMenu" && !UIManager.Instance.IsConnectingFeedbackOnScreen()));
+        // The next wait shows another tip.
+        string tip = widget.notificationWidget.textMessage.text;
+        PressBack();
+        Tap(Bar(MainMenuItemType.MenuShop));
+        Assert.True(Run(() => UIManager.Instance.IsConnectingFeedbackOnScreen()));
+        Assert.NotEqual(tip, widget.notificationWidget.textMessage.text);
     }
 
     [Fact]

@@ -65,8 +65,8 @@ public class WindowTests : MenuTest
 
     [Fact]
     public void ABoxOfferShowsItsCardsByRarityAndPriceAndItsBuyPaysAndOpensTheBoxElseLeadsToTheShop() {
-        // Gold for one box.
-        Tap(SagaMenu(p => SetServerCount(p, "currencies", 5, 150)).m_bottomContainer.transform.Find("MenuShop"));
+        // Gold for one box, even with the 50 the box gives.
+        Tap(SagaMenu(p => SetServerCount(p, "currencies", 5, 140)).m_bottomContainer.transform.Find("MenuShop"));
         Assert.True(Run(() => windows.GetCurrentWindowId() == "shopMenu"));
         ShopListItem.ProductSlot tile = ((ShopListItem)Top<MenuShopWndContent>().shopList.itemList[1]).columnSlot;
 
@@ -78,7 +78,7 @@ public class WindowTests : MenuTest
 
         Tap(details.transform.Find("Buy"));
         Assert.True(Run(() => windows.GetCurrentWindowId() == "openBoxMenu"));
-        Assert.Equal(50, Currency(5));
+        Assert.Equal(40, Currency(5));
         OpenBoxWndContext box = Context<OpenBoxWndContext>();
         Assert.Equal(1, box.productBoxId);
         Assert.Equal(OpenBoxWndContext.Origin.SHOP_BOUGHT_BOX, box.origin);
@@ -94,7 +94,7 @@ public class WindowTests : MenuTest
         Tap(Top<MenuGachaDetailsWndContent>().transform.Find("Buy"));
         Assert.Equal("goToShopMenu", windows.GetCurrentWindowId());
         Assert.Equal("You need more currency to buy this box.", Top<MenuGoToShopWndContent>().messageText.text);
-        Assert.Equal(50, Currency(5));
+        Assert.Equal(90, Currency(5));
     }
 
     [Fact]

@@ -564,19 +564,20 @@ namespace GameServerStandIn
         }
 
         /// <summary>
-        /// A box's rewards: totalCards picks among its definitions, by a generator seeded with the
-        /// player and the boxes opened, so a run repeats.
+        /// A box's rewards: totalCards picks among its card definitions, by a generator seeded with
+        /// the player and the boxes opened, so a run repeats, and beside them its currencies.
         /// </summary>
         static JsonArray Open(JsonObject player, int boxId)
         {
             JsonNode box = Find("gacha_boxes", "id", boxId);
             JsonNode[] definitions = Table("gacha_box_definitions").Where(x => (int)x["gachaBoxId"] == boxId).ToArray();
+            JsonNode[] cards = definitions.Where(x => (int)x["refType"] != 1).ToArray();
             Random random = new Random((int)player["id"] * 7919 + (int)player["boxesOpened"]);
             player["boxesOpened"] = (int)player["boxesOpened"] + 1;
             JsonArray rewards = new JsonArray();
-            for (int i = 0; definitions.Length > 0 && i < (int)box["totalCards"]; i++)
+            JsonNode[] picks = Enumerable.Range(0, cards.Length > 0 ? (int)box["totalCards"] : 0).Select(i => cards[random.Next(cards.Length)]).ToArray();
+            foreach (JsonNode definition in picks.Concat(definitions.Except(cards)))
             {
-                JsonNode definition = definitions[random.Next(definitions.Length)];
                 rewards.Add(new JsonObject { ["type"] = (int)definition["refType"] == 1 ? 1 : 2,
                     ["referenceId"] = (int)definition["refId"], ["count"] = (int)definition["refCount"] });
             }
