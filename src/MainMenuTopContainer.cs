@@ -32,11 +32,16 @@ public class MainMenuTopContainer : Gfx2DComponent
 	}
 
 	/// <summary>
-	/// The energy comes back with time, so the bar follows it while it shows.
+	/// The energy comes back with time, so the bar follows it while it shows; the text is rebuilt
+	/// only when the value changes.
 	/// </summary>
 	private void Update()
 	{
-		this.energyText.SetText(UserEnergyManager.Instance.GetEnergy.ToString());
+		string energy = UserEnergyManager.Instance.GetEnergy.ToString();
+		if (energy != this.energyText.text)
+		{
+			this.energyText.SetText(energy);
+		}
 	}
 
 	public static void DoUpdateInterface()

@@ -45,11 +45,11 @@ namespace UnityEngine
             for (int i = 0; i < maxFrames && !done(); i++) Engine.Frame();
             return done();
         }
-        /// <summary>Sends OnApplicationPause(paused) to every active behaviour, as Unity does when the app loses or regains focus.</summary>
         /// <summary>A key press (the back key is KeyCode.Escape): Input.GetKeyDown and GetKey report it during the next frame.</summary>
         public static void PressKey(KeyCode key) { Input.s_pressed.Add(key); }
         /// <summary>Types text on the open on-screen keyboard and presses its Done key; false when no keyboard is open.</summary>
         public static bool TypeOnKeyboard(string text) { return TouchScreenKeyboard.Type(text); }
+        /// <summary>Sends OnApplicationPause(paused) to every active behaviour, as Unity does when the app loses or regains focus.</summary>
         public static void SendApplicationPause(bool paused) { Engine.Broadcast("OnApplicationPause", paused); }
         /// <summary>Loads a data asset from a JSON file, path relative to Assets/.</summary>
         /// <summary>The builder of a prefab the game loads by path (Resources.Load, Resource.Acquire, an asset bundle's asset name).</summary>
