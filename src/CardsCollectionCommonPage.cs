@@ -202,6 +202,19 @@ public class CardsCollectionCommonPage : MonoBehaviour
 		{
 			this.cardsListDraw.AddItem(new CardsCollectionTemplateItemData(new CardFullItemData(card, owner), false, null, this.OpenCardDetailsForCard), false);
 		}
+		// The upgrade tutorial's one target is the first card ready for an upgrade; on its step no
+		// other card takes a tap.
+		Gfx2DListItem ready = this.cardsListDraw.itemList.Find((Gfx2DListItem it) => CardUpgradeBar.IsUpgradeReady(((CardFullItemData)it.data).cardAsset));
+		bool upgradeStep = TutorialManager.Instance.CurrentMenuTutorialStep == TutorialMenuStep.UPGRADE_TUT_GO_TO_CARD_UPGRADE;
+		foreach (Gfx2DListItem item in this.cardsListDraw.itemList)
+		{
+			ActiveTutorialComponent target = item.GetComponent<ActiveTutorialComponent>();
+			if (target != null && target.activeTutorialTargetId == ActiveTutorialTargetIdEnum.CardsCollectionCard && item != ready)
+			{
+				target.activeTutorialTargetId = ActiveTutorialTargetIdEnum.None;
+				item.isSelectable = !upgradeStep;
+			}
+		}
 		this.cardsListDraw.Rect2D.RefreshLayout();
 	}
 

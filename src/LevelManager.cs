@@ -517,6 +517,12 @@ public class LevelManager : MonoBehaviour
 					}
 					
 					chosenBattle.state = ScenarioState.WON;
+					// The win opens the scenario's next battle, as the server's progress does.
+					int nextBattle = chosenBattle.scenario.battles.IndexOf(chosenBattle) + 1;
+					if (nextBattle < chosenBattle.scenario.battles.Count && chosenBattle.scenario.battles[nextBattle].state == ScenarioState.LOCKED)
+					{
+						chosenBattle.scenario.battles[nextBattle].state = ScenarioState.UNLOCKED;
+					}
 					// The scenario becomes WON once every one of its battles is WON.
 					if (chosenBattle.scenario.state != ScenarioState.WON)
 					{

@@ -47,7 +47,8 @@ public class MainMenuBottomContainer : MonoBehaviour
 			}
 			foreach (TutorialMenuStep step in button.menuTutorialSteps)
 			{
-				if (!TutorialManager.Instance.IsStepValidated(step))
+				// The upgrade tutorial needs a card ready for an upgrade.
+				if (!TutorialManager.Instance.IsStepValidated(step) && (step != TutorialMenuStep.UPGARDE_TUT_GO_TO_CARDS || MelmeVio.User.User.Instance.GetInventory.card_inventory.GetCardAssetList().Exists(CardUpgradeBar.IsUpgradeReady)))
 				{
 					TutorialManager.Instance.StartFirstStage(step);
 					return true;

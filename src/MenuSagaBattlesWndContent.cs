@@ -10,11 +10,13 @@ using MelmeVio.Time;
 public class MenuSagaBattlesWndContent : MainFrameTemplateWndContent
 {
     private bool popupsShown;
+    private bool menuTutorialDue;
 
     public override void OnOpen()
     {
         base.OnOpen();
         popupsShown = false;
+        menuTutorialDue = false;
     }
 
     /// <summary>
@@ -28,6 +30,10 @@ public class MenuSagaBattlesWndContent : MainFrameTemplateWndContent
         {
             popupsShown = true;
             ShowDailyLogin();
+        }
+        else if (menuTutorialDue)
+        {
+            StartMenuTutorial();
         }
     }
 
@@ -86,8 +92,16 @@ public class MenuSagaBattlesWndContent : MainFrameTemplateWndContent
         GenericAnnouncementManager.Instance.CheckAnnouncements(StartMenuTutorial);
     }
 
+    /// <summary>
+    /// Waits while a window (a completed quest's, for one) is over this one or is still to show.
+    /// </summary>
     private void StartMenuTutorial()
     {
+        menuTutorialDue = WindowManager.Instance.GetCurrentWindowId() != gameObject.name || QuestsManager.Instance.GetCompletedQuest != null;
+        if (menuTutorialDue)
+        {
+            return;
+        }
         if (TutorialManager.canActivateTutorial && !TutorialManager.Instance.IsMenuTutorialActive())
         {
             TutorialManager.Instance.StartFirstStage(TutorialMenuStep.SAGA_TUT_REPEAT_CHOOSE_BATTLE, CheckOtherMenuTutorials);

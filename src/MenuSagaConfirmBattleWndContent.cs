@@ -136,6 +136,14 @@ public class MenuSagaConfirmBattleWndContent : MenuWindowContent
         return null;
     }
 
+    /// <summary>
+    /// The back key takes the window's own close, which keeps it during the saga tutorial.
+    /// </summary>
+    public override void OnKeyBackPressed()
+    {
+        CloseWindow();
+    }
+
     public void CloseWindow()
     {
         if (TutorialManager.Instance.CurrentMenuTutorialStep == TutorialMenuStep.SAGA_TUT_REPEAT_START_BATTLE)

@@ -48,27 +48,34 @@ public class MainMenuTests : MenuTest
     }
 
     [Fact]
-    public void AfterABattleTheCompletedQuestsWindowClaimsItsRewardWhichTheSideBarShows() {
-        // The victory quest, completed earlier, not claimed yet.
+    public void AfterAWonBattleTheCompletedQuestIsClaimedAndThenTheDueMenuTutorialTakesItsTap() {
+        // The victory quest, completed earlier, not claimed yet; the menu tutorials not done.
         LaunchSagaPlayer(player => {
             PopupsSeen();
             player["quests"] = new JsonObject { ["1"] = new JsonObject { ["progress"] = 1, ["claimed"] = false } };
         });
         int gold = Currency(Gold);
+        Assert.True(Run(() => TutorialManager.Instance.CurrentMenuTutorialStep == TutorialMenuStep.SAGA_TUT_REPEAT_CHOOSE_BATTLE));
 
         Tap(Top<MenuSagaBattlesWndContent>().transform.Find("Battle11"));
-        Tap(Top<MenuSagaConfirmBattleWndContent>().transform.Find("Play"));
-        QuitBattle();
+        WinConfirmedBattle();
         Assert.True(Run(() => windows.GetCurrentWindowId() == "questCompleted"));
         QuestCompletedWndContent window = Top<QuestCompletedWndContent>();
+        // A moment later, as a person taps.
+        EngineHost.Step(30);
         Assert.Equal("Win a battle", window.GetComponentInChildren<Gfx2DMesh_Text>().text);
         Tap(window.transform.Find("Claim"));
         Assert.Equal("sagaBattlesMenu", windows.GetCurrentWindowId());
-        Assert.Equal((gold + 100).ToString(), Top<MenuSagaBattlesWndContent>().m_sideContainer.coinsText.text);
+        Assert.Equal((gold + 100 + 100).ToString(), Top<MenuSagaBattlesWndContent>().m_sideContainer.coinsText.text);
         bool received = false;
         User.Instance.GetUserQuests(() => received = true, null);
         Assert.True(Run(() => received));
         Assert.Equal(QuestStatus.CLAIMED, User.Instance.GetUserQuestsCollection.quests.First(q => q.id == 1).status);
+
+        // Then the bar's tutorial, due since the saga's was played, shows and its target takes the tap.
+        Assert.True(Run(() => TutorialManager.Instance.IsMenuTutorialOnScreen() && TutorialManager.Instance.CurrentMenuTutorialStep == TutorialMenuStep.UPGARDE_TUT_GO_TO_CARDS));
+        Tap(Top<MenuSagaBattlesWndContent>().m_bottomContainer.transform.Find("MenuCards"));
+        Assert.True(Run(() => windows.GetCurrentWindowId() == "cardCollectionMenu"));
     }
 
     [Fact]
@@ -117,6 +124,9 @@ public class MainMenuTests : MenuTest
         // A player who has done no menu tutorial is led to the battle by the saga's.
         Assert.True(Run(() => TutorialManager.Instance.CurrentMenuTutorialStep == TutorialMenuStep.SAGA_TUT_REPEAT_CHOOSE_BATTLE));
         Tap(Top<MenuSagaBattlesWndContent>().transform.Find("Battle11"));
+        Assert.Equal("sagaConfirmBattleMenu", windows.GetCurrentWindowId());
+        // The tutorial keeps the confirmation on the back key.
+        PressBack();
         Assert.Equal("sagaConfirmBattleMenu", windows.GetCurrentWindowId());
         return Top<MenuSagaConfirmBattleWndContent>();
     }
@@ -339,6 +349,10 @@ public class MainMenuTests : MenuTest
         Tap(box.transform.Find("TapArea"));
         Assert.True(Run(() => windows.GetCurrentWindowId() == "questCompleted"));
         Assert.False(LevelManager.Instance.HasVisibleRewards());
+        // The win opened the next battle in this run.
+        Tap(Top<QuestCompletedWndContent>().transform.Find("Claim"));
+        Tap(Top<MenuSagaBattlesWndContent>().transform.Find("Battle13"));
+        Assert.Equal("sagaConfirmBattleMenu", windows.GetCurrentWindowId());
     }
 
     /// <summary>
@@ -352,6 +366,13 @@ public class MainMenuTests : MenuTest
             player["wonBattles"] = new JsonArray(1, 2, 11);
             player["inventory"]["xp"] = xp;
         }).transform.Find("Battle" + battleId));
+        WinConfirmedBattle();
+    }
+
+    /// <summary>
+    /// The battle's confirmation played and the battle won.
+    /// </summary>
+    void WinConfirmedBattle() {
         Tap(Top<MenuSagaConfirmBattleWndContent>().transform.Find("Play"));
         Assert.True(EngineHost.RunUntil(() => CardGameLogic.Instance != null && CardGameLogic.Instance.IsGameRunning(), 300));
         // The player keeps the opening hand; on the first turn the enemy's hero falls.
@@ -407,10 +428,15 @@ public class MainMenuTests : MenuTest
         Assert.Equal(TutorialMenuStep.UPGARDE_TUT_GO_TO_CARDS, tutorial.CurrentMenuTutorialStep);
         Assert.Equal("A card of yours can be upgraded. Open your cards.", widget.storyLine.boxText.text);
         Transform bar = Top<MenuShopWndContent>().m_bottomContainer.transform;
-        Assert.Equal(bar.Find("MenuCards").GetComponent<Gfx2DRect>().position, UnityEngine.Object.FindObjectsOfType<Gfx2DRect>().First(r => r.name.StartsWith(tutorial.menuTutorialHandPrefab.name)).position);
+        System.Func<Vector2> hand = () => UnityEngine.Object.FindObjectsOfType<Gfx2DRect>().First(r => r.name.StartsWith(tutorial.menuTutorialHandPrefab.name)).position;
+        Assert.Equal(bar.Find("MenuCards").GetComponent<Gfx2DRect>().position, hand());
         Assert.ThrowsAny<Xunit.Sdk.XunitException>(() => Tap(bar.Find("MenuPlay")));
         Tap(bar.Find("MenuCards"));
         Assert.Equal(TutorialMenuStep.UPGRADE_TUT_GO_TO_CARD_UPGRADE, tutorial.CurrentMenuTutorialStep);
+        // The hand rests on the one card ready for an upgrade (the first); another takes no tap.
+        Tap(Top<MenuCardCollectionWndContent>().cardsCollectionPage.cardsListDraw.itemList[3]);
+        Assert.Equal("cardCollectionMenu", windows.GetCurrentWindowId());
+        Assert.True(Run(() => hand() == Top<MenuCardCollectionWndContent>().cardsCollectionPage.cardsListDraw.itemList[0].GetComponent<Gfx2DRect>().position));
         Tap(Top<MenuCardCollectionWndContent>().cardsCollectionPage.cardsListDraw.itemList[0]);
         Tap(Top<MenuCardDetailsWndContent>().transform.Find("Upgrade"));
         Assert.True(Run(() => tutorial.IsMenuTutorialOnScreen() && tutorial.CurrentMenuTutorialStep == TutorialMenuStep.UPGARDE_TUT_CARD_UPGRADE_BTN));
