@@ -446,7 +446,8 @@ public static class Scenes
         quest.questItemPrefab = Prefab<MenuQuestsItem>("QuestItem", item => item.QuestDescPart = UI<Gfx2DMesh_Text>(item, "Description").gameObject).gameObject;
         quest.questItemBackground = UI<Gfx2DRect>(quest, "Background").gameObject;
         quest.templateItemSizeFactor = 0.9f;
-        TutorialTarget(TapButton(quest, "Claim", quest.CloseMenu), ActiveTutorialTargetIdEnum.QuestsClaimButton);
+        // No menu tutorial targets the claim: one running under the window leaves it on.
+        TapButton(quest, "Claim", quest.CloseMenu);
         // The cards a level or battle unlocks, one slot each.
         BattleRewardCardUnlockWndContent unlock = (BattleRewardCardUnlockWndContent)add("battleRewardCardUnlockMenu", typeof(BattleRewardCardUnlockWndContent));
         unlock.elems = Array.ConvertAll(new[] { "Slot1", "Slot2", "Slot3" }, slot => UI<Gfx2DRect>(unlock, slot).gameObject);
