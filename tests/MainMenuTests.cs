@@ -49,11 +49,8 @@ public class MainMenuTests : MenuTest
 
     [Fact]
     public void AfterAWonBattleTheCompletedQuestIsClaimedAndThenTheDueMenuTutorialTakesItsTap() {
-        // The victory quest, completed earlier, not claimed yet; the menu tutorials not done.
-        LaunchSagaPlayer(player => {
-            PopupsSeen();
-            player["quests"] = new JsonObject { ["1"] = new JsonObject { ["progress"] = 1, ["claimed"] = false } };
-        });
+        // The menu tutorials not done; the win completes the victory quest.
+        LaunchSagaPlayer(player => PopupsSeen());
         int gold = Currency(Gold);
         Assert.True(Run(() => TutorialManager.Instance.CurrentMenuTutorialStep == TutorialMenuStep.SAGA_TUT_REPEAT_CHOOSE_BATTLE));
 
