@@ -342,7 +342,7 @@ class TransportDeltaDNA : TransportBase
                 }
 
                 // Add all params in the list
-                for( int param=0; param<decl.m_paramNameList.Count; ++param )
+                for( int param=0; param<decl.m_paramNameList.Count && param<ae.m_params.Count; ++param )
                 {
                     // Skip adding OpDate since these data points will have server dates
                     if( decl.m_paramNameList[param] != "OpDate" )
