@@ -87,7 +87,7 @@ public class AssetValuesOverride
 							ScriptableObject fieldValue = (field.GetValue(obj) as ScriptableObject);
 							paramList.Add(new ParameterData(prefix + "." + field.Name, GetObjectID(fieldValue), currentAsset, currentType));
 						}
-						else if (fieldType.GetInterface("IEnumerable") != null)
+						else if (fieldType != typeof(string) && fieldType.GetInterface("IEnumerable") != null)
 						{
 							int count = 0;
 							string paramPrefix = prefix + "." + field.Name;
