@@ -45,7 +45,7 @@ public class BotSimCardAction_CardActionConvert
             if (cardActionConvert.consumeSourceAttribute || cardActionConvert.sourceFixedTimes > 0)
             {
                 sourceCharInst.AddAttrModfication(sourceAttInst.type, botSimContext.current.Peek(), cardActionConvert,
-                TimeScope.END_GAME, ModificationType.VALUE_DELTA, -cardActionConvert.sourceFixedTimes * cardActionConvert.sourceRate);
+                TimeScope.END_GAME, ModificationType.VALUE_DELTA, -quantityReceived * cardActionConvert.sourceRate);
             }
 
             // Remove destroyed cards that the conversion effect could have affected
