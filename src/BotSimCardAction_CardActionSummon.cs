@@ -23,7 +23,7 @@ public class BotSimCardAction_CardActionSummon
         {
             BotSimCardAction.Simulate(botSimContext, ActionPoint.INSTANT, cardInstance);
         }
-        else if ((cardInstance.asset.cardType == CardType.ALLY && simSide.ingame.Count < CardGameLogic.Instance.CardGameAsset.playerInGameMaxCardCount) || (cardInstance.asset.cardType == CardType.ENCOUNTER && simSide.ingame.Count < CardGameLogic.Instance.CardGameAsset.playerInGameEncountersMaxCardCount))
+        else if ((cardInstance.asset.cardType == CardType.ALLY && simSide.ingame.Count < CardGameLogic.Instance.CardGameAsset.playerInGameMaxCardCount) || (cardInstance.asset.cardType == CardType.ENCOUNTER && simSide.ingameEnc.Count < CardGameLogic.Instance.CardGameAsset.playerInGameEncountersMaxCardCount))
         {
             botSimContext.Add(cardInstance, currentIsBot, CardTarget.INGAME);
             if (cardInstance.asset.cardType == CardType.ALLY)
