@@ -35,7 +35,7 @@ public class CardActionConvert : CardActionTargetSelection {
 		if(!base.Equals(other)) {
 			return false;
 		}
-		if(targetAttributes != other.targetAttributes ||
+		if(!SameAttributes(targetAttributes, other.targetAttributes) ||
 		   timeScope != other.timeScope ||
 			sourceSide != other.sourceSide ||
 			sourceAttibute != other.sourceAttibute ||
@@ -45,6 +45,21 @@ public class CardActionConvert : CardActionTargetSelection {
 			return false;
 		}
         return true;
+	}
+	
+	private static bool SameAttributes(List<AttValue> a, List<AttValue> b) {
+		if(a == b) {
+			return true;
+		}
+		if(a == null || b == null || a.Count != b.Count) {
+			return false;
+		}
+		for(int i = 0; i < a.Count; i++) {
+			if(!object.Equals(a[i], b[i])) {
+				return false;
+			}
+		}
+		return true;
 	}
 		
 	public override SideLogic.PlayCardStatus CanPlayAction(SideLogic sidePlay, CardInstance cardOwner, SideLogic.PlayCardPurpose purpose) {
