@@ -74,6 +74,9 @@ public class CardActionDrawCards : CardAction {
 			// The first character of the source side supplies the attribute.
 			CharacterInstance sc = sl.characters[0];
 			AttributeInstance ai = sc.FindAttribute(drawCount.sourceAttribute);
+			if(ai == null) {
+				return 0;
+			}
 			int ret = ai.Value / drawCount.sourceRate * drawCount.value;
 			return ret;
 		}
