@@ -57,7 +57,7 @@ public class CardActionsDescriptionAssets : ScriptableObject
                     CardActionDescription actionDescription = actionsToDisplay.Find(x => x.actionDescriptionType == CardActionDescription.CardActionType.ARMOUR);
                     // The ARMOUR text is a format string. Its {0} is filled with armorMax.
                     if (actionDescription != null)
-                        actionDescription.actionDescription = string.Format(actionDescription.actionDescription, _characterAsset.armorMax);
+                        actionsToDisplay[actionsToDisplay.IndexOf(actionDescription)] = CopyWithDescription(actionDescription, string.Format(actionDescription.actionDescription, _characterAsset.armorMax));
                 }
             }
         }   
@@ -73,7 +73,7 @@ public class CardActionsDescriptionAssets : ScriptableObject
                     UpdateCurrentActionsList(ref actionsToDisplay, CardActionDescription.CardActionType.ARMOUR);
                     CardActionDescription actionDescription = actionsToDisplay.Find(x => x.actionDescriptionType == CardActionDescription.CardActionType.ARMOUR);
                     if (actionDescription != null)
-                        actionDescription.actionDescription = string.Format(actionDescription.actionDescription, _characterAsset.armorMax);
+                        actionsToDisplay[actionsToDisplay.IndexOf(actionDescription)] = CopyWithDescription(actionDescription, string.Format(actionDescription.actionDescription, _characterAsset.armorMax));
                 }
                 if(_characterAsset.hasQuickness)
                     UpdateCurrentActionsList(ref actionsToDisplay, CardActionDescription.CardActionType.QUICKNESS);
@@ -94,6 +94,18 @@ public class CardActionsDescriptionAssets : ScriptableObject
         }
 
         return null;
+    }
+
+    private CardActionDescription CopyWithDescription(CardActionDescription _source, string _description)
+    {
+        return new CardActionDescription
+        {
+            priority = _source.priority,
+            actionDescriptionType = _source.actionDescriptionType,
+            actionTitle = _source.actionTitle,
+            actionDescription = _description,
+            isDisabled = _source.isDisabled
+        };
     }
 
     /// <summary>
