@@ -147,6 +147,10 @@ public class CardFullWithUIDetailsItem : Gfx2DListItem
 	private void SetupCardInfoPrefab(UICardInstance card)
 	{
 		// Every call instantiates a new copy, and the field then points at the newest one.
+		if(cardInfoPrefabInstance != null)
+		{
+			GameObject.Destroy(cardInfoPrefabInstance.gameObject);
+		}
 		cardInfoPrefabInstance = (GameObject.Instantiate(cardInfoPrefab) as GameObject).GetComponent<CardFullItem>();
 		cardInfoPrefabInstance.gameObject.SetActive(true);
 		cardInfoPrefabInstance.Rect2D.SetParent(cardInfoHolder);
