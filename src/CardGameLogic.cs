@@ -223,8 +223,6 @@ public class CardGameLogic : MonoBehaviour
         location.SetWidgets(widget.locationHolder, widget.cardTemplate.gameObject);
         widget.locationHolder.gameObject.SetActive(CardGameAsset.useLocations);
 
-        widget.locationHolder.gameObject.SetActive(false);
-
         // Determine first player
         m_firstPlayer = gameTypeCurrent.ChooseFirstPlayer();
         
