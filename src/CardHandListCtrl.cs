@@ -62,6 +62,7 @@ public class CardHandListCtrl : Gfx2DInputReceiverBase
         foreach (Gfx2DListItem item in itemList)
         {
             itemPool.Enqueue(item);
+            ResetContentVisible(item);
             item.gameObject.SetActive(false);
         }
 
