@@ -69,8 +69,8 @@ public class CardListEntity : Entity
 			RefreshLayoutLastAddedManual();
 		}
 
-		// Updates overlap spacing and z order now; the layout is left to the calls above.
-		RefreshCtrlBunk(false);
+		// Updates overlap spacing and z order now; a full refresh lays out again with the new spacing.
+		RefreshCtrlBunk(refreshGraphics);
 
 		// Tutorial actions
 		if (ownerType == EntityListItemData.OwnerType.HAND)
