@@ -676,6 +676,8 @@ public class CardMetaManager : GenericComponent, IManager
 
         if (InsertDeckData(cloneDeck))
         {
+            int slotId = SQLUtil.GetLastAutoIncId("DeckCardLink") - cloneDeck.deckCards.Count;
+            cloneDeck.deckCards.ForEach(dc => dc.slotId = ++slotId);
             customDecks.Add(cloneDeck);
             return cloneDeck;
         }
