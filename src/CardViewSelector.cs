@@ -11,6 +11,11 @@ public class CardViewIngame : CardView
 		
 		if( stunnedEffectPrefab != null )
 		{
+			if( stunnedEffect != null )
+			{
+				Util.Destroy( stunnedEffect );
+				stunnedEffect = null;
+			}
 			stunnedEffect = Object.Instantiate( stunnedEffectPrefab );
 			// This reads the cardListItem field, not the parameter, so it depends on the state
 			// left by base.Setup above. The stun effect is bound to the card's STUN_TTL attribute.
