@@ -61,6 +61,10 @@ public class DailyLoginItem : Gfx2DListItem
         ResourceDailyLoginSmallItem res = new ResourceDailyLoginSmallItem();
         res.path = s_data.iconPrefabPath;
         GameObject smallItemObjRes = res.Acquire();
+        if (smallItemObj != null)
+        {
+            Destroy(smallItemObj.gameObject);
+        }
         smallItemObj = Instantiate(smallItemObjRes).GetComponent<DailyLoginSmallItemUI>();
         smallItemObj.GetComponent<Gfx2DRect>().SetParent(contentHolder);
 
