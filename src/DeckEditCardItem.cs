@@ -158,10 +158,10 @@ public class DeckEditCardItem : Gfx2DListItem
 
     public override void OnTap()
     {
-        // While a menu tutorial is on screen and CanOpenDetailView is true for its step, a tap
+        // While a menu tutorial is on screen and CanOpenDetailView is false for its step, a tap
         // does nothing. Only otherwise does the tap reach base and the listener.
         if(TutorialManager.Instance.IsMenuTutorialOnScreen() 
-            && CanOpenDetailView(TutorialManager.Instance.CurrentMenuTutorialStep)) 
+            && !CanOpenDetailView(TutorialManager.Instance.CurrentMenuTutorialStep)) 
         {
 
         }
@@ -192,12 +192,15 @@ public class DeckEditCardItem : Gfx2DListItem
     }
 
     /// <summary>
-    /// The three tutorial checks block the same four steps; keep them in sync when adding steps.
+    /// CanOpenDetailView also blocks the two remove steps, whose rows are dragged, not opened; the
+    /// other two checks block the same four steps; keep them in sync when adding steps.
     /// </summary>
     public bool CanOpenDetailView(TutorialMenuStep step) 
     {
         switch (step)
         {
+            case TutorialMenuStep.DECK_EDIT_TUT_REMOVE_CARD:
+            case TutorialMenuStep.DECK_EDIT_TUT_REPEAT_REMOVE_CARD:
             case TutorialMenuStep.DECK_EDIT_TUT_ADD_CARD:
             case TutorialMenuStep.DECK_EDIT_TUT_DONE_BTN:
             case TutorialMenuStep.DECK_EDIT_TUT_REPEAT_ADD_CARD:
