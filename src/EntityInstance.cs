@@ -278,6 +278,7 @@ public class EntityInstance : UIIdentifiable
 	{
 		if (!CanPayCost(moment)) return SideLogic.ActionPayStatus.FAILED;
 
+		List<KeyValuePair<ActionCost, KeyValuePair<AttType, float>>> paid = new List<KeyValuePair<ActionCost, KeyValuePair<AttType, float>>>();
 		foreach(ActionCost ac in actionCosts)
 		{
 			if (ac.moment != moment) continue;
@@ -288,7 +289,14 @@ public class EntityInstance : UIIdentifiable
 			if (ac.attValue.attType == AttType.RANDOM)
 			{
 				AttType randomAttr = CardTools.ChooseRandomConsumableStatAttr(ac.payerEntity as CharacterInstance, -ac.attValue.value, true);
-				if (randomAttr == AttType.NONE) return SideLogic.ActionPayStatus.FAILED;
+				if (randomAttr == AttType.NONE)
+				{
+					foreach (KeyValuePair<ActionCost, KeyValuePair<AttType, float>> p in paid)
+					{
+						p.Key.payerEntity.AddAttrModfication(p.Value.Key, null, null, TimeScope.END_GAME, ModificationType.VALUE_DELTA, -p.Value.Value);
+					}
+					return SideLogic.ActionPayStatus.FAILED;
+				}
 
 				attrInst = ac.payerEntity.FindAttribute(randomAttr);
 			}
@@ -299,7 +307,8 @@ public class EntityInstance : UIIdentifiable
 
 			Util.Assert(attrInst != null);
 			// The deduction uses END_GAME scope, like the stun countdown and Reset.
-			ac.payerEntity.AddAttrModfication(attrInst.type, null, null, TimeScope.END_GAME, ModificationType.VALUE_DELTA, -ac.attValue.value);
+			float change = ac.payerEntity.AddAttrModficationChange(attrInst.type, null, null, TimeScope.END_GAME, ModificationType.VALUE_DELTA, -ac.attValue.value);
+			paid.Add(new KeyValuePair<ActionCost, KeyValuePair<AttType, float>>(ac, new KeyValuePair<AttType, float>(attrInst.type, change)));
 		}
 
 		return SideLogic.ActionPayStatus.SUCCESS;
