@@ -85,6 +85,12 @@ public class GenericNotificationWidget : Gfx2DComponent
 				StartEntry(entry);
 					
 				entry.running = true;
+
+				// -1 means no custom duration.
+				if(animTime != -1 && entry.hasCustomExitTime)
+				{
+					StartCoroutine(WaitForAnim());
+				}
 			}
 		}
 	}
