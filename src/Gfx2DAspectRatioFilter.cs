@@ -111,7 +111,7 @@ public class Gfx2DAspectRatioFilter : Gfx2DComponent, IGfx2DLayoutComponent
 					Vector2 vector = component.canvas.ScreenToCanvas(Vector2.zero);
 					num2 = vector.x;
 					num3 = vector.y;
-					size = component.canvas.screenSize;
+					size = component.canvas.realScreenSize;
 				}
 				// A narrower element fills the target height and slides along the spare width.
 				// Target 1600x900, ratio 1: size 900x900, spare 700, alignment 0.5 gives 350.
@@ -174,7 +174,7 @@ public class Gfx2DAspectRatioFilter : Gfx2DComponent, IGfx2DLayoutComponent
 					Vector2 vector2 = component.canvas.ScreenToCanvas(Vector2.zero);
 					num14 = vector2.x;
 					num15 = vector2.y;
-					size3 = component.canvas.screenSize;
+					size3 = component.canvas.realScreenSize;
 				}
 				// Envelope is the mirror image: the element matches the short side and overflows
 				// the other. Spare space is negative, so alignment 0.5 pushes half the overflow
@@ -317,8 +317,6 @@ public class Gfx2DAspectRatioFilter : Gfx2DComponent, IGfx2DLayoutComponent
 			Vector2 vector3 = Vector2.one;
 			if (parentRect2 == null)
 			{
-				// Unlike OnUpdate, the screen case here uses realScreenSize rather than
-				// screenSize.
 				vector3 = (this.preferScreenSize ? rect2D.canvas.realScreenSize : rect2D.canvas.size);
 			}
 			else

@@ -185,7 +185,7 @@ public class Gfx2DCanvas : Gfx2DElement
 
 	public Vector2 GetScreenOffset()
 	{
-		Vector2 result = this.screenSize - base.size;
+		Vector2 result = this.realScreenSize - base.size;
 		result.x *= this.m_alignment.x;
 		result.y *= this.m_alignment.y;
 		return result;
