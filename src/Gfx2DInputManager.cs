@@ -305,7 +305,8 @@ public class Gfx2DInputManager : MonoBehaviour
 				{
 					//  Filter out leftover pressed until we get another input event
 					if((m_inputChannels[i].delta.magnitude <= InputChannel.s_moveTreshold) &&
-						(m_inputChannels[i].longPress == m_inputChannels[i].longPressPrior))
+						(m_inputChannels[i].longPress == m_inputChannels[i].longPressPrior) &&
+						(m_inputChannels[i].hasMoved == m_inputChannels[i].hasMovedPrior))
 					{
 						continue;
 					}
@@ -334,7 +335,8 @@ public class Gfx2DInputManager : MonoBehaviour
 				{
 					//  Filter out leftover pressed until we get another input event
 					if((m_inputChannels[i].delta.magnitude <= InputChannel.s_moveTreshold) &&
-						(m_inputChannels[i].longPress == m_inputChannels[i].longPressPrior))
+						(m_inputChannels[i].longPress == m_inputChannels[i].longPressPrior) &&
+						(m_inputChannels[i].hasMoved == m_inputChannels[i].hasMovedPrior))
 					{
 						continue;
 					}
@@ -467,6 +469,7 @@ public class Gfx2DInputManager : MonoBehaviour
 		switch(inputChannel.status)
 		{
 			case InputStatus.off:
+			case InputStatus.invalid:
 				return Gfx2DInputTypeEnum.none;
 			case InputStatus.down:
 				return Gfx2DInputTypeEnum.down;
