@@ -333,6 +333,10 @@ public class Gfx2DListCtrlCustom : Gfx2DInputReceiverBase , IGfx2DLayoutComponen
 		// A non-selectable item clears SelectedIndex without raising onSelectionChanged.
 		if( itemIdx >= 0 && itemIdx < itemList.Count && itemList[itemIdx].isSelectable==false )
 		{
+			if( SelectedIndex >= 0 && SelectedIndex < itemList.Count )
+			{
+				itemList[SelectedIndex].Select( false ) ;
+			}
 			SelectedIndex = -1;
 			return ;
 		}
@@ -699,11 +703,11 @@ public class Gfx2DListCtrlCustom : Gfx2DInputReceiverBase , IGfx2DLayoutComponen
 	public override bool OnReceiveInput (Gfx2DInputManager.InputChannel inputChannel, Vector2 canvasPosition, Gfx2DInputTypeEnum inputType)
 	{
 		ItemType arrow = this.GetArrowFromPos (canvasPosition);
-		// Over the arrows only clicks are handled, so presses and drags there reach other
-		// receivers.
+		// Over the arrows only clicks and releases are handled, so presses and drags there reach
+		// other receivers.
 		if( IsInArrowPos( canvasPosition ) || arrow != ItemType.noArrow )
 		{
-			if( inputType != Gfx2DInputTypeEnum.click )
+			if( inputType != Gfx2DInputTypeEnum.click && inputType != Gfx2DInputTypeEnum.up )
 			{
 				return false ;
 			}
