@@ -122,6 +122,7 @@ public class Gfx2DListCtrlHorizontalPages : Gfx2DInputReceiverBase, IGfx2DLayout
 				
 				
 		SelectedPageIndex = -1;
+		SelectedItemIndex = -1;
 		
 		if(pageTemplateItem != null)
 		{
@@ -471,6 +472,8 @@ public class Gfx2DListCtrlHorizontalPages : Gfx2DInputReceiverBase, IGfx2DLayout
 		
 		if (itemIdx < 0 || itemIdx >= pagesList[SelectedPageIndex].itemList.Count || !pagesList[SelectedPageIndex].itemList[itemIdx].isSelectable)
 		{
+			if (SelectedItemIndex >= 0 && SelectedItemIndex < pagesList[SelectedPageIndex].itemList.Count)
+				pagesList[SelectedPageIndex].itemList[SelectedItemIndex].Select(false);
 			SelectedItemIndex = -1;
 			return;	
 		}
@@ -554,7 +557,7 @@ public class Gfx2DListCtrlHorizontalPages : Gfx2DInputReceiverBase, IGfx2DLayout
 			Gfx2DRect firstPageToShowRect = pagesList[firstPageToShow].GetComponent<Gfx2DRect>();
 			
 			// Now we calculate the destination position of the list
-			float deltaValue = Mathf.Abs(firstPageToShowRect.position.x - maskRect.position.x);
+			float deltaValue = firstPageToShowRect.position.x - maskRect.position.x;
 			
 			// Mathf.Sign(0) is 1, so a zero last delta snaps the same way as a rightward one.
 			if (Mathf.Sign(lastDeltaX) == -1f)
@@ -599,12 +602,10 @@ public class Gfx2DListCtrlHorizontalPages : Gfx2DInputReceiverBase, IGfx2DLayout
                contentRect.position = new Vector2(endPos.x, contentRect.position.y);
                contentRect.RefreshLayout(false);
                horizontalOffset = Mathf.Abs(contentRect.position.x - maskRect.position.x);
+               onStopScroll.Invoke();
            }
 			
 			SelectPage(GetFirstVisiblePage(), true);
-			
-
-			onStopScroll.Invoke();
 			
 			UpdateArrows();
        }
@@ -625,11 +626,11 @@ public class Gfx2DListCtrlHorizontalPages : Gfx2DInputReceiverBase, IGfx2DLayout
 		Gfx2DInputTypeEnum inputType)
 	{
 		ItemType arrowPressed = GetArrowFromPos(canvasPosition);
-		// Over an arrow, only clicks are handled. Any other input there returns false before
-		// reaching the base class.
+		// Over an arrow, only clicks and releases are handled. Any other input there returns false
+		// before reaching the base class.
 		if (IsInArrowPos(canvasPosition) || arrowPressed != ItemType.noArrow)
 		{
-			if (inputType != Gfx2DInputTypeEnum.click)
+			if (inputType != Gfx2DInputTypeEnum.click && inputType != Gfx2DInputTypeEnum.up)
 				return false;
 		}
 		switch (inputType)	
@@ -772,7 +773,8 @@ public class Gfx2DListCtrlHorizontalPages : Gfx2DInputReceiverBase, IGfx2DLayout
 			break;
 		
 		case Gfx2DInputTypeEnum.endDrag:
-			UpdatePagesPosX();
+			if (m_bIsScrolling)
+				UpdatePagesPosX();
 			break;
 		}	
 		
