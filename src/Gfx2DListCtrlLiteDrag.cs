@@ -92,6 +92,7 @@ public class Gfx2DListCtrlLiteDrag : Gfx2DInputReceiverBase, IGfx2DLayoutCompone
 		}
 
 		itemList.Clear();
+		SelectedIndex = -1;
 	
 		if (templateItem != null)
 		{
@@ -164,6 +165,15 @@ public class Gfx2DListCtrlLiteDrag : Gfx2DInputReceiverBase, IGfx2DLayoutCompone
 
 		itemList[itemIdx].gameObject.SetActive(false);
 		itemList.RemoveAt(itemIdx);
+
+		if (itemIdx == SelectedIndex)
+		{
+			SelectedIndex = -1;
+		}
+		else if (itemIdx < SelectedIndex)
+		{
+			SelectedIndex--;
+		}
 		// Play-mode Destroy only acts at frame end, so the item is hidden and unparented now. Edit
 		// mode needs DestroyImmediate.
 		listItem.GetComponent<Gfx2DRect>().SetParent(null);
@@ -235,16 +245,24 @@ public class Gfx2DListCtrlLiteDrag : Gfx2DInputReceiverBase, IGfx2DLayoutCompone
     public void SelectItem(int itemIdx, bool bNotify)
 	{
         // Some indices are refused: a negative one on a non-empty list while null selection is
-        // off, or a non-selectable item. These set SelectedIndex to -1 and return without raising
-        // onSelectionChanged.
+        // off, or a non-selectable item. These set SelectedIndex to -1, deselect the previous item
+        // and return without raising onSelectionChanged.
         if (!allowNullSelection && itemIdx < 0 && itemList.Count > 0)
         {
+            if (SelectedIndex >= 0 && SelectedIndex < itemList.Count)
+            {
+                itemList[SelectedIndex].Select(false);
+            }
             SelectedIndex = -1;
             return;
         }
 
         if (itemIdx >= 0 && itemIdx < itemList.Count && !itemList[itemIdx].isSelectable)
         {
+            if (SelectedIndex >= 0 && SelectedIndex < itemList.Count)
+            {
+                itemList[SelectedIndex].Select(false);
+            }
             SelectedIndex = -1;
             return;
         }
@@ -367,6 +385,7 @@ public class Gfx2DListCtrlLiteDrag : Gfx2DInputReceiverBase, IGfx2DLayoutCompone
 		}
 
 		m_currentDropTarget = null;
+		m_isInMainTarget = true;
 	}
 
 	/// <summary>
