@@ -61,6 +61,7 @@ public class Gfx2DListPageLite : Gfx2DInputReceiverBase, IGfx2DLayoutComponent
 		}
 
 		itemList.Clear();
+		SelectedIndex = -1;
 	
 		if (templateItem != null)
 		{
@@ -100,6 +101,14 @@ public class Gfx2DListPageLite : Gfx2DInputReceiverBase, IGfx2DLayoutComponent
 
 		itemList[itemIdx].gameObject.SetActive(false);
 		itemList.RemoveAt(itemIdx);
+		if (itemIdx == SelectedIndex)
+		{
+			SelectedIndex = -1;
+		}
+		else if (itemIdx < SelectedIndex)
+		{
+			--SelectedIndex;
+		}
 		// Play-mode Destroy waits until frame end, so the item is hidden and unparented now.
 		listItem.GetComponent<Gfx2DRect>().SetParent(null);
 
@@ -157,12 +166,20 @@ public class Gfx2DListPageLite : Gfx2DInputReceiverBase, IGfx2DLayoutComponent
 	{
         if (!allowNullSelection && itemIdx < 0 && itemList.Count > 0)
         {
+            if (SelectedIndex >= 0 && SelectedIndex < itemList.Count)
+            {
+                itemList[SelectedIndex].Select(false);
+            }
             SelectedIndex = -1;
             return;
         }
 
         if (itemIdx >= 0 && itemIdx < itemList.Count && !itemList[itemIdx].isSelectable)
         {
+            if (SelectedIndex >= 0 && SelectedIndex < itemList.Count)
+            {
+                itemList[SelectedIndex].Select(false);
+            }
             SelectedIndex = -1;
             return;
         }
