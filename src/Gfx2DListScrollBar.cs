@@ -79,7 +79,7 @@ public class Gfx2DListScrollBar : MonoBehaviour
 					}
 					else if(scrollBarBullet.size.x < pos_rect.size.x)
 					{
-						scrollBarBullet.position = new Vector2((float)pos_rect.position.x - (pos_rect.size.x-scrollBarBullet.size.x)/2, (float)fy);
+						scrollBarBullet.position = new Vector2((float)pos_rect.position.x + (pos_rect.size.x-scrollBarBullet.size.x)/2, (float)fy);
 					}
 					else
 					{
