@@ -76,7 +76,7 @@ public class Gfx2DMesh_Gradient : Gfx2DMeshModifier_Base, IGfx2DMeshModifier
 		#region SET ALPHA FOR GRADIENT
 
 		GradientColorKey[] gradColorKey = null;
-		if(_effectGradient.colorKeys.Length > 1)
+		if(_effectGradient.colorKeys.Length > 0)
 		{
 			gradColorKey = new GradientColorKey[_effectGradient.colorKeys.Length];
 			for (int i = 0; i < _effectGradient.colorKeys.Length; i++)
@@ -88,7 +88,7 @@ public class Gfx2DMesh_Gradient : Gfx2DMeshModifier_Base, IGfx2DMeshModifier
 		}
 
 		GradientAlphaKey[] _gradAlphaKey = null;
-		if(_effectGradient.alphaKeys.Length > 1)
+		if(_effectGradient.alphaKeys.Length > 0)
 		{
 			_gradAlphaKey = new GradientAlphaKey[_effectGradient.alphaKeys.Length];
 			for (int j = 0; j < _effectGradient.alphaKeys.Length; j++)
