@@ -88,7 +88,7 @@ public class Gfx2DMesh_OutlineGradient : Gfx2DMeshModifier_Base, IGfx2DMeshModif
 	public void SetAlpha( float fAlpha)
 	{
 		GradientColorKey[] gradColorKey = null;
-		if(_effectGradient.colorKeys.Length > 1)
+		if(_effectGradient.colorKeys.Length > 0)
 		{
 			gradColorKey = new GradientColorKey[_effectGradient.colorKeys.Length];
 			for (int i = 0; i < _effectGradient.colorKeys.Length; i++)
@@ -100,7 +100,7 @@ public class Gfx2DMesh_OutlineGradient : Gfx2DMeshModifier_Base, IGfx2DMeshModif
 		}
 
 		GradientAlphaKey[] gradAlphaKey = null;
-		if(_effectGradient.alphaKeys.Length > 1)
+		if(_effectGradient.alphaKeys.Length > 0)
 		{
 			gradAlphaKey = new GradientAlphaKey[_effectGradient.alphaKeys.Length];
 			for (int j = 0; j < _effectGradient.alphaKeys.Length; j++)
