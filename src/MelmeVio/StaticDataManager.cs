@@ -20,7 +20,7 @@ namespace MelmeVio
             System.Action onProgress;
             /// <summary>
             /// One-shot callback armed by ReGetTable; the next successful response of any table
-            /// runs it and then clears it.
+            /// runs it and then clears it, and the next error response clears it without running it.
             /// </summary>
             System.Action onTableGet;
 
@@ -482,6 +482,7 @@ namespace MelmeVio
                     StaticDataTable table = GetTable(_tableType);
                     table.downloadFinished = true;
                     table.hadDownloadError = true;
+                    onTableGet = null;
                 };
             }
 
