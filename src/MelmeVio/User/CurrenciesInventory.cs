@@ -68,7 +68,7 @@ namespace MelmeVio.User
                 }
                 else
                 {
-                    prod.amount++;
+                    prod.amount += entity_dic[key];
                 }
             }
         }
