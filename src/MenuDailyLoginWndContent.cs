@@ -264,6 +264,7 @@ public class MenuDailyLoginWndContent : MenuWindowContent
     {
         if(context.hasAgenda == false)
             return;
+        TutorialManager.canActivateTutorial = true;
         WindowManager.Instance.CloseWindow(true);
     }
 
