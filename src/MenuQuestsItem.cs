@@ -28,6 +28,7 @@ public class MenuQuestsItem : Gfx2DListItem
     public GameObject rewardItemHolder;
     public Gfx2DMesh_Text rewardItemCount;
     public GameObject noQuestView;
+    private GameObject currentReward;
     
     /// <summary>
     /// Setter only. Each view sets the active state of every part it uses, so switching views
@@ -117,8 +118,14 @@ public class MenuQuestsItem : Gfx2DListItem
         // Get first reward!
         Reward firstReward = questItemData.quest.data.rewards[0];
 
-        // Each call to SetItem instantiates a new reward child under rewardItemHolder and never
-        // removes the old one. Reusing a row therefore stacks rewards.
+        // Each call to SetItem instantiates a new reward child under rewardItemHolder after
+        // removing the one made by the previous call, so a reused row shows one reward.
+        if (currentReward != null)
+        {
+            currentReward.transform.SetParent(null);
+            UnityEngine.Object.Destroy(currentReward);
+            currentReward = null;
+        }
         if (firstReward.obj is CardAsset)
         {
             CardAsset _cardAsset = firstReward.obj as CardAsset;
@@ -129,6 +136,7 @@ public class MenuQuestsItem : Gfx2DListItem
             cardFullItem.SetItem(new CardFullItemData(_cardAsset, EntityListItemData.OwnerType.REWARDS_TUTORIAL));
             
             cardFullItem.transform.SetParent(rewardItemHolder.transform);
+            currentReward = cardFullItem.gameObject;
             
             Gfx2DRect holderRect = rewardItemHolder.GetComponent<Gfx2DRect>();
             
@@ -151,6 +159,7 @@ public class MenuQuestsItem : Gfx2DListItem
                 GameObject ent = UnityEngine.Object.Instantiate(productAsset.uiPrefab);
                 
                 ent.transform.SetParent(rewardItemHolder.transform);
+                currentReward = ent;
 
                 rewardItemHolder.GetComponent<Gfx2DRect>().RefreshLayout();
             }
