@@ -119,10 +119,16 @@ public class OpenRewardsBoxesWndContent : MenuWindowContent
         if (currentBox.isBox)
         {
             // Tutorials are blocked before the box window opens, and its OnClose lifts the block.
-            // When that window closes, its callback runs CloseOpenBoxesWindow.
+            // When that window closes, its callback opens the next box, or runs CloseOpenBoxesWindow when none remain.
             TutorialManager.canActivateTutorial = false;
             WindowManager.Instance.OpenWindow("openBoxMenu", false, new OpenBoxWndContext(currentBox.referenceId, OpenBoxWndContext.Origin.REWARDS,
-                delegate { CloseOpenBoxesWindow(); }));
+                delegate
+                {
+                    if (currentBoxesList != null && currentBoxesList.Count > 0)
+                        OpenNextBox();
+                    else
+                        CloseOpenBoxesWindow();
+                }));
         }
     }
 }
