@@ -295,7 +295,7 @@ namespace PELDENOR.AssetBundles
                 else if(NeedToCheckMandatory())
                 {
                     OpenPopUp("Error", "There was an unknown error when connecting to the server.", false,
-                        new GenericPopupButton("Retry", OnNoInternetTryAgain_FromPopup));
+                        new GenericPopupButton("Retry", OnUnknownErrorTryAgain_FromPopup));
                 }
                 else SetGameSubState(ABGameSubStates.MANDATORY__END);
             }
@@ -505,6 +505,7 @@ namespace PELDENOR.AssetBundles
                             // NeedToCheckMandatory stays true.
                             case ABState.LIST_DOWNLOAD_ERROR:
                             case ABState.LIST_DOWNLOAD_NO_INTERNET_ERROR:
+                            case ABState.BUNDLES_DOWNLOAD_NO_INTERNET_ERROR:
                                 SetGameSubState(ABGameSubStates.MANDATORY__END);
                                 break;
                             case ABState.LIST_DOWNLOAD_DONE:
@@ -578,6 +579,12 @@ namespace PELDENOR.AssetBundles
         {
             // At 0 attempts NeedToCheckMandatory is false until the hourly re-arm restores 3.
             --nRemainingAttempts;
+        }
+
+        private void OnUnknownErrorTryAgain_FromPopup()
+        {
+            OnDownloadErrorTryAgain_FromPopup();
+            OnNoInternetTryAgain_FromPopup();
         }
 
         public void OnDiskSpaceErrorTryAgain_FromPopup()
