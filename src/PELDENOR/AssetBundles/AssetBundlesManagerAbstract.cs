@@ -593,6 +593,7 @@ namespace PELDENOR.AssetBundles
                         }
                         else
                         {
+                            ulong alreadyReportedSize = currentDownloadedSize;
                             ResetCurrentDownloadFileData();
 
                             if (doneCallback != null)
@@ -614,7 +615,7 @@ namespace PELDENOR.AssetBundles
                                     sDownloadedData = "WARNING: Don't use this! The data was saved on disk!";
                                 }
 
-                                ulong totalBytes = currentRequest.downloadedBytes - currentDownloadedSize;
+                                ulong totalBytes = currentRequest.downloadedBytes - alreadyReportedSize;
 
                                 doneCallback(fileName, sDownloadedData, totalBytes);
                             }
@@ -1540,11 +1541,14 @@ namespace PELDENOR.AssetBundles
         {
             T resultObject;
 
-            if (assetBundleElement != null && assetBundleElement.assetBundle != null)
+            if (assetBundleElement != null)
             {
                 // to make sure that is loaded with dependencies
                 GetAssetBundleElement(assetBundleElement.name);
+            }
 
+            if (assetBundleElement != null && assetBundleElement.assetBundle != null)
+            {
                 resultObject = assetBundleElement.assetBundle.LoadAsset<T>(assetName);
 
                 return resultObject;
@@ -1560,6 +1564,12 @@ namespace PELDENOR.AssetBundles
 
             // to make sure that is loaded with dependencies
             yield return GetAssetBundleElementAsync(assetBundleElement.name);
+
+            if (assetBundleElement.assetBundle == null)
+            {
+                yield return resultObject;
+                yield break;
+            }
 
             AssetBundleRequest assetLoadRequest = assetBundleElement.assetBundle.LoadAssetAsync<T>(assetName);
             yield return assetLoadRequest;
