@@ -24,7 +24,7 @@ namespace PVP
             MemoryStream ms = new MemoryStream();
             BinaryWriter writer = new BinaryWriter(ms);
             Serialize(writer);
-            return ms.GetBuffer();
+            return ms.ToArray();
         }
 
         public static ClientAction GetAction(byte[] argv)
