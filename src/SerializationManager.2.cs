@@ -235,7 +235,7 @@ public class SerializationManager : GenericComponent, IManager {
                 if ( cnt > 0 ) {
                     // Ids are stored as one comma-separated string, for example [3, 7, 12] as
                     // "3,7,12".
-                    playedIds = ( (string) val ).Split( ',' ).Select( int.Parse ).ToList();
+                    playedIds = ( (string) val ).Split( new[] { ',' }, StringSplitOptions.RemoveEmptyEntries ).Select( int.Parse ).ToList();
                     hasPhonecallsIds = true;
                 }
             }
