@@ -3,6 +3,7 @@ using UnityEngine.Networking;
 using System.IO;
 using System;
 using System.Net.Sockets;
+using System.Globalization;
 using MelmeVio.Data;
 using MelmeVio;
 
@@ -742,9 +743,9 @@ public string EULA
 
     public float GetGameSettingValueAsFloat(string key, float nDefaultVal)
     {
-        // The default is formatted and parsed under the same current culture, so it round-trips.
+        // The default is formatted and parsed under the invariant culture, so it round-trips.
         // The server string is parsed under that culture too.
-        return float.Parse(GetGameSettingValueAsString(key, nDefaultVal.ToString()));
+        return float.Parse(GetGameSettingValueAsString(key, nDefaultVal.ToString(CultureInfo.InvariantCulture)), CultureInfo.InvariantCulture);
     }
 
     #region Client only
