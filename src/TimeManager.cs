@@ -51,7 +51,7 @@ public class TimeManager : GenericComponent, IManager
 	static public long WindowsTimeMillis {
 		get {
 			// ToFileTimeUtc counts 100-nanosecond units; one millisecond is 10000 of them.
-			return DateTime.UtcNow.ToFileTimeUtc ();
+			return DateTime.UtcNow.ToFileTimeUtc () / 10000;
 		}
 	}
 
