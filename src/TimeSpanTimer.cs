@@ -9,6 +9,7 @@ public class TimeSpanTimer : MonoBehaviour
 
 	public Gfx2DMesh_Text text;
     TimeSpan span;
+    UnityAction onEnd;
 
     void Update()
     {
@@ -29,7 +30,10 @@ public class TimeSpanTimer : MonoBehaviour
 	{
 		span = _span;
         this.enabled = true;
-        // Listeners accumulate across repeated Init calls.
+        // Only the end callback from the latest Init call stays registered.
+        if (onEnd != null)
+            onTimerZero.RemoveListener(onEnd);
+        onEnd = _onEnd;
         onTimerZero.AddListener(_onEnd);
 		onTimerInit.Invoke();
 	}
