@@ -34,14 +34,15 @@ public class Transform2DShake : MonoBehaviour
 	bool fadeOut;
 
 	/// <summary>
-	/// The target is resolved on each start, and its current local position becomes the rest
-	/// position.
+	/// The target is resolved on each start. Its current local position becomes the rest
+	/// position, except while a shake runs, whose rest position is kept.
 	/// </summary>
 	void Init()
 	{
 		if(transformToShake == null)
 			transformToShake = UIManager.Instance.uiCamera.uiCanvasToShake.transform;
-		initialPos = transformToShake.localPosition;
+		if(!shakeCanvas)
+			initialPos = transformToShake.localPosition;
 	}
 
 	void Update()
@@ -83,6 +84,7 @@ public class Transform2DShake : MonoBehaviour
 						fadeOut = false;
 						shakeCanvas = false;
 						ResetValuesAndRefreshCanvas();
+						return;
 					}
 				}
 			}
@@ -114,7 +116,8 @@ public class Transform2DShake : MonoBehaviour
 
 	void OnDisable()
 	{
-		ResetValuesAndRefreshCanvas();//if the Camera is destroyed, I need to restore the initial pos for the canvas
+		if(shakeCanvas)
+			ResetValuesAndRefreshCanvas();//if the Camera is destroyed, I need to restore the initial pos for the canvas
 	}
 
 	public void StartShake()
