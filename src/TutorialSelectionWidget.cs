@@ -429,8 +429,11 @@ public partial class TutorialSelectionWidget : MonoBehaviour
             timeline = 0.0f;
             if (newState == State.DESTROYED)
             {
-                activeSelectionObjects.ForEach(aso => Util.Destroy(aso.activeSelObj));
-                activeSelectionObjects.Clear();
+                if (activeSelectionObjects != null)
+                {
+                    activeSelectionObjects.ForEach(aso => Util.Destroy(aso.activeSelObj));
+                    activeSelectionObjects.Clear();
+                }
                 // After DESTROYED the list is null. Update returns early for this state, and any
                 // later SetState to another state would throw.
                 activeSelectionObjects = null;
