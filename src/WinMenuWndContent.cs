@@ -164,8 +164,8 @@ public class WinMenuWndContent : MenuWindowContent
                     ScenarioManager.Instance.SelectedBattle = TutorialManager.Instance.GetFirstUncompletedTutorial();
                     bool visibleNextTutorialBattle = ScenarioManager.Instance.SelectedBattle != null && ScenarioManager.Instance.SelectedBattle.isTutorialBattleVisibleInSaga;
                     // TutorialCompleted is sent when moving from a hidden tutorial battle to one
-                    // visible in the saga, or to none.
-                    if(hiddenCurrentTutorialBattle && !visibleNextTutorialBattle)
+                    // visible in the saga.
+                    if(hiddenCurrentTutorialBattle && visibleNextTutorialBattle)
                     {
                         Statistics.SendEventAdjust(Statistics.AdjustEventType.TutorialCompleted);
                     }
@@ -243,11 +243,11 @@ public class WinMenuWndContent : MenuWindowContent
     }
     #region Animation
     /// <summary>
-    /// Never returns below 0.
+    /// 0 for level 1, which has no row; -1 for a level past the maximum.
     /// </summary>
     int GetXpForLevel(int level)
     {
-        return Mathf.Max(0, StaticDataManager.Instance.GetXpLevelsTableData.GetXpForLevel(level));
+        return level < 2 ? 0 : StaticDataManager.Instance.GetXpLevelsTableData.GetXpForLevel(level);
     }
 
     int GetLevelForXp(int xp)
@@ -302,7 +302,7 @@ public class WinMenuWndContent : MenuWindowContent
 
             // Step size is the level span times speedFactor, so every level takes about the same
             // number of steps. Example: a span of 200 times 0.025 gives 5 XP per step.
-            xp += (int)((xpLevelNext - xpLevelCurrent) * speedFactor);
+            xp += xpLevelNext == -1 ? endXp - xp : (int)((xpLevelNext - xpLevelCurrent) * speedFactor);
             // Clamped so the bar never passes the final XP.
             xp = Mathf.Min(xp, endXp);
 
