@@ -328,6 +328,13 @@ public class MainMenuTests : MenuTest
         Assert.Equal(1, Top<OpenBoxWndContent>().GetContext<OpenBoxWndContext>().productBoxId);
     }
 
+    [Fact]
+    public void AtTheLastLevelTheWinScreenFillsItsBarAndTakesTheTap() {
+        // Level 5, the last, has no next level for the bar to fill towards.
+        WinBattle(12, 1000);
+        Assert.Equal(5, User.Instance.Level);
+    }
+
     static int[] UnlockedCards(GameObject[] elems) {
         return elems.Where(e => e.activeSelf).Select(e => ((CardFullItemData)e.GetComponentInChildren<CardFullWithUIDetailsItem>().data).cardAsset.id).ToArray();
     }

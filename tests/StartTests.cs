@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
 using System.Text.Json.Nodes;
@@ -222,6 +223,27 @@ public class StartTests : GameTest, IClassFixture<StartTests.Server>
     }
 
     [Fact]
+    public void AMandatoryBundleTheServerFailsToSendIsRetriedOnTheAttemptsLeftThenTheCheckEnds() {
+        Launch();
+        Assert.True(EngineHost.RunUntil(() => {
+            Scenes.AgreeLegal();
+            return AssetBundlesManager.Instance != null && AssetBundlesManager.Instance.GetState() == AssetBundlesManagerAbstract.ABState.LIST_DOWNLOAD_DONE;
+        }, 200));
+        int retries = 0;
+        using (ServerFile("bundles/MANDATORY/main_bundle_scene", null)) {
+            Assert.True(EngineHost.RunUntil(() => {
+                UnityGenericPopup popup = UnityEngine.Object.FindObjectOfType<UnityGenericPopup>();
+                if (popup != null) {
+                    Assert.Single(popup.GetComponentsInChildren<Button>()).OnPointerClick(null);
+                    retries++;
+                }
+                return AssetBundlesManager.Instance.GetGameState() == ABGameStates.ABG_IDLE;
+            }, 1000));
+        }
+        Assert.Equal(3, retries);
+    }
+
+    [Fact]
     public void ASecondRunStartsWithoutTheLegalScreenOrRegistrationAndKeepsTheLocalSettings() {
         Launch();
         Assert.True(RunToWindow());
@@ -239,6 +261,22 @@ public class StartTests : GameTest, IClassFixture<StartTests.Server>
         Assert.Equal(players, server.PlayerCount());
         Assert.True(LevelManager.Instance.GetBoolKey("startTest"));
         Assert.False(LocalSettings.MusicOn);
+    }
+
+    [Fact]
+    public void ADecimalSettingOfTheServerReadsTheSameWhereTheDevicesLanguageWritesADecimalComma() {
+        string settings = File.ReadAllText(Path.Combine(server.data, "game_settings.json"));
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try {
+            using (ServerFile("game_settings.json", settings.Replace("[", "[{\"key\": \"gameplay_speed_factor\", \"value\": \"1.25\"},"))) {
+                Launch();
+                Assert.True(RunToWindow());
+            }
+            Assert.Equal(1.25f, SystemSettings.Instance.GamePlaySpeed);
+        } finally {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 
     [Fact]
