@@ -592,7 +592,7 @@ public class AssetValuesOverride
 			LoadValues();
 		}
 
-		string assetType = (obj as object).GetType().Name;
+		string assetType = obj.GetType().Name;
 
 		if (!assetTypes.ContainsKey(assetType))
 		{

@@ -27,13 +27,13 @@ public class BotCardTransport
     this.attackPlan = attackPlan_;
     this.botDragFrame = botDragFrame_;
     this.target = UnityEngine.Vector2.zero;
-    this.cardItemSource = (EntityListItem) null;
-    this.cardAbilitySource = (CardAbility) null;
+    this.cardItemSource = null;
+    this.cardAbilitySource = null;
   }
 
   public virtual void Start()
   {
-    UnityEngine.Debug.Log((object) ("EnterRedirect: itemSource=" + ((UnityEngine.Object) this.cardItemSource == (UnityEngine.Object) null ? "(none)" : (this.cardItemSource.data as EntityListItemData).entInst.GetDisplayName())));
+    UnityEngine.Debug.Log("EnterRedirect: itemSource=" + (this.cardItemSource == null ? "(none)" : (this.cardItemSource.data as EntityListItemData).entInst.GetDisplayName()));
   }
 
   public virtual void Update()
@@ -42,7 +42,7 @@ public class BotCardTransport
 
   public virtual void End()
   {
-    UnityEngine.Debug.Log((object) ("ExitRedirect: cardSelected=" + ((UnityEngine.Object) this.cardItemSource == (UnityEngine.Object) null ? "(null)" : (this.cardItemSource.data as EntityListItemData).entInst.GetDisplayName())));
+    UnityEngine.Debug.Log("ExitRedirect: cardSelected=" + (this.cardItemSource == null ? "(null)" : (this.cardItemSource.data as EntityListItemData).entInst.GetDisplayName()));
   }
 
   /// <summary>

@@ -20,26 +20,26 @@ public class BotCardTransportAllyAttack : BotCardTransport
     if (this.attackPlan.source.asset.cardType == CardType.ABILITY)
     {
       this.cardItemSource = this.attackPlan.source.sideLogic.characters.FindCardWidget(this.attackPlan.source as CharacterInstance);
-      Util.Assert((UnityEngine.Object) this.cardItemSource != (UnityEngine.Object) null);
+      Util.Assert(this.cardItemSource != null);
       this.cardAbilitySource = this.cardItemSource.GetComponent<CardAbility>();
-      Util.Assert((UnityEngine.Object) this.cardAbilitySource != (UnityEngine.Object) null);
+      Util.Assert(this.cardAbilitySource != null);
     }
     else
     {
       this.cardItemSource = this.attackPlan.source.sideLogic.FindCardWidget(this.attackPlan.source);
-      Util.Assert((UnityEngine.Object) this.cardItemSource != (UnityEngine.Object) null);
+      Util.Assert(this.cardItemSource != null);
       this.cardAbilitySource = this.cardItemSource.GetComponent<CardAbility>();
-      Util.Assert((UnityEngine.Object) this.cardAbilitySource != (UnityEngine.Object) null);
+      Util.Assert(this.cardAbilitySource != null);
     }
     if (this.attackPlan.target.asset.cardType == CardType.ABILITY)
     {
       this.cardItemTarget = this.attackPlan.target.sideLogic.characters.FindCardWidget(this.attackPlan.target as CharacterInstance);
-      Util.Assert((UnityEngine.Object) this.cardItemTarget != (UnityEngine.Object) null);
+      Util.Assert(this.cardItemTarget != null);
     }
     else
     {
       this.cardItemTarget = this.attackPlan.target.sideLogic.FindCardWidget(this.attackPlan.target);
-      Util.Assert((UnityEngine.Object) this.cardItemTarget != (UnityEngine.Object) null);
+      Util.Assert(this.cardItemTarget != null);
     }
     Gfx2DRect component1 = this.cardItemSource.GetComponent<Gfx2DRect>();
     UnityEngine.Vector2 position1 = component1.position;

@@ -23,7 +23,7 @@ public class BotCardTransportPlayHandCard : BotCardTransport
   {
     base.Start();
     this.cardItemSource = this.botVSLogic.FindCardWidget(this.attackPlan.source);
-    Util.Assert((UnityEngine.Object) this.cardItemSource != (UnityEngine.Object) null);
+    Util.Assert(this.cardItemSource != null);
     // Ally cards aim for a free ally spot; every other card type aims at the enemy side.
     this.target = CardGameLogic.Instance.widget.FindFreeSpotFor(this.attackPlan.source.SideType, this.attackPlan.source, this.attackPlan.source.asset.cardType == CardType.ALLY ? CardTarget.ALLY : CardTarget.ENEMY, this.cardItemSource.GetComponent<Gfx2DRect>());
     // For these cards the drag item starts on the board spot, so they are presented there rather
@@ -31,14 +31,14 @@ public class BotCardTransportPlayHandCard : BotCardTransport
     if (this.IsBotAllyActionOrSupportCard())
       this.botVSLogic.Widget.Hand.dragItem.Rect2D.position = this.target;
     this.EnterPhase(BotCardTransportPlayHandCard.Phase.GOTO_PRESENT);
-    this.botVSLogic.Widget.Hand.FakeStartDragItem((Gfx2DListItem) this.cardItemSource);
+    this.botVSLogic.Widget.Hand.FakeStartDragItem(this.cardItemSource);
   }
 
   private UnityEngine.Vector2 GetCardDetailParkOffset(Gfx2DRect gfx2dRect)
   {
     // The park point is 20 units right of the UI parent's x and halfway up its height. A parent at
     // (0, 0) with size (1920, 1080) gives (20, 540).
-    return new UnityEngine.Vector2(){ x = (float) ((double) UIManager.Instance.uiCamera.uiParent.position.x + 20.0), y = (float) ((double) UIManager.Instance.uiCamera.uiParent.position.y + (double) UIManager.Instance.uiCamera.uiParent.size.y / 2.0) };
+    return new UnityEngine.Vector2(){ x = (float) (UIManager.Instance.uiCamera.uiParent.position.x + 20.0), y = (float) (UIManager.Instance.uiCamera.uiParent.position.y + UIManager.Instance.uiCamera.uiParent.size.y / 2.0) };
   }
 
   private UnityEngine.Vector2 GetTarget(Gfx2DRect cardRect)
@@ -59,7 +59,7 @@ public class BotCardTransportPlayHandCard : BotCardTransport
   public override void Update()
   {
     base.Update();
-    Util.Assert((UnityEngine.Object) this.cardItemSource != (UnityEngine.Object) null);
+    Util.Assert(this.cardItemSource != null);
     // DONE and the tutorial wait do nothing each frame; the wait ends only through
     // OnTutorialStageValidated.
     if (this.phase == BotCardTransportPlayHandCard.Phase.DONE || this.phase == BotCardTransportPlayHandCard.Phase.PRESENT_DETAIL_TUTORIAL)
@@ -69,7 +69,7 @@ public class BotCardTransportPlayHandCard : BotCardTransport
       this.timeline += UnityEngine.Time.deltaTime;
       // Presentation ends after botPlayPresentCardDuration seconds, or sooner if the detail widget
       // is no longer active.
-      if ((double) this.timeline >= (double) CardGameLogic.Instance.CardGameAsset.botPlayPresentCardDuration || !CardGameLogic.Instance.widget.cardDetailsEnemy.IsDetailWidgetActive())
+      if (this.timeline >= (double) CardGameLogic.Instance.CardGameAsset.botPlayPresentCardDuration || !CardGameLogic.Instance.widget.cardDetailsEnemy.IsDetailWidgetActive())
         this.EnterPhase(BotCardTransportPlayHandCard.Phase.GOTO_TARGET);
     }
     else
@@ -119,17 +119,17 @@ public class BotCardTransportPlayHandCard : BotCardTransport
     base.End();
     // Nothing to undo without a source widget; clearing it afterwards makes a second End do
     // nothing.
-    if (!((UnityEngine.Object) this.cardItemSource != (UnityEngine.Object) null))
+    if (!(this.cardItemSource != null))
       return;
     this.botVSLogic.Widget.Hand.FakeEndDragItem();
-    this.cardItemSource = (EntityListItem) null;
+    this.cardItemSource = null;
   }
 
   private bool IsBotAllyActionOrSupportCard()
   {
     CardType cardType = this.attackPlan.source.asset.cardType;
     // True only for player 2's ability, ally or encounter cards.
-    return (UnityEngine.Object) CardGameLogic.Instance.GetSideLogic(this.attackPlan.source.SideType) == (UnityEngine.Object) CardGameLogic.Instance.Player2 && (cardType == CardType.ABILITY || cardType == CardType.ALLY || cardType == CardType.ENCOUNTER);
+    return CardGameLogic.Instance.GetSideLogic(this.attackPlan.source.SideType) == CardGameLogic.Instance.Player2 && (cardType == CardType.ABILITY || cardType == CardType.ALLY || cardType == CardType.ENCOUNTER);
   }
 
   private void EnterPhase(BotCardTransportPlayHandCard.Phase newPhase)
@@ -145,9 +145,9 @@ public class BotCardTransportPlayHandCard : BotCardTransport
       // Details are shown at twice the card size, placed at the presentation target.
       gfx2dRect.size = component.size * 2f;
       gfx2dRect.position = this.GetTarget(component);
-      CardGameLogic.Instance.widget.cardDetailsEnemy.ShowCardDetails(component, gfx2dRect, (Gfx2DBeveledRect) null);
+      CardGameLogic.Instance.widget.cardDetailsEnemy.ShowCardDetails(component, gfx2dRect, null);
       CardViewSelector cardViewSelector = CardGameLogic.Instance.widget.cardDetailsEnemy.GetCard.cardViewSelector;
-      if ((UnityEngine.Object) cardViewSelector != (UnityEngine.Object) null)
+      if (cardViewSelector != null)
         cardViewSelector.currentView.PlaySfx();
     }
     else if (newPhase == BotCardTransportPlayHandCard.Phase.GOTO_TARGET)
@@ -155,7 +155,7 @@ public class BotCardTransportPlayHandCard : BotCardTransport
       // Close the enemy details first, then show the card as details-owned data for the move to
       // the board.
       CardGameLogic.Instance.widget.cardDetailsEnemy.OnCardDetailsOK();
-      this.botVSLogic.Widget.Hand.dragItem.SetItem((EntityListItemData) new CardListItemData((EntityInstance) this.attackPlan.source, EntityListItemData.OwnerType.DETAILS));
+      this.botVSLogic.Widget.Hand.dragItem.SetItem(new CardListItemData(this.attackPlan.source, EntityListItemData.OwnerType.DETAILS));
       this.botVSLogic.Widget.Hand.dragItem.Rect2D.RefreshLayout();
     }
     else if (newPhase == BotCardTransportPlayHandCard.Phase.DONE)

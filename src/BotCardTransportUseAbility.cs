@@ -17,10 +17,10 @@ public class BotCardTransportUseAbility : BotCardTransport
   {
     // The widget is found before base.Start so its log can name the card.
     this.cardItemSource = this.attackPlan.source.sideLogic.characters.FindCardWidget(this.attackPlan.source as CharacterInstance);
-    Util.Assert((UnityEngine.Object) this.cardItemSource != (UnityEngine.Object) null);
+    Util.Assert(this.cardItemSource != null);
     base.Start();
     this.cardAbilitySource = (this.cardItemSource as CharacterListItem).cardAbility;
-    Util.Assert((UnityEngine.Object) this.cardAbilitySource != (UnityEngine.Object) null);
+    Util.Assert(this.cardAbilitySource != null);
     Gfx2DRect component = this.cardAbilitySource.GetComponent<Gfx2DRect>();
     this.touchCurrent = component.position + component.size / 2f;
     // The target stays zero when the ability needs no manual selection; Update then ends the touch
@@ -32,12 +32,12 @@ public class BotCardTransportUseAbility : BotCardTransport
       if (this.attackPlan.target != null)
       {
         // Look among the bot's own widgets first, then on the other side.
-        EntityListItem entityListItem = (EntityListItem) null;
-        if ((UnityEngine.Object) entityListItem == (UnityEngine.Object) null)
+        EntityListItem entityListItem = null;
+        if (entityListItem == null)
           entityListItem = this.botVSLogic.FindCardWidget(this.attackPlan.target);
-        if ((UnityEngine.Object) entityListItem == (UnityEngine.Object) null)
+        if (entityListItem == null)
           entityListItem = CardGameLogic.Instance.GetSideLogicOther(this.botVSLogic.SideType).FindCardWidget(this.attackPlan.target);
-        Util.Assert((UnityEngine.Object) entityListItem != (UnityEngine.Object) null);
+        Util.Assert(entityListItem != null);
         Gfx2DRect component1 = entityListItem.GetComponent<Gfx2DRect>();
         this.target = component1.position + component1.size / 2f;
       }

@@ -79,7 +79,7 @@ public class BotSimCardAction_CardActionModAtt
             attSign = cardActionModAtt.modSign;
             // Any sign other than POSITIVE, NONE included, makes the delta negative. For example,
             // a value of 3 with NEGATIVE gives -3.
-            targetDelta = ((cardActionModAtt.modSign == AttSign.POSITIVE) ? 1f : -1f) * (float)BotSimCardAction_CardActionModAtt.GetValue(cardActionModAtt, cardActionModAtt.valueType, botSimContext, currentIsBot);
+            targetDelta = ((cardActionModAtt.modSign == AttSign.POSITIVE) ? 1f : -1f) * BotSimCardAction_CardActionModAtt.GetValue(cardActionModAtt, cardActionModAtt.valueType, botSimContext, currentIsBot);
             targetModTimeScope = cardActionModAtt.timeScope;
             targetModType = cardActionModAtt.typeModfication;
             cardTarget = cardActionModAtt.target;

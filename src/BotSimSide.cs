@@ -97,7 +97,7 @@ public class BotSimSide
     {
         Util.Assert(a > 0.5f && a < 1f);
         AttributeInstance attributeInstance = this.character.FindAttribute(AttType.HEALTH);
-        int maxHealth = (int)attributeInstance.MaxValue;
+        int maxHealth = attributeInstance.MaxValue;
         int health = Mathf.Min(attributeInstance.Value + (int)deltaHealth, maxHealth);
         float ratio = BotSimSide.UtilityExp(health, (double)a, 1000) / BotSimSide.UtilityExp(maxHealth, (double)a, 1000);
         return ratio * attributeInstance.MaxValue;
@@ -122,9 +122,9 @@ public class BotSimSide
             utility += -BotSimulation.Weights.ignoreCutoff;
         }
         utility += this.UtilityCharacterHealth(BotSimulation.Weights.charHealthExp, -this.simStats.overhealCharacter) * BotSimulation.Weights.charHealthFactor;
-        utility += ((this.character.brawn == null) ? 0f : ((float)this.character.brawn.Value * BotSimulation.Weights.charAttr));
-        utility += ((this.character.agility == null) ? 0f : ((float)this.character.agility.Value * BotSimulation.Weights.charAttr));
-        utility += ((this.character.wisdom == null) ? 0f : ((float)this.character.wisdom.Value * BotSimulation.Weights.charAttr));
+        utility += ((this.character.brawn == null) ? 0f : (this.character.brawn.Value * BotSimulation.Weights.charAttr));
+        utility += ((this.character.agility == null) ? 0f : (this.character.agility.Value * BotSimulation.Weights.charAttr));
+        utility += ((this.character.wisdom == null) ? 0f : (this.character.wisdom.Value * BotSimulation.Weights.charAttr));
         this.ingame.ForEach(delegate (CardInstance ic)
         {
             // Stunned player allies add no attack value, but bot allies always do. A draining ally
@@ -132,20 +132,20 @@ public class BotSimSide
             if (this.isBot || ic.FindAttribute(AttType.STUN_TTL).Value <= 0)
             {
                 // Attack is capped at 20 inside UtilityExp.
-                utility += BotSimSide.UtilityExp(ic.FindAttribute(AttType.ATTACK).Value, (double)BotSimulation.Weights.allyAttackExp, 20) * BotSimulation.Weights.allyAttack;
+                utility += BotSimSide.UtilityExp(ic.FindAttribute(AttType.ATTACK).Value, BotSimulation.Weights.allyAttackExp, 20) * BotSimulation.Weights.allyAttack;
                 if (ic.HasDrain())
                 {
                     float a = BotSimulation.Weights.charHealthExp;
-                    utility += (this.UtilityCharacterHealth(a, (float)ic.FindAttribute(AttType.ATTACK).Value) - this.UtilityCharacterHealth(a, 0f)) * BotSimulation.Weights.charHealthFactor;
+                    utility += (this.UtilityCharacterHealth(a, ic.FindAttribute(AttType.ATTACK).Value) - this.UtilityCharacterHealth(a, 0f)) * BotSimulation.Weights.charHealthFactor;
                 }
             }
-            utility += (float)ic.FindAttribute(AttType.HEALTH).Value * BotSimulation.Weights.allyHealth;
-            utility += (float)ic.FindAttribute(AttType.ARMOR).Value * BotSimulation.Weights.allyArmor;
-            utility += (float)ic.FindAttribute(AttType.LETHAL).Value * BotSimulation.Weights.allyLethal;
+            utility += ic.FindAttribute(AttType.HEALTH).Value * BotSimulation.Weights.allyHealth;
+            utility += ic.FindAttribute(AttType.ARMOR).Value * BotSimulation.Weights.allyArmor;
+            utility += ic.FindAttribute(AttType.LETHAL).Value * BotSimulation.Weights.allyLethal;
         });
         // Drawn cards are worth less as the hand fills. Half full halves their value, and a full
         // hand makes them worth nothing.
-        utility += (float)this.simStats.drawnCards * BotSimulation.Weights.statDrawCards * Mathf.Clamp(1f - (float)this.hand.Count / (float)CardGameLogic.Instance.CardGameAsset.playerMaxInHandCards, 0f, 1f);
+        utility += this.simStats.drawnCards * BotSimulation.Weights.statDrawCards * Mathf.Clamp(1f - this.hand.Count / (float)CardGameLogic.Instance.CardGameAsset.playerMaxInHandCards, 0f, 1f);
         utility += this.simStats.bonusMaxMana * BotSimulation.Weights.statBonusMaxMana;
         return utility - this.simStats.overSummonPenalty * BotSimulation.Weights.overSummonPenaltyFactor;
     }

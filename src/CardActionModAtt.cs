@@ -119,7 +119,7 @@ public class CardActionModAtt : CardActionTargetSelection
 		{
 			// modSign is NEGATIVE in this branch, so d is always the negated value: a value of 2
 			// gives -2.
-			float d = ((this.modSign != AttSign.NEGATIVE) ? 1f : -1f) * (float)this.GetValue(cardOwner);
+			float d = ((this.modSign != AttSign.NEGATIVE) ? 1f : -1f) * this.GetValue(cardOwner);
 			if (this.targetAttribute == AttType.RANDOM)
 			{
 				// A manual attack by a card that is not an ability skips the affordability check.

@@ -97,7 +97,7 @@ public class CardDeckSimple : ICardDeck {
         public DeckShuffleData(CardInstance card_)
         {
             card = card_;
-            float cost = (float) card.asset.cost; // to float/real for squaring
+            float cost = card.asset.cost; // to float/real for squaring
             float sq_cost = cost * cost;
             // A cost-0 card always gets order 0.
             order = Util.RandomRange(0f, sq_cost);

@@ -151,7 +151,7 @@ public class CardFullWithUIDetailsItem : Gfx2DListItem
 		{
 			GameObject.Destroy(cardInfoPrefabInstance.gameObject);
 		}
-		cardInfoPrefabInstance = (GameObject.Instantiate(cardInfoPrefab) as GameObject).GetComponent<CardFullItem>();
+		cardInfoPrefabInstance = GameObject.Instantiate(cardInfoPrefab).GetComponent<CardFullItem>();
 		cardInfoPrefabInstance.gameObject.SetActive(true);
 		cardInfoPrefabInstance.Rect2D.SetParent(cardInfoHolder);
 		// Centers the copy in the holder on x and y. z takes the copy's current world z, so its

@@ -592,7 +592,7 @@ public class CardHandListCtrl : Gfx2DInputReceiverBase
                             if (nIdx != -1)
                             {
                                 StartDragging(canvasPosition, nIdx);
-                                inputChannel.startPosition = inputChannel.position + ((Gfx2DRect)dragItem.Rect2D).position - ((Gfx2DRect)dragItem.Rect2D).size / 2f;
+                                inputChannel.startPosition = inputChannel.position + dragItem.Rect2D.position - dragItem.Rect2D.size / 2f;
                             }
                         }
 

@@ -206,7 +206,7 @@ public class CardMachineLogic
 		else if (currentAction is CardActionModCost)
 		{
 			CardActionModCost modCost = currentAction as CardActionModCost;
-			selection.ForEach(ent => ent.AddCost(modCost.actionCostPoint, modCost.attType == AttType.MANA ? (EntityInstance)ent.sideLogic.m_SideInst : ent.sideLogic.characters[0], modCost.attType, modCost.value));
+			selection.ForEach(ent => ent.AddCost(modCost.actionCostPoint, modCost.attType == AttType.MANA ? ent.sideLogic.m_SideInst : ent.sideLogic.characters[0], modCost.attType, modCost.value));
 		}
 		else if (currentAction is CardActionDestroyTarget)
 		{

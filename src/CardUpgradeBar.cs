@@ -19,7 +19,7 @@ public class CardUpgradeBar : MonoBehaviour
 		int held = User.Instance.GetInventory.GetCardCntForUpgrade(card);
 		int needed = CardUpgradeBar.CopiesNeeded(card);
 		this.copiesText.SetText(held + "/" + needed);
-		this.progressBar.currentXp = (needed > 0) ? ((float)held / (float)needed) : 1f;
+		this.progressBar.currentXp = (needed > 0) ? (held / (float)needed) : 1f;
 		this.upgradeReadyMark.SetActive(held >= needed);
 	}
 

@@ -49,7 +49,7 @@ public partial class ConnectionWidget : Gfx2DComponent {
 		{
 			// The icon is created once and kept. Hiding the widget doesn't destroy it, and later
 			// Show calls reuse it.
-			loadingIconObj	= GameObject.Instantiate(loadingIconPrefab) as GameObject;
+			loadingIconObj	= GameObject.Instantiate(loadingIconPrefab);
 			loadingIconObj.SetActive(true);
 			loadingIconObj.GetComponent<Gfx2DRect>().SetParent(loadingIconHolder);
 		}

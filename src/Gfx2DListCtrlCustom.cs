@@ -105,7 +105,7 @@ public class Gfx2DListCtrlCustom : Gfx2DInputReceiverBase , IGfx2DLayoutComponen
 		}
 		else
 		{
-			listItem=Object.Instantiate( templateItem ) as Gfx2DListItem ;
+			listItem=Object.Instantiate( templateItem ) ;
 		}
 
 		Gfx2DRect rect = listItem.GetComponent <Gfx2DRect> () ;

@@ -143,7 +143,7 @@ public class Gfx2DListCtrlHorizontalPages : Gfx2DInputReceiverBase, IGfx2DLayout
 		}
 		else
 		{
-			pageItem = GameObject.Instantiate(pageTemplateItem) as Gfx2DPageListItem;
+			pageItem = GameObject.Instantiate(pageTemplateItem);
 		}
 
 		Gfx2DRect rect2D = pageItem.GetComponent<Gfx2DRect>();

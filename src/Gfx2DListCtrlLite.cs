@@ -52,7 +52,7 @@ using System.Collections.Generic;
 		
 		public virtual void AddItem(Gfx2DListItemData itemData, bool bRefreshLayout)
 		{			
-			Gfx2DListItem newItem = Instantiate(templateItem) as Gfx2DListItem;
+			Gfx2DListItem newItem = Instantiate(templateItem);
 			newItem.GetComponent<Gfx2DRect>().SetParent(contentRect);
 			newItem.gameObject.SetActive(true);
 			

@@ -75,15 +75,15 @@ public class Gfx2DListScrollBar : MonoBehaviour
 				{
 					if(scrollBarBullet.size.x > pos_rect.size.x)
 					{
-						scrollBarBullet.position = new Vector2((float)pos_rect.position.x + (pos_rect.size.x-scrollBarBullet.size.x)/2, (float)fy);
+						scrollBarBullet.position = new Vector2(pos_rect.position.x + (pos_rect.size.x-scrollBarBullet.size.x)/2, (float)fy);
 					}
 					else if(scrollBarBullet.size.x < pos_rect.size.x)
 					{
-						scrollBarBullet.position = new Vector2((float)pos_rect.position.x + (pos_rect.size.x-scrollBarBullet.size.x)/2, (float)fy);
+						scrollBarBullet.position = new Vector2(pos_rect.position.x + (pos_rect.size.x-scrollBarBullet.size.x)/2, (float)fy);
 					}
 					else
 					{
-						scrollBarBullet.position = new Vector2((float)pos_rect.position.x, (float)fy);
+						scrollBarBullet.position = new Vector2(pos_rect.position.x, (float)fy);
 					}
 
 					scrollBarBullet.RefreshLayout();

@@ -81,9 +81,9 @@ public class Gfx2DMesh_Gradient : Gfx2DMeshModifier_Base, IGfx2DMeshModifier
 			gradColorKey = new GradientColorKey[_effectGradient.colorKeys.Length];
 			for (int i = 0; i < _effectGradient.colorKeys.Length; i++)
 			{
-				Color _col = ((GradientColorKey)_effectGradient.colorKeys[i]).color;
+				Color _col = _effectGradient.colorKeys[i].color;
 				_col.a = fAplha;
-				gradColorKey[i] = new GradientColorKey(_col,((GradientColorKey)_effectGradient.colorKeys[i]).time);
+				gradColorKey[i] = new GradientColorKey(_col,_effectGradient.colorKeys[i].time);
 			}
 		}
 
@@ -93,7 +93,7 @@ public class Gfx2DMesh_Gradient : Gfx2DMeshModifier_Base, IGfx2DMeshModifier
 			_gradAlphaKey = new GradientAlphaKey[_effectGradient.alphaKeys.Length];
 			for (int j = 0; j < _effectGradient.alphaKeys.Length; j++)
 			{
-				_gradAlphaKey[j] = new GradientAlphaKey(fAplha,((GradientAlphaKey)_effectGradient.alphaKeys[j]).time);
+				_gradAlphaKey[j] = new GradientAlphaKey(fAplha,_effectGradient.alphaKeys[j].time);
 			}
 		}
 		_effectGradient = new Gradient () { 

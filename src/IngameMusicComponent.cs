@@ -12,16 +12,16 @@ public class IngameMusicComponent : UnityEngine.MonoBehaviour
     Deck player2HumanDeck = LevelManager.Instance.Player2HumanDeck;
     // The opponent is the first character of player 2's deck; a missing or empty deck gives null
     // here.
-    CharacterAsset characterAsset = player2HumanDeck == null || player2HumanDeck.characters.Count <= 0 ? (CharacterAsset) null : (CharacterAsset) player2HumanDeck.characters[0];
+    CharacterAsset characterAsset = player2HumanDeck == null || player2HumanDeck.characters.Count <= 0 ? null : player2HumanDeck.characters[0];
     // With no opponent character, the default class decides the music.
-    CardClass opponentClass = (UnityEngine.Object) characterAsset != (UnityEngine.Object) null ? characterAsset.cardClass : this.defaultClassMusic;
+    CardClass opponentClass = characterAsset != null ? characterAsset.cardClass : this.defaultClassMusic;
     // The first entry whose class matches is used, so each class should appear once in the list.
-    this.ingameMusic = this.ingameMusicList.Find((System.Predicate<IngameMusicComponent.ClassIngameMusic>) (x => x.opponentClass == opponentClass));
+    this.ingameMusic = this.ingameMusicList.Find(x => x.opponentClass == opponentClass);
     UnityEngine.GameObject gameObject = this.ingameMusic.resourceClassMusic.Acquire();
-    if ((UnityEngine.Object) gameObject != (UnityEngine.Object) null)
+    if (gameObject != null)
     {
       AudioClipComponent component = gameObject.GetComponent<AudioClipComponent>();
-      if ((UnityEngine.Object) component != (UnityEngine.Object) null)
+      if (component != null)
         component.Play();
       else
         Util.Log("Cannot find music for class " + this.ingameMusic.opponentClass.ToString(), false);

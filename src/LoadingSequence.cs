@@ -44,7 +44,7 @@ public class LoadingSequence
         }
         public float Progress()
         {
-            return (float)currentTicks / (float)totalTicks;
+            return currentTicks / (float)totalTicks;
         }
     }
 

@@ -140,17 +140,17 @@ public class MelmeVioSplashScreen : Gfx2DComponent
 						// Clamped to 0 so a remaining size above the total cannot wrap the
 						// unsigned subtraction. Example: total 5,000,000 and remaining 2,000,000
 						// give 3,000,000 downloaded, shown as "3.0/5.0Mb".
-						ulong bundlesDownloaded = (ulong)(bundlesDownloadRemaining > bundlesDownloadTotal ? 0 : (bundlesDownloadTotal - bundlesDownloadRemaining));
+						ulong bundlesDownloaded = bundlesDownloadRemaining > bundlesDownloadTotal ? 0 : (bundlesDownloadTotal - bundlesDownloadRemaining);
 						// A zero total would divide by zero below.
 						if (bundlesDownloadTotal > 0) {
 							if (progressBar.gameObject.activeInHierarchy != true) {
 								progressBar.gameObject.SetActive (true);
 							}
-							float bundlesDownloadTotalValue = (float)bundlesDownloadTotal / 1000000f;
-							float bundlesDownloadedValue = (float)bundlesDownloaded / 1000000f;
+							float bundlesDownloadTotalValue = bundlesDownloadTotal / 1000000f;
+							float bundlesDownloadedValue = bundlesDownloaded / 1000000f;
 							downloadingProgressText.SetText ("Downloading assets: " + bundlesDownloadedValue.ToString ("0.0") + "/" + bundlesDownloadTotalValue.ToString ("0.0") + "Mb");
 							// The bar takes a 0–100 value, so the example above sets 60.
-							progressBar.SetValue ((float)bundlesDownloaded / (float)bundlesDownloadTotal * 100f);
+							progressBar.SetValue (bundlesDownloaded / (float)bundlesDownloadTotal * 100f);
 						} else {
 							progressBar.SetValue (0);
 						}

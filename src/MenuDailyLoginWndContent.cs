@@ -279,7 +279,7 @@ public class MenuDailyLoginWndContent : MenuWindowContent
 
         foreach(DailyLoginItem item in dailyLoginItemsList.itemList)
         {
-            (item as DailyLoginItem).SetDisplayFrameDisabled();
+            item.SetDisplayFrameDisabled();
         }
     }
 }

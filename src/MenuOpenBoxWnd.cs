@@ -104,7 +104,7 @@ public class OpenBoxRewardTemplateItem : Gfx2DListItem
                 if (product.uiPrefabRes != null)
                 {
                     // Product rewards show the product's own UI prefab instead of a card.
-                    GameObject prefab = (GameObject)product.uiPrefabRes.Acquire();
+                    GameObject prefab = product.uiPrefabRes.Acquire();
                     if (prefab != null)
                     {
                         rewardItemObj = Instantiate(prefab).GetComponent<Gfx2DRect>();
@@ -402,7 +402,7 @@ public class OpenBoxWndContent : MenuWindowContent
         if (_productBox == null)
             return;
 
-        var boxPrefab = (GameObject)(_productBox.uiPrefabRes.Acquire());
+        var boxPrefab = _productBox.uiPrefabRes.Acquire();
         if (boxPrefab != null)
             boxObj = Instantiate(boxPrefab);
 

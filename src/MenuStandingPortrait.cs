@@ -29,7 +29,7 @@ public class MenuStandingPortrait : Gfx2DComponent
         }
 
         // TYPE_AVATAR uses the avatar prefab. Any other value uses the class prefab.
-        menuPortraitObj = (StandingPortrait)Instantiate<StandingPortrait>(portraitType == StandingPortraitType.TYPE_AVATAR? standingPortraitAvatarPrefab : standingPortraitClassPrefab);
+        menuPortraitObj = Instantiate<StandingPortrait>(portraitType == StandingPortraitType.TYPE_AVATAR? standingPortraitAvatarPrefab : standingPortraitClassPrefab);
         menuPortraitObj.transform.SetParent(menuPortraitParent.transform);
         menuPortraitObj.gameObject.SetActive(true);
         menuPortraitObj.InitPortrait(crtPortraitPrefab, flipPortrait);

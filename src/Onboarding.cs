@@ -317,12 +317,12 @@ static string[] OnboardingIntroVideos = new string[]
 public static void SendEventStartOnboardingVideo(int videoIndex, string videoName)
 {
     // 30 + videoIndex matches ONBOARDING_VIDEO_FIRST and ONBOARDING_VIDEO_SECOND.
-    Onboarding.SendStartOnboardingEvent(30 + videoIndex, OnboardingIntroVideos[(int)videoIndex] );
+    Onboarding.SendStartOnboardingEvent(30 + videoIndex, OnboardingIntroVideos[videoIndex] );
 }
 
 public static void SendEventEndOnboardingVideo(int videoIndex, string videoName)
 {
-    Onboarding.SendEndOnboardingEvent(30 + videoIndex, OnboardingIntroVideos[(int)videoIndex] );
+    Onboarding.SendEndOnboardingEvent(30 + videoIndex, OnboardingIntroVideos[videoIndex] );
 }
 
 static bool IsOpenBoxTutorial()

@@ -92,7 +92,7 @@ public class PVPPlayerSenderComponent
 			action.bStartDrag = bStartDrag;
 			// This is the card's position in hand.Items. The receiver applies it to its widget
 			// list, and a card not in hand yields -1, which the receiver drops.
-			action.cardHandIndex = (int)parent.hand.Items.FindIndex(delegate(CardInstance x){return x == (item.data as CardListItemData).cardInst;});
+			action.cardHandIndex = parent.hand.Items.FindIndex(delegate(CardInstance x){return x == (item.data as CardListItemData).cardInst;});
 			
 			parent.pvpClient.DoAction(action);
 		}
@@ -199,53 +199,53 @@ public class PVPPlayerSenderComponent
 		{
 			result.mine = true;
 			result.objectType = PVP.GameObjectType.Type_Character;
-			result.objectIndex = (int)side.characters.Items.FindIndex( delegate(CharacterInstance x){return x == inst;});
+			result.objectIndex = side.characters.Items.FindIndex( delegate(CharacterInstance x){return x == inst;});
 		}
 		else if(side.hand.Items.Find(delegate(CardInstance x){return x == inst;}) != null)
 		{
 			result.mine = true;
 			result.objectType = PVP.GameObjectType.Type_Hand;
-			result.objectIndex = (int)side.hand.Items.FindIndex( delegate(CardInstance x){return x == inst;}); 
+			result.objectIndex = side.hand.Items.FindIndex( delegate(CardInstance x){return x == inst;}); 
 		}
 		else if(side.ingame.Items.Find(delegate(CardInstance x){return x == inst;}) != null)
 		{
 			result.mine = true;
 			result.objectType = PVP.GameObjectType.Type_Ingame;
-			result.objectIndex = (int)side.ingame.Items.FindIndex( delegate(CardInstance x){return x == inst;}); 
+			result.objectIndex = side.ingame.Items.FindIndex( delegate(CardInstance x){return x == inst;}); 
 		}
 		else if(side.ingameEnc.Items.Find(delegate(CardInstance x){return x == inst;}) != null)
 		{
 			result.mine = true;
 			result.objectType = PVP.GameObjectType.Type_IngameEnc;
-			result.objectIndex = (int)side.ingameEnc.Items.FindIndex( delegate(CardInstance x){return x == inst;}); 
+			result.objectIndex = side.ingameEnc.Items.FindIndex( delegate(CardInstance x){return x == inst;}); 
 		}
 
 		// The other side is searched only when objectIndex is still -1 after the own-side search.
 		// If nothing matches there either, mine is false and the type and index keep their
 		// defaults.
-		if((int)result.objectIndex == -1)
+		if(result.objectIndex == -1)
 		{
 			side = CardGameLogic.Instance.GetOtherPlayer(parent);
 			result.mine = false;
 			if(side.characters.Items.Find(delegate(CharacterInstance x){return x == inst;}) != null)
 			{
 				result.objectType = PVP.GameObjectType.Type_Character;
-				result.objectIndex = (int)side.characters.Items.FindIndex( delegate(CharacterInstance x){return x == inst;});
+				result.objectIndex = side.characters.Items.FindIndex( delegate(CharacterInstance x){return x == inst;});
 			}
 			else if(side.hand.Items.Find(delegate(CardInstance x){return x == inst;}) != null)
 			{
 				result.objectType = PVP.GameObjectType.Type_Hand;
-				result.objectIndex = (int)side.hand.Items.FindIndex( delegate(CardInstance x){return x == inst;}); 
+				result.objectIndex = side.hand.Items.FindIndex( delegate(CardInstance x){return x == inst;}); 
 			}
 			else if(side.ingame.Items.Find(delegate(CardInstance x){return x == inst;}) != null)
 			{
 				result.objectType = PVP.GameObjectType.Type_Ingame;
-				result.objectIndex = (int)side.ingame.Items.FindIndex( delegate(CardInstance x){return x == inst;}); 
+				result.objectIndex = side.ingame.Items.FindIndex( delegate(CardInstance x){return x == inst;}); 
 			}
 			else if(side.ingameEnc.Items.Find(delegate(CardInstance x){return x == inst;}) != null)
 			{
 				result.objectType = PVP.GameObjectType.Type_IngameEnc;
-				result.objectIndex = (int)side.ingameEnc.Items.FindIndex( delegate(CardInstance x){return x == inst;}); 
+				result.objectIndex = side.ingameEnc.Items.FindIndex( delegate(CardInstance x){return x == inst;}); 
 			}
 		}
 		return result;

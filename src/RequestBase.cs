@@ -68,7 +68,7 @@ public abstract class RequestBase
 
     public void SetCallbacks(RequestCompletionDelegate _onSuccess, Action _onError)
     {
-        SetCallbacks(_onSuccess, _onError == null ? null : (RequestCompletionDelegate)(r => _onError()));
+        SetCallbacks(_onSuccess, _onError == null ? null : (r => _onError()));
     }
 
     public long GetResponseCode()

@@ -109,7 +109,7 @@ public class SerializationManager : GenericComponent, IManager {
             DataTable dt = db.ExecuteQuery( dbcmd );
             DataRow result = dt.Rows[0];
             cnt = (int)result["Cnt"];
-            System.Object val = (System.Object)result["Val"];
+            System.Object val = result["Val"];
             if ( cnt > 0 ) {
                 // A Version row whose value is null counts as version 0, so it differs from the
                 // current version and triggers a reset.
@@ -132,7 +132,7 @@ public class SerializationManager : GenericComponent, IManager {
                 DataTable dt = db.ExecuteQuery( dbcmd );
                 DataRow result = dt.Rows[0];
                 cnt = (int)result["Cnt"];
-                System.Object val = (System.Object)result["Val"];
+                System.Object val = result["Val"];
                 if ( cnt > 0 ) {
                     DBversion = ( ( val == null ) ? 0 : Util.ParseInt( (string)val ) );
                 }
@@ -185,7 +185,7 @@ public class SerializationManager : GenericComponent, IManager {
                 DataRow result = dataTable.Rows[0];
 
                 cnt = (int)result["Cnt"];
-                System.Object val = (System.Object)result["Val"];
+                System.Object val = result["Val"];
                 if ( cnt > 0 ) {
                     phonecallsStartDate = val.ToString();
                     // When parsing fails, TryParse writes DateTime.MinValue into the scenario's
@@ -200,7 +200,7 @@ public class SerializationManager : GenericComponent, IManager {
             if ( dataTable.Rows.Count > 0 ) {
                 DataRow result = dataTable.Rows[0];
                 cnt = (int)result["Cnt"];
-                System.Object val = (System.Object)result["Val"];
+                System.Object val = result["Val"];
                 if ( cnt > 0 ) {
                     phonecallsLastPlayedId = int.Parse( val.ToString() );
                     ScenarioManager.Instance.lastPhonecallPlayedId = phonecallsLastPlayedId;
@@ -231,7 +231,7 @@ public class SerializationManager : GenericComponent, IManager {
             if ( dataTable.Rows.Count > 0 ) {
                 DataRow result = dataTable.Rows[0];
                 cnt = (int)result["Cnt"];
-                System.Object val = (System.Object)result["Val"];
+                System.Object val = result["Val"];
                 if ( cnt > 0 ) {
                     // Ids are stored as one comma-separated string, for example [3, 7, 12] as
                     // "3,7,12".

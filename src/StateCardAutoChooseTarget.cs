@@ -3,9 +3,9 @@ public class StateCardAutoChooseTarget : StateCardAutoChooseTarget_WithSendEvent
 {
   public override void OnEnterState(StateContext stateContext)
   {
-    Util.Assert((UnityEngine.Object) CardMachineLogic.Current.CurrentAction != (UnityEngine.Object) null);
+    Util.Assert(CardMachineLogic.Current.CurrentAction != null);
     CardActionTargetSelection actionTargetSelection = CardMachineLogic.Current.CurrentActionTargetSelection;
-    if ((UnityEngine.Object) actionTargetSelection != (UnityEngine.Object) null)
+    if (actionTargetSelection != null)
     {
       // Types other than MANUAL collect their targets by rule from the current card.
       if (actionTargetSelection.chooseType != ChooseType.MANUAL)
@@ -24,7 +24,7 @@ public class StateCardAutoChooseTarget : StateCardAutoChooseTarget_WithSendEvent
     }
     // The played-action count goes up only when there is no target selection or the selection is
     // already done.
-    if ((UnityEngine.Object) CardMachineLogic.Current.CurrentActionTargetSelection == (UnityEngine.Object) null || CardMachineLogic.Current.selection != null && CardMachineLogic.Current.selection.IsDone())
+    if (CardMachineLogic.Current.CurrentActionTargetSelection == null || CardMachineLogic.Current.selection != null && CardMachineLogic.Current.selection.IsDone())
       CardMachineLogic.Current.IncPlayedActionCount();
     base.OnEnterState(stateContext);
   }

@@ -14,8 +14,8 @@ public class StateCardPlayerManualChooseTarget_RedirectInput : StateCardPlayerMa
       CardInstance cardInstance = (sideLogicPlayer as BotVSBLogic).BotDecisionPlayCard.DequeForceSelection();
       if (cardInstance != null)
       {
-        UISelectable forcedSelectable = selectables.Find((System.Predicate<UISelectable>) (sel => CardTools.GetCardFromSelectable(sel).Identity == cardInstance.Identity));
-        if ((UnityEngine.Object) forcedSelectable != (UnityEngine.Object) null)
+        UISelectable forcedSelectable = selectables.Find(sel => CardTools.GetCardFromSelectable(sel).Identity == cardInstance.Identity);
+        if (forcedSelectable != null)
         {
           forcedSelectable.OnSelect();
         }

@@ -17,7 +17,7 @@ public class StatePlayerPlayCardInput_RedirectInput : StatePlayerPlayCardInput_W
     // Entry expects a reset context: no transport and done false.
     Util.Assert(specificContext.botCardTransport == null);
     Util.Assert(!specificContext.done);
-    specificContext.botCardTransport = (BotCardTransport) null;
+    specificContext.botCardTransport = null;
     PlayerLogic sideLogicPlayer = CardGameLogic.Instance.SideLogicPlayer;
     Util.Assert(sideLogicPlayer.IsBot());
     Util.Assert(CardGameLogic.Instance.GameType == CardGameType.VSBOT || CardGameLogic.Instance.GameType == CardGameType.TUTORIAL);
@@ -31,11 +31,11 @@ public class StatePlayerPlayCardInput_RedirectInput : StatePlayerPlayCardInput_W
       // GENERIC.
       Util.Assert(forcedPlan.Attack == BotAttackPlan.AttackType.DO_NOTHING || forcedPlan.Attack == BotAttackPlan.AttackType.ALLY_ATTACK && botLogic.CanPlayCard(forcedPlan.source, SideLogic.PlayCardPurpose.MANUAL_ATTACK) == SideLogic.PlayCardStatus.OK || botLogic.CanPlayCard(forcedPlan.source, SideLogic.PlayCardPurpose.GENERIC) == SideLogic.PlayCardStatus.OK);
       if (forcedPlan.Attack == BotAttackPlan.AttackType.ALLY_ATTACK)
-        specificContext.botCardTransport = (BotCardTransport) new BotCardTransportAllyAttack(specificContext, botLogic, forcedPlan, this.botDragFrame);
+        specificContext.botCardTransport = new BotCardTransportAllyAttack(specificContext, botLogic, forcedPlan, this.botDragFrame);
       else if (forcedPlan.Attack == BotAttackPlan.AttackType.CARD_PLAY)
-        specificContext.botCardTransport = (BotCardTransport) new BotCardTransportPlayHandCard(specificContext, botLogic, forcedPlan, this.botDragFrame);
+        specificContext.botCardTransport = new BotCardTransportPlayHandCard(specificContext, botLogic, forcedPlan, this.botDragFrame);
       else if (forcedPlan.Attack == BotAttackPlan.AttackType.HERO_ABILITY)
-        specificContext.botCardTransport = (BotCardTransport) new BotCardTransportUseAbility(specificContext, botLogic, forcedPlan, this.botDragFrame);
+        specificContext.botCardTransport = new BotCardTransportUseAbility(specificContext, botLogic, forcedPlan, this.botDragFrame);
       else if (forcedPlan.Attack == BotAttackPlan.AttackType.DO_NOTHING)
         sideLogicPlayer.ManualEndTurn();
       else
@@ -59,7 +59,7 @@ public class StatePlayerPlayCardInput_RedirectInput : StatePlayerPlayCardInput_W
     {
       // End runs only if a transport was created; clearing the context prepares the next entry.
       specificContext.botCardTransport.End();
-      specificContext.botCardTransport = (BotCardTransport) null;
+      specificContext.botCardTransport = null;
     }
     specificContext.done = false;
   }
@@ -78,6 +78,6 @@ public class StatePlayerPlayCardInput_RedirectInput : StatePlayerPlayCardInput_W
 
   public override StateContext CreateContext(StateMachineInstance stateMachineInstance)
   {
-    return (StateContext) new StatePlayerPlayCardInput_RedirectInput_Context(stateMachineInstance, (StateBase) this);
+    return new StatePlayerPlayCardInput_RedirectInput_Context(stateMachineInstance, this);
   }
 }

@@ -17,6 +17,6 @@ public class StatePlayerPlayCardInput_RedirectInput_Context : StateContext
   {
     base.OnReset();
     this.done = false;
-    this.botCardTransport = (BotCardTransport) null;
+    this.botCardTransport = null;
   }
 }

@@ -5,7 +5,7 @@ public class StateSideMulligan_RedirectInput : StatePlayerMulligan_WithSendEvent
     PlayerLogic player2 = CardGameLogic.Instance.Player2 as PlayerLogic;
     Util.Assert(player2.IsBot());
     BotVSBLogic botLogic = player2 as BotVSBLogic;
-    Util.Assert((UnityEngine.Object) botLogic != (UnityEngine.Object) null);
+    Util.Assert(botLogic != null);
     // The bot's redraw window stays hidden; the bot decides without it.
     player2.m_ShowMulligan.Value = false;
     // Tutorials keep the bot's opening cards as dealt.
@@ -24,7 +24,7 @@ public class StateSideMulligan_RedirectInput : StatePlayerMulligan_WithSendEvent
           player2.mulligan[index] = player2.deck.TakeRandom();
         }
       }
-      cardInstanceList.ForEach((System.Action<CardInstance>) (c => player2.deck.AddRandom(c)));
+      cardInstanceList.ForEach(c => player2.deck.AddRandom(c));
     }
     player2.m_ShowMulligan.Value = false;
     // The whole mulligan list, replacements included, becomes the bot's hand.
@@ -42,7 +42,7 @@ public class StateSideMulligan_RedirectInput : StatePlayerMulligan_WithSendEvent
   {
     PlayerLogic player1 = CardGameLogic.Instance.Player1 as PlayerLogic;
     // Offered cards are kept so Exit can tell which ones the player replaced.
-    this.Context<StateSideMulligan_Context>(stateContext).offered_cards.AddRange((System.Collections.Generic.IEnumerable<CardInstance>) player1.mulligan);
+    this.Context<StateSideMulligan_Context>(stateContext).offered_cards.AddRange(player1.mulligan);
     Statistics.SendMulliganWindowEvent(Statistics.EventOpType.missionStepBeforeRedraw, CardGameLogic.Instance.battlePlayId, player1.mulligan);
     CardGameLogic.Instance.widget.Refresh(false);
   }

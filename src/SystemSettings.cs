@@ -450,7 +450,7 @@ public class SystemSettings : ScriptableObject
     }
 
 	public bool HasLeftRightPad() {
-		float ratio = (float)Screen.width / (float)Screen.height;
+		float ratio = Screen.width / (float)Screen.height;
 		const float LEFT_RIGHT_PAD_RATIO = 2.0f;
 		// Pads only at an aspect ratio of about 2:1 or wider, e.g. 2436/1125 ≈ 2.17 pads and
 		// 1920/1080 ≈ 1.78 does not. Mathf.Epsilon is tiny, so this is effectively ratio >= 2.

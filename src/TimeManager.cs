@@ -22,7 +22,7 @@ public class TimeManager : GenericComponent, IManager
 			DateTime time = DateTime.UtcNow;
 			long seconds = time.Ticks; 
 			long sc = seconds / TimeSpan.TicksPerSecond;
-			return (double)seconds/(double)TimeSpan.TicksPerSecond; 
+			return seconds/(double)TimeSpan.TicksPerSecond; 
 		}
     }
 

@@ -277,7 +277,7 @@ public class WinMenuWndContent : MenuWindowContent
         int level = GetLevelForXp(xp);
         int curLevelXp = GetXpForLevel(level);
         int nextLevelXp = GetXpForLevel(level + 1);
-        return nextLevelXp == -1 ? 1.0f : (float)(xp - curLevelXp) / (float)(nextLevelXp - curLevelXp);
+        return nextLevelXp == -1 ? 1.0f : (xp - curLevelXp) / (float)(nextLevelXp - curLevelXp);
     }
 
     IEnumerator AnimateXp()

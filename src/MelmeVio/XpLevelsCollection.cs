@@ -95,7 +95,7 @@ namespace MelmeVio
                 }
                 // With rows 2:100, 3:250 and 4:500, level 2 with 180 XP gives (180 - 100) / (250 -
                 // 100) = 0.53, and level 1 with 50 XP gives 50 / 100 = 0.5.
-                return ((float)(xp - min)) / ((float)(max - min));
+                return (xp - min) / ((float)(max - min));
             }
 
             public int GetLevelForXp(int xp)

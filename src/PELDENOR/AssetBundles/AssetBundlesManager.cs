@@ -643,7 +643,7 @@ namespace PELDENOR.AssetBundles
             AssetBundlesList assetBundlesList = null;
             try
             {
-                assetBundlesList = JsonUtility.FromJson<AssetBundlesList>(sResourcesList) as AssetBundlesList;
+                assetBundlesList = JsonUtility.FromJson<AssetBundlesList>(sResourcesList);
 
                 // check resource list
                 if (assetBundlesList != null && assetBundlesList.resources != null && assetBundlesList.resources.Count > 0)
@@ -734,7 +734,7 @@ namespace PELDENOR.AssetBundles
             AssetBundlesList assetBundlesList = null;
             try
             {
-                assetBundlesList = JsonUtility.FromJson<AssetBundlesList>(responsePayload) as AssetBundlesList;
+                assetBundlesList = JsonUtility.FromJson<AssetBundlesList>(responsePayload);
                 UpdateAssetBundlesRMS(assetBundlesList);
             }
             catch (Exception e)

@@ -323,7 +323,7 @@ namespace PELDENOR.AssetBundles
         //////////////////////////////////////////////////////////////////
         private IEnumerator InitManager()
         {
-            if ((Object) abSpecificData == (Object) null)
+            if (abSpecificData == null)
             {
                 SetState(AssetBundlesManagerAbstract.ABState.AWAKE_ERROR);
 
