@@ -51,11 +51,11 @@ public class Gfx2DAspectRatioFilter : Gfx2DComponent, IGfx2DLayoutComponent
 	/// </summary>
 	public void OnUpdate()
 	{
-		Gfx2DRect component = base.GetComponent<Gfx2DRect>();
+		Gfx2DRect rect2D = base.GetComponent<Gfx2DRect>();
 		Vector2 nativeSize;
 		if (this.useNativeSize)
 		{
-			nativeSize = component.GetNativeSize();
+			nativeSize = rect2D.GetNativeSize();
 			this.aspectRatio = nativeSize.x / nativeSize.y;
 		}
 		else
@@ -73,150 +73,150 @@ public class Gfx2DAspectRatioFilter : Gfx2DComponent, IGfx2DLayoutComponent
 		switch (this.mode)
 		{
 		case Gfx2DAspectRatioFilter.ModeEnum.freeWidth:
-			this.referenceDimension = component.size.x;
-			component.size = new Vector2(this.referenceDimension, this.referenceDimension / this.aspectRatio);
+			this.referenceDimension = rect2D.size.x;
+			rect2D.size = new Vector2(this.referenceDimension, this.referenceDimension / this.aspectRatio);
 			return;
 		case Gfx2DAspectRatioFilter.ModeEnum.freeHeight:
-			this.referenceDimension = component.size.y;
-			component.size = new Vector2(this.aspectRatio * this.referenceDimension, this.referenceDimension);
+			this.referenceDimension = rect2D.size.y;
+			rect2D.size = new Vector2(this.aspectRatio * this.referenceDimension, this.referenceDimension);
 			return;
 		case Gfx2DAspectRatioFilter.ModeEnum.referenceHeight:
 			if (this.useNativeSize)
 			{
 				this.referenceDimension = nativeSize.y;
 			}
-			component.size = new Vector2(this.aspectRatio * this.referenceDimension, this.referenceDimension);
+			rect2D.size = new Vector2(this.aspectRatio * this.referenceDimension, this.referenceDimension);
 			return;
 		case Gfx2DAspectRatioFilter.ModeEnum.referenceWidth:
 			if (this.useNativeSize)
 			{
 				this.referenceDimension = nativeSize.x;
 			}
-			component.size = new Vector2(this.referenceDimension, this.referenceDimension / this.aspectRatio);
+			rect2D.size = new Vector2(this.referenceDimension, this.referenceDimension / this.aspectRatio);
 			return;
 		case Gfx2DAspectRatioFilter.ModeEnum.fitInParent:
 		{
-			Gfx2DRect parentRect = component.parentRect;
+			Gfx2DRect parentRect = rect2D.parentRect;
 			if (parentRect == null)
 			{
 				// With no parent, the target is the canvas. With preferScreenSize it is the
 				// visible screen, whose origin in canvas units may be negative.
-				Vector2 size = component.canvas.size;
-				float num = size.x / size.y;
-				float num2 = 0f;
-				float num3 = 0f;
+				Vector2 size = rect2D.canvas.size;
+				float targetAspect = size.x / size.y;
+				float originX = 0f;
+				float originY = 0f;
 				if (this.preferScreenSize)
 				{
-					num = component.canvas.screenAspectRatio;
-					Vector2 vector = component.canvas.ScreenToCanvas(Vector2.zero);
-					num2 = vector.x;
-					num3 = vector.y;
-					size = component.canvas.realScreenSize;
+					targetAspect = rect2D.canvas.screenAspectRatio;
+					Vector2 screenOrigin = rect2D.canvas.ScreenToCanvas(Vector2.zero);
+					originX = screenOrigin.x;
+					originY = screenOrigin.y;
+					size = rect2D.canvas.realScreenSize;
 				}
 				// A narrower element fills the target height and slides along the spare width.
 				// Target 1600x900, ratio 1: size 900x900, spare 700, alignment 0.5 gives 350.
-				if (this.aspectRatio < num)
+				if (this.aspectRatio < targetAspect)
 				{
-					component.size = new Vector2(size.y * this.aspectRatio, size.y);
-					float num4 = size.x - component.size.x;
-					float num5 = num4 * this.alignment.x;
-					Rect rect = component.GetRect();
+					rect2D.size = new Vector2(size.y * this.aspectRatio, size.y);
+					float spareWidth = size.x - rect2D.size.x;
+					float offsetX = spareWidth * this.alignment.x;
+					Rect ownRect = rect2D.GetRect();
 					// Adds the gap between the current min corner and the wanted one, so the
 					// placement holds for any pivot.
-					component.position += new Vector2(num2 + num5 - rect.xMin, num3 - rect.yMin);
+					rect2D.position += new Vector2(originX + offsetX - ownRect.xMin, originY - ownRect.yMin);
 				}
 				else
 				{
-					component.size = new Vector2(size.x, size.x / this.aspectRatio);
-					float num6 = size.y - component.size.y;
-					float num7 = num6 * this.alignment.y;
-					Rect rect2 = component.GetRect();
-					component.position += new Vector2(num2 - rect2.xMin, num3 + num7 - rect2.yMin);
+					rect2D.size = new Vector2(size.x, size.x / this.aspectRatio);
+					float spareHeight = size.y - rect2D.size.y;
+					float offsetY = spareHeight * this.alignment.y;
+					Rect ownRect = rect2D.GetRect();
+					rect2D.position += new Vector2(originX - ownRect.xMin, originY + offsetY - ownRect.yMin);
 				}
 			}
 			else
 			{
-				Vector2 size2 = parentRect.size;
-				float num8 = size2.x / size2.y;
-				if (this.aspectRatio < num8)
+				Vector2 parentSize = parentRect.size;
+				float parentAspect = parentSize.x / parentSize.y;
+				if (this.aspectRatio < parentAspect)
 				{
-					component.size = new Vector2(size2.y * this.aspectRatio, size2.y);
-					float num9 = size2.x - component.size.x;
-					float num10 = num9 * this.alignment.x;
-					Rect rect3 = component.GetRect();
-					Rect rect4 = parentRect.GetRect();
-					component.position += new Vector2(num10 + rect4.xMin - rect3.xMin, rect4.yMin - rect3.yMin);
+					rect2D.size = new Vector2(parentSize.y * this.aspectRatio, parentSize.y);
+					float spareWidth = parentSize.x - rect2D.size.x;
+					float offsetX = spareWidth * this.alignment.x;
+					Rect ownRect = rect2D.GetRect();
+					Rect parentArea = parentRect.GetRect();
+					rect2D.position += new Vector2(offsetX + parentArea.xMin - ownRect.xMin, parentArea.yMin - ownRect.yMin);
 				}
 				else
 				{
-					component.size = new Vector2(size2.x, size2.x / this.aspectRatio);
-					float num11 = size2.y - component.size.y;
-					float num12 = num11 * this.alignment.y;
-					Rect rect5 = component.GetRect();
-					Rect rect6 = parentRect.GetRect();
-					component.position += new Vector2(rect6.xMin - rect5.xMin, num12 + rect6.yMin - rect5.yMin);
+					rect2D.size = new Vector2(parentSize.x, parentSize.x / this.aspectRatio);
+					float spareHeight = parentSize.y - rect2D.size.y;
+					float offsetY = spareHeight * this.alignment.y;
+					Rect ownRect = rect2D.GetRect();
+					Rect parentArea = parentRect.GetRect();
+					rect2D.position += new Vector2(parentArea.xMin - ownRect.xMin, offsetY + parentArea.yMin - ownRect.yMin);
 				}
 			}
 			break;
 		}
 		case Gfx2DAspectRatioFilter.ModeEnum.envelopeParent:
 		{
-			Gfx2DRect parentRect2 = component.parentRect;
-			if (parentRect2 == null)
+			Gfx2DRect parentRect = rect2D.parentRect;
+			if (parentRect == null)
 			{
-				Vector2 size3 = component.canvas.size;
-				float num13 = size3.x / size3.y;
-				float num14 = 0f;
-				float num15 = 0f;
+				Vector2 size = rect2D.canvas.size;
+				float targetAspect = size.x / size.y;
+				float originX = 0f;
+				float originY = 0f;
 				if (this.preferScreenSize)
 				{
-					num13 = component.canvas.screenAspectRatio;
-					Vector2 vector2 = component.canvas.ScreenToCanvas(Vector2.zero);
-					num14 = vector2.x;
-					num15 = vector2.y;
-					size3 = component.canvas.realScreenSize;
+					targetAspect = rect2D.canvas.screenAspectRatio;
+					Vector2 screenOrigin = rect2D.canvas.ScreenToCanvas(Vector2.zero);
+					originX = screenOrigin.x;
+					originY = screenOrigin.y;
+					size = rect2D.canvas.realScreenSize;
 				}
 				// Envelope is the mirror image: the element matches the short side and overflows
 				// the other. Spare space is negative, so alignment 0.5 pushes half the overflow
 				// past each edge.
-				if (this.aspectRatio > num13)
+				if (this.aspectRatio > targetAspect)
 				{
-					component.size = new Vector2(size3.y * this.aspectRatio, size3.y);
-					float num16 = size3.x - component.size.x;
-					float num17 = num16 * this.alignment.x;
-					Rect rect7 = component.GetRect();
-					component.position += new Vector2(num14 + num17 - rect7.xMin, num15 - rect7.yMin);
+					rect2D.size = new Vector2(size.y * this.aspectRatio, size.y);
+					float spareWidth = size.x - rect2D.size.x;
+					float offsetX = spareWidth * this.alignment.x;
+					Rect ownRect = rect2D.GetRect();
+					rect2D.position += new Vector2(originX + offsetX - ownRect.xMin, originY - ownRect.yMin);
 				}
 				else
 				{
-					component.size = new Vector2(size3.x, size3.x / this.aspectRatio);
-					float num18 = size3.y - component.size.y;
-					float num19 = num18 * this.alignment.y;
-					Rect rect8 = component.GetRect();
-					component.position += new Vector2(num14 - rect8.xMin, num15 + num19 - rect8.yMin);
+					rect2D.size = new Vector2(size.x, size.x / this.aspectRatio);
+					float spareHeight = size.y - rect2D.size.y;
+					float offsetY = spareHeight * this.alignment.y;
+					Rect ownRect = rect2D.GetRect();
+					rect2D.position += new Vector2(originX - ownRect.xMin, originY + offsetY - ownRect.yMin);
 				}
 			}
 			else
 			{
-				Vector2 size4 = parentRect2.size;
-				float num20 = size4.x / size4.y;
-				if (this.aspectRatio > num20)
+				Vector2 parentSize = parentRect.size;
+				float parentAspect = parentSize.x / parentSize.y;
+				if (this.aspectRatio > parentAspect)
 				{
-					component.size = new Vector2(size4.y * this.aspectRatio, size4.y);
-					float num21 = size4.x - component.size.x;
-					float num22 = num21 * this.alignment.x;
-					Rect rect9 = component.GetRect();
-					Rect rect10 = parentRect2.GetRect();
-					component.position += new Vector2(num22 + rect10.xMin - rect9.xMin, rect10.yMin - rect9.yMin);
+					rect2D.size = new Vector2(parentSize.y * this.aspectRatio, parentSize.y);
+					float spareWidth = parentSize.x - rect2D.size.x;
+					float offsetX = spareWidth * this.alignment.x;
+					Rect ownRect = rect2D.GetRect();
+					Rect parentArea = parentRect.GetRect();
+					rect2D.position += new Vector2(offsetX + parentArea.xMin - ownRect.xMin, parentArea.yMin - ownRect.yMin);
 				}
 				else
 				{
-					component.size = new Vector2(size4.x, size4.x / this.aspectRatio);
-					float num23 = size4.y - component.size.y;
-					float num24 = num23 * this.alignment.y;
-					Rect rect11 = component.GetRect();
-					Rect rect12 = parentRect2.GetRect();
-					component.position += new Vector2(rect12.xMin - rect11.xMin, num24 + rect12.yMin - rect11.yMin);
+					rect2D.size = new Vector2(parentSize.x, parentSize.x / this.aspectRatio);
+					float spareHeight = parentSize.y - rect2D.size.y;
+					float offsetY = spareHeight * this.alignment.y;
+					Rect ownRect = rect2D.GetRect();
+					Rect parentArea = parentRect.GetRect();
+					rect2D.position += new Vector2(parentArea.xMin - ownRect.xMin, offsetY + parentArea.yMin - ownRect.yMin);
 				}
 			}
 			break;
@@ -225,10 +225,10 @@ public class Gfx2DAspectRatioFilter : Gfx2DComponent, IGfx2DLayoutComponent
 		{
 			// Position is set to the mapped screen origin directly, not through the rect's min
 			// corner as in the other modes.
-			Vector2 vector3 = component.canvas.ScreenToCanvas(Vector2.zero);
-			Vector2 size5 = component.canvas.realScreenSize;
-			component.size = size5;
-			component.position = vector3;
+			Vector2 screenOrigin = rect2D.canvas.ScreenToCanvas(Vector2.zero);
+			Vector2 realScreenSize = rect2D.canvas.realScreenSize;
+			rect2D.size = realScreenSize;
+			rect2D.position = screenOrigin;
 			return;
 		}
 		default:
@@ -243,15 +243,15 @@ public class Gfx2DAspectRatioFilter : Gfx2DComponent, IGfx2DLayoutComponent
 	public void UpdateSize()
 	{
 		Gfx2DRect rect2D = base.GetComponent<Gfx2DRect>();
-		Vector2 vector;
+		Vector2 nativeSize;
 		if (this.useNativeSize)
 		{
-			vector = rect2D.GetNativeSize();
-			this.aspectRatio = vector.x / vector.y;
+			nativeSize = rect2D.GetNativeSize();
+			this.aspectRatio = nativeSize.x / nativeSize.y;
 		}
 		else
 		{
-			vector = Vector2.one;
+			nativeSize = Vector2.one;
 		}
 		if (Mathf.Abs(this.aspectRatio) < 0.0001f && this.mode != Gfx2DAspectRatioFilter.ModeEnum.fitToScreen)
 		{
@@ -271,82 +271,82 @@ public class Gfx2DAspectRatioFilter : Gfx2DComponent, IGfx2DLayoutComponent
 		case Gfx2DAspectRatioFilter.ModeEnum.referenceHeight:
 			if (this.useNativeSize)
 			{
-				this.referenceDimension = vector.y;
+				this.referenceDimension = nativeSize.y;
 			}
 			rect2D.size = new Vector2(this.aspectRatio * this.referenceDimension, this.referenceDimension);
 			break;
 		case Gfx2DAspectRatioFilter.ModeEnum.referenceWidth:
 			if (this.useNativeSize)
 			{
-				this.referenceDimension = vector.x;
+				this.referenceDimension = nativeSize.x;
 			}
 			rect2D.size = new Vector2(this.referenceDimension, this.referenceDimension / this.aspectRatio);
 			break;
 		case Gfx2DAspectRatioFilter.ModeEnum.envelopeParent:
 		{
 			Gfx2DRect parentRect = rect2D.parentRect;
-			Vector2 vector2 = Vector2.one;
-			vector2 = parentRect.size;
-			Gfx2DMesh component = base.GetComponent<Gfx2DMesh>();
+			Vector2 targetSize = Vector2.one;
+			targetSize = parentRect.size;
+			Gfx2DMesh mesh = base.GetComponent<Gfx2DMesh>();
 			// A Gfx2DMesh on the same object supplies the ratio, overriding aspectRatio for this
 			// mode only.
-			float num = (component != null) ? component.GetAspectRatio() : this.aspectRatio;
+			float elementAspect = (mesh != null) ? mesh.GetAspectRatio() : this.aspectRatio;
 			// A parent under 0.001 on either side leaves the size untouched.
-			if (Mathf.Abs(vector2.x) < 0.001f || Mathf.Abs(vector2.y) < 0.001f)
+			if (Mathf.Abs(targetSize.x) < 0.001f || Mathf.Abs(targetSize.y) < 0.001f)
 			{
-				vector = Vector2.zero;
+				nativeSize = Vector2.zero;
 			}
 			else
 			{
-				float num2 = vector2.x / vector2.y;
-				if (num2 > num)
+				float targetAspect = targetSize.x / targetSize.y;
+				if (targetAspect > elementAspect)
 				{
-					vector2.y = vector2.x / num;
+					targetSize.y = targetSize.x / elementAspect;
 				}
 				else
 				{
-					vector2.x = vector2.y * num;
+					targetSize.x = targetSize.y * elementAspect;
 				}
-				rect2D.size = vector2;
+				rect2D.size = targetSize;
 			}
 			break;
 		}
 		case Gfx2DAspectRatioFilter.ModeEnum.fitInParent:
 		{
-			Gfx2DRect parentRect2 = rect2D.parentRect;
-			Vector2 vector3 = Vector2.one;
-			if (parentRect2 == null)
+			Gfx2DRect parentRect = rect2D.parentRect;
+			Vector2 targetSize = Vector2.one;
+			if (parentRect == null)
 			{
-				vector3 = (this.preferScreenSize ? rect2D.canvas.realScreenSize : rect2D.canvas.size);
+				targetSize = (this.preferScreenSize ? rect2D.canvas.realScreenSize : rect2D.canvas.size);
 			}
 			else
 			{
-				vector3 = parentRect2.size;
+				targetSize = parentRect.size;
 			}
-			if (Mathf.Abs(vector3.x) < 0.001f || Mathf.Abs(vector3.y) < 0.001f)
+			if (Mathf.Abs(targetSize.x) < 0.001f || Mathf.Abs(targetSize.y) < 0.001f)
 			{
-				vector = Vector2.zero;
+				nativeSize = Vector2.zero;
 			}
 			else
 			{
-				float num3 = vector3.x / vector3.y;
+				float targetAspect = targetSize.x / targetSize.y;
 				// An equal ratio keeps the target size as it is.
-				if (num3 < this.aspectRatio)
+				if (targetAspect < this.aspectRatio)
 				{
-					vector3.y = vector3.x / this.aspectRatio;
+					targetSize.y = targetSize.x / this.aspectRatio;
 				}
-				else if (num3 > this.aspectRatio)
+				else if (targetAspect > this.aspectRatio)
 				{
-					vector3.x = vector3.y * this.aspectRatio;
+					targetSize.x = targetSize.y * this.aspectRatio;
 				}
-				rect2D.size = vector3;
+				rect2D.size = targetSize;
 			}
 			break;
 		}
 		case Gfx2DAspectRatioFilter.ModeEnum.fitToScreen:
 		{
-			Vector2 realScreenSize2 = rect2D.canvas.realScreenSize;
-			rect2D.size = realScreenSize2;
+			Vector2 realScreenSize = rect2D.canvas.realScreenSize;
+			rect2D.size = realScreenSize;
 			break;
 		}
 		default:
@@ -367,29 +367,29 @@ public class Gfx2DAspectRatioFilter : Gfx2DComponent, IGfx2DLayoutComponent
 		case Gfx2DAspectRatioFilter.ModeEnum.fitInParent:
 		{
 			Gfx2DRect parentRect = rect2D.parentRect;
-			Vector2 vector = parentRect.size - rect2D.size;
-			Rect rect3 = parentRect.GetRect();
-			float x2 = rect3.xMin + vector.x * this.alignment.x + rect2D.size.x * rect2D.pivot.x;
-			float y2 = rect3.yMin + vector.y * this.alignment.y + rect2D.size.y * rect2D.pivot.y;
-			vector.Set(x2, y2);
-			rect2D.position = vector;
+			Vector2 spare = parentRect.size - rect2D.size;
+			Rect parentArea = parentRect.GetRect();
+			float positionX = parentArea.xMin + spare.x * this.alignment.x + rect2D.size.x * rect2D.pivot.x;
+			float positionY = parentArea.yMin + spare.y * this.alignment.y + rect2D.size.y * rect2D.pivot.y;
+			spare.Set(positionX, positionY);
+			rect2D.position = spare;
 			break;
 		}
 		case Gfx2DAspectRatioFilter.ModeEnum.envelopeParent:
 		{
-			Gfx2DRect parentRect2 = rect2D.parentRect;
-			Vector2 vector2 = parentRect2.size - rect2D.size;
-			Rect rect4 = parentRect2.GetRect();
-			float x3 = rect4.xMin + vector2.x * this.alignment.x + rect2D.size.x * rect2D.pivot.x;
-			float y3 = rect4.yMin + vector2.y * this.alignment.y + rect2D.size.y * rect2D.pivot.y;
-			vector2.Set(x3, y3);
-			rect2D.position = vector2;
+			Gfx2DRect parentRect = rect2D.parentRect;
+			Vector2 spare = parentRect.size - rect2D.size;
+			Rect parentArea = parentRect.GetRect();
+			float positionX = parentArea.xMin + spare.x * this.alignment.x + rect2D.size.x * rect2D.pivot.x;
+			float positionY = parentArea.yMin + spare.y * this.alignment.y + rect2D.size.y * rect2D.pivot.y;
+			spare.Set(positionX, positionY);
+			rect2D.position = spare;
 			break;
 		}
 		case Gfx2DAspectRatioFilter.ModeEnum.fitToScreen:
 		{
-			Vector2 vector3 = rect2D.canvas.ScreenToCanvas(Vector2.zero);
-			rect2D.position = vector3;
+			Vector2 screenOrigin = rect2D.canvas.ScreenToCanvas(Vector2.zero);
+			rect2D.position = screenOrigin;
 			break;
 		}
 		default:
