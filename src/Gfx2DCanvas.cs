@@ -59,8 +59,8 @@ public class Gfx2DCanvas : Gfx2DElement
 		get
 		{
 			float aspect = this.theCamera.aspect;
-			float num = base.size.x / base.size.y;
-			if (num > aspect)
+			float canvasAspect = base.size.x / base.size.y;
+			if (canvasAspect > aspect)
 			{
 				return new Vector2(base.size.x, base.size.x / aspect);
 			}
@@ -104,23 +104,23 @@ public class Gfx2DCanvas : Gfx2DElement
 	private void OnResize()
 	{
 		this.m_oldScreenResolution = new Vector2(this.screenWidth, this.screenHeight);
-		float num = base.size.x / base.size.y;
-		float num2 = 1f;
-		if (num > this.screenAspectRatio)
+		float canvasAspect = base.size.x / base.size.y;
+		float scale = 1f;
+		if (canvasAspect > this.screenAspectRatio)
 		{
-			num2 = this.screenWidth / base.size.x;
+			scale = this.screenWidth / base.size.x;
 		}
 		else
 		{
-			num2 = this.screenHeight / base.size.y;
+			scale = this.screenHeight / base.size.y;
 		}
-		Vector2 vector = base.size * num2;
-		float num3 = (this.screenWidth - vector.x) * this.m_alignment.x;
-		float num4 = (this.screenHeight - vector.y) * this.m_alignment.y;
+		Vector2 scaledSize = base.size * scale;
+		float offsetX = (this.screenWidth - scaledSize.x) * this.m_alignment.x;
+		float offsetY = (this.screenHeight - scaledSize.y) * this.m_alignment.y;
 		// Relative to the camera, whose view is centred, so -half moves to the bottom-left. The z
 		// value places the canvas in front of the camera.
-		base._transform.localPosition = new Vector3(-this.screenWidth * 0.5f + num3, -this.screenHeight * 0.5f + num4, this.distanceToCamera);
-		base._transform.localScale = new Vector3(num2 * base.size.x, num2 * base.size.y, 1f);
+		base._transform.localPosition = new Vector3(-this.screenWidth * 0.5f + offsetX, -this.screenHeight * 0.5f + offsetY, this.distanceToCamera);
+		base._transform.localScale = new Vector3(scale * base.size.x, scale * base.size.y, 1f);
 		this.UpdateChildren();
 	}
 
@@ -130,10 +130,10 @@ public class Gfx2DCanvas : Gfx2DElement
 		int childCount = base._transform.childCount;
 		for (int i = 0; i < childCount; i++)
 		{
-			Gfx2DRect component = base._transform.GetChild(i).GetComponent<Gfx2DRect>();
-			if (component != null && component.gameObject.activeInHierarchy && component.enabled)
+			Gfx2DRect childRect = base._transform.GetChild(i).GetComponent<Gfx2DRect>();
+			if (childRect != null && childRect.gameObject.activeInHierarchy && childRect.enabled)
 			{
-				component.RefreshLayout();
+				childRect.RefreshLayout();
 			}
 		}
 	}
@@ -146,41 +146,41 @@ public class Gfx2DCanvas : Gfx2DElement
 	{
 		float pixelWidth = (float)this.theCamera.pixelWidth;
 		float pixelHeight = (float)this.theCamera.pixelHeight;
-		float num = base.size.x / base.size.y;
-		float num2 = 1f;
-		if (num > this.screenAspectRatio)
+		float canvasAspect = base.size.x / base.size.y;
+		float scale = 1f;
+		if (canvasAspect > this.screenAspectRatio)
 		{
-			num2 = pixelWidth / base.size.x;
+			scale = pixelWidth / base.size.x;
 		}
 		else
 		{
-			num2 = pixelHeight / base.size.y;
+			scale = pixelHeight / base.size.y;
 		}
-		Vector2 vector = base.size * num2;
-		float num3 = (pixelWidth - vector.x) * this.m_alignment.x;
-		float num4 = (pixelHeight - vector.y) * this.m_alignment.y;
-		return new Vector2((point.x - num3) / num2, (point.y - num4) / num2);
+		Vector2 scaledSize = base.size * scale;
+		float offsetX = (pixelWidth - scaledSize.x) * this.m_alignment.x;
+		float offsetY = (pixelHeight - scaledSize.y) * this.m_alignment.y;
+		return new Vector2((point.x - offsetX) / scale, (point.y - offsetY) / scale);
 	}
 
 	public Vector2 CanvasToScreen(Vector2 point)
 	{
 		float pixelWidth = (float)this.theCamera.pixelWidth;
 		float pixelHeight = (float)this.theCamera.pixelHeight;
-		float num = base.size.x / base.size.y;
-		float num2 = pixelWidth / pixelHeight;
-		float num3 = 1f;
-		if (num > num2)
+		float canvasAspect = base.size.x / base.size.y;
+		float pixelAspect = pixelWidth / pixelHeight;
+		float scale = 1f;
+		if (canvasAspect > pixelAspect)
 		{
-			num3 = pixelWidth / base.size.x;
+			scale = pixelWidth / base.size.x;
 		}
 		else
 		{
-			num3 = pixelHeight / base.size.y;
+			scale = pixelHeight / base.size.y;
 		}
-		Vector2 vector = base.size * num3;
-		float num4 = (pixelWidth - vector.x) * this.m_alignment.x;
-		float num5 = (pixelHeight - vector.y) * this.m_alignment.y;
-		return new Vector2(point.x * num3 + num4, point.y * num3 + num5);
+		Vector2 scaledSize = base.size * scale;
+		float offsetX = (pixelWidth - scaledSize.x) * this.m_alignment.x;
+		float offsetY = (pixelHeight - scaledSize.y) * this.m_alignment.y;
+		return new Vector2(point.x * scale + offsetX, point.y * scale + offsetY);
 	}
 
 	public Vector2 GetScreenOffset()
