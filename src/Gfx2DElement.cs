@@ -169,16 +169,16 @@ public class Gfx2DElement : MonoBehaviour
 	/// </summary>
 	public Rect GetScreenRect()
 	{
-		Vector3 v = new Vector3(-this.pivot.x, -this.pivot.y);
-		Vector3 v2 = new Vector3(1f - this.pivot.x, 1f - this.pivot.y);
-		Vector3 vector = Gfx2DGameCamera.CameraInstance.uiCamera.WorldToScreenPoint(this._transform.TransformPoint(v));
-		Vector3 vector2 = Gfx2DGameCamera.CameraInstance.uiCamera.WorldToScreenPoint(this._transform.TransformPoint(v2));
+		Vector3 localMin = new Vector3(-this.pivot.x, -this.pivot.y);
+		Vector3 localMax = new Vector3(1f - this.pivot.x, 1f - this.pivot.y);
+		Vector3 screenMin = Gfx2DGameCamera.CameraInstance.uiCamera.WorldToScreenPoint(this._transform.TransformPoint(localMin));
+		Vector3 screenMax = Gfx2DGameCamera.CameraInstance.uiCamera.WorldToScreenPoint(this._transform.TransformPoint(localMax));
 		return new Rect
 		{
-			xMin = vector.x,
-			xMax = vector2.x,
-			yMin = vector.y,
-			yMax = vector2.y
+			xMin = screenMin.x,
+			xMax = screenMax.x,
+			yMin = screenMin.y,
+			yMax = screenMax.y
 		};
 	}
 
@@ -221,10 +221,10 @@ public class Gfx2DElement : MonoBehaviour
 			}
 			xVal = this.parentElement.position.x + xVal * this.parentElement.width;
 		}
-		float num = this.m_position.x + (1f - this.m_pivot.x) * this.m_size.x;
-		this.m_position.x = xVal + (num - xVal) * this.m_pivot.x;
+		float rightEdge = this.m_position.x + (1f - this.m_pivot.x) * this.m_size.x;
+		this.m_position.x = xVal + (rightEdge - xVal) * this.m_pivot.x;
 		// Goes negative if xVal passes the opposite edge.
-		this.m_size.x = num - xVal;
+		this.m_size.x = rightEdge - xVal;
 		this.OnChangeElement();
 	}
 
@@ -239,9 +239,9 @@ public class Gfx2DElement : MonoBehaviour
 			xVal = this.parentElement.position.x + xVal * this.parentElement.width;
 		}
 		// The left edge stays fixed while the right edge moves.
-		float num = this.m_position.x - this.m_pivot.x * this.m_size.x;
-		this.m_position.x = num + (xVal - num) * this.m_pivot.x;
-		this.m_size.x = xVal - num;
+		float leftEdge = this.m_position.x - this.m_pivot.x * this.m_size.x;
+		this.m_position.x = leftEdge + (xVal - leftEdge) * this.m_pivot.x;
+		this.m_size.x = xVal - leftEdge;
 		this.OnChangeElement();
 	}
 
@@ -255,9 +255,9 @@ public class Gfx2DElement : MonoBehaviour
 			}
 			yVal = this.parentElement.position.y + yVal * this.parentElement.height;
 		}
-		float num = this.m_position.y + (1f - this.m_pivot.y) * this.m_size.y;
-		this.m_position.y = yVal + (num - yVal) * this.m_pivot.y;
-		this.m_size.y = num - yVal;
+		float topEdge = this.m_position.y + (1f - this.m_pivot.y) * this.m_size.y;
+		this.m_position.y = yVal + (topEdge - yVal) * this.m_pivot.y;
+		this.m_size.y = topEdge - yVal;
 		this.OnChangeElement();
 	}
 
@@ -271,9 +271,9 @@ public class Gfx2DElement : MonoBehaviour
 			}
 			yVal = this.parentElement.position.y + yVal * this.parentElement.height;
 		}
-		float num = this.m_position.y - this.m_pivot.y * this.m_size.y;
-		this.m_position.y = num + (yVal - num) * this.m_pivot.y;
-		this.m_size.y = yVal - num;
+		float bottomEdge = this.m_position.y - this.m_pivot.y * this.m_size.y;
+		this.m_position.y = bottomEdge + (yVal - bottomEdge) * this.m_pivot.y;
+		this.m_size.y = yVal - bottomEdge;
 		this.OnChangeElement();
 	}
 
@@ -325,10 +325,10 @@ public class Gfx2DElement : MonoBehaviour
 		int childCount = this._transform.childCount;
 		for (int i = 0; i < childCount; i++)
 		{
-			Gfx2DElement component = this._transform.GetChild(i).GetComponent<Gfx2DElement>();
-			if (Gfx2DElement.IsChildValid(component))
+			Gfx2DElement child = this._transform.GetChild(i).GetComponent<Gfx2DElement>();
+			if (Gfx2DElement.IsChildValid(child))
 			{
-				childDelegate(component);
+				childDelegate(child);
 			}
 		}
 	}
