@@ -72,37 +72,37 @@ public class Gfx2DMesh_Outline : Gfx2DMeshModifier_Base, IGfx2DMeshModifier
     
 	public void ModifyMesh(Gfx2DMesh m)
 	{
-		int num = 0;
+		int vertexCount = 0;
 		if (m.m_mesh.vertices != null)
 		{
-			num = m.m_mesh.vertices.Length;
+			vertexCount = m.m_mesh.vertices.Length;
 		}
 		// The final mesh holds five times the input vertices, four shadow copies plus the
 		// original. Here the count only serves as a non-empty check.
-		int num2 = num * 5;
-		if (num2 > 0)
+		int finalVertexCount = vertexCount * 5;
+		if (finalVertexCount > 0)
 		{
 			SetHelpers(m);
             // The offset is divided by the Rect2D size. With distance (1,-1) and a 200x100 rect,
             // the shift is (0.005,-0.01).
-            float num3 = m.Rect2D.size.x;
-            float num4 = m.Rect2D.size.y;
+            float rectWidth = m.Rect2D.size.x;
+            float rectHeight = m.Rect2D.size.y;
 			// Each pass duplicates the block the previous pass appended. The original quads
 			// therefore move forward every pass and end in the last block [4n,5n), after all four
 			// shadows. Sign pairs (+,+), (+,-), (-,+), (-,-) cover the four diagonals.
 			int start = 0;
 			int end = this.mesh_verts.Length;
 			// effectColor converts to Color32 here, so its channels are quantised to 1/255 steps.
-			this.ApplyShadowZeroAlloc(m, this.effectColor, start, end, this.effectDistance.x / num3, this.effectDistance.y / num4);
+			this.ApplyShadowZeroAlloc(m, this.effectColor, start, end, this.effectDistance.x / rectWidth, this.effectDistance.y / rectHeight);
 			start = end;
 			end = this.mesh_verts.Length;
-			this.ApplyShadowZeroAlloc(m, this.effectColor, start, end, this.effectDistance.x / num3, -this.effectDistance.y / num4);
+			this.ApplyShadowZeroAlloc(m, this.effectColor, start, end, this.effectDistance.x / rectWidth, -this.effectDistance.y / rectHeight);
 			start = end;
 			end = this.mesh_verts.Length;
-			this.ApplyShadowZeroAlloc(m, this.effectColor, start, end, -this.effectDistance.x / num3, this.effectDistance.y / num4);
+			this.ApplyShadowZeroAlloc(m, this.effectColor, start, end, -this.effectDistance.x / rectWidth, this.effectDistance.y / rectHeight);
 			start = end;
 			end = this.mesh_verts.Length;
-			this.ApplyShadowZeroAlloc(m, this.effectColor, start, end, -this.effectDistance.x / num3, -this.effectDistance.y / num4);
+			this.ApplyShadowZeroAlloc(m, this.effectColor, start, end, -this.effectDistance.x / rectWidth, -this.effectDistance.y / rectHeight);
             
             ConstructMesh(m);
 		}
@@ -128,11 +128,11 @@ public class Gfx2DMesh_Outline : Gfx2DMeshModifier_Base, IGfx2DMeshModifier
 			}
 		}
 
-		private void AlterPosition(ref Vector3 v, float x, float y)
+		private void AlterPosition(ref Vector3 vertex, float x, float y)
 		{
 			// Subtracting means a positive x moves the shadow left.
-			v.x -= x;
-			v.y -= y;
+			vertex.x -= x;
+			vertex.y -= y;
 		}
 
 		/// <summary>
