@@ -119,13 +119,13 @@ public class Gfx2DMesh_OutlineGradient : Gfx2DMeshModifier_Base, IGfx2DMeshModif
 
 		#region APPLY OUTLINE
 		
-		int num = 0;
+		int vertexCount = 0;
 		if (m.m_mesh.vertices != null)
 		{
-			num = m.m_mesh.vertices.Length;
+			vertexCount = m.m_mesh.vertices.Length;
 		}
-		int num2 = num * 5;
-		if (num2 > 0)
+		int finalVertexCount = vertexCount * 5;
+		if (finalVertexCount > 0)
 		{
 			SetHelpers(m);
 			int count = mesh_verts.Length;
@@ -149,23 +149,23 @@ public class Gfx2DMesh_OutlineGradient : Gfx2DMeshModifier_Base, IGfx2DMeshModif
 			mesh_width = 1.0f / (mesh_right - mesh_left);
 
 
-            float num3 = m.Rect2D.size.x;
-            float num4 = m.Rect2D.size.y;
+            float rectWidth = m.Rect2D.size.x;
+            float rectHeight = m.Rect2D.size.y;
 			int start = 0;
 			int end = this.mesh_verts.Length;
 
 			// The shadow block layout is the same as the solid outline. The four blocks come first
 			// and the original quads end in the last block.
-			this.ApplyShadowZeroAlloc(m, this.EffectGradient, start, end, this.effectDistance.x / num3, this.effectDistance.y / num4);
+			this.ApplyShadowZeroAlloc(m, this.EffectGradient, start, end, this.effectDistance.x / rectWidth, this.effectDistance.y / rectHeight);
 			start = end;
 			end = this.mesh_verts.Length;
-			this.ApplyShadowZeroAlloc(m, this.EffectGradient, start, end, this.effectDistance.x / num3, -this.effectDistance.y / num4);
+			this.ApplyShadowZeroAlloc(m, this.EffectGradient, start, end, this.effectDistance.x / rectWidth, -this.effectDistance.y / rectHeight);
 			start = end;
 			end = this.mesh_verts.Length;
-			this.ApplyShadowZeroAlloc(m, this.EffectGradient, start, end, -this.effectDistance.x / num3, this.effectDistance.y / num4);
+			this.ApplyShadowZeroAlloc(m, this.EffectGradient, start, end, -this.effectDistance.x / rectWidth, this.effectDistance.y / rectHeight);
 			start = end;
 			end = this.mesh_verts.Length;
-			this.ApplyShadowZeroAlloc(m, this.EffectGradient, start, end, -this.effectDistance.x / num3, -this.effectDistance.y / num4);
+			this.ApplyShadowZeroAlloc(m, this.EffectGradient, start, end, -this.effectDistance.x / rectWidth, -this.effectDistance.y / rectHeight);
 			
 			ConstructMesh(m);
 		}
@@ -198,10 +198,10 @@ public class Gfx2DMesh_OutlineGradient : Gfx2DMeshModifier_Base, IGfx2DMeshModif
 		}
 	}
 	
-	private void AlterPosition(ref Vector3 v, float x, float y)
+	private void AlterPosition(ref Vector3 vertex, float x, float y)
 	{
-		v.x -= x;
-		v.y -= y;
+		vertex.x -= x;
+		vertex.y -= y;
 	}
 	
 	private void DuplicateAndInverseQuad(int quadStart, int endIdx, Gradient	grd, float x, float y)
