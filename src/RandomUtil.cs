@@ -22,14 +22,14 @@ public class RandomUtil
 
 	public static T RandomElement<T>(List<T> list, Predicate<T> match, bool warn)
 	{
-		List<T> list2 = list.FindAll(match);
+		List<T> matches = list.FindAll(match);
 		// With warn false, no match returns default quietly; otherwise the empty pool goes through
 		// the assert.
-		if (!warn && list2.Count <= 0)
+		if (!warn && matches.Count <= 0)
 		{
 			return default(T);
 		}
-		return RandomElement<T>(list2);
+		return RandomElement<T>(matches);
 	}
 
 	/// <summary>
@@ -68,12 +68,12 @@ public class RandomUtil
 	/// </summary>
 	public static int Choose(List<double> normalizedData)
 	{
-		double num = (double)UnityEngine.Random.value;
-		double num2 = 0.0;
+		double roll = (double)UnityEngine.Random.value;
+		double runningTotal = 0.0;
 		for (int i = 0; i < normalizedData.Count; i++)
 		{
-			num2 += normalizedData[i];
-			if (num <= num2)
+			runningTotal += normalizedData[i];
+			if (roll <= runningTotal)
 			{
 				return i;
 			}
@@ -93,12 +93,12 @@ public class RandomUtil
 		// the same seed variable continues the sequence.
 		UnityEngine.Random.seed = seed;
 		List<double> normalizedData = RandomUtil.Normalize(list.ConvertAll<double>(weight));
-		int num = RandomUtil.Choose(normalizedData);
-		if (num < 0 || num >= list.Count)
+		int index = RandomUtil.Choose(normalizedData);
+		if (index < 0 || index >= list.Count)
 		{
 			throw new ArgumentOutOfRangeException();
 		}
-		T result = list[num];
+		T result = list[index];
 		seed = UnityEngine.Random.seed;
 		return result;
 	}
@@ -109,29 +109,29 @@ public class RandomUtil
 		{
 			return new List<T>();
 		}
-		List<T> list2 = new List<T>();
-		List<T> list3 = new List<T>();
-		list3.AddRange(list);
+		List<T> picks = new List<T>();
+		List<T> pool = new List<T>();
+		pool.AddRange(list);
 		// Each pick is removed from the pool, so no element is chosen twice. The result holds at
 		// most min(maxCount, list.Count) items.
 		while (maxCount-- > 0)
 		{
-			T t = (weight != null) ? RandomUtil.RandomElement<T>(list3, weight) : RandomUtil.RandomElement<T>(list3);
-			Util.Assert(t != null);
-			list3.Remove(t);
-			list2.Add(t);
-			if (list3.Count <= 0)
+			T pick = (weight != null) ? RandomUtil.RandomElement<T>(pool, weight) : RandomUtil.RandomElement<T>(pool);
+			Util.Assert(pick != null);
+			pool.Remove(pick);
+			picks.Add(pick);
+			if (pool.Count <= 0)
 			{
 				break;
 			}
 		}
-		return list2;
+		return picks;
 	}
 
 	public static Vector2 RandomPositionInsideRect(Gfx2DRect rect)
 	{
 		Vector2 position = rect.position;
-		Vector2 v = rect.position + rect.size;
-		return new Vector2(Util.RandomRange(position.x, v.x), Util.RandomRange(position.y, v.y));
+		Vector2 end = rect.position + rect.size;
+		return new Vector2(Util.RandomRange(position.x, end.x), Util.RandomRange(position.y, end.y));
 	}
 }
