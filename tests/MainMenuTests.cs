@@ -329,10 +329,25 @@ public class MainMenuTests : MenuTest
     }
 
     [Fact]
-    public void AtTheLastLevelTheWinScreenFillsItsBarAndTakesTheTap() {
-        // Level 5, the last, has no next level for the bar to fill towards.
-        WinBattle(12, 1000);
+    public void ALevelUpToTheLastLevelFillsTheBarAndOpensEachBoxOfTheLevelsReward() {
+        // 50 XP short of level 5, the last: the bar fills towards no next level.
+        WinBattle(12, 950);
         Assert.Equal(5, User.Instance.Level);
+        List<int> boxes = new List<int>();
+        Assert.True(EngineHost.RunUntil(() => {
+            string top = windows.GetCurrentWindowId();
+            if (top == "openBoxMenu") {
+                OpenBoxWndContent box = Top<OpenBoxWndContent>();
+                boxes.Add(box.GetContext<OpenBoxWndContext>().productBoxId);
+                OpenBoxByTaps(true);
+                Tap(box.transform.Find("TapArea"));
+            } else if (top != "questCompleted") {
+                Tap(GameObject.Find(top).transform.Find("TapToContinue"));
+            }
+            return top == "questCompleted";
+        }, 3000));
+        // The box of level 2 and the two of level 5, each level the XP passed, then the battle's.
+        Assert.Equal(new[] { 1, 2, 1, 2 }, boxes);
     }
 
     static int[] UnlockedCards(GameObject[] elems) {
