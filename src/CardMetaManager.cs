@@ -203,8 +203,6 @@ public class CardMetaManager : GenericComponent, IManager
             SetDeckName(d.id, d.deckName);
             RemoveDeckHead(d.id);
             InsertDeckData(d);
-            int slotId = SQLUtil.GetLastAutoIncId("DeckCardLink") - d.deckCards.Count;
-            d.deckCards.ForEach(dc => dc.slotId = ++slotId);
             RequestBase request = null;
             if (SystemSettings.EnableServerPart)
                 request = new RequestUserDecks(RequestManagerPlayer.Instance);
@@ -676,8 +674,6 @@ public class CardMetaManager : GenericComponent, IManager
 
         if (InsertDeckData(cloneDeck))
         {
-            int slotId = SQLUtil.GetLastAutoIncId("DeckCardLink") - cloneDeck.deckCards.Count;
-            cloneDeck.deckCards.ForEach(dc => dc.slotId = ++slotId);
             customDecks.Add(cloneDeck);
             return cloneDeck;
         }
@@ -704,8 +700,8 @@ public class CardMetaManager : GenericComponent, IManager
     }
 
     /// <summary>
-    /// BEGIN/END commits the character update and all card links together. The new link row ids are
-    /// not read back, so slotIds in memory stay as they were.
+    /// BEGIN/END commits the character update and all card links together. Each slot then takes its
+    /// new link row's id: the rows are numbered in a run ending at the last one inserted.
     /// </summary>
     bool InsertDeckData(Deck deck)
     {
@@ -720,7 +716,10 @@ public class CardMetaManager : GenericComponent, IManager
 
         query += "END;";
 
-        return SQLUtil.ExecuteScript(query);
+        bool done = SQLUtil.ExecuteScript(query);
+        int slotId = SQLUtil.GetLastAutoIncId("DeckCardLink") - deck.deckCards.Count;
+        deck.deckCards.ForEach(dc => dc.slotId = ++slotId);
+        return done;
     }
 
     bool RemoveDeckCard(int slotId)
