@@ -278,7 +278,7 @@ public class EntityInstance : UIIdentifiable
 	{
 		if (!CanPayCost(moment)) return SideLogic.ActionPayStatus.FAILED;
 
-		List<KeyValuePair<ActionCost, KeyValuePair<AttType, float>>> paid = new List<KeyValuePair<ActionCost, KeyValuePair<AttType, float>>>();
+		List<System.Action> refunds = new List<System.Action>();
 		foreach(ActionCost ac in actionCosts)
 		{
 			if (ac.moment != moment) continue;
@@ -291,10 +291,7 @@ public class EntityInstance : UIIdentifiable
 				AttType randomAttr = CardTools.ChooseRandomConsumableStatAttr(ac.payerEntity as CharacterInstance, -ac.attValue.value, true);
 				if (randomAttr == AttType.NONE)
 				{
-					foreach (KeyValuePair<ActionCost, KeyValuePair<AttType, float>> p in paid)
-					{
-						p.Key.payerEntity.AddAttrModfication(p.Value.Key, null, null, TimeScope.END_GAME, ModificationType.VALUE_DELTA, -p.Value.Value);
-					}
+					refunds.ForEach(refund => refund());
 					return SideLogic.ActionPayStatus.FAILED;
 				}
 
@@ -308,7 +305,7 @@ public class EntityInstance : UIIdentifiable
 			Util.Assert(attrInst != null);
 			// The deduction uses END_GAME scope, like the stun countdown and Reset.
 			float change = ac.payerEntity.AddAttrModficationChange(attrInst.type, null, null, TimeScope.END_GAME, ModificationType.VALUE_DELTA, -ac.attValue.value);
-			paid.Add(new KeyValuePair<ActionCost, KeyValuePair<AttType, float>>(ac, new KeyValuePair<AttType, float>(attrInst.type, change)));
+			refunds.Add(() => ac.payerEntity.AddAttrModfication(attrInst.type, null, null, TimeScope.END_GAME, ModificationType.VALUE_DELTA, -change));
 		}
 
 		return SideLogic.ActionPayStatus.SUCCESS;
