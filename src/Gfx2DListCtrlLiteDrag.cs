@@ -247,17 +247,8 @@ public class Gfx2DListCtrlLiteDrag : Gfx2DInputReceiverBase, IGfx2DLayoutCompone
         // Some indices are refused: a negative one on a non-empty list while null selection is
         // off, or a non-selectable item. These set SelectedIndex to -1, deselect the previous item
         // and return without raising onSelectionChanged.
-        if (!allowNullSelection && itemIdx < 0 && itemList.Count > 0)
-        {
-            if (SelectedIndex >= 0 && SelectedIndex < itemList.Count)
-            {
-                itemList[SelectedIndex].Select(false);
-            }
-            SelectedIndex = -1;
-            return;
-        }
-
-        if (itemIdx >= 0 && itemIdx < itemList.Count && !itemList[itemIdx].isSelectable)
+        if ((!allowNullSelection && itemIdx < 0 && itemList.Count > 0)
+            || (itemIdx >= 0 && itemIdx < itemList.Count && !itemList[itemIdx].isSelectable))
         {
             if (SelectedIndex >= 0 && SelectedIndex < itemList.Count)
             {

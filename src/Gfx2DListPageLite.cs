@@ -164,17 +164,8 @@ public class Gfx2DListPageLite : Gfx2DInputReceiverBase, IGfx2DLayoutComponent
     /// </summary>
     public void SelectItem(int itemIdx, bool bNotify)
 	{
-        if (!allowNullSelection && itemIdx < 0 && itemList.Count > 0)
-        {
-            if (SelectedIndex >= 0 && SelectedIndex < itemList.Count)
-            {
-                itemList[SelectedIndex].Select(false);
-            }
-            SelectedIndex = -1;
-            return;
-        }
-
-        if (itemIdx >= 0 && itemIdx < itemList.Count && !itemList[itemIdx].isSelectable)
+        if ((!allowNullSelection && itemIdx < 0 && itemList.Count > 0)
+            || (itemIdx >= 0 && itemIdx < itemList.Count && !itemList[itemIdx].isSelectable))
         {
             if (SelectedIndex >= 0 && SelectedIndex < itemList.Count)
             {
