@@ -126,8 +126,11 @@ public class BotSimAllyAttack
 
             results.Add(simContext);
 
-            // Proceed which with simulation of the resultant selection.
-            Simulate(simContext, attackerInst, defenderInst as CardInstance);
+            // Proceed which with simulation of the resultant selection, on the clone's own copies
+            // of both cards (the attacker's among the allies in play: a card just played is still
+            // in the hand as well).
+            CardInstance attackerSim = simContext.GetSimSide(attackerInst).ingame.Find((c) => c.Identity == attackerInst.Identity);
+            Simulate(simContext, attackerSim, simContext.FindEntity(defenderInst.Identity, defenderInst.sideLogic.IsBot()));
         });
 
         return results;

@@ -448,6 +448,32 @@ public class BattleTests : GameTest
     }
 
     [Fact]
+    public void TheBotTriesEachTargetOfAnAttackOnItsOwnCopyAndStrikesOnlyTheBestOnce() {
+        StartSagaBattle(mulligan: false);
+        Assert.True(PlayersMove());
+        // The bot plays a turn with its weights, then a veteran of its faces the player's guard.
+        EndTurn();
+        Assert.True(EngineHost.RunUntil(() => Bot.IsCurrent(), 100));
+        Assert.True(PlayersMove());
+        CardInstance guard = Ally(Player, "Guard");
+        CardInstance veteran = Ally(Bot, "Veteran");
+        // A plan's own copy of the table, as the bot's plan table makes it.
+        BotSimContext plan = BotSimContext.Create((BotVSBLogic)Bot, Player, null).Clone();
+        CardInstance attacker = plan.FindEntity(veteran.Identity, true);
+        CardInstance guardSim = plan.FindEntity(guard.Identity, false);
+        CardInstance heroSim = plan.FindEntity(Player.characters[0].Identity, false);
+        int[] before = { Health(attacker), Health(guardSim), Health(heroSim) };
+
+        BotSimAllyAttack.SimulateBestAttack(plan, attacker);
+        // The guard's armor would take the veteran's blow and the guard strike back with its 3, so
+        // the hero takes the veteran's 4, once; the guard and the veteran are untouched.
+        Assert.Equal(new[] { before[0], before[1], before[2] - 4 }, new[] { Health(attacker), Health(guardSim), Health(heroSim) });
+        Assert.Equal(1, guardSim.FindAttribute(AttType.ARMOR).Value);
+        Assert.Equal(before, new[] { Health(veteran), Health(guard), Health(Player.characters[0]) });
+        NoErrors();
+    }
+
+    [Fact]
     public void AHotSeatBattleTakesTurnsBetweenTwoPeopleAtOneTable() {
         StartSagaBattle(mulligan: false, type: CardGameType.SYMMETRICAL);
         PlayerLogic second = Bot;
